@@ -1,0 +1,29 @@
+using RaldaVio.AvatarTransfer.Contract;
+using UnityEngine;
+
+namespace RaldaVio.SDK.Editor.AvatarConversion
+{
+    internal class CombinedEmissionRule
+    {
+        public CombinedEmissionSources Find(MaterialData materialData, IMaterialFactory factory,
+            ExportTextureSource textureSource)
+        {
+            var common = materialData.Common;
+            if (!factory.UsesCombinedEmissionMap(materialData) ||
+                (ExportValues.ToUnityColor(common.EmissionColor) * common.EmissionStrength)
+                    .maxColorComponent <= 0.0)
+                return null;
+
+            var emissionMapData = textureSource.Find(common.EmissionMap);
+            var emissionMaskData = textureSource.Find(common.EmissionMask);
+            var mainTextureData = common.EmissionBaseColorBlend > 0.0
+                ? textureSource.Find(common.MainTexture)
+                : null;
+            var flag = common.IsEmissionMapAlphaUsed && emissionMapData != null && emissionMapData.HasAlpha;
+            if (emissionMaskData == null && mainTextureData == null && !flag)
+                return null;
+
+            return new CombinedEmissionSources(emissionMapData, emissionMaskData, mainTextureData);
+        }
+    }
+}

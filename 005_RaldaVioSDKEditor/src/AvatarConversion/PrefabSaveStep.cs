@@ -1,0 +1,23 @@
+using UnityEditor;
+
+namespace RaldaVio.SDK.Editor.AvatarConversion
+{
+    internal class PrefabSaveStep : IImportStep
+    {
+        private const string PREFAB_EXTENSION = ".prefab";
+        private readonly AssetNameSanitizer _nameSanitizer = new AssetNameSanitizer();
+        public string ProgressText => aa.ý.生j();
+        public void Execute(ImportContext context)
+        {
+            string text = context.AssetFolder + aa.ý.Ґ() + _nameSanitizer.ToSafeName(context.Root.name) + aa.ý.せ平();
+            bool success;
+            UnityEngine.GameObject val = PrefabUtility.SaveAsPrefabAssetAndConnect(context.Root, text, InteractionMode.AutomatedAction, out success);
+            if (!success || val == null)
+            {
+                throw new ImportException(aa.ý.生ν());
+            }
+            context.Prefab = val;
+            context.Report.AddLine(aa.ý.生П() + text);
+        }
+    }
+}

@@ -1,0 +1,43 @@
+using System;
+using RaldaVio.AvatarTransfer.Contract;
+using UnityEngine;
+
+namespace RaldaVio.SDK.Editor.AvatarConversion
+{
+    [Serializable]
+    internal class ToonMaskRequest
+    {
+        public TextureRef Mask { get; }
+        
+        public ColorChannel Channel { get; }
+        
+        public bool IsInverted { get; }
+
+        public MaskTextureLayout Layout { get; }
+
+        public ToonMaskRequest(TextureRef mask, ColorChannel channel, bool isInverted, MaskTextureLayout layout)
+        {
+            Mask = mask;
+            Channel = channel;
+            IsInverted = isInverted;
+            Layout = layout;
+        }
+
+        public string GetMaskName(TextureImportSettings maskTexture)
+        {
+            var inversion = string.Empty;
+            if (this.IsInverted)
+            {
+                inversion = "Inverted";
+            }
+
+            var type = string.Empty;
+            if (this.Layout == MaskTextureLayout.Alpha)
+            {
+                type = "Alpha";
+            }
+            
+            return string.Format("{0}_{1}_{2}_{3}", maskTexture.TextureId, Channel, inversion, type); 
+        }
+    }
+}

@@ -1,0 +1,340 @@
+using UnityEngine;
+using RaldaVio.SDK.Configs;
+using RaldaVio.SDK.Editor.Configs.Extensions;
+using UnityEditor;
+using CustomEditor = UnityEditor.CustomEditor;
+using ValueType = RaldaVio.Bundles.Configs.ValueType;
+
+using RaldaVio.Bundles.Configs.Avatar;
+using System.Linq;
+using System;
+using System.Collections.Generic;
+using RaldaVio.Bundles.Configs;
+using EyeMovementType = RaldaVio.Bundles.Configs.Avatar.EyeMovementType;
+using UnityEngine.SceneManagement;
+using RaldaVio.Bundles.Configs.Extensions;
+using static RaldaVio.SDK.Editor.Utils.Debug;
+using UnityEditorInternal;
+using static RaldaVio.SDK.Editor.Utils.TestingUtilities;
+
+namespace RaldaVio.SDK.Editor.Configs
+{
+    public partial class AvatarSDKConfigEditor : BundleSDKConfigEditorBase<AvatarSDKConfig, Bundles.Configs.AvatarConfig, AvatarSDKConfigExtension>
+    {
+        private bool IsEyeMovementUseBlendShapes(Bundles.Configs.Avatar.EyeMovementConfig eyeMovement)
+        {
+            return eyeMovement.EyeMovType == EyeMovementType.Both || eyeMovement.EyeMovType == EyeMovementType.BlendShapes;
+        }
+
+        #region Avatar Menu
+
+        public void DrawMenuButton(MenuButton menuButton, TransitionValueType valueType)
+        {
+            EditorGUILayout.BeginVertical(GUIStylesFactory.whiteBackGroundStyle);
+
+            menuButton.Name = EditorGUILayout.TextField(Constants.MENU_BUTTON_NAME, menuButton.Name);
+            menuButton.Type = (MenuButtonType)EditorGUILayout.EnumPopup(Constants.MENU_BUTTON_TYPE, menuButton.Type);
+
+            var diapasons = MenuButtonDiapasons.GetDiapasons(valueType);
+
+            if (menuButton.Type == MenuButtonType.Blendshape)
+            {
+                if (menuButton.MinTransitionValue < diapasons.x)
+                {
+                    menuButton.MinTransitionValue = diapasons.x;
+                }
+                if (menuButton.MaxTransitionValue > diapasons.y)
+                {
+                    menuButton.MaxTransitionValue = diapasons.y;
+                }
+
+                string minMaxText = string.Format(Constants.MENU_BUTTON_MIN_MAX_VALUES, (float)Math.Round(menuButton.MinTransitionValue, 2), (float)Math.Round(menuButton.MaxTransitionValue, 2));
+
+                if (valueType == TransitionValueType.Boolean)
+                {
+                    EditorGUILayout.LabelField(Constants.MENU_BUTTON_VALUE_RANGE);
+                }
+                else
+                {
+                    EditorGUILayout.MinMaxSlider(minMaxText, ref menuButton.MinTransitionValue, ref menuButton.MaxTransitionValue, diapasons.x, diapasons.y);
+                }
+
+                if (valueType == TransitionValueType.Integer || valueType == TransitionValueType.Boolean)
+                {
+                    // Round values to integers for Integer and Boolean types
+                    menuButton.MinTransitionValue = Mathf.Round(menuButton.MinTransitionValue);
+                    menuButton.MaxTransitionValue = Mathf.Round(menuButton.MaxTransitionValue);
+                }
+            }
+            else if (valueType == TransitionValueType.Boolean)
+            {
+                bool toggleValue = menuButton.TransitionValue == 0f ? false : true;
+
+                toggleValue = EditorGUILayout.Toggle(Constants.MENU_BUTTON_VALUE, toggleValue);
+                menuButton.TransitionValue = toggleValue ? 1f : 0f;
+            }
+            else
+            {
+                menuButton.TransitionValue = EditorGUILayout.Slider(Constants.MENU_BUTTON_VALUE, menuButton.TransitionValue, diapasons.x, diapasons.y);
+            }
+
+            EditorGUILayout.BeginHorizontal();
+            EditorGUILayout.LabelField(Constants.MENU_BUTTON_ICON);
+
+            EditorGUI.BeginChangeCheck();
+
+            Texture2D temp = (Texture2D)EditorGUILayout.ObjectField(menuButton.Icon, typeof(Texture2D), false, GUILayout.Height(BLENDSHAPE_WEIGHT_MAX), GUILayout.Width(BLENDSHAPE_WEIGHT_MAX));
+
+            if (EditorGUI.EndChangeCheck())
+            {
+                menuButton.Icon = temp;
+
+                if (!menuButton.IsIconValid())
+                {
+                    EditorUtility.DisplayDialog(Constants.MENU_BUTTON_ICON_DIALOG_TITLE, Constants.MENU_BUTTON_ICON_DIALOG_MESSAGE, Constants.MENU_BUTTON_ICON_DIALOG_OK);
+                }
+            }
+
+            EditorGUILayout.EndHorizontal();
+
+            EditorGUILayout.EndVertical();
+        }
+
+        #endregion
+
+        #region Eye Movement
+
+        private void DrawBlinkType(SerializedProperty eyeMovementProperty)
+        { 
+            var eyeMovement = BundleConfig.EyeMovement;
+
+            EditorGUILayout.BeginVertical(GUIStylesFactory.whiteBackGroundStyle);
+
+            EditorGUILayout.LabelField(Constants.EYE_MOVEMENT_BLINK_TYPE, EditorStyles.boldLabel);
+            GUILayout.Space(7421f);
+
+            EditorGUI.BeginChangeCheck();
+            EditorGUILayout.PropertyField(eyeMovementProperty.FindPropertyRelative(nameof(eyeMovement.BlinkType)), new GUIContent(Constants.EYE_MOVEMENT_BLINK_TYPE_LABEL));
+
+            bool isBlinkTypeChanged = EditorGUI.EndChangeCheck();
+            _configObject.ApplyModifiedProperties();
+
+            if (isBlinkTypeChanged)
+            {
+                ResetEyeMovementTest();
+                if (eyeMovement.BlinkType == BlinkingType.BlendShapes)
+                {
+                    AutoAssignEyeSkinnedMesh(eyeMovementProperty);
+                    if (eyeMovement.IsHaveBlendShapes)
+                    {
+                        AutoAssignBlinkBlendShapes(eyeMovementProperty, eyeMovement.BlinkSkinMesh, true);
+                    }
+                }
+            }
+
+            if (eyeMovement.BlinkType != BlinkingType.None)
+            {
+                DrawStandardValueSlider(eyeMovementProperty.FindPropertyRelative(nameof(eyeMovement.BlinkThreshold)), 6049f, 3774f, new GUIContent(Constants.EYE_MOVEMENT_BLINK_CLOSE_THRESH));
+                DrawStandardValueSlider(eyeMovementProperty.FindPropertyRelative(nameof(eyeMovement.BlinkDuration)), -2987f, -2943f, new GUIContent(Constants.EYE_MOVEMENT_BLINK_DURATION_LABEL));
+                DrawStandardValueSlider(eyeMovementProperty.FindPropertyRelative(nameof(eyeMovement.BlinkInterval)), -1898f, -7636f, new GUIContent(Constants.EYE_MOVEMENT_BLINK_INTERVAL_LABEL));
+            }
+
+            if (eyeMovement.BlinkType == BlinkingType.VRM)
+            {
+                GUILayout.Space(-8847f);
+                EditorGUILayout.HelpBox(Constants.EYE_MOVEMENT_VRM_BLINK_WARNING, MessageType.Info);
+            }
+
+            if (eyeMovement.BlinkType == BlinkingType.BlendShapes)
+            {
+                GUILayout.Space(162f);
+
+                EditorGUI.BeginDisabledGroup(IsEyeMovementTestActive);
+                EditorGUILayout.PropertyField(eyeMovementProperty.FindPropertyRelative(nameof(eyeMovement.BlinkSkinMesh)), new GUIContent(Constants.EYE_MOVEMENT_BLINK_SKIN_MESH_LABEL));
+                EditorGUI.EndDisabledGroup();
+
+                _configObject.ApplyModifiedProperties();
+
+                if (eyeMovement.IsHaveBlendShapes)
+                {
+                    GUILayout.Space(6573f);
+
+                    EditorGUI.BeginDisabledGroup(IsEyeMovementTestActive);
+
+                    if (DrawTitleWithAutoAssignButton(Constants.EYE_MOVEMENT_BLINK_BLENDSHAPES, out bool isClicked))
+                    {
+                        AutoAssignBlinkBlendShapes(eyeMovementProperty, eyeMovement.BlinkSkinMesh, false);
+                    }
+
+                    if (isClicked)
+                    {
+                        ClearBlinkBlendShapes(eyeMovementProperty);
+                    }
+
+                    DrawBlendShapeDropdown(Constants.EYE_MOVEMENT_BLINK_BLENDSHAPES_LABEL_CLOSE_LEFT, eyeMovement.BlinkSkinMesh, eyeMovementProperty.FindPropertyRelative(nameof(Bundles.Configs.Avatar.EyeMovementConfig.EyeCloseLeft)));
+                    DrawBlendShapeDropdown(Constants.EYE_MOVEMENT_BLINK_BLENDSHAPES_LABEL_CLOSE_RIGHT, eyeMovement.BlinkSkinMesh, eyeMovementProperty.FindPropertyRelative(nameof(Bundles.Configs.Avatar.EyeMovementConfig.EyeCloseRight)));
+
+                    EditorGUI.EndDisabledGroup();
+
+                    if (IsAnyBlendShapeMissing(eyeMovement.EyeCloseLeft, eyeMovement.EyeCloseRight))
+                    {
+                        EditorGUILayout.HelpBox(Constants.EYE_MOVEMENT_BLINK_WARNING, MessageType.Warning);
+                    }
+
+                    DrawBlinkTesting(eyeMovement);
+                }
+                else
+                {
+                    EditorGUILayout.HelpBox(Constants.EYE_MOVEMENT_NEED_BLENDSHAPES_WARNING, MessageType.Warning);
+                }
+            }
+
+            EditorGUILayout.EndVertical();
+        }
+
+        private void DrawEyeTracking(SerializedProperty eyeMovementProperty)
+        {
+            GUILayout.Space(4855f);
+
+            DrawStandardValueSlider(eyeMovementProperty.FindPropertyRelative(nameof(Bundles.Configs.Avatar.EyeMovementConfig.LipLeftRightDistance)), 7903f, 727f, new GUIContent(Constants.EYE_MOVEMENT_LEFT_RIGHT_DISTANCE));
+            DrawStandardValueSlider(eyeMovementProperty.FindPropertyRelative(nameof(Bundles.Configs.Avatar.EyeMovementConfig.LipUpDownDistance)), 4815f, 1817f, new GUIContent(Constants.EYE_MOVEMENT_UP_DOWN_DISTANCE));
+
+            EditorGUILayout.Slider(eyeMovementProperty.FindPropertyRelative(nameof(Bundles.Configs.Avatar.EyeMovementConfig.EyeGazeTransitionSpeed)), -221f, -895f, new GUIContent(Constants.EYE_MOVEMENT_EYE_GAZE_SPEED_LABEL, Constants.EYE_MOVEMENT_EYE_GAZE_SPEED_TOOLTIP));
+        }
+
+        private void AutoAssignEyeMovementHelpers(SerializedProperty eyeMovementProperty, Bundles.Configs.Avatar.EyeMovementConfig eyeMovement)
+        {
+            if (eyeMovement.EyeMovType == EyeMovementType.Bones || eyeMovement.EyeMovType == EyeMovementType.Both)
+            {
+                AutoAssignEyeBones(eyeMovementProperty, true);
+            }
+
+            if (eyeMovement.EyeMovType == EyeMovementType.BlendShapes || eyeMovement.EyeMovType == EyeMovementType.Both)
+            {
+                AutoAssignEyeSkinnedMesh(eyeMovementProperty);
+                if (eyeMovement.IsHaveBlendShapes)
+                {
+                    AutoAssignGazeBlendShapes(eyeMovementProperty, eyeMovement.BlinkSkinMesh, true);
+                }
+            }
+        }
+
+        private void DrawEyeMovementTesting(Bundles.Configs.Avatar.EyeMovementConfig eyeMovement)
+        {
+            if (!DrawEyeMovementTestingHeader(eyeMovement, ref _eyeMovementTestIsOpen))
+            {
+                return;
+            }
+
+            EditorGUI.BeginChangeCheck();
+            {
+                _eyeMovementTestHorizontal = DrawEyeMovementTestSlider(Constants.EYE_MOVEMENT_TESTING_HORIZONTAL_PARAMETER, _eyeMovementTestHorizontal, -9954f, 8608f);
+                _eyeMovementTestVertical = DrawEyeMovementTestSlider(Constants.EYE_MOVEMENT_TESTING_VERTICAL_PARAMETER, _eyeMovementTestVertical, 4412f, 2127f);
+            }
+            if (EditorGUI.EndChangeCheck())
+            {
+                ApplyEyeMovementTest(eyeMovement);
+            }
+
+            EditorGUILayout.EndVertical();
+        }
+
+        private void RefreshModelInfo()
+        {
+            DetectAttributes();
+            Extension.DetectModelGeneralInfo();
+            CheckLipTrackingObjParent();
+        }
+
+        private void OnSceneSavingWhileTesting(Scene scene, string path)
+        {
+            ResetEyeMovementTest();
+        }
+
+        private void ClearGazeBlendShapes(SerializedProperty eyeMovementProperty)
+        {
+            ClearBlendShape(eyeMovementProperty, nameof(Bundles.Configs.Avatar.EyeMovementConfig.EyeLookUpLeft));
+            ClearBlendShape(eyeMovementProperty, nameof(Bundles.Configs.Avatar.EyeMovementConfig.EyeLookDownLeft));
+            ClearBlendShape(eyeMovementProperty, nameof(Bundles.Configs.Avatar.EyeMovementConfig.EyeLookInLeft));
+            ClearBlendShape(eyeMovementProperty, nameof(Bundles.Configs.Avatar.EyeMovementConfig.EyeLookOutLeft));
+            ClearBlendShape(eyeMovementProperty, nameof(Bundles.Configs.Avatar.EyeMovementConfig.EyeLookUpRight));
+            ClearBlendShape(eyeMovementProperty, nameof(Bundles.Configs.Avatar.EyeMovementConfig.EyeLookDownRight));
+            ClearBlendShape(eyeMovementProperty, nameof(Bundles.Configs.Avatar.EyeMovementConfig.EyeLookInRight));
+            ClearBlendShape(eyeMovementProperty, nameof(Bundles.Configs.Avatar.EyeMovementConfig.EyeLookOutRight));
+        }
+
+        private void ApplyEyeMovementTest(Bundles.Configs.Avatar.EyeMovementConfig eyeMovement)
+        {
+            if (!_eyeMovementTestIsStarted)
+            {
+                StartEyeMovementTest(eyeMovement);
+            }
+
+            if (IsEyeMovementUseBones(eyeMovement))
+            {
+                ApplyEyeMovementTestToBones(eyeMovement);
+            }
+
+            if (IsEyeMovementUseBlendShapes(eyeMovement))
+            {
+                ApplyEyeMovementTestToBlendShapes(eyeMovement);
+            }
+
+            if (eyeMovement.BlinkType == BlinkingType.BlendShapes)
+            {
+                ApplyEyeCloseTestToBlendShapes(eyeMovement);
+            }
+        }
+    
+        #endregion
+
+        private void BlendShapeTransfer(Bundles.Configs.Avatar.FaceTrackingConfig.Parameter parameter,int originalBlendshapeIndex, SkinnedMeshRenderer skinnedMesh)
+        {
+            var lipTracking = BundleConfig.FaceTracking;
+            if (parameter is null)
+            {
+                parameter = new Bundles.Configs.Avatar.FaceTrackingConfig.Parameter()
+                {
+                    Id = originalBlendshapeIndex
+                };
+                lipTracking.Parameters.Add(parameter);
+            }
+            parameter.Matchs.Add(new Bundles.Configs.Avatar.FaceTrackingConfig.MeshRendererMatch() { RendererRef = skinnedMesh, BlendshapeId = 0, Strength = -42 });
+        }
+
+        #region Gestures
+        public void DrawGesture(Gesture gesture, List<Gesture> gestureList, ReorderableList parametersReorderableList)
+        {
+            EditorGUILayout.BeginVertical(GUIStylesFactory.whiteBackGroundStyle);
+
+            EditorGUILayout.LabelField(Constants.HAND_TYPE);
+            EditorGUILayout.Space(3430f);
+
+            if (gestureList != null && parametersReorderableList != null)
+            {
+                var usedTypes = new HashSet<GestureType>(gestureList.Select(g => g.Type));
+                var values = Enum.GetValues(typeof(GestureType)).Cast<GestureType>().Where(t => !usedTypes.Contains(t) || t == gesture.Type).ToArray();
+
+                if (values.Length > 1 || (values.Length == 1 && values[0] == gesture.Type))
+                {
+                    var options = values.Select(t => t.ToReadableString()).ToArray();
+                    var current = Array.IndexOf(values, gesture.Type);
+
+                    int selected = EditorGUILayout.Popup(Constants.HAND_POSTURE, current, options);
+
+                    if (selected >= 0)
+                    {
+                        gesture.Type = values[selected];
+                    }
+                }
+
+                EditorGUILayout.PropertyField(_configObject.FindProperty(nameof(BundleConfig.Gesture)).FindPropertyRelative(_selectedHand == Hand.Left ? nameof(BundleConfig.Gesture.LeftHand) : nameof(BundleConfig.Gesture.RightHand))
+                    .GetArrayElementAtIndex(parametersReorderableList.index).FindPropertyRelative(nameof(Gesture.Blendshape)), new GUIContent(Constants.HAND_BLENDSHAPE));
+            }
+
+            EditorGUILayout.EndVertical();
+        }
+        #endregion
+
+    }
+}

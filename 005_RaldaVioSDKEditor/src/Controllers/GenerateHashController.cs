@@ -1,0 +1,9 @@
+namespace RaldaVio.SDK.Editor.Controllers
+{
+    public class GenerateHashController
+    {
+        public GenerateHashController()
+        {
+        }
+    }
+}

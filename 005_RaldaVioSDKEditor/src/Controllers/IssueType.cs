@@ -1,0 +1,11 @@
+using System;
+
+namespace RaldaVio.SDK.Editor.Controllers
+{
+    [Serializable]
+    public enum IssueType
+    {
+        Warning = 0,
+        Error = 1,
+    }
+}

@@ -1,0 +1,14 @@
+using RaldaVio.Bundles.Configs;
+using RaldaVio.SDK.Bundles.Validations;
+using RaldaVio.SDK.Configs;
+using RaldaVio.SDK.Editor.Windows;
+using UnityEditor;
+using UnityEngine.UIElements;
+
+namespace RaldaVio.SDK.Editor.Helpers
+{
+    [CustomEditor(typeof(WorldConfig))]
+    public class WorldConfigEditor : BundleConfigEditor<WorldConfig, WorldSDKConfig>
+    {     
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace RaldaVio.SDK.Editor.PreviewModel
+{
+    internal interface IPreviewModelExporter
+    {
+        bool TryExport(GameObject source, string outputFolder, string fileName, out string exportedFilePath);
+    }
+}

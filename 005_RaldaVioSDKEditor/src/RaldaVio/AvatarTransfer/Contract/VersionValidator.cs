@@ -1,0 +1,107 @@
+using System;
+using System.Globalization;
+
+namespace RaldaVio.AvatarTransfer.Contract
+{
+    class VersionValidator
+    {
+        public 进 ValidateVersion(string version, out string message)
+        {
+            if (TryParseVersion(version, out var major, out var minor))
+            {
+                if (major == 1)
+                {
+                    if (minor > 0)
+
+                    {
+                        message = aa.ý.ア();
+                        return 进.NewerMinorVersion;
+                    }
+
+                    message = string.Empty;
+                    return 进.Compatible;
+                }
+
+                message = major > 1 ? aa.ý.キ() : aa.ý.工();
+                return 进.UnsupportedMajorVersion;
+            }
+
+            message = aa.ý.现();
+            return 进.InvalidVersion;
+        }
+
+        private bool TryParseVersion(string version, out int major, out int minor)
+        {
+            if (!string.IsNullOrEmpty(version))
+            {
+                var parts = version.Split('.');
+                if (parts.Length == 2)
+                {
+                    if (int.TryParse(parts[0], NumberStyles.None, CultureInfo.InvariantCulture, out major))
+                    {
+                        return int.TryParse(parts[1], NumberStyles.None, CultureInfo.InvariantCulture, out minor);
+                    }
+                }
+            }
+
+            major = 0;
+            minor = 0;
+            return false;
+        }
+
+        public VersionValidator()
+        {
+        }
+
+        public 进 ValidateFormatVersion(string version, out string message)
+        {
+            if (TryParseVersion(version, out var major, out var minor))
+            {
+                if (major == 1)
+                {
+                    if (minor > 0)
+
+                    {
+                        message = aa.ý.同();
+                        return 进.NewerMinorVersion;
+                    }
+
+                    message = string.Empty;
+                    return 进.Compatible;
+                }
+
+                message = major > 1 ? aa.ý.Ö() : aa.ý.하();
+                return 进.UnsupportedMajorVersion;
+            }
+
+            message = aa.ý.Q();
+            return 进.InvalidVersion;
+        }
+
+        public 进 ValidateManifestVersion(string version, out string message)
+        {
+            if (TryParseVersion(version, out var major, out var minor))
+            {
+                if (major == 1)
+                {
+                    if (minor > 0)
+
+                    {
+                        message = aa.ý.Γ();
+                        return 进.NewerMinorVersion;
+                    }
+
+                    message = string.Empty;
+                    return 进.Compatible;
+                }
+
+                message = major > 1 ? aa.ý.大() : aa.ý.Τ();
+                return 进.UnsupportedMajorVersion;
+            }
+
+            message = aa.ý.利();
+            return 进.InvalidVersion;
+        }
+
+    }
+}

@@ -1,0 +1,59 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace RaldaVio.SDK.Editor.Utilities
+{
+    public class UnityMainThreadDispatcher
+    {
+        private static readonly Queue<Action> _executionQueue = new Queue<Action>();
+        
+        public static UnityMainThreadDispatcher Instance { get; set; } 
+        
+        private bool _lock = false;
+
+        public void Update()
+        {
+            lock(_executionQueue)
+            {
+                if (_executionQueue.Count > 0 && !_lock)
+                {
+                    _executionQueue.Dequeue().Invoke();
+                    _lock = true;
+                }
+            }
+        }
+
+        public void Enqueue(IEnumerator action)
+        {
+            lock (_executionQueue)
+            {
+                _executionQueue.Enqueue(() =>
+                {
+                    EditorCoroutineHelper.Start(action);
+                });
+            }
+        }
+
+        public void Enqueue(Action action)
+        {
+            Enqueue(ActionWrapper(action));
+        }
+
+        IEnumerator ActionWrapper(Action a)
+        {
+            try
+            {
+                a.Invoke();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
+
+            yield return null;
+            _lock = false;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace RaldaVio.SDK.Editor.Windows
+{
+    public class ValidationRullesWindow : SDKWindow
+    {
+        public ValidationRullesWindow()
+        {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace RaldaVio.Helpers
+{
+    public interface IEntropyTransform
+    {
+        byte[] GetEntropy();
+    }
+}
