@@ -22,7 +22,7 @@ namespace RaldaVio.User
         {
             switch (gameMode) {
                 case GameMode.XR: InXR += minutes; break;
-                case GameMode.NonXR: InNonXR += minutes; break;
+                case GameMode.NON_XR: InNonXR += minutes; break;
             }
         }
         /// <summary>
@@ -32,7 +32,7 @@ namespace RaldaVio.User
         {
             switch (gameMode) {
                 case GameMode.XR: InXR += (int)minutes.TotalMinutes; break;
-                case GameMode.NonXR: InNonXR += (int)minutes.TotalMinutes; break;
+                case GameMode.NON_XR: InNonXR += (int)minutes.TotalMinutes; break;
             }
         }
 
@@ -43,7 +43,7 @@ namespace RaldaVio.User
         {
             switch (gameMode) {
                 case GameMode.XR: return ConvertMinutes(InXR);
-                case GameMode.NonXR: return ConvertMinutes(InNonXR);
+                case GameMode.NON_XR: return ConvertMinutes(InNonXR);
             }
             return "none";
         }
@@ -57,7 +57,7 @@ namespace RaldaVio.User
         {
             switch (gameMode) {
                 case GameMode.XR: return Convert(InXR);
-                case GameMode.NonXR: return Convert(InNonXR);
+                case GameMode.NON_XR: return Convert(InNonXR);
             }
             return "00h:00m";
         }
@@ -115,12 +115,12 @@ namespace RaldaVio.User
 
         public override string ToString()
         {
-            return $"{SpentTimeToString(GameMode.XR)}|{SpentTimeToString(GameMode.NonXR)}|{AllTime()}";
+            return $"{SpentTimeToString(GameMode.XR)}|{SpentTimeToString(GameMode.NON_XR)}|{AllTime()}";
         }
         public string ToDetailString()
         {
             return $"Spent time in XR: {SpentTimeToString(GameMode.XR)}" +
-                $"\nSpent time in NonXR: {SpentTimeToString(GameMode.NonXR)}" +
+                $"\nSpent time in NonXR: {SpentTimeToString(GameMode.NON_XR)}" +
                 $"\nTotal time spent in the game: {AllTime()}";
         }
     }

@@ -295,7 +295,7 @@ namespace RaldaVio.Helpers
         /// <summary>
         /// Set simple hash into byte[16]
         /// </summary>
-        public static byte[] HashTo16Bytes(string value)
+        public static byte[] HashTo16Bytes(this string value)
         {
             // Takes the first 32 hex characters of the SHA-256 string, which are the first 16
             // digest bytes, and parses each pair as base 16, so "3F" becomes 63. A blank value

@@ -9,7 +9,7 @@ namespace RaldaVio.Helpers
 {
     public static class SerializeHelper
     {
-        public static string ToBase64String(byte[] data, [CallerMemberName] string caller = "", [CallerFilePath] string file = "", [CallerLineNumber] int sourceLineNumber = 0)
+        public static string ToBase64String(this byte[] data, [CallerMemberName] string caller = "", [CallerFilePath] string file = "", [CallerLineNumber] int sourceLineNumber = 0)
         {
             try
             {
@@ -26,7 +26,7 @@ namespace RaldaVio.Helpers
             return null;
         }
 
-        public static byte[] FromBase64String(object obj, bool isCheckSerializable = true, [CallerMemberName] string caller = "", [CallerFilePath] string file = "", [CallerLineNumber] int sourceLineNumber = 0)
+        public static byte[] FromBase64String(this object obj, bool isCheckSerializable = true, [CallerMemberName] string caller = "", [CallerFilePath] string file = "", [CallerLineNumber] int sourceLineNumber = 0)
         {
             try
             {
@@ -43,7 +43,7 @@ namespace RaldaVio.Helpers
             return null;
         }
 
-        public static byte[] FromBase64String(string value, [CallerMemberName] string caller = "", [CallerFilePath] string file = "", [CallerLineNumber] int sourceLineNumber = 0)
+        public static byte[] FromBase64String(this string value, [CallerMemberName] string caller = "", [CallerFilePath] string file = "", [CallerLineNumber] int sourceLineNumber = 0)
         {
             try
             {
@@ -60,7 +60,22 @@ namespace RaldaVio.Helpers
             return null;
         }
 
-        public static T DeserializeObject<T>(string value, int maxDepth = 7, bool isCheckSerializable = true, [CallerMemberName] string caller = "", [CallerFilePath] string file = "", [CallerLineNumber] int sourceLineNumber = 0)
+        public static T DeserializeObject<T>(this string value, int maxDepth = 7, bool isCheckSerializable = true, [CallerMemberName] string caller = "", [CallerFilePath] string file = "", [CallerLineNumber] int sourceLineNumber = 0)
+        {
+            return DeserializeObject<T>(value, maxDepth, isCheckSerializable, TypeNameHandling.None, ReferenceLoopHandling.Error, caller, file, sourceLineNumber);
+        }
+
+        public static T DeserializeObject<T>(this string value, bool ignoreReferenceLoops, int maxDepth = 7, bool isCheckSerializable = true, [CallerMemberName] string caller = "", [CallerFilePath] string file = "", [CallerLineNumber] int sourceLineNumber = 0)
+        {
+            return DeserializeObject<T>(value, maxDepth, isCheckSerializable, TypeNameHandling.None, ignoreReferenceLoops ? ReferenceLoopHandling.Ignore : ReferenceLoopHandling.Error, caller, file, sourceLineNumber);
+        }
+
+        public static T DeserializeObject<T>(this string value, TypeNameHandling typeNameHandling, bool isCheckSerializable, int maxDepth = 7, [CallerMemberName] string caller = "", [CallerFilePath] string file = "", [CallerLineNumber] int sourceLineNumber = 0)
+        {
+            return DeserializeObject<T>(value, maxDepth, isCheckSerializable, typeNameHandling, ReferenceLoopHandling.Error, caller, file, sourceLineNumber);
+        }
+
+        private static T DeserializeObject<T>(string value, int maxDepth, bool isCheckSerializable, TypeNameHandling typeNameHandling, ReferenceLoopHandling referenceLoopHandling, string caller, string file, int sourceLineNumber)
         {
             try
             {
@@ -81,7 +96,8 @@ namespace RaldaVio.Helpers
                         args.ErrorContext.Handled = true;
                     },
                     MissingMemberHandling = MissingMemberHandling.Ignore,
-                    TypeNameHandling = TypeNameHandling.None,
+                    TypeNameHandling = typeNameHandling,
+                    ReferenceLoopHandling = referenceLoopHandling,
                     MaxDepth = maxDepth
                 });
 #pragma warning restore CA2326
@@ -94,7 +110,7 @@ namespace RaldaVio.Helpers
 
             return default;
         }
-        public static T DeserializeObject<T>(byte[] value, Encoding encoding = null, int maxDepth = 5, bool isCheckSerializable = true, [CallerMemberName] string caller = "", [CallerFilePath] string file = "", [CallerLineNumber] int sourceLineNumber = 0)
+        public static T DeserializeObject<T>(this byte[] value, Encoding encoding = null, int maxDepth = 5, bool isCheckSerializable = true, [CallerMemberName] string caller = "", [CallerFilePath] string file = "", [CallerLineNumber] int sourceLineNumber = 0)
         {
             try
             {
@@ -111,7 +127,7 @@ namespace RaldaVio.Helpers
 
             return default;
         }
-        public static string DeserializeFromBase64String(string value, Encoding encoding = null, [CallerMemberName] string caller = "", [CallerFilePath] string file = "", [CallerLineNumber] int sourceLineNumber = 0)
+        public static string DeserializeFromBase64String(this string value, Encoding encoding = null, [CallerMemberName] string caller = "", [CallerFilePath] string file = "", [CallerLineNumber] int sourceLineNumber = 0)
         {
             try
             {
@@ -128,7 +144,7 @@ namespace RaldaVio.Helpers
             return null;
         }
 
-        public static T DeserializeFromBase64String<T>(string value, Encoding encoding = null, int maxDepth = 5, bool isCheckSerializable = true, [CallerMemberName] string caller = "", [CallerFilePath] string file = "", [CallerLineNumber] int sourceLineNumber = 0)
+        public static T DeserializeFromBase64String<T>(this string value, Encoding encoding = null, int maxDepth = 5, bool isCheckSerializable = true, [CallerMemberName] string caller = "", [CallerFilePath] string file = "", [CallerLineNumber] int sourceLineNumber = 0)
         {
             try
             {
@@ -146,7 +162,7 @@ namespace RaldaVio.Helpers
             return default;
         }
 
-        public static string SerializeObject(object value, bool isCheckSerializable = true, [CallerMemberName] string caller = "", [CallerFilePath] string file = "", [CallerLineNumber] int sourceLineNumber = 0)
+        public static string SerializeObject(this object value, bool isCheckSerializable = true, [CallerMemberName] string caller = "", [CallerFilePath] string file = "", [CallerLineNumber] int sourceLineNumber = 0)
         {
             try
             {
@@ -171,7 +187,7 @@ namespace RaldaVio.Helpers
             return null;
         }
 
-        public static string SerialiseToBase64String(object value, Encoding encoding = null, bool isCheckSerializable = true, [CallerMemberName] string caller = "", [CallerFilePath] string file = "", [CallerLineNumber] int sourceLineNumber = 0)
+        public static string SerialiseToBase64String(this object value, Encoding encoding = null, bool isCheckSerializable = true, [CallerMemberName] string caller = "", [CallerFilePath] string file = "", [CallerLineNumber] int sourceLineNumber = 0)
         {
             try
             {
@@ -188,7 +204,7 @@ namespace RaldaVio.Helpers
             return null;
         }
 
-        public static string SerialiseToBase64String(string value, Encoding encoding = null, [CallerMemberName] string caller = "", [CallerFilePath] string file = "", [CallerLineNumber] int sourceLineNumber = 0)
+        public static string SerialiseToBase64String(this string value, Encoding encoding = null, [CallerMemberName] string caller = "", [CallerFilePath] string file = "", [CallerLineNumber] int sourceLineNumber = 0)
         {
             try
             {
@@ -205,7 +221,7 @@ namespace RaldaVio.Helpers
             return null;
         }
 
-        public static string SerialiseFromBase64String(string value, Encoding encoding = null, [CallerMemberName] string caller = "", [CallerFilePath] string file = "", [CallerLineNumber] int sourceLineNumber = 0)
+        public static string SerialiseFromBase64String(this string value, Encoding encoding = null, [CallerMemberName] string caller = "", [CallerFilePath] string file = "", [CallerLineNumber] int sourceLineNumber = 0)
         {
             try
             {
@@ -252,7 +268,7 @@ namespace RaldaVio.Helpers
         }
 
 
-        public static string GetString(byte[] value, Encoding encoding = null, [CallerMemberName] string caller = "", [CallerFilePath] string file = "", [CallerLineNumber] int sourceLineNumber = 0)
+        public static string GetString(this byte[] value, Encoding encoding = null, [CallerMemberName] string caller = "", [CallerFilePath] string file = "", [CallerLineNumber] int sourceLineNumber = 0)
         {
             try
             {
@@ -270,7 +286,7 @@ namespace RaldaVio.Helpers
 
             return null;
         }
-        public static byte[] GetBytes(object value, Encoding encoding = null, bool isCheckSerializable = true, [CallerMemberName] string caller = "", [CallerFilePath] string file = "", [CallerLineNumber] int sourceLineNumber = 0)
+        public static byte[] GetBytes(this object value, Encoding encoding = null, bool isCheckSerializable = true, [CallerMemberName] string caller = "", [CallerFilePath] string file = "", [CallerLineNumber] int sourceLineNumber = 0)
         {
             try
             {
@@ -286,7 +302,7 @@ namespace RaldaVio.Helpers
 
             return null;
         }
-        public static byte[] GetBytes(string value, Encoding encoding = null, [CallerMemberName] string caller = "", [CallerFilePath] string file = "", [CallerLineNumber] int sourceLineNumber = 0)
+        public static byte[] GetBytes(this string value, Encoding encoding = null, [CallerMemberName] string caller = "", [CallerFilePath] string file = "", [CallerLineNumber] int sourceLineNumber = 0)
         {
             try
             {

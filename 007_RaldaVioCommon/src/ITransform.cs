@@ -17,9 +17,9 @@ namespace RaldaVio.Common
 		Vector3 Scale { get; }
 		bool TransformIsNull { get; }
 
-		void Setup(Vector3 pos, Quaternion rot, Vector3 scale, Transform parent = null);
-		void Setup(Vector3 pos, Quaternion rot, float scaleMultiplayer, Transform parent = null);
-		void SetParent(Transform parent);
+		void Setup(Vector3 pos, Quaternion rot, Vector3 scale, UnityEngine.Transform parent = null);
+		void Setup(Vector3 pos, Quaternion rot, float scaleMultiplayer, UnityEngine.Transform parent = null);
+		void SetParent(UnityEngine.Transform parent);
 		void SetPosition(Vector3 position, bool isLocal = true);
 		void SetRotation(Quaternion rotation, bool isLocal = true);
 		void SetScale(Vector3 scale);

@@ -5,6 +5,7 @@
  * turns the text into a typed object. GetLog builds a one-line summary whose content depends on
  * the status.
  */
+using RaldaVio.Common.Response.Data;
 using RaldaVio.Helpers;
 using System;
 
@@ -89,6 +90,21 @@ namespace RaldaVio.Common.Response
             // Byte-only responses always load as null, since only the text is deserialized.
             if (string.IsNullOrEmpty(Data)) return null;
             return Data.DeserializeObject<T>(maxDepth, isCheckSerializable);
+        }
+
+        public T LoadAs<T>(SerializerType serializerType, bool isCheckSerializable = true) where T : class
+        {
+            return LoadAs<T>(7, isCheckSerializable);
+        }
+
+        /// <summary>
+        /// Reads one field of the body, such as the items of a paged list.
+        /// </summary>
+        public T LoadAs<T>(string fieldName, bool isCheckSerializable = true) where T : class
+        {
+            if (string.IsNullOrEmpty(Data)) return null;
+            var field = Newtonsoft.Json.Linq.JObject.Parse(Data)[fieldName];
+            return field?.ToString().DeserializeObject<T>(7, isCheckSerializable);
         }
 
         public override string ToString()

@@ -1,0 +1,10 @@
+/*
+ * Serializer a response body is read with.
+ */
+namespace RaldaVio.Common.Response.Data
+{
+	public enum SerializerType
+	{
+		newtonSoftJson
+	}
+}

@@ -1,0 +1,49 @@
+// The start: `mono build/EditorHost/EditorHost.exe [--project DIR] [--menu PATH] [--frames N]`.
+using System;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+
+namespace EditorHost
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            var frames = 10;
+            string project = null, menu = null;
+            for (var i = 0; i < args.Length; i++)
+            {
+                var value = i + 1 < args.Length ? args[i + 1] : null;
+                switch (args[i])
+                {
+                    case "--project": project = value; i++; break;
+                    case "--menu": menu = value; i++; break;
+                    case "--frames": frames = int.Parse(value); i++; break;
+                    default: Console.Error.WriteLine("Unknown argument " + args[i]); return 2;
+                }
+            }
+            var printed = 0;
+            if (project != null) Host.OpenProject(project);
+            Console.WriteLine("Project: " + System.IO.Path.GetDirectoryName(Application.dataPath));
+            Host.Start();
+            Console.WriteLine("Parts loaded: " + string.Join(", ", Host.Parts.Select(a => a.GetName().Name)));
+            Console.WriteLine("Menu items:");
+            foreach (var item in Host.MenuItems.Keys) Console.WriteLine("  " + item);
+            if (menu != null)
+            {
+                Console.WriteLine("Menu: " + menu);
+                Host.RunMenu(menu);
+            }
+            for (var i = 0; i < frames; i++)
+            {
+                Host.Pump(1);
+                Thread.Sleep(10);
+            }
+            Console.WriteLine("Log:");
+            lock (Debug.Entries)
+                foreach (var (type, message) in Debug.Entries.Skip(printed)) Console.WriteLine($"  [{type}] {message}");
+            return 0;
+        }
+    }
+}
