@@ -11,7 +11,7 @@ using UnityEngine;
 
 namespace EditorHost
 {
-    public static class Host
+    public static partial class Host
     {
         public static readonly string[] PartNames =
         {

@@ -5,7 +5,7 @@ namespace UnityEditor
 {
     public enum PlayModeStateChange { EnteredEditMode, ExitingEditMode, EnteredPlayMode, ExitingPlayMode }
 
-    public static class EditorApplication
+    public static partial class EditorApplication
     {
         public delegate void CallbackFunction();
 

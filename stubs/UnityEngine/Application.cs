@@ -11,7 +11,7 @@ namespace UnityEngine
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
     public enum SystemLanguage { English = 10, Unknown = 42 }
 
-    public static class Application
+    public static partial class Application
     {
         static string dataPath_ = Path.Combine(Directory.GetCurrentDirectory(), "Assets");
 
@@ -45,7 +45,7 @@ namespace UnityEngine
         internal static void RaiseQuitting() { wantsToQuit?.Invoke(); quitting?.Invoke(); }
     }
 
-    public static class Time
+    public static partial class Time
     {
         public static float time { get; set; }
         public static float deltaTime { get; set; } = 1f / 60f;
@@ -90,7 +90,7 @@ namespace UnityEngine
     public sealed class WaitWhile : CustomYieldInstruction { readonly Func<bool> p; public WaitWhile(Func<bool> p) { this.p = p; } public override bool keepWaiting => p(); }
 
     /// <summary>A running coroutine; the host steps every live one once a frame.</summary>
-    public sealed class Coroutine : YieldInstruction
+    public sealed partial class Coroutine : YieldInstruction
     {
         static readonly List<Coroutine> running = new List<Coroutine>();
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
@@ -142,7 +142,7 @@ namespace UnityEngine
         }
     }
 
-    public class AsyncOperation : YieldInstruction
+    public partial class AsyncOperation : YieldInstruction
     {
         public virtual bool isDone { get; protected internal set; }
         public virtual float progress { get; protected internal set; }

@@ -19,7 +19,7 @@ namespace UnityEngine
         public void Log(LogType logType, object message) => logHandler.LogFormat(logType, null, "{0}", message);
     }
 
-    public static class Debug
+    public static partial class Debug
     {
         class ConsoleHandler : ILogHandler
         {

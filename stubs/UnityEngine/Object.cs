@@ -9,7 +9,7 @@ namespace UnityEngine
     [Flags]
     public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 
-    public class Object
+    public partial class Object
     {
         static int nextId;
         readonly int instanceId = ++nextId;
@@ -103,7 +103,7 @@ namespace UnityEngine
     public enum FindObjectsSortMode { None, InstanceID }
     public enum FindObjectsInactive { Exclude, Include }
 
-    public class ScriptableObject : Object
+    public partial class ScriptableObject : Object
     {
         public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
         public static ScriptableObject CreateInstance(Type type)

@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-    public class Texture2D : Texture
+    public partial class Texture2D : Texture
     {
         Color[] pixels;
         public TextureFormat format { get; private set; } = TextureFormat.RGBA32;
