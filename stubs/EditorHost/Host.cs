@@ -41,6 +41,9 @@ namespace EditorHost
                 if (File.Exists(path)) Parts.Add(Assembly.LoadFrom(path));
             }
             EditorApplication.MenuRunner = RunMenu;
+            // Each area of the host wires itself in a method named OnStart... in its own file.
+            foreach (var m in typeof(Host).GetMethods(BindingFlags.Static | BindingFlags.NonPublic).Where(m => m.Name.StartsWith("OnStart")))
+                m.Invoke(null, null);
             foreach (var type in Types())
             {
                 if (type.IsDefined(typeof(InitializeOnLoadAttribute), false)) Guard(() => RuntimeHelpers.RunClassConstructor(type.TypeHandle), type.FullName);
