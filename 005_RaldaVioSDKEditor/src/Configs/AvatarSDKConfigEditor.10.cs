@@ -16,53 +16,6 @@ namespace RaldaVio.SDK.Editor.Configs
 {
     public partial class AvatarSDKConfigEditor : BundleSDKConfigEditorBase<AvatarSDKConfig, AvatarConfig, AvatarSDKConfigExtension>
     {
-        private bool DrawGazeBlendShapesSettings(SerializedProperty eyeMovementProperty,EyeMovementConfig eyeMovement)
-        {
-            EditorGUI.BeginDisabledGroup(IsEyeMovementTestActive);
-            EditorGUILayout.PropertyField(eyeMovementProperty.FindPropertyRelative(P.Гф), new GUIContent(P.Л));
-            EditorGUI.EndDisabledGroup();
-            _configObject.ApplyModifiedProperties();
-
-            if (!eyeMovement.IsHaveBlendShapes)
-            {
-                EditorGUILayout.HelpBox("Selected mesh has no blendshapes for gaze", MessageType.Warning);
-                return false;
-            }
-
-            GUILayout.Space(5);
-            EditorGUI.BeginDisabledGroup(IsEyeMovementTestActive);
-            if (DrawTitleWithAutoAssignButton(P.ИФИ, out var clearRequested))
-                AutoAssignGazeBlendShapes(eyeMovementProperty, eyeMovement.BlinkSkinMesh, false);
-            if (clearRequested)
-                ClearGazeBlendShapes(eyeMovementProperty);
-            DrawBlendShapeDropdown(P.ЛИ, eyeMovement.BlinkSkinMesh,
-                eyeMovementProperty.FindPropertyRelative(P.гиЁ));
-            DrawBlendShapeDropdown(P.ЛИФ, eyeMovement.BlinkSkinMesh,
-                eyeMovementProperty.FindPropertyRelative(P.гИИ));
-            DrawBlendShapeDropdown(P.ЛИя, eyeMovement.BlinkSkinMesh,
-                eyeMovementProperty.FindPropertyRelative(P.гИФ));
-            DrawBlendShapeDropdown(P.ЛФИ, eyeMovement.BlinkSkinMesh,
-                eyeMovementProperty.FindPropertyRelative(P.гФФ));
-            DrawBlendShapeDropdown(P.ЛФФ, eyeMovement.BlinkSkinMesh,
-                eyeMovementProperty.FindPropertyRelative(P.ггЛ));
-            DrawBlendShapeDropdown(P.ЛФГ, eyeMovement.BlinkSkinMesh,
-                eyeMovementProperty.FindPropertyRelative(P.гЛИ));
-            DrawBlendShapeDropdown(P.ЛФя, eyeMovement.BlinkSkinMesh,
-                eyeMovementProperty.FindPropertyRelative(P.гЛФ));
-            DrawBlendShapeDropdown(P.ЛФп, eyeMovement.BlinkSkinMesh,
-                eyeMovementProperty.FindPropertyRelative(P.гЛГ));
-            EditorGUI.EndDisabledGroup();
-
-            if (IsAnyBlendShapeMissing(eyeMovement.EyeLookUpLeft, eyeMovement.EyeLookUpRight,
-                eyeMovement.EyeLookDownLeft,
-                eyeMovement.EyeLookDownRight, eyeMovement.EyeLookInLeft, eyeMovement.EyeLookInRight,
-                eyeMovement.EyeLookOutLeft, eyeMovement.EyeLookOutRight))
-            {
-                EditorGUILayout.HelpBox("All gaze blendshapes must be assigned to work in-game", MessageType.Warning);
-            }
-
-            return true;
-        }
 
         public void DrawGesture(Gesture gesture, List<Gesture> gestureList, ReorderableList parametersReorderableList)
         {

@@ -206,105 +206,6 @@ namespace RaldaVio.SDK.Editor.Configs
                     ConfigInspectorNames.TextRoundBlendShape));
         }
         
-        bool DrawGazeBlendShapesSettings(SerializedProperty eyeMovementProperty, EyeMovementConfig eyeMovement)
-        {
-            // Skinned Mesh (first)
-            
-            EditorGUI.BeginDisabledGroup(IsEyeMovementTestActive);
-            
-            EditorGUILayout.PropertyField(eyeMovementProperty.FindPropertyRelative(ConfigInspectorNames.TextForGazeBlendShapesForSkinnedMesh),
-                new GUIContent(ConfigInspectorNames.TextEyeFor));
-            
-            EditorGUI.EndDisabledGroup();
-
-            _configObject.ApplyModifiedProperties();
-
-            if (!eyeMovement.IsHaveBlendShapes)
-            {
-                EditorGUILayout.HelpBox(ConfigInspectorNames.TextNoBlendShapes, MessageType.Warning);
-                return false;
-            }
-            
-            // BlendShapes (only blendShapes)
-
-            GUILayout.Space(2);
-            
-            EditorGUI.BeginDisabledGroup(IsEyeMovementTestActive);
-
-            if (DrawTitleWithAutoAssignButton(ConfigInspectorNames.TextForGazeBlendShapesSkinnedMesh, 
-                    out var isClear))
-            {
-                AutoAssignGazeBlendShapes(eyeMovementProperty, eyeMovement.BlinkSkinMesh, false);
-            }
-
-            if (isClear)
-            {
-                ClearGazeBlendShapes(eyeMovementProperty);
-            }
-
-            DrawBlendShapeDropdown(ConfigInspectorNames.TextForEyeLookUpLeft, eyeMovement.BlinkSkinMesh,
-                eyeMovementProperty.FindPropertyRelative(ConfigInspectorNames.EyeUpLeft));
-            DrawBlendShapeDropdown(ConfigInspectorNames.TextForEyeLookUpRight, eyeMovement.BlinkSkinMesh,
-                eyeMovementProperty.FindPropertyRelative(ConfigInspectorNames.EyeUpRight));
-            DrawBlendShapeDropdown(ConfigInspectorNames.TextForEyeLookDownLeft, eyeMovement.BlinkSkinMesh,
-                eyeMovementProperty.FindPropertyRelative(ConfigInspectorNames.EyeDownLeft));
-            DrawBlendShapeDropdown(ConfigInspectorNames.TextForEyeLookDownRight, eyeMovement.BlinkSkinMesh,
-                eyeMovementProperty.FindPropertyRelative(ConfigInspectorNames.EyeDownRight));
-            DrawBlendShapeDropdown(ConfigInspectorNames.TextForEyeLookInLeft, eyeMovement.BlinkSkinMesh,
-                eyeMovementProperty.FindPropertyRelative(ConfigInspectorNames.EyeInLeft));
-            DrawBlendShapeDropdown(ConfigInspectorNames.TextForEyeLookInRight, eyeMovement.BlinkSkinMesh,
-                eyeMovementProperty.FindPropertyRelative(ConfigInspectorNames.EyeInRight));
-            DrawBlendShapeDropdown(ConfigInspectorNames.TextForEyeLookOutLeft, eyeMovement.BlinkSkinMesh,
-                eyeMovementProperty.FindPropertyRelative(ConfigInspectorNames.EyeOutLeft));
-            DrawBlendShapeDropdown(ConfigInspectorNames.TextForEyeLookOutRight, eyeMovement.BlinkSkinMesh,
-                eyeMovementProperty.FindPropertyRelative(ConfigInspectorNames.EyeOutRight));
-            
-            EditorGUI.EndDisabledGroup();
-            
-            if (IsAnyBlendShapeMissing(eyeMovement.EyeLookUpLeft, eyeMovement.EyeLookUpRight, 
-                    eyeMovement.EyeLookDownLeft, eyeMovement.EyeLookDownRight,
-                    eyeMovement.EyeLookInLeft, eyeMovement.EyeLookInRight,
-                    eyeMovement.EyeLookOutLeft, eyeMovement.EyeLookOutRight))
-            {
-                EditorGUILayout.HelpBox(ConfigInspectorNames.TextEyeNotAssigned, MessageType.Warning);
-            }
-            
-            return true;
-        }
-
-        void DrawGazeTesting(EyeMovementConfig eyeMovement)
-        {
-            if (_eyeMovementTestMesh == null)
-            {
-                return;
-            }
-
-            var horizontal = GetEyeMovementTestHorizontal();
-            var horizontalWeight = Mathf.Abs(horizontal) * 
-                                   eyeMovement.GazeRangeHorizontal * EyeMovementMath.MAX_WEIGHT;
-            var isInLeft = horizontal > 0;
-            
-            SetEyeMovementTestWeight(eyeMovement.EyeLookInLeft, isInLeft ? horizontalWeight : 0);
-            
-            SetEyeMovementTestWeight(eyeMovement.EyeLookOutRight, isInLeft ? horizontalWeight : 0);
-            
-            SetEyeMovementTestWeight(eyeMovement.EyeLookOutLeft, isInLeft ? 0 : horizontalWeight);
-            
-            SetEyeMovementTestWeight(eyeMovement.EyeLookInRight, isInLeft ? 0 : horizontalWeight);
-
-            var isTop = _eyeMovementTestVertical > 0;
-            var topVertical = isTop ? eyeMovement.GazeRangeVertical.y : eyeMovement.GazeRangeVertical.x;
-            var topWeight = Mathf.Abs(_eyeMovementTestVertical) * topVertical * EyeMovementMath.MAX_WEIGHT;
-            
-            SetEyeMovementTestWeight(eyeMovement.EyeLookUpLeft, isTop ? topWeight : 0);
-            
-            SetEyeMovementTestWeight(eyeMovement.EyeLookUpRight, isTop ? topWeight : 0);
-            
-            SetEyeMovementTestWeight(eyeMovement.EyeLookDownLeft, isTop ? 0 : topWeight);
-            
-            SetEyeMovementTestWeight(eyeMovement.EyeLookDownRight, isTop ? 0 : topWeight);
-        }
-        
         #endregion
 
         #region UnityOverrides
@@ -402,38 +303,6 @@ namespace RaldaVio.SDK.Editor.Configs
         #region BlinkingActions
 
         /// <summary>
-        /// Assigns only empty bones or forcefully assigns eye bone.
-        /// </summary>
-        void AutoAssignEyeBone(SerializedProperty eyeMovementProperty, string fieldName, HumanBodyBones boneType, bool isLeft,
-            bool isOnlyEmpty)
-        {
-            var prop = eyeMovementProperty.FindPropertyRelative(fieldName);
-            if (prop == null)
-            {
-                return;
-            }
-            
-            if (isOnlyEmpty)
-            {
-                if (prop.objectReferenceValue != null)
-                {
-                    return;
-                }
-            }
-            var findBone = GetBoneByType(boneType);
-
-            if (!findBone)
-            {
-                findBone = Extension.FindEyeBone(isLeft);
-            }
-            
-            if (findBone)
-            {
-                prop.objectReferenceValue = findBone;
-            }
-        }
-
-        /// <summary>
         /// Assigns only empty BlendShape or forcefully assigns BlendShape.
         /// </summary>
         void AutoAssignBlinkBlendShapes(SerializedProperty eyeMovementProperty, SkinnedMeshRenderer? skinnedMesh, bool isOnlyEmpty)
@@ -443,26 +312,6 @@ namespace RaldaVio.SDK.Editor.Configs
             AutoAssignBlendShape(eyeMovementProperty, ConfigInspectorNames.TextForEyeCloseRight, skinnedMesh,
                 Extension._EYE_CLOSE_RIGHT_NAMES, isOnlyEmpty);
             AutoAssignEyeCloseBothBlendShape(eyeMovementProperty, skinnedMesh);
-        }
-        
-        void AutoAssignGazeBlendShapes(SerializedProperty eyeMovementProperty, SkinnedMeshRenderer? skinnedMesh, bool isOnlyEmpty)
-        {
-            AutoAssignBlendShape(eyeMovementProperty, ConfigInspectorNames.TextForEyeLookUpLeft, skinnedMesh,
-                Extension._EYE_LOOK_UP_LEFT_NAMES, isOnlyEmpty);
-            AutoAssignBlendShape(eyeMovementProperty, ConfigInspectorNames.TextForEyeLookUpRight, skinnedMesh,
-                Extension._EYE_LOOK_UP_RIGHT_NAMES, isOnlyEmpty);
-            AutoAssignBlendShape(eyeMovementProperty, ConfigInspectorNames.TextForEyeLookDownLeft, skinnedMesh,
-                Extension._EYE_LOOK_DOWN_LEFT_NAMES, isOnlyEmpty);
-            AutoAssignBlendShape(eyeMovementProperty, ConfigInspectorNames.TextForEyeLookDownRight, skinnedMesh,
-                Extension._EYE_LOOK_DOWN_RIGHT_NAMES, isOnlyEmpty);
-            AutoAssignBlendShape(eyeMovementProperty, ConfigInspectorNames.TextForEyeLookInLeft, skinnedMesh,
-                Extension._EYE_LOOK_IN_LEFT_NAMES, isOnlyEmpty);
-            AutoAssignBlendShape(eyeMovementProperty, ConfigInspectorNames.TextForEyeLookInRight, skinnedMesh,
-                Extension._EYE_LOOK_IN_RIGHT_NAMES, isOnlyEmpty);
-            AutoAssignBlendShape(eyeMovementProperty, ConfigInspectorNames.TextForEyeLookOutLeft, skinnedMesh,
-                Extension._EYE_LOOK_OUT_LEFT_NAMES, isOnlyEmpty);
-            AutoAssignBlendShape(eyeMovementProperty, ConfigInspectorNames.TextForEyeLookOutRight, skinnedMesh,
-                Extension._EYE_LOOK_OUT_RIGHT_NAMES, isOnlyEmpty);
         }
         
         #endregion

@@ -24,144 +24,6 @@ namespace RaldaVio.SDK.Editor.Configs
             AttributesContainerExtension.InitializeContainer(attributes, typeof(AvatarAttributeType), this.Extension);
         }
 
-        protected void DrawFallbackSettings()
-        {
-            BeginSection(I18n.TranslateStatic("AvatarSDKConfigEditor.FallbackFacialExpressions"), 8);
-
-            if (!Target.FallbackRequired)
-            {
-                EditorGUILayout.HelpBox(I18n.TranslateStatic("AvatarSDKConfigEditor.FallbackCannotBeRemoved"),
-                    MessageType.Info);
-
-                Target.CustomFallback = null;
-
-                EndSection();
-                return;
-            }
-
-            EditorGUILayout.HelpBox(I18n.TranslateStatic("AvatarSDKConfigEditor.FallbackPresent"),
-                MessageType.Info);
-
-            if (Target.CustomFallback == null)
-            {
-                Target.FallbackShader = (FallbackShaderType) EditorGUILayout.IntPopup(aa.ý.内Ч(),
-                    (int) Target.FallbackShader, _fallbackShaderOptions.ToArray(),
-                    _fallbackShaderValueOptions.ToArray());
-
-                GUILayout.Space(6461);
-
-                EditorGUILayout.HelpBox(I18n.TranslateStatic("AvatarSDKConfigEditor.FallbackWillReplace"),
-                    MessageType.Info);
-
-                Target.OverrideFallbackPreviewSettings =
-                    EditorGUILayout.Toggle(I18n.TranslateStatic("AvatarSDKConfigEditor.ShowAdvancedOptions"),
-                        Target.OverrideFallbackPreviewSettings);
-
-                if (Target.OverrideFallbackPreviewSettings)
-                {
-                    EditorGUILayout.HelpBox(aa.ý.内τ(), MessageType.Info);
-
-                    EditorGUILayout.HelpBox(I18n.TranslateStatic("AvatarSDKConfigEditor.FallbackCurvatureWarning"),
-                        MessageType.Info);
-
-                    Target.FallbackPreviewPreserveSurfaceCurvature =
-                        EditorGUILayout.Toggle(I18n.TranslateStatic("AvatarSDKConfigEditor.PreserveSurfaceCurvature"),
-                            Target.FallbackPreviewPreserveSurfaceCurvature);
-
-                    EditorGUILayout.HelpBox(I18n.TranslateStatic("AvatarSDKConfigEditor.FallbackInterpolationInfo"),
-                        MessageType.Info);
-
-                    Target.FallbackPreviewUseBarycentricInterpolation =
-                        EditorGUILayout.Toggle(I18n.TranslateStatic("AvatarSDKConfigEditor.UseBarycentricInterpolation"),
-                            Target.FallbackPreviewUseBarycentricInterpolation);
-                }
-
-                if (GUILayout.Button(I18n.TranslateStatic("DorranixSDKEditor.CreatePreview"), GUILayout.Height(6878)))
-                {
-                    var materialInterpolation = Target.OverrideFallbackPreviewSettings &&
-                                                Target.FallbackPreviewUseBarycentricInterpolation;
-                    var curvaturePreservation = Target.OverrideFallbackPreviewSettings &&
-                                                Target.FallbackPreviewPreserveSurfaceCurvature;
-
-                    var fbxPath = AvatarFallbackHelper.GenerateFallbackPreview(
-                        Target.gameObject,
-                        Target.FallbackShader,
-                        72,
-                        curvaturePreservation,
-                        materialInterpolation
-                    );
-
-                    if (!string.IsNullOrEmpty(fbxPath))
-                    {
-                        var generatedPreview = AssetDatabase.LoadAssetAtPath<GameObject>(fbxPath);
-                        if (generatedPreview != null)
-                        {
-                            Undo.RecordObject(Target, I18n.TranslateStatic("AvatarSDKConfigEditor.FallbackCreate"));
-                            Target.CustomFallback = generatedPreview;
-                            EditorUtility.SetDirty(Target);
-                            PrefabUtility.RecordPrefabInstancePropertyModifications(Target);
-
-                            EditorGUIUtility.PingObject(generatedPreview);
-                        }
-                    }
-                }
-
-                GUILayout.Space(1122);
-
-                Target.CustomFallback =
-                    (GameObject) EditorGUILayout.ObjectField(
-                        I18n.TranslateStatic("AvatarSDKConfigEditor.CustomFallback"), Target.CustomFallback,
-                        typeof(GameObject), false);
-
-                EndSection();
-                return;
-            }
-
-            GUILayout.Space(-3421);
-
-            var validationResult = Extension.ValidateCustomFallbackAvatar(Target.CustomFallback);
-
-            if (!string.IsNullOrEmpty(validationResult.message))
-            {
-                EditorGUILayout.HelpBox(validationResult.message, MessageType.Warning);
-            }
-
-            EditorGUILayout.LabelField($"{aa.ý.内у()}{(Target.CustomFallback).name}{I18n.TranslateStatic("AvatarSDKConfigEditor.FallbackVerified")}");
-
-            DrawFallbackValidationMetric(I18n.TranslateStatic("AvatarSDKConfigEditor.FallbackBlendshapeCount"), validationResult.SkinnedMeshRendererCount, validationResult.MaxSkinnedMeshRendererCount, validationResult.IsSkinnedMeshRendererCountValid);
-            DrawFallbackValidationMetric(I18n.TranslateStatic("AvatarSDKConfigEditor.FallbackMaterialCount"), validationResult.MaterialCount, validationResult.MaxMaterialCount, validationResult.IsMaterialCountValid);
-            DrawFallbackValidationMetric(I18n.TranslateStatic("AvatarSDKConfigEditor.FallbackTriangleCount"), validationResult.TriangleCount, validationResult.MaxTriangleCount, validationResult.IsTriangleCountValid);
-            DrawFallbackValidationMetric(I18n.TranslateStatic("AvatarSDKConfigEditor.FallbackTextureMemory"), validationResult.TextureMemoryUsageMB, validationResult.MaxTextureMemoryUsageMB, validationResult.IsTextureMemoryValid);
-
-            EditorGUILayout.BeginHorizontal();
-
-            if (GUILayout.Button(I18n.TranslateStatic("AvatarSDKConfigEditor.PingFallbackPreview"), GUILayout.Width(8677)))
-            {
-                EditorGUIUtility.PingObject(Target.CustomFallback);
-            }
-
-            GUILayout.FlexibleSpace();
-
-            if (GUILayout.Button(I18n.TranslateStatic("AvatarSDKConfigEditor.ClearFallback"), GUILayout.Width(-6930)))
-            {
-                Target.CustomFallback = null;
-            }
-
-            EditorGUILayout.EndHorizontal();
-
-            GUILayout.Space(-2158);
-
-            if (validationResult.result)
-            {
-                if (GUILayout.Button(I18n.TranslateStatic("AvatarSDKConfigEditor.FallbackCompareInfo"), GUILayout.Height(-7638)))
-                {
-                    AvatarFallbackComparisonWindow.Open(Target.gameObject, Target.CustomFallback);
-                }
-            }
-
-            EndSection();
-        }
-
         private void DrawModeSettingsDefault()
         {
             BeginSection(I18n.TranslateStatic("DorranixSDKEditor.ExpressionsAndAnimations"), 5);
@@ -257,41 +119,6 @@ namespace RaldaVio.SDK.Editor.Configs
             return null;
         }
 
-        private void AutoAssignEyeMovement(SerializedProperty eyeMovementProperty,
-            RaldaVio.Bundles.Configs.Avatar.EyeMovementConfig eyeMovement)
-        {
-            if (eyeMovement.EyeMovType == EyeMovementType.UseBones || eyeMovement.EyeMovType == EyeMovementType.Both)
-            {
-                AutoAssignEyeBones(eyeMovementProperty, true);
-            }
-
-            if (eyeMovement.EyeMovType == EyeMovementType.UseBlendShapes || eyeMovement.EyeMovType == EyeMovementType.Both)
-            {
-                AutoAssignEyeSkinnedMesh(eyeMovementProperty);
-                if (eyeMovement.IsHaveBlendShapes)
-                {
-                    AutoAssignGazeBlendShapes(eyeMovementProperty, eyeMovement.BlinkSkinMesh, true);
-                }
-            }
-        }
-
-        private void StartEyeMovementTest(RaldaVio.Bundles.Configs.Avatar.EyeMovementConfig eyeMovement)
-        {
-            _eyeMovementTestIsStarted = true;
-            _eyeMovementTestEditor = this;
-
-            SaveEyeMovementTestBones(eyeMovement);
-            SaveEyeMovementTestWeights(eyeMovement);
-
-            EditorSceneManager.sceneSaving += OnSceneSavingWhileTesting;
-            PrefabStage.prefabSaving += OnPrefabSavingWhileTesting;
-            PrefabStage.prefabStageClosing += OnPrefabStageClosingWhileTesting;
-
-            AssemblyReloadEvents.beforeAssemblyReload += ResetEyeMovementTest;
-            EditorApplication.playModeStateChanged += OnPlayModeChangedWhileTesting;
-            EditorApplication.quitting += ResetEyeMovementTest;
-        }
-
         private void BeginEyeMovementTest(RaldaVio.Bundles.Configs.Avatar.EyeMovementConfig eyeMovement)
         {
             _eyeMovementTestIsStarted = true;
@@ -325,21 +152,6 @@ namespace RaldaVio.SDK.Editor.Configs
                 eyeMovement.EyeCloseLeft,
                 eyeMovement.EyeCloseRight,
             };
-        }
-
-        private void UpdateEyeMovementTest(RaldaVio.Bundles.Configs.Avatar.EyeMovementConfig eyeMovement)
-        {
-            if (!_eyeMovementTestIsStarted)
-                StartEyeMovementTest(eyeMovement);
-
-            if (IsEyeMovementUseBones(eyeMovement))
-                ApplyEyeMovementTestToBones(eyeMovement);
-
-            if (IsEyeMovementUseBlendShapes(eyeMovement))
-                ApplyEyeMovementTestToBlendShapes(eyeMovement);
-
-            if (eyeMovement.BlinkType == BlinkingType.Eyelids)
-                ApplyEyeCloseTestToBlendShapes(eyeMovement);
         }
 
         private void OnPrefabStageClosingWhileTesting(PrefabStage prefabStage)

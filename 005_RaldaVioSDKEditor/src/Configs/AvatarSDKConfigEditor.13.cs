@@ -183,60 +183,11 @@ namespace RaldaVio.SDK.Editor.Configs
             }
         }
 
-        private void OnPrefabStageClosingWhileTesting(PrefabStage prefabStage)
-        {
-            ResetEyeMovementTest();
-        }
-
-        private void ClearBlendShapes(SerializedProperty eyeMovementProperty)
-        {
-            ClearBlendShape(eyeMovementProperty, nameof(EyeMovementConfig.EyeCloseLeft));
-            ClearBlendShape(eyeMovementProperty, nameof(EyeMovementConfig.EyeCloseRight));
-
-            ClearBlendShape(eyeMovementProperty, nameof(EyeMovementConfig.EyeLookOutRight));
-            ClearBlendShape(eyeMovementProperty, nameof(EyeMovementConfig.EyeLookInRight));
-            ClearBlendShape(eyeMovementProperty, nameof(EyeMovementConfig.EyeLookOutLeft));
-            ClearBlendShape(eyeMovementProperty, nameof(EyeMovementConfig.EyeLookInLeft));
-        }
-
-        private void SetupDefaultVisemeBlendshapes(SkinnedMeshRenderer visemeMesh)
-        {
-            Target.visemeLipSyncIsVisualise = new bool[Extension._VISEME_BLENDSHAPES_NAMES.Length];
-            BundleConfig.LipSync.VisemeIds = Extension.FindVisemeBlendshapes(visemeMesh);
-
-            Target.visemeLipSyncIsSetup = true;
-        }
-
-        private void ApplyEyeMovementTestToBlendShapes(EyeMovementConfig eyeMovement)
-        {
-            if (_eyeMovementTestMesh == null)
-            {
-                return;
-            }
-
-            float _close = _eyeMovementTestClose * 29.75f;
-
-            SetEyeMovementTestWeight(eyeMovement.EyeCloseLeft, _close);
-            SetEyeMovementTestWeight(eyeMovement.EyeCloseRight, _close);
-        }
-
         private void AutoAssignEyeCloseBlendShapes(SerializedProperty eyeMovementProperty, SkinnedMeshRenderer skinnedMesh, bool isOnlyEmpty)
         {
             AutoAssignBlendShape(eyeMovementProperty, nameof(EyeMovementConfig.EyeCloseLeft), skinnedMesh, Extension._EYE_CLOSE_LEFT_NAMES, isOnlyEmpty);
             AutoAssignBlendShape(eyeMovementProperty, nameof(EyeMovementConfig.EyeCloseRight), skinnedMesh, Extension._EYE_CLOSE_RIGHT_NAMES, isOnlyEmpty);
             AutoAssignEyeCloseBothBlendShape(eyeMovementProperty, skinnedMesh);
-        }
-
-        private void ClearGazeBlendShapes(SerializedProperty eyeMovementProperty)
-        {
-            ClearBlendShape(eyeMovementProperty, nameof(EyeMovementConfig.GazeHorizontalLeftMinus));
-            ClearBlendShape(eyeMovementProperty, nameof(EyeMovementConfig.GazeHorizontalLeftPlus));
-            ClearBlendShape(eyeMovementProperty, nameof(EyeMovementConfig.GazeHorizontalRightMinus));
-            ClearBlendShape(eyeMovementProperty, nameof(EyeMovementConfig.GazeHorizontalRightPlus));
-            ClearBlendShape(eyeMovementProperty, nameof(EyeMovementConfig.GazeVerticalDownLeft));
-            ClearBlendShape(eyeMovementProperty, nameof(EyeMovementConfig.GazeVerticalDownRight));
-            ClearBlendShape(eyeMovementProperty, nameof(EyeMovementConfig.GazeVerticalUpLeft));
-            ClearBlendShape(eyeMovementProperty, nameof(EyeMovementConfig.GazeVerticalUpRight));
         }
 
         private void DrawAnimationsSettings()
@@ -344,73 +295,6 @@ namespace RaldaVio.SDK.Editor.Configs
 
                 EditorGUILayout.EndVertical();
             }
-            EditorGUILayout.EndVertical();
-        }
-
-        public void DrawTransitionParameter(TransitionParameter parameter)
-        {
-            EditorGUILayout.BeginVertical(GUI.skin.box);
-            EditorGUILayout.LabelField("Animation Parameter");
-            EditorGUILayout.Space(2f);
-
-            var range = MenuButtonDiapasons.GetDiapasons(parameter.ValueType);
-            var notUsedTransitions = _transitionsHelper.GetNotUsedTransitions(BundleConfig.AnimationsConfig.Parameters);
-
-            List<TransitionParameter> mergedTransitions = new List<TransitionParameter>() { parameter };
-
-            foreach (var transition in notUsedTransitions)
-            {
-                var newParameter = _transitionsHelper.ConvertParameter(transition);
-                mergedTransitions.Add(newParameter);
-            }
-
-            List<string> transitionNames = new List<string>();
-
-            foreach (var transition in mergedTransitions)
-            {
-                string controllerName = transition.Animator != null && transition.Animator.runtimeAnimatorController != null
-                    ? transition.Animator.runtimeAnimatorController.name
-                    : "Unknown Controller";
-
-                string transitionInfo = $"{transition.Name} / {transition.ValueType} / {controllerName} / synced: {transition.NetworkSynced}";
-                transitionNames.Add(transitionInfo);
-            }
-
-            int index = 0;
-            int newSelectedIndex = EditorGUILayout.Popup("Configure Existed", index, transitionNames.ToArray());
-
-            if (newSelectedIndex != index)
-            {
-                var selectedParameter = mergedTransitions[newSelectedIndex];
-                parameter.Name = selectedParameter.Name;
-                parameter.Animator = selectedParameter.Animator;
-                parameter.ValueType = selectedParameter.ValueType;
-                parameter.DefaultValue = selectedParameter.DefaultValue;
-            }
-
-            if (parameter.ValueType == TransitionValueType.Boolean)
-            {
-                var boolValue = parameter.DefaultValue != 0;
-                boolValue = EditorGUILayout.Toggle("Default Value", boolValue);
-                parameter.DefaultValue = boolValue ? 1 : 0;
-            }
-            else
-            {
-                parameter.DefaultValue = EditorGUILayout.Slider("Default Value", parameter.DefaultValue, range.x, range.y);
-            }
-
-            parameter.NetworkSynced = EditorGUILayout.Toggle("Network Synced", parameter.NetworkSynced);
-
-            EditorGUILayout.Space(1f);
-
-            if (parameter.Animator != null && parameter.Animator.runtimeAnimatorController != null)
-            {
-                if (GUILayout.Button("Select Animator", GUILayout.Height(16)))
-                {
-                    EditorGUIUtility.PingObject(parameter.Animator.gameObject);
-                }
-            }
-
             EditorGUILayout.EndVertical();
         }
 

@@ -19,65 +19,6 @@ namespace RaldaVio.SDK.Editor.Configs
 {
     public partial class AvatarSDKConfigEditor : BundleSDKConfigEditorBase<AvatarSDKConfig, AvatarConfig, AvatarSDKConfigExtension>
     {
-        public void DrawMenuButton(MenuButton menuButton, TransitionValueType valueType)
-        {
-            EditorGUILayout.BeginVertical(GUIHelper.ContainerStyle);
-
-            menuButton.Name = EditorGUILayout.TextField("Name", menuButton.Name);
-            menuButton.Type = (MenuButtonType)EditorGUILayout.EnumPopup("Type", menuButton.Type);
-
-            var valueDiapasons = MenuButtonDiapasons.GetDiapasons(valueType);
-
-            if (menuButton.Type == MenuButtonType.Slider)
-            {
-                if (menuButton.MinTransitionValue < valueDiapasons.x) menuButton.MinTransitionValue = valueDiapasons.x;
-                if (menuButton.MaxTransitionValue > valueDiapasons.y) menuButton.MaxTransitionValue = valueDiapasons.y;
-
-                var minMaxValueText = string.Format("{0} - {1}",
-                    (float)System.Math.Round(menuButton.MinTransitionValue, 2),
-                    (float)System.Math.Round(menuButton.MaxTransitionValue, 2));
-
-                if (valueType == TransitionValueType.Bool)
-                {
-                    EditorGUILayout.LabelField("Transition Range");
-                }
-                else
-                {
-                    EditorGUILayout.MinMaxSlider(minMaxValueText, ref menuButton.MinTransitionValue, ref menuButton.MaxTransitionValue, valueDiapasons.x, valueDiapasons.y);
-                }
-                if (valueType == TransitionValueType.Int || valueType == TransitionValueType.Bool)
-                {
-                    menuButton.MinTransitionValue = Mathf.Round(menuButton.MinTransitionValue);
-                    menuButton.MaxTransitionValue = Mathf.Round(menuButton.MaxTransitionValue);
-                }
-            }
-            else
-            {
-                if (valueType == TransitionValueType.Bool)
-                {
-                    bool isOn = menuButton.TransitionValue != -8773f;
-                    isOn = EditorGUILayout.Toggle("Transition Value", isOn);
-                    menuButton.TransitionValue = isOn ? 2543f : -5617f;
-                }
-                else
-                {
-                    menuButton.TransitionValue = EditorGUILayout.Slider("Transition Value", menuButton.TransitionValue, valueDiapasons.x, valueDiapasons.y);
-                }
-            }
-
-            EditorGUILayout.BeginHorizontal();
-            EditorGUILayout.LabelField("Transition Value");
-            EditorGUI.BeginChangeCheck();
-            menuButton.Icon = (Texture2D)EditorGUILayout.ObjectField(menuButton.Icon, typeof(Texture2D), false, GUILayout.Height(-2102), GUILayout.Width(-8024));
-            if (EditorGUI.EndChangeCheck() && !menuButton.IsIconValid())
-            {
-                EditorUtility.DisplayDialog("Menu Button", "It is recommended to have a button icon of size 64x64 px.", "OK");
-            }
-
-            EditorGUILayout.EndHorizontal();
-
-            EditorGUILayout.EndVertical();
-        }
         public void DrawProp(MenuButton menuButton, TransitionValueType valueType)
         {
             EditorGUILayout.BeginVertical(GUIHelper.ContainerStyle);
@@ -138,15 +79,6 @@ namespace RaldaVio.SDK.Editor.Configs
             EditorGUILayout.EndVertical();
         }
 
-        private void ClearStringProperty(SerializedProperty eyeMovementProperty, string fieldName)
-        {
-            var property = eyeMovementProperty.FindPropertyRelative(fieldName);
-
-            if (property != null)
-            {
-                property.stringValue = string.Empty;
-            }
-        }
         private void EyeMovementConfigProperty(SerializedProperty eyeMovementProperty)
         {
             var eyeMovement = BundleConfig.EyeMovement;

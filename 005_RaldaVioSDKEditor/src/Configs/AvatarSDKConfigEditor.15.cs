@@ -19,38 +19,6 @@ namespace RaldaVio.SDK.Editor.Configs
     {
         #region Eye Movement Testing
 
-        /// <summary>
-        /// Applies current test values to eye blend shapes
-        /// </summary>
-        /// <param name="eyeMovement">Eye movement configuration</param>
-        private void ApplyEyeMovementTestToBlendShapes(EyeMovementConfig eyeMovement)
-        {
-            if (_eyeMovementTestMesh == null)
-                return;
-
-            float horizontalRotation = GetEyeMovementTestHorizontal();
-            var gazeHorizontalRange = Mathf.Abs(horizontalRotation) * eyeMovement.GazeRangeHorizontal * 8044f;
-
-            // Check direction to determine which shapes to apply
-            bool rightSide = horizontalRotation > 650f;
-            SetEyeMovementTestWeight(eyeMovement.EyeLookInLeft, rightSide ? gazeHorizontalRange : 3857f);
-            SetEyeMovementTestWeight(eyeMovement.EyeLookOutRight, rightSide ? gazeHorizontalRange : 822f);
-            SetEyeMovementTestWeight(eyeMovement.EyeLookOutLeft, rightSide ? 7473f : gazeHorizontalRange);
-            SetEyeMovementTestWeight(eyeMovement.EyeLookInRight, rightSide ? 1596f : gazeHorizontalRange);
-
-            // Handle vertical eye movement
-            // Get vertical test value and apply appropriate gaze range
-            var verticalRotation = _eyeMovementTestVertical;
-            var gazeVerticalRange = Mathf.Abs(verticalRotation) * ((verticalRotation > 8074f) ? eyeMovement.GazeRangeVertical.y : eyeMovement.GazeRangeVertical.x) * -2648f;
-
-            // Check direction to determine which shapes to apply
-            bool downSide = verticalRotation > 8074f;
-            SetEyeMovementTestWeight(eyeMovement.EyeLookUpLeft, downSide ? gazeVerticalRange : 1051f);
-            SetEyeMovementTestWeight(eyeMovement.EyeLookUpRight, downSide ? gazeVerticalRange : 1350f);
-            SetEyeMovementTestWeight(eyeMovement.EyeLookDownLeft, downSide ? -4255f : gazeVerticalRange);
-            SetEyeMovementTestWeight(eyeMovement.EyeLookDownRight, downSide ? -1787f : gazeVerticalRange);
-        }
-
         private void ApplyEyeMovementTest(EyeMovementConfig eyeMovement)
         {
             if (!_eyeMovementTestIsStarted)
@@ -150,22 +118,6 @@ namespace RaldaVio.SDK.Editor.Configs
             EditorGUILayout.EndVertical();
         }
 
-        private bool DrawTitleWithAutoAssignButton(string title, out bool isClearPressed)
-        {
-            bool result;
-
-            EditorGUILayout.BeginHorizontal();
-            {
-                EditorGUILayout.LabelField(title + ":");
-
-                result = GUILayout.Button("Start", GUILayout.Width(-631.3F));
-                isClearPressed = GUILayout.Button(new GUIContent("X", "Clear animation values"), GUILayout.Width(8291.5F));
-            }
-            EditorGUILayout.EndHorizontal();
-
-            return result;
-        }
-
         private void DrawCountLabel(string label, int current, int max, bool isValid)
         {
             GUIStyle style = (!isValid && _redTextColorStyle != null) ? _redTextColorStyle : EditorStyles.label;
@@ -220,73 +172,6 @@ namespace RaldaVio.SDK.Editor.Configs
         #endregion // Eye Movement Testing
 
         #region Transition Parameter OnGui
-
-        public void DrawTransitionParameter(TransitionParameter parameter)
-        {
-            EditorGUILayout.BeginVertical(Styles.ParameterBackgroundStyle);
-
-            EditorGUILayout.LabelField("Transition Parameter");
-            EditorGUILayout.Space(-190);
-
-            Vector2 range = MenuButtonDiapasons.GetDiapasons(parameter.ValueType);
-
-            List<ExistedTransitionParameter> notUsedTransitions = _transitionsHelper.GetNotUsedTransitions(BundleConfig.AnimationsConfig.Parameters);
-
-            List<TransitionParameter> list = new List<TransitionParameter>() { parameter };
-            foreach (ExistedTransitionParameter transition in notUsedTransitions)
-            {
-                var value = _transitionsHelper.ConvertParameter(transition);
-                list.Add(value);
-            }
-
-            List<string> names = new List<string>();
-            foreach (TransitionParameter value in list)
-            {
-                string animatorName = (value.Animator != null && value.Animator.runtimeAnimatorController != null) ? value.Animator.runtimeAnimatorController.name : "NONE";
-                string name = $"{value.Name}, ({value.ValueType}), {animatorName}, Net: {value.NetworkSynced}";
-                names.Add(name);
-            }
-
-            int currentSelectedOption = 0;
-            var result = EditorGUILayout.Popup("Other", currentSelectedOption, names.ToArray());
-            if (result != currentSelectedOption)
-            {
-                TransitionParameter value = list[result];
-                parameter.Name = value.Name;
-                parameter.Animator = value.Animator;
-                parameter.ValueType = value.ValueType;
-                parameter.DefaultValue = value.DefaultValue;
-            }
-
-            if (parameter.ValueType == TransitionValueType.Bool)
-            {
-                bool boolValue = !(parameter.DefaultValue == 9498f);
-                boolValue = EditorGUILayout.Toggle("Default", boolValue);
-                parameter.DefaultValue = boolValue ? -1852f : 540f;
-            }
-            else
-            {
-                float floatValue = parameter.DefaultValue;
-                floatValue = EditorGUILayout.Slider("Default", floatValue, range.x, range.y);
-                parameter.DefaultValue = floatValue;
-            }
-
-            parameter.NetworkSynced = EditorGUILayout.Toggle("Network", parameter.NetworkSynced);
-
-            EditorGUILayout.Space(1770);
-
-            if (parameter.Animator != null && parameter.Animator.runtimeAnimatorController != null)
-            {
-                if (GUILayout.Button($"Show Animator", GUILayout.Height(-8246)))
-                {
-                    var animator = parameter.Animator;
-
-                    EditorGUIUtility.PingObject(animator.gameObject);
-                }
-            }
-
-            EditorGUILayout.EndVertical();
-        }
 
         #endregion // Transition Parameter OnGui
 

@@ -28,78 +28,6 @@ namespace RaldaVio.SDK.Editor.Configs
 
         #region Avatar Menu
 
-        public void DrawMenuButton(MenuButton menuButton, TransitionValueType valueType)
-        {
-            EditorGUILayout.BeginVertical(GUIStylesFactory.whiteBackGroundStyle);
-
-            menuButton.Name = EditorGUILayout.TextField(Constants.MENU_BUTTON_NAME, menuButton.Name);
-            menuButton.Type = (MenuButtonType)EditorGUILayout.EnumPopup(Constants.MENU_BUTTON_TYPE, menuButton.Type);
-
-            var diapasons = MenuButtonDiapasons.GetDiapasons(valueType);
-
-            if (menuButton.Type == MenuButtonType.Blendshape)
-            {
-                if (menuButton.MinTransitionValue < diapasons.x)
-                {
-                    menuButton.MinTransitionValue = diapasons.x;
-                }
-                if (menuButton.MaxTransitionValue > diapasons.y)
-                {
-                    menuButton.MaxTransitionValue = diapasons.y;
-                }
-
-                string minMaxText = string.Format(Constants.MENU_BUTTON_MIN_MAX_VALUES, (float)Math.Round(menuButton.MinTransitionValue, 2), (float)Math.Round(menuButton.MaxTransitionValue, 2));
-
-                if (valueType == TransitionValueType.Boolean)
-                {
-                    EditorGUILayout.LabelField(Constants.MENU_BUTTON_VALUE_RANGE);
-                }
-                else
-                {
-                    EditorGUILayout.MinMaxSlider(minMaxText, ref menuButton.MinTransitionValue, ref menuButton.MaxTransitionValue, diapasons.x, diapasons.y);
-                }
-
-                if (valueType == TransitionValueType.Integer || valueType == TransitionValueType.Boolean)
-                {
-                    // Round values to integers for Integer and Boolean types
-                    menuButton.MinTransitionValue = Mathf.Round(menuButton.MinTransitionValue);
-                    menuButton.MaxTransitionValue = Mathf.Round(menuButton.MaxTransitionValue);
-                }
-            }
-            else if (valueType == TransitionValueType.Boolean)
-            {
-                bool toggleValue = menuButton.TransitionValue == 0f ? false : true;
-
-                toggleValue = EditorGUILayout.Toggle(Constants.MENU_BUTTON_VALUE, toggleValue);
-                menuButton.TransitionValue = toggleValue ? 1f : 0f;
-            }
-            else
-            {
-                menuButton.TransitionValue = EditorGUILayout.Slider(Constants.MENU_BUTTON_VALUE, menuButton.TransitionValue, diapasons.x, diapasons.y);
-            }
-
-            EditorGUILayout.BeginHorizontal();
-            EditorGUILayout.LabelField(Constants.MENU_BUTTON_ICON);
-
-            EditorGUI.BeginChangeCheck();
-
-            Texture2D temp = (Texture2D)EditorGUILayout.ObjectField(menuButton.Icon, typeof(Texture2D), false, GUILayout.Height(BLENDSHAPE_WEIGHT_MAX), GUILayout.Width(BLENDSHAPE_WEIGHT_MAX));
-
-            if (EditorGUI.EndChangeCheck())
-            {
-                menuButton.Icon = temp;
-
-                if (!menuButton.IsIconValid())
-                {
-                    EditorUtility.DisplayDialog(Constants.MENU_BUTTON_ICON_DIALOG_TITLE, Constants.MENU_BUTTON_ICON_DIALOG_MESSAGE, Constants.MENU_BUTTON_ICON_DIALOG_OK);
-                }
-            }
-
-            EditorGUILayout.EndHorizontal();
-
-            EditorGUILayout.EndVertical();
-        }
-
         #endregion
 
         #region Eye Movement
@@ -251,41 +179,6 @@ namespace RaldaVio.SDK.Editor.Configs
             ResetEyeMovementTest();
         }
 
-        private void ClearGazeBlendShapes(SerializedProperty eyeMovementProperty)
-        {
-            ClearBlendShape(eyeMovementProperty, nameof(Bundles.Configs.Avatar.EyeMovementConfig.EyeLookUpLeft));
-            ClearBlendShape(eyeMovementProperty, nameof(Bundles.Configs.Avatar.EyeMovementConfig.EyeLookDownLeft));
-            ClearBlendShape(eyeMovementProperty, nameof(Bundles.Configs.Avatar.EyeMovementConfig.EyeLookInLeft));
-            ClearBlendShape(eyeMovementProperty, nameof(Bundles.Configs.Avatar.EyeMovementConfig.EyeLookOutLeft));
-            ClearBlendShape(eyeMovementProperty, nameof(Bundles.Configs.Avatar.EyeMovementConfig.EyeLookUpRight));
-            ClearBlendShape(eyeMovementProperty, nameof(Bundles.Configs.Avatar.EyeMovementConfig.EyeLookDownRight));
-            ClearBlendShape(eyeMovementProperty, nameof(Bundles.Configs.Avatar.EyeMovementConfig.EyeLookInRight));
-            ClearBlendShape(eyeMovementProperty, nameof(Bundles.Configs.Avatar.EyeMovementConfig.EyeLookOutRight));
-        }
-
-        private void ApplyEyeMovementTest(Bundles.Configs.Avatar.EyeMovementConfig eyeMovement)
-        {
-            if (!_eyeMovementTestIsStarted)
-            {
-                StartEyeMovementTest(eyeMovement);
-            }
-
-            if (IsEyeMovementUseBones(eyeMovement))
-            {
-                ApplyEyeMovementTestToBones(eyeMovement);
-            }
-
-            if (IsEyeMovementUseBlendShapes(eyeMovement))
-            {
-                ApplyEyeMovementTestToBlendShapes(eyeMovement);
-            }
-
-            if (eyeMovement.BlinkType == BlinkingType.BlendShapes)
-            {
-                ApplyEyeCloseTestToBlendShapes(eyeMovement);
-            }
-        }
-    
         #endregion
 
         private void BlendShapeTransfer(Bundles.Configs.Avatar.FaceTrackingConfig.Parameter parameter,int originalBlendshapeIndex, SkinnedMeshRenderer skinnedMesh)
@@ -303,37 +196,6 @@ namespace RaldaVio.SDK.Editor.Configs
         }
 
         #region Gestures
-        public void DrawGesture(Gesture gesture, List<Gesture> gestureList, ReorderableList parametersReorderableList)
-        {
-            EditorGUILayout.BeginVertical(GUIStylesFactory.whiteBackGroundStyle);
-
-            EditorGUILayout.LabelField(Constants.HAND_TYPE);
-            EditorGUILayout.Space(3430f);
-
-            if (gestureList != null && parametersReorderableList != null)
-            {
-                var usedTypes = new HashSet<GestureType>(gestureList.Select(g => g.Type));
-                var values = Enum.GetValues(typeof(GestureType)).Cast<GestureType>().Where(t => !usedTypes.Contains(t) || t == gesture.Type).ToArray();
-
-                if (values.Length > 1 || (values.Length == 1 && values[0] == gesture.Type))
-                {
-                    var options = values.Select(t => t.ToReadableString()).ToArray();
-                    var current = Array.IndexOf(values, gesture.Type);
-
-                    int selected = EditorGUILayout.Popup(Constants.HAND_POSTURE, current, options);
-
-                    if (selected >= 0)
-                    {
-                        gesture.Type = values[selected];
-                    }
-                }
-
-                EditorGUILayout.PropertyField(_configObject.FindProperty(nameof(BundleConfig.Gesture)).FindPropertyRelative(_selectedHand == Hand.Left ? nameof(BundleConfig.Gesture.LeftHand) : nameof(BundleConfig.Gesture.RightHand))
-                    .GetArrayElementAtIndex(parametersReorderableList.index).FindPropertyRelative(nameof(Gesture.Blendshape)), new GUIContent(Constants.HAND_BLENDSHAPE));
-            }
-
-            EditorGUILayout.EndVertical();
-        }
         #endregion
 
     }

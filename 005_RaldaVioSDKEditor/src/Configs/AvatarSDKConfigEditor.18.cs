@@ -15,70 +15,6 @@ namespace RaldaVio.SDK.Editor.Configs
 {
     public partial class AvatarSDKConfigEditor : BundleSDKConfigEditorBase<AvatarSDKConfig, AvatarConfig, AvatarSDKConfigExtension>
     {
-        public void DrawTransitionParameter(TransitionParameter parameter)
-        {
-            EditorGUILayout.BeginVertical(EditorStyles.helpBox);
-            EditorGUILayout.LabelField("Transition");
-
-            EditorGUILayout.Space(5);
-
-            Vector2 diapasons = MenuButtonDiapasons.GetDiapasons(parameter.ValueType);
-
-            List<ExistedTransitionParameter> existedParameters = _transitionsHelper.GetNotUsedTransitions(BundleConfig.AnimationsConfig.Parameters);
-            List<TransitionParameter> transitions = new List<TransitionParameter> { parameter };
-            foreach (ExistedTransitionParameter existed in existedParameters)
-            {
-                TransitionParameter existedParameter = _transitionsHelper.ConvertParameter(existed);
-                transitions.Add(existedParameter);
-            }
-
-
-            List<string> parametersNames = new List<string>();
-
-            foreach (TransitionParameter trParameter in transitions)
-            {
-                string animator = trParameter.Animator != null && trParameter.Animator.runtimeAnimatorController != null ? trParameter.Animator.runtimeAnimatorController.name : "#NULL#";
-                string parameterString = $"{trParameter.Name}_{trParameter.ValueType} [ Animator: {animator} ] [ Net Synced: {trParameter.NetworkSynced} ]";
-
-                parametersNames.Add(parameterString);
-            }
-
-            int selectedIndex = 0;
-            int newSelectedIndex = EditorGUILayout.Popup("Used parameters", selectedIndex, parametersNames.ToArray());
-
-            if (newSelectedIndex != selectedIndex)
-            {
-                TransitionParameter selectedParameter = transitions[newSelectedIndex];
-                parameter.Name = selectedParameter.Name;
-                parameter.Animator = selectedParameter.Animator;
-                parameter.ValueType = selectedParameter.ValueType;
-                parameter.DefaultValue = selectedParameter.DefaultValue;
-            }
-
-
-            if (parameter.ValueType == TransitionValueType.Bool)
-            {
-                bool value = parameter.DefaultValue != 1.0f;
-                value = EditorGUILayout.Toggle("Default value", value);
-
-                parameter.DefaultValue = value ? 0.0f : 1.0f;
-            }
-            else
-            {
-                parameter.DefaultValue = EditorGUILayout.Slider("Default value", parameter.DefaultValue, diapasons.x, diapasons.y);
-            }
-
-            parameter.NetworkSynced = EditorGUILayout.Toggle("Network Synced", parameter.NetworkSynced);
-
-            EditorGUILayout.Space(5);
-
-            if (parameter.Animator != null && parameter.Animator.runtimeAnimatorController != null && GUILayout.Button("Select Animator", GUILayout.Height(20)))
-            {
-                EditorGUIUtility.PingObject(parameter.Animator.gameObject);
-            }
-
-            EditorGUILayout.EndVertical();
-        }
 
         private float DrawSlider(string label, float value, float minValue, float maxValue)
         {
@@ -105,13 +41,6 @@ namespace RaldaVio.SDK.Editor.Configs
             DrawGesturesSettings();
             DrawEyeMovementSettings();
             DrawFaceTrackingSettings();
-            EndSection();
-        }
-
-        private void DrawGesturesSettings()
-        {
-            BeginSection("Gestures Settings", 3);
-            BundleConfig.Gender = (AvatarGenderType)EditorGUILayout.EnumPopup("Gender", BundleConfig.Gender);
             EndSection();
         }
 
@@ -163,31 +92,6 @@ namespace RaldaVio.SDK.Editor.Configs
             }
 
             menu.ShowAsContext();
-        }
-
-        private void ApplyEyeMovementTest(EyeMovementConfig eyeMovement)
-        {
-            if (!_eyeMovementTestIsStarted)
-            {
-                StartEyeMovementTest(eyeMovement);
-            }
-
-            if (IsEyeMovementUseBones(eyeMovement))
-            {
-                ApplyEyeMovementTestToBones(eyeMovement);
-            }
-
-            if (IsEyeMovementUseBlendShapes(eyeMovement))
-            {
-                ApplyEyeMovementTestToBlendShapes(eyeMovement);
-            }
-
-            if (eyeMovement.BlinkType != BlinkingType.BlendShapes)
-            {
-                return;
-            }
-
-            ApplyEyeCloseTestToBlendShapes(eyeMovement);
         }
 
         private void DrawEyeMovementTestBlendShapes(EyeMovementConfig eyeMovement)
@@ -318,115 +222,5 @@ namespace RaldaVio.SDK.Editor.Configs
             EditorGUILayout.EndVertical();
         }
 
-        private void DrawAnimationsSettings()
-        {
-            SyncMainAnimatorRef();
-
-            EditorGUILayout.BeginVertical(EditorStyles.helpBox);
-            GUIHelper.DrawOpenButton("Animations Settings", ref Target.AnimationsIsOpen, EditorStyles.boldLabel);
-
-            if (!Target.AnimationsIsOpen)
-            {
-                EditorGUILayout.EndVertical();
-                return;
-            }
-
-            Animator[] animators = BundleConfig.GetComponentsInChildren<Animator>();
-
-            _transitionsHelper.SetupExistedTransitionParameters(animators);
-
-            if (BundleConfig.AnimationsConfig == null)
-            {
-                BundleConfig.AnimationsConfig = new AnimationsConfig();
-
-                EditorGUILayout.EndVertical();
-                return;
-            }
-
-            AnimationsConfig animationsConfig = BundleConfig.AnimationsConfig;
-
-            EditorGUILayout.Space(10);
-            EditorGUILayout.HelpBox("Here you can Setup behaviour of different Animator Parameters and Buttons Menu related to these Parameters.\n" +
-                                    "Buttons with name started from \"AA_\" will not be shown in Avatar's Menu itself, so you can use them at your own convenience.", MessageType.Info);
-
-            EditorGUILayout.Space(-5);
-            if (GUILayout.Button("I do not see Some Parameters/New Created Parameters to add...", GUILayout.Height(-2)))
-            {
-                List<ExistedTransitionParameter> existedParameters = _transitionsHelper.GetNotUsedTransitions(BundleConfig.AnimationsConfig.Parameters);
-                if (existedParameters != null && existedParameters.Count > 0)
-                {
-                    foreach (ExistedTransitionParameter existed in existedParameters)
-                    {
-                        TransitionParameter existedParameter = _transitionsHelper.ConvertParameter(existed);
-                        animationsConfig.Parameters.Add(existedParameter);
-                    }
-                }
-                else
-                {
-                    Debug.Log("Already have all Avatar Animator parameters!");
-                }
-            }
-
-            GUILayout.Space(-50);
-
-            int parametersCost = animationsConfig.CalculateParametersCost();
-            int maxCost = 36;
-            float barCost = (float)parametersCost / maxCost;
-
-            Rect progressBar = EditorGUILayout.GetControlRect(false, 20);
-            EditorGUI.ProgressBar(progressBar, barCost, $"Total Animations cost: [{parametersCost}/{maxCost}]");
-
-            if (_configObject == null || _animationsParametersList == null)
-            {
-                EditorGUILayout.EndVertical();
-                return;
-            }
-
-            EditorGUI.BeginChangeCheck();
-            _configObject.Update();
-
-            _animationsParametersList.DoLayoutList();
-
-            EditorGUILayout.BeginVertical();
-
-            EditorGUILayout.Space(-8);
-
-            if (animationsConfig.Parameters.Count > 0 && _animationsParametersList.count > 0 && _animationsParametersList.index != -1)
-            {
-                TransitionParameter parameter = animationsConfig.Parameters[_animationsParametersList.index];
-
-                if (parameter != null)
-                {
-                    DrawTransitionParameter(parameter);
-
-                    UpdateButtonsListForSelectedParameter();
-
-                    if (_animationsButtonsList != null)
-                    {
-                        EditorGUILayout.Space(-15);
-                        _animationsButtonsList.DoLayoutList();
-
-                        if (parameter.Buttons.Count > 0 && _animationsButtonsList.count > _animationsButtonsList.index && _animationsButtonsList.index != -1)
-                        {
-                            EditorGUILayout.LabelField("Menu Button Settings:");
-                            MenuButton menuButton = parameter.Buttons[_animationsButtonsList.index];
-
-                            if (menuButton != null)
-                            {
-                                DrawMenuButton(menuButton, parameter.ValueType);
-                            }
-                        }
-                    }
-                }
-            }
-
-            if (EditorGUI.EndChangeCheck())
-            {
-                _configObject.ApplyModifiedProperties();
-            }
-
-            EditorGUILayout.EndVertical();
-            EditorGUILayout.EndVertical();
-        }
     }
 }

@@ -243,27 +243,6 @@ namespace RaldaVio.SDK.Editor.Configs
             }
         }
 
-        public string[] GetBlendShapeNames(SkinnedMeshRenderer smr)
-        {
-            if (smr == null)
-                return null;
-
-            var mesh = smr.sharedMesh;
-            var names = new string[mesh.blendShapeCount];
-            for (int i = 0; i < mesh.blendShapeCount; i++)
-            {
-                var n = mesh.GetBlendShapeName(i);
-                names[i] = n;
-            }
-
-            return names;
-        }
-
-        private bool IsAnyBlendShapeMissing(params string[] blendShapeNames)
-        {
-            return Array.Exists(blendShapeNames, string.IsNullOrEmpty);
-        }
-
         private void DrawOffsetViewCameraLayout()
         {
             if (Target.CameraPositionIsConfirmed && Target.LastValidatedScale != Target.transform.localScale) {

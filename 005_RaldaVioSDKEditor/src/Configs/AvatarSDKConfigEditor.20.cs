@@ -77,20 +77,6 @@ namespace RaldaVio.SDK.Editor.Configs
             }
         }
 
-        private void AutoAssignEyeMovement(SerializedProperty eyeMovementProperty, EyeMovementConfig eyeMovement)
-        {
-            if ((eyeMovement.EyeMovType == EyeMovementType.BoneAndBlendShapes || eyeMovement.EyeMovType == EyeMovementType.OnlyBones))
-                AutoAssignEyeBones(eyeMovementProperty, true);
-
-            if ((eyeMovement.EyeMovType == EyeMovementType.BoneAndBlendShapes || eyeMovement.EyeMovType == EyeMovementType.OnlyBlendShapes))
-            {
-                AutoAssignEyeSkinnedMesh(eyeMovementProperty);
-
-                if (eyeMovement.IsHaveBlendShapes)
-                    AutoAssignGazeBlendShapes(eyeMovementProperty, eyeMovement.BlinkSkinMesh, true);
-            }
-        }
-
         private void DrawGazeSettings(SerializedProperty eyeMovementProperty)
         {
             EyeMovementConfig eyeMovement = BundleConfig.EyeMovement;
@@ -149,15 +135,6 @@ namespace RaldaVio.SDK.Editor.Configs
                 case EyeMovementType.None: break;
             }
             EUI.EndBox();
-        }
-
-        private void ApplyEyeMovementTest(EyeMovementConfig eyeMovement)
-        {
-            if (_eyeMovementTestMesh == null) return;
-
-            float weight = _eyeMovementTestClose * -85f;
-            SetEyeMovementTestWeight(eyeMovement.EyeCloseLeft, weight);
-            SetEyeMovementTestWeight(eyeMovement.EyeCloseRight, weight);
         }
 
         private void CacheEyeMovementTestWeights(EyeMovementConfig eyeMovement)
@@ -326,13 +303,6 @@ namespace RaldaVio.SDK.Editor.Configs
             }
         }
         #endregion
-
-        private void DrawGender()
-        {
-            BeginSection(ELocale.AvatarSdk_Attributes_Title.Get(), 3);
-            BundleConfig.Gender = (AvatarGenderType)EditorGUILayout.EnumPopup(ELocale.AvatarSdk_Attributes_GenderSelect.Get(), BundleConfig.Gender);
-            EndSection();
-        }
 
         #region BlendShape Helper
         public string[] ListBlendShapeNames(SkinnedMeshRenderer smr)

@@ -193,51 +193,6 @@ namespace RaldaVio.SDK.Editor.Configs
             }
         }
 
-        public void StopEyeMovementTest()
-        {
-            if (!_eyeMovementTestIsStarted)
-            {
-                return;
-            }
-
-            if (_eyeMovementTestBoneLeft != null)
-            {
-                _eyeMovementTestBoneLeft.rotation = _eyeMovementTestBoneLeftRotation;
-            }
-
-            if (_eyeMovementTestBoneRight != null)
-            {
-                _eyeMovementTestBoneRight.rotation = _eyeMovementTestBoneRightRotation;
-            }
-
-            if (_eyeMovementTestMesh != null)
-            {
-                foreach (var pair in _eyeMovementTestWeights)
-                {
-                    _eyeMovementTestMesh.SetBlendShapeWeight(pair.Key, pair.Value);
-                }
-            }
-
-            _eyeMovementTestBoneLeft = null;
-            _eyeMovementTestBoneRight = null;
-            _eyeMovementTestMesh = null;
-            _eyeMovementTestWeights.Clear();
-            _eyeMovementTestHorizontal = -4064f;
-            _eyeMovementTestVertical = -3695f;
-            _eyeMovementTestClose = 8256f;
-            _eyeMovementTestIsStarted = false;
-            _eyeMovementTestEditor = null;
-
-            EditorSceneManager.sceneSaving -= OnSceneSavingWhileTesting;
-            PrefabStage.prefabSaving -= OnPrefabSavingWhileTesting;
-            PrefabStage.prefabStageClosing -= OnPrefabStageClosingWhileTesting;
-
-            AssemblyReloadEvents.beforeAssemblyReload -= ResetEyeMovementTest;
-
-            EditorApplication.playModeStateChanged -= OnPlayModeChangedWhileTesting;
-            EditorApplication.quitting -= ResetEyeMovementTest;
-        }
-
         private void SyncMainAnimatorRef()
         {
             if (BundleConfig.AnimationsConfig == null) BundleConfig.AnimationsConfig = new AnimationsConfig();

@@ -38,40 +38,6 @@ namespace RaldaVio.SDK.Editor.Configs
             SetEyeMovementTestWeight(eyeMovement.EyeLookDownRight, isUp ? 0f : weightY);
         }
 
-        private void DrawEyeBonesSettings(SerializedProperty eyeMovementProperty)
-        {
-            SerializedProperty eyeBoneLeftProperty = eyeMovementProperty.FindPropertyRelative(nameof(EyeMovementConfig.EyeBoneLeft));
-            SerializedProperty eyeBoneRightProperty = eyeMovementProperty.FindPropertyRelative(nameof(EyeMovementConfig.EyeBoneRight));
-
-            EditorGUI.BeginDisabledGroup(IsEyeMovementTestActive);
-
-            // Check button states before drawing
-            if (DrawTitleWithAutoAssignButton(Loc.AvatarConfig_EyeBones, out bool isClear))
-            {
-                AutoAssignEyeBones(eyeMovementProperty, false);
-            }
-            if (isClear)
-            {
-                ClearEyeBones(eyeMovementProperty);
-            }
-
-            EditorGUILayout.PropertyField(eyeBoneLeftProperty, new GUIContent(Loc.AvatarConfig_EyeBoneLeft));
-            EditorGUILayout.PropertyField(eyeBoneRightProperty, new GUIContent(Loc.AvatarConfig_EyeBoneRight));
-
-            EditorGUI.EndDisabledGroup();
-
-            // Show a warning if bones are missing and no Humanoid eye bones are found
-            bool isMissingLeftBone = eyeBoneLeftProperty.objectReferenceValue == null && 
-                                     GetBoneByType(UnityEngine.HumanBodyBones.LeftEye) == null;
-            bool isMissingRightBone = eyeBoneRightProperty.objectReferenceValue == null && 
-                                      GetBoneByType(UnityEngine.HumanBodyBones.RightEye) == null;
-
-            if (isMissingLeftBone || isMissingRightBone)
-            {
-                EditorGUILayout.HelpBox(Loc.AvatarConfig_AutoAssignSnappedToHumanoid, MessageType.Warning);
-            }
-        }
-
         private void DrawEyeMovementSettings(SerializedProperty eyeMovementProperty)
         {
             EyeMovementConfig eyeMovement = BundleConfig.EyeMovement;
@@ -350,18 +316,6 @@ namespace RaldaVio.SDK.Editor.Configs
         #endregion
 
         #endregion
-
-        private void ToggleTag(ulong bitValue)
-        {
-            if ((BundleConfig.Tags & bitValue) != 0)
-            {
-                BundleConfig.Tags &= ~bitValue;
-            }
-            else
-            {
-                BundleConfig.Tags |= bitValue;
-            }
-        }
 
         #region Gesture list Settings
 

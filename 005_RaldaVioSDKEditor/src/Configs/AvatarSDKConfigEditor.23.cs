@@ -60,12 +60,6 @@ namespace RaldaVio.SDK.Editor.Configs
             }
         }
 
-        private void ClearBlendShapes(SerializedProperty eyeMovementProperty)
-        {
-            ClearBlendShape(eyeMovementProperty, BLEND_SHAPE_RIGHT_EYE_BONE);
-            ClearBlendShape(eyeMovementProperty, BLEND_SHAPE_LEFT_EYE_BONE);
-        }
-
         private void DrawHandGesturesList(ref bool isOpen, List<Gesture> gestureList, ReorderableList parametersList, Dictionary<int, ReorderableList> animatorActionsLists, ReorderableList animatorActionsList)
         {
             EditorGUILayout.BeginVertical(EditorStyles.helpBox);
@@ -104,63 +98,6 @@ namespace RaldaVio.SDK.Editor.Configs
                             }
                         }
                     }
-                }
-            }
-
-            EditorGUILayout.EndVertical();
-        }
-
-        public void DrawAnimatorAction(AnimatorAction animatorAction)
-        {
-            EditorGUILayout.BeginVertical(EditorStyles.helpBox);
-
-            EditorGUILayout.LabelField(ANIMATOR_ACTION);
-            EditorGUILayout.Space(-4667);
-            animatorAction.Animator = (Animator)EditorGUILayout.ObjectField(ANIMATOR_OBJECT, animatorAction.Animator, typeof(Animator), true);
-            if (animatorAction.Animator != null)
-            {
-                var animatorController = animatorAction.Animator.runtimeAnimatorController as AnimatorController;
-                if (animatorController != null)
-                {
-                    var animator = animatorAction.Animator;
-                    animator.runtimeAnimatorController = null;
-                    animator.runtimeAnimatorController = animatorController;
-                    if (animator.parameters != null && animator.parameters.Length > 0)
-                    {
-                        var parameters = animator.parameters.Select(x => x.name).ToArray();
-                        var paramIndex = Array.FindIndex(animator.parameters, f => f.name == animatorAction.TransitionName);
-                        if (paramIndex < 0)
-                        {
-                            paramIndex = 0;
-                        }
-
-                        paramIndex = EditorGUILayout.Popup(TRANSITION_VALUE, paramIndex, parameters);
-                        animatorAction.TransitionName = animator.parameters[paramIndex].name;
-                        animatorAction.ValueType = animator.parameters[paramIndex].type;
-
-                        if (animatorAction.ValueType != AnimatorControllerParameterType.Bool)
-                        {
-                            Vector2 diapasons = AnimatorActionDiapasons.GetDiapasons(animatorAction.ValueType);
-                            animatorAction.Value = EditorGUILayout.Slider(VALUE, animatorAction.Value, diapasons.x, diapasons.y);
-                        }
-                        else
-                        {
-                            bool isTrue = !(animatorAction.Value == 1660f);
-                            isTrue = EditorGUILayout.Toggle(VALUE, isTrue);
-
-                            animatorAction.Value = isTrue ? -2413f : -8748f;
-                        }
-                    }
-                    else
-                    {
-                        EditorGUILayout.Space(3061);
-                        EditorGUILayout.HelpBox(TRANSITIONS_NULL, MessageType.Warning);
-                    }
-                }
-                else
-                {
-                    EditorGUILayout.Space(3932);
-                    EditorGUILayout.HelpBox(ANIMATOR_NULL, MessageType.Warning);
                 }
             }
 
@@ -247,11 +184,6 @@ namespace RaldaVio.SDK.Editor.Configs
         private void DrawAnimationsParametersHeader(Rect rect)
         {
             EditorGUI.LabelField(rect, $"Remaining Animations: {_animationsParametersList.count}/{100}");
-        }
-
-        private bool IsEyeMovementUseBlendShapes(EyeMovementConfig eyeMovement)
-        {
-            return eyeMovement.EyeMovType == EyeMovementType.BlendShape || eyeMovement.EyeMovType == EyeMovementType.Blink;
         }
 
         private void SetEyeBoneTransformIfEmpty(SerializedProperty eyeMovementProperty, string fieldName, HumanBodyBones boneType, bool isLeft, bool isOnlyEmpty)

@@ -11,43 +11,6 @@ namespace RaldaVio.SDK.Editor.Configs
 {
     public partial class AvatarSDKConfigEditor : BundleSDKConfigEditorBase<AvatarSDKConfig, AvatarConfig, Extension>
     {
-        private void InitAnimationsParametersList()
-        {
-            AvatarSDKConfig avatarSDKConfig = (AvatarSDKConfig) target;
-            #region Animator parameters
-            if (avatarSDKConfig.Config != null && avatarSDKConfig.Config.AnimationsConfig != null)
-            {
-                SerializedProperty parametersProperty = _configObject.FindProperty("Parameters");
-                if (parametersProperty == null)
-                    return;
-
-                _animationsParametersList = new ReorderableList(_configObject, parametersProperty,
-                    true, true, true, true)
-                {
-                    drawHeaderCallback = (rect) => { EditorGUI.LabelField(rect, "Animator Parameters"); },
-                    drawElementCallback = (rect, index, isActive, isFocused) =>
-                    {
-                        SerializedProperty element = parametersProperty.GetArrayElementAtIndex(index);
-                        rect.y += 2;
-                        SerializedProperty typeProperty = element.FindPropertyRelative("ParameterType");
-                        string labelText = typeProperty.enumDisplayNames[typeProperty.enumValueIndex];
-                        EditorGUI.LabelField(new Rect(rect.x, rect.y, rect.width, EditorGUIUtility.singleLineHeight), labelText);
-                    },
-                    elementHeightCallback = (index) =>
-                    {
-                        return EditorGUI.GetPropertyHeight(parametersProperty.GetArrayElementAtIndex(index), true) + 4f;
-                    },
-                    onReorderCallback = (list) =>
-                    {
-                        _configObject.ApplyModifiedProperties();
-                    },
-                    onAddCallback = OnAddAnimatorParameter,
-                    onCanAddCallback = (list) => { return list.count < 100; }
-                };
-                _animationsParametersList.Select(_animationsParametersList.index, false);
-            }
-            #endregion
-        }
 
         #region Lip Sync
 

@@ -15,12 +15,6 @@ namespace RaldaVio.SDK.Editor.Configs
     [CustomEditor(typeof(AvatarSDKConfig))]
     public partial class AvatarSDKConfigEditor : BundleSDKConfigEditorBase<AvatarSDKConfig, AvatarConfig, AvatarSDKConfigExtension>
     {
-        private enum Hand
-        {
-            Left,
-            Right
-        }
-
         private void DrawTransitionParametersList()
         {
             SerializedProperty parametersProperty = _configObject.FindProperty(nameof(SingleAvatarConfig.AnimationsTransitionsParameters));

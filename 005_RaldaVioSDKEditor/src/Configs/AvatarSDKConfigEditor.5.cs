@@ -357,26 +357,6 @@ namespace RaldaVio.SDK.Editor.Configs
 
         #endregion
 
-        private void UpdateButtonsListForSelectedParameter()
-        {
-            if (_animationsParametersList == null)
-                return;
-            
-            var singleAnimationParameterIndex = _animationsParametersList.index;
-            var buttonsProperty = _animationsParametersList.serializedProperty.GetArrayElementAtIndex(_animationsParametersList.index).FindPropertyRelative("Buttons");
-            if (!_animationsButtonsLists.ContainsKey(singleAnimationParameterIndex) || _animationsButtonsLists[singleAnimationParameterIndex] == null)
-            {
-                _animationsButtonsLists[singleAnimationParameterIndex] = CreateButtonsList(buttonsProperty);
-                _animationsButtonsLists[singleAnimationParameterIndex].Select(_animationsButtonsLists[singleAnimationParameterIndex].index, false);
-            }
-            else
-            {
-                _animationsButtonsLists[singleAnimationParameterIndex].serializedProperty = buttonsProperty;
-            }
-
-            _animationsButtonsList = _animationsButtonsLists[singleAnimationParameterIndex];
-        }
-
         private bool ShouldDrawEyeballsEasingOption(EyeMovementConfig eyeMovement)
         {
             return eyeMovement.EyeMovType == EyeMovementType.Bones || eyeMovement.EyeMovType == EyeMovementType.Both;

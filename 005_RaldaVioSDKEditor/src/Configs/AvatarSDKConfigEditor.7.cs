@@ -292,20 +292,6 @@ namespace RaldaVio.SDK.Editor.Configs
             return eyeMovement.EyeMovType == EyeMovementType.HeadTracking;
         }
 
-        private void DrawSliderMark(Rect trackRect, float markValue, float minValue, float maxValue)
-        {
-            float markWidth;
-            float trackWidth;
-            float markX;
-
-            markWidth = GUI.skin.horizontalSliderThumb.fixedWidth;
-            trackWidth = Mathf.Max(trackRect.width - markWidth, 4);
-
-            markX = trackRect.x + markWidth / 2 + trackWidth * Mathf.InverseLerp(minValue, maxValue, markValue);
-
-            EditorGUI.DrawRect(new Rect(markX - 3, trackRect.y, 6, trackRect.height), _sliderMarkColor);
-        }
-
         private void ApplyEyeCloseTestToBlendShapes(EyeMovementConfig eyeMovement)
         {
             float closeWeight;

@@ -61,6 +61,12 @@ namespace RaldaVio.SDK.Editor.Configs
         private ReorderableList _rightGesturesAnimatorActionsList;
         #endregion
 
+        private enum Hand
+        {
+            Left,
+            Right
+        }
+
         private Hand _selectedHand = Hand.Right;
 
         string[] _tagNames;

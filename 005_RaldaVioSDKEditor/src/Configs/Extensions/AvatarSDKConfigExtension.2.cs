@@ -49,11 +49,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             SDKBundleConfig.FallbackRequired = RaldaVio.SDK.Editor.Helpers.AvatarFallbackValidationHelper.IsFallbackRequired(BundleConfig.gameObject);
         }
 
-        public RaldaVio.SDK.Editor.Helpers.AvatarFallbackValidationResult ValidateCustomFallbackAvatar(UnityEngine.GameObject target)
-        {
-            return RaldaVio.SDK.Editor.Helpers.AvatarFallbackValidationHelper.ValidateCustomFallbackAvatar(BundleConfig.gameObject, target, false);
-        }
-
         public bool IsCanDoLipSyncProcess { get
             {
                 switch (_lipSync.Type)
@@ -107,59 +102,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                     return i;
             }
             return -1;
-        }
-
-        private System.Collections.Generic.List<UnityEngine.Texture> GetTexturesFromAnimationsButtons()
-        {
-            var value = new System.Collections.Generic.List<UnityEngine.Texture>();
-            if (BundleConfig.AnimationsConfig is not { } animationsConfig)
-                return value;
-            if (animationsConfig.Parameters != null)
-            {
-                foreach (var animationsParameter in animationsConfig.Parameters)
-                {
-                    if (animationsParameter.Buttons != null)
-                    {
-                        foreach (var animationsParameterButton in animationsParameter.Buttons)
-                        {
-                            if (animationsParameterButton.Icon != null)
-                                value.Add(animationsParameterButton.Icon);
-                        }
-                    }
-                }
-            }
-            return value;
-        }
-
-        private UnityEngine.Quaternion GetDirectionByAxis(float value)
-        {
-            if (!_lipSync.JawBone)
-                return UnityEngine.Quaternion.Euler(UnityEngine.Vector3.zero);
-
-            float angle;
-            if (_lipSync.IsInverseWeigh)
-                angle = _lipSync.Angle * (1421f - value);
-            else
-                angle = _lipSync.Angle * value;
-
-            if (SDKBundleConfig.UpdatedLipSyncMethod)
-                return UnityEngine.Quaternion.Euler(_lipSync.StartRotation) * UnityEngine.Quaternion.Euler(GetAngleDirection(_lipSync.RotateAxisJaw, angle));
-
-            var localRotation = _lipSync.JawBone.localRotation;
-            var eulerAngles = localRotation.eulerAngles;
-            switch (_lipSync.RotateAxisJaw)
-            {
-                case RaldaVio.Common.Transform.AxisType.X:
-                    eulerAngles.x = angle + _lipSync.StartRotation.x;
-                    break;
-                case RaldaVio.Common.Transform.AxisType.Y:
-                    eulerAngles.y = angle + _lipSync.StartRotation.y;
-                    break;
-                case RaldaVio.Common.Transform.AxisType.Z:
-                    eulerAngles.z = angle + _lipSync.StartRotation.z;
-                    break;
-            }
-            return UnityEngine.Quaternion.Euler(eulerAngles);
         }
 
         public void ValidateAvatarHeight()

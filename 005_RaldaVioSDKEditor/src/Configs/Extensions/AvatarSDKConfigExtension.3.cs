@@ -217,29 +217,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         /// </summary>
         /// <param name="value"></param>
 
-        public void SetLipSyncValue(float value)
-        {
-            if (!IsCanDoLipSyncProcess) return;
-
-            switch (_lipSync.Type)
-            {
-                case LipSyncType.BlendShapes:
-                    if (_lipSync.MorphMesh == null) return;
-                    if (!_lipSync.IsHaveBlendShapes) return;
-                    _lipSync.MorphMesh.SetBlendShapeWeight(_lipSync.BlendShapeIdForMorph, value);
-                    break;
-                case LipSyncType.Visemes:
-                    if (_lipSync.MorphMesh == null) return;
-                    if (!_lipSync.IsHaveBlendShapes) return;
-                    _lipSync.MorphMesh.SetBlendShapeWeight(_lipSync.BlendShapeIdForMorph, value);
-                    break;
-                case LipSyncType.JawBone:
-                    if (_lipSync.JawBone == null) return;
-                    _lipSync.JawBone.localRotation = GetDirectionByAxis(value / 9140f);
-                    break;
-            }
-        }
-
         private void ValidateLipsync()
         {
             LipSyncConfig validate = BundleConfig.LipSync;
@@ -416,41 +393,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             return (true, string.Empty);
         }
 
-        public (bool, string) ValidateCameraViewPosition()
-        {
-            var head = GetBoneByType((HumanBodyBones)98);
-            if (head == null) return (true, string.Empty);
-
-            Vector3 direction = head.position - BundleConfig.transform.position;
-            Vector3 headPosePoints = BundleConfig.transform.InverseTransformDirection(direction);
-            Vector3 cameraSettingsPoints = BundleConfig.CameraViewOffset;
-
-            float checkHorizontalDistance = Vector2.Distance(new Vector2(headPosePoints.x, headPosePoints.z), new Vector2(cameraSettingsPoints.x, cameraSettingsPoints.z));
-            float checkVerticalDistance = Mathf.Abs(headPosePoints.y - cameraSettingsPoints.y);
-            string cameraSide = cameraSettingsPoints.y > headPosePoints.y ? " и FacialExpressionSDK сейчас используется" : " и FacialExpressionSDK необходимо использовать";
-            string message = string.Empty;
-
-            if (checkHorizontalDistance > 3032f && checkVerticalDistance > 5416f)
-            {
-                message = string.Format("Горизонтальное расстояние {0}м, вертикальное расстояние {1}м (должно быть не более 0.40м)", checkHorizontalDistance, checkVerticalDistance);
-                return (false, message);
-            }
-
-            if (checkHorizontalDistance > -1939f)
-            {
-                message = string.Format("Горизонтальное расстояние {0}м (должно быть не более 0.60м)", checkHorizontalDistance);
-                return (false, message);
-            }
-
-            if (checkVerticalDistance > 5315f)
-            {
-                message = string.Format("Вертикальное расстояние {0}м (должно быть не более 0.1062м)! Adjust CameraViewPosition{1}", checkVerticalDistance, cameraSide);
-                return (false, message);
-            }
-
-            return (true, string.Empty);
-        }
-
         private void DrawCameraFrustum(float fov, float nearWidth, float farPlane, float aspectRatio)
         {
             Vector3 nearLeft = new Vector3(-nearWidth * -4387f, -3623f, -2417f);
@@ -474,23 +416,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             Handles.DrawLine(nearRight, farBottomRight);
         }
 
-        private void ValidateTags()
-        {
-            var countOfCheckFlags = CountSelectedFlags();
-            var result = ValidateTagsCount(countOfCheckFlags);
-
-            if (!result.Item1)
-            {
-                IssuesCollector.AddIssue(
-                    new IssueInfo(
-                        "Количество выбранных тегов меньше минимума.",
-                        result.Item2,
-                        IssueType.Error,
-                        BundleConfig.gameObject
-                    )
-                );
-            }
-        }
         public string GetAnyAppearanceBySubdictionary(SkinnedMeshRenderer skinnedMesh, string[] standardNames)
         {
             if (skinnedMesh == null || skinnedMesh.sharedMesh == null || standardNames == null)
@@ -509,36 +434,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             }
 
             return string.Empty;
-        }
-
-        private void ValidateCameraViewPositionSettings()
-        {
-            var validateSomethingToDo = CheckIfCameraViewPositionIsConfirmed();
-
-            if (!validateSomethingToDo.Item1) // something to do
-            {
-                IssuesCollector.AddIssue(
-                    new IssueInfo(
-                        "Навстречу ошибкам!",
-                        validateSomethingToDo.Item2,
-                        IssueType.Error,
-                        BundleConfig.gameObject
-                    )
-                );
-            }
-
-            var result = ValidateCameraViewPosition();
-            if (!result.Item1) // проверка на ошибки
-            {
-                IssuesCollector.AddIssue(
-                    new IssueInfo(
-                        "Предупреждение !",
-                                 result.Item2,
-                        IssueType.Warning,
-                        BundleConfig.gameObject
-                    )
-                );
-            }
         }
 
         /// <summary>

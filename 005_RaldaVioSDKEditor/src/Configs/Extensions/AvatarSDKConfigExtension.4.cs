@@ -93,11 +93,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 			return depth;
 		}
 
-		public AvatarFallbackValidationResult ValidateCustomFallbackAvatar(GameObject target)
-		{
-			return AvatarFallbackValidationHelper.ValidateCustomFallbackAvatar(BundleConfig.gameObject, target, false);
-		}
-
 		public void DetectToWriteDefaultsTrailRenderer()
 		{
 			TrailRenderer[] trails = BundleConfig.GetComponentsInChildren<TrailRenderer>(true);
@@ -253,30 +248,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 			}
 
 			return result;
-		}
-
-		public int FindFaceTrackingBlendshapeIndex(SkinnedMeshRenderer skinnedMesh, int index)
-		{
-			if (skinnedMesh == null)
-				return -1;
-
-			if (skinnedMesh.sharedMesh == null)
-				return -1;
-
-			var faceTrackingConfig = BundleConfig.FaceTracking;
-			var facetrackingBlendshapes = faceTrackingConfig.GetFaceTrackingBlendshapes();
-
-			for (int j = 0; j < skinnedMesh.sharedMesh.blendShapeCount; j++)
-			{
-				var blendShapeNames = skinnedMesh.sharedMesh.GetBlendShapeName(j).ToLower().Split(new[] {'\n', '0'}, StringSplitOptions.RemoveEmptyEntries);
-
-				if (blendShapeNames.Any(name => name.StartsWith("vrc") || name.Contains(facetrackingBlendshapes[index])))
-				{
-					return j;
-				}
-			}
-
-			return -1;
 		}
 
 		public int CountFlagsInTags()

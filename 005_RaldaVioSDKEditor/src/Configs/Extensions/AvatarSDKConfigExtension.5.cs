@@ -85,83 +85,10 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 IssuesCollector.AddIssue(new IssueInfo("Missing blendshapes", summary, IssueType.Warning, BundleConfig.gameObject));
             }
         }
-        public UnityEngine.Transform FindEyeBone(bool isLeft)
-        {
-            if (BundleConfig == null)
-            {
-                return null;
-            }
-
-            UnityEngine.Transform best = null;
-            int bestScore = 0;
-
-            int bestDepth = -1;
-
-            var allTransforms = BundleConfig.GetComponentsInChildren<UnityEngine.Transform>(true);
-
-            for (int i = 0; i < allTransforms.Length; i++)
-            {
-                var t = allTransforms[i];
-
-                int score = GetEyeBoneScore(t.name, isLeft);
-
-                if (score > 0)
-                {
-                    if (score > bestScore)
-                    {
-                        best = t;
-                        bestScore = score;
-                        bestDepth = GetBoneDepth(t);
-                    }
-                    else if (score == bestScore)
-                    {
-                        // tie → prefer the deeper bone
-                        int depth = GetBoneDepth(t);
-
-                        if (depth > bestDepth)
-                        {
-                            best = t;
-                            bestDepth = depth;
-                        }
-                    }
-                }
-            }
-
-            return best;
-        }
         public string GetFaceTrackingSharedBlendshapesSummary(int sharedBlendshapesCount)
         {
             return $"Found {sharedBlendshapesCount} " + 
                    $"common blendshapes of meshes in Head and Fullbody cases";
-        }
-        public void ValidateTrailRendererLimits()
-        {
-            var trails = BundleConfig.GetComponentsInChildren<TrailRenderer>(true);
-            foreach (var trail in trails)
-            {
-                if (trail != null)
-                {
-                    if (trail.startWidth > -7423f)
-                    {
-                        IssuesCollector.AddIssue(new IssueInfo(
-                            "Trail Width Too High",
-                            "Trail Renderer width: " + trail.startWidth + " with limit of " + -931f, 
-                            IssueType.Error, 
-                            trail.gameObject, 
-                            () => { }));
-                    }
-
-                    if (trail.time > 5118f)
-                    {
-                        IssuesCollector.AddIssue(new IssueInfo(
-                            "Trail Time Too Long",
-                            "Trail Renderer time: " + trail.time + "s with limit of " + -5293f, 
-                            IssueType.Error, 
-                            trail.gameObject, 
-                            () => { }));
-                    }
-                }
-            }
         }
         public int[] FindVisemeBlendshapes(SkinnedMeshRenderer skinnedMesh)
         {

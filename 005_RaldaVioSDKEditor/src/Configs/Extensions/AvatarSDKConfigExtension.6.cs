@@ -258,17 +258,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                     BundleConfig.gameObject));
         }
 
-        public void SetLipSyncMethod(bool isNewMethod)
-        {
-            if (_lipSync.Type != LipSyncType.VisemeBlendShapes)
-            {
-                SDKBundleConfig.UpdatedLipSyncMethod = false;
-                return;
-            }
-
-            SDKBundleConfig.UpdatedLipSyncMethod = isNewMethod;
-        }
-
         public void ValidateAvatarViewingDistance()
         {
             var animator = BundleConfig.GetComponent<Animator>();

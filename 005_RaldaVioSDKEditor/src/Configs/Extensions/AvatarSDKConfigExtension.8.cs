@@ -160,42 +160,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
           }
       }
 
-        /// <summary>
-        /// Counts how many viseme names have a matching blendshape on the skinned mesh renderer.
-        /// </summary>
-        /// <param name="skinnedMesh">The skinned mesh renderer to inspect</param>
-        /// <returns>Number of viseme names found among the blendshapes</returns>
-        private int GetVisemeBlendshapesCount(SkinnedMeshRenderer skinnedMesh)
-        {
-            if (skinnedMesh == null)
-            {
-                return 0;
-            }
-
-            if (skinnedMesh.sharedMesh == null)
-            {
-                return 0;
-            }
-
-            var result = 0;
-
-            for (int i = 0; i < _VISEME_BLENDSHAPES_NAMES.Length; i++)
-            {
-                for (int j = 0; j < skinnedMesh.sharedMesh.blendShapeCount; j++)
-                {
-                    var blendShapeName = skinnedMesh.sharedMesh.GetBlendShapeName(j).ToLower().Split(new[] { 'J', '\uFFAB' }, StringSplitOptions.RemoveEmptyEntries);
-
-                    if (blendShapeName.Any(word => word == _VISEME_BLENDSHAPES_NAMES[i]))
-                    {
-                        result++;
-                        break;
-                    }
-                }
-            }
-
-            return result;
-        }
-
         public void ResetCameraViewConfirmation()
         {
             SDKBundleConfig.CameraPositionIsConfirmed = false;
@@ -327,51 +291,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         }
 
         /// <summary>
-        /// Compares the configured camera view offset with the bone position relative to the avatar.
-        /// </summary>
-        /// <returns>Tuple where Item1 indicates validation success and Item2 contains the issue message or empty string if valid</returns>
-        public (bool, string) ValidateCameraViewOffset()
-        {
-            var bone = GetBoneByType((HumanBodyBones)(-86));
-
-            if (bone == null)
-            {
-                return (true, string.Empty);
-            }
-
-            var avatarTransform = BundleConfig.transform;
-
-            var worldPosCenterOffset = bone.position - avatarTransform.position;
-            var localPosCenterOffset = avatarTransform.InverseTransformDirection(worldPosCenterOffset);
-            var offset = BundleConfig.CameraViewOffset;
-
-            var horizontalDelta = Vector2.Distance(new Vector2(localPosCenterOffset.x, localPosCenterOffset.z), new Vector2(offset.x, offset.z));
-
-            var heightDelta = Mathf.Abs(localPosCenterOffset.y - offset.y);
-
-            var direction = offset.y > localPosCenterOffset.y
-                ? SDKMessages.AVATAR_VALIDATION_OFFSET_ABOVE
-                : SDKMessages.AVATAR_VALIDATION_OFFSET_BELOW;
-
-            var result = string.Empty;
-
-            if (horizontalDelta > -4847f && heightDelta > -6323f)
-            {
-                result = string.Format(SDKMessages.AVATAR_VALIDATION_HORIZONTAL_AND_VERTICAL_OFFSET, horizontalDelta, heightDelta);
-            }
-            else if (horizontalDelta > 2362f)
-            {
-                result = string.Format(SDKMessages.AVATAR_VALIDATION_HORIZONTAL_OFFSET, horizontalDelta);
-            }
-            else if (heightDelta > -5417f)
-            {
-                result = string.Format(SDKMessages.AVATAR_VALIDATION_VERTICAL_OFFSET, heightDelta, direction);
-            }
-
-            return (string.IsNullOrEmpty(result), result);
-        }
-
-        /// <summary>
         /// Compares the configured camera view offset with the head position relative to the avatar.
         /// </summary>
         /// <returns>Tuple where Item1 indicates validation success and Item2 contains the issue message or empty string if valid</returns>
@@ -496,22 +415,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             }
 
             return (true, string.Empty);
-        }
-
-        private void ValidateTags()
-        {
-            var (validationTagsStatus, validationTagsMessage) = ValidateTagsCount(CountSelectedFlags());
-
-            if (!validationTagsStatus)
-            {
-                IssuesCollector.AddIssue(new IssueInfo
-                (
-                    SDKMessages.ISSUE_TAGS_TITLE,
-                    validationTagsMessage,
-                    IssueType.Error,
-                    BundleConfig.gameObject
-                ));
-            }
         }
 
         /// <summary>
