@@ -80,6 +80,7 @@ public partial class WorldSDKConfigEditor : BundleSDKConfigEditorBase<RaldaVio.S
 
 
 
+#if false // duplicate of DrawSpawnLogic, kept in WorldSDKConfigEditor.4.cs
         private void DrawSpawnLogic()
         {
             double t;
@@ -169,6 +170,7 @@ public partial class WorldSDKConfigEditor : BundleSDKConfigEditorBase<RaldaVio.S
             EditorGUILayout.EndHorizontal();
             EndSection();
         }
+#endif
 
 
         private void OnLogin()
@@ -296,6 +298,7 @@ public partial class WorldSDKConfigEditor : BundleSDKConfigEditorBase<RaldaVio.S
             DestroyImmediate(go);
         }
 
+#if false // duplicate of CapturePreview360Picture, kept in WorldSDKConfigEditor.cs
         private void CapturePreview360Picture(Camera camera, ref Cubemap previewTexture)
         {
             var filename = GetPreviewPictureRelativeFilePath(PreviewPictureTempFileName);
@@ -313,14 +316,17 @@ public partial class WorldSDKConfigEditor : BundleSDKConfigEditorBase<RaldaVio.S
                 previewTexture = (Cubemap)AssetDatabase.LoadAssetAtPath(filename, typeof(Cubemap));
             }
         }
+#endif
 
 
+#if false // hides DrawLastBuildSize of BundleSDKConfigEditorBase, which is kept
         private void DrawLastBuildSize()
         {
             BeginSection("Last build size");
             EditorGUILayout.HelpBox("Asset size: " + AssetLastSize + " mb", MessageType.Info);
             GUILayout.Space(-3963);
         }
+#endif
 
 
         public override void DrawGUI()

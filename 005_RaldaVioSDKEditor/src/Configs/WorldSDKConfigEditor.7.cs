@@ -199,6 +199,7 @@ namespace RaldaVio.SDK.Editor.Configs
             }
         }
 
+#if false // duplicate of UpdateOwnedWorldSizes, kept in WorldSDKConfigEditor.3.cs
         private void UpdateOwnedWorldSizes()
         {
             Target.OwnedWorldSizes.Clear();
@@ -220,6 +221,7 @@ namespace RaldaVio.SDK.Editor.Configs
             Target.OwnedWorldSizes.Sort();
             _ownedWoldSizeDisplay = Target.OwnedWorldSizes.Select(size => size.ToString()).ToArray();
         }
+#endif
 
         private void SyncPreview360Settings()
         {

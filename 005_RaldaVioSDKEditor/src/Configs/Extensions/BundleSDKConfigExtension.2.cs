@@ -318,6 +318,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             }
         }
 
+#if false // duplicate of CheckImportSettings, kept in BundleSDKConfigExtension.cs
         public void CheckImportSettings()
         {
             if (Application.isPlaying)
@@ -325,6 +326,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
             CheckImportSettingsInternal();
         }
+#endif
 
         protected bool HasDynamicBonesComponents()
         {

@@ -23,6 +23,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         where SDKConfigType : SDKConfigWrapper<BundleConfigType>
         where BundleConfigType : BundleObjectConfig
     {
+#if false // duplicate of GetTexturesFromMaterial, kept in BundleSDKConfigExtension.cs
         protected List<Texture> GetTexturesFromMaterial(Material material)
         {
             var listOfTextures = new List<Texture>();
@@ -39,7 +40,9 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             }
             return listOfTextures;
         }
+#endif
 
+#if false // duplicate of HasAnimations, kept in BundleSDKConfigExtension.6.cs
         protected bool HasAnimations()
         {
             Animator[] components = BundleConfig.GetComponentsInChildren<Animator>(true);
@@ -57,6 +60,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             }
             return false;
         }
+#endif
 
         public List<ValidationRecordDTO> CheckRules(RulesItemByCategoryType rulesForBundle)
         {
@@ -258,6 +262,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             }
         }
 
+#if false // duplicate of GetDefaultValueByRuleType, kept in BundleSDKConfigExtension.cs
         private string GetDefaultValueByRuleType(int ruleType, CategoryType category)
         {
             Type ruleValueType;
@@ -284,6 +289,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             }
             return ruleValueType == typeof(bool) ? "true" : "N/A";
         }
+#endif
 
         protected void ValidateLights()
         {
@@ -307,6 +313,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             }
         }
 
+#if false // duplicate of ValidateAnimationBounds, kept in BundleSDKConfigExtension.cs
         public void ValidateAnimationBounds(Vector3 maxBounds)
         {
             var originalAvatar = BundleConfig.gameObject;
@@ -424,6 +431,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             // Удаление временного контейнера
             UnityEngine.Object.DestroyImmediate(tempContainer);
         }
+#endif
 
         private bool IsRequiredByOthers(Component candidate)
         {
@@ -519,6 +527,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             return true;
         }
 
+#if false // duplicate of HasCustomShaders, kept in BundleSDKConfigExtension.cs
         protected bool HasCustomShaders()
         {
             Renderer[] componentsInChildren = BundleConfig.GetComponentsInChildren<Renderer>(true);
@@ -541,5 +550,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             }
             return false;
         }
+#endif
     }
 }

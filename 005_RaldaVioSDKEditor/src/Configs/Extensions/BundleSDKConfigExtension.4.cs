@@ -112,6 +112,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             return combined;
         }
 
+#if false // duplicate of CheckImportSettings, kept in BundleSDKConfigExtension.cs
         public void CheckImportSettings()
         {
             if (Application.isPlaying)
@@ -119,6 +120,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
             CheckImportSettingsInternal();
         }
+#endif
 
         protected void CheckMeshColliders()
         {
@@ -172,6 +174,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         }
 
 
+#if false // duplicate of HasCustomShaders, kept in BundleSDKConfigExtension.cs
         protected bool HasCustomShaders()
         {
             var renderers = BundleConfig.GetComponentsInChildren<Renderer>(true);
@@ -185,6 +188,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 return false;
             }
         }
+#endif
 
         protected void CheckMeshMemoryUsage()
         {
@@ -229,7 +233,9 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 ));
         }
 
+#if false // duplicate of HasMagicaClothComponents, kept in BundleSDKConfigExtension.2.cs
         protected bool HasMagicaClothComponents() => CheckComponentsUsage(_magicaClothComponents);
+#endif
 
 
         protected List<Texture> GetMaterialTextures(Material material)

@@ -119,6 +119,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         #endregion
 
         #region Audio Source
+#if false // duplicate of ValidateAudioSource, kept in BundleSDKConfigExtension.4.cs
         protected void ValidateAudioSource()
         {
             var audioSources = BundleConfig.GetComponentsInChildren<AudioSource>(true);
@@ -180,6 +181,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 }
             }
         }
+#endif
 
         public void ValidateAudioSource_InScene()
         {
@@ -325,6 +327,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 .Select(item => item.gameObject).Where(gameObject => gameObject.HasAnyMissingScripts()).ToList();
         }
 
+#if false // duplicate of IsRequiredByOtherComponent, kept in BundleSDKConfigExtension.cs
         private bool IsRequiredByOtherComponent(UnityEngine.Component candidate)
         {
             if (candidate == null) return false;
@@ -352,6 +355,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
             return false;
         }
+#endif
 
         public void ValidateComponents(GameObject targetGO, List<string> allowComponents)
         {

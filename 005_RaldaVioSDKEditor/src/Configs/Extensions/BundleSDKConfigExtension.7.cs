@@ -146,6 +146,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions {
         }
 
 
+#if false // duplicate of CheckMeshColliders, kept in BundleSDKConfigExtension.4.cs
         protected void CheckMeshColliders() {
 
             MeshCollider[] colliders = BundleConfig.GetComponentsInChildren<MeshCollider>(true);
@@ -175,6 +176,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions {
             checkedObjects.Clear();
 
         }
+#endif
 
         protected void CheckTexturesForMipMap(Texture[] textures) {
             bool hasTextureWithoutMipMap = false;
@@ -236,6 +238,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions {
             }
         }
         
+#if false // duplicate of TryGetParticleBounds, kept in BundleSDKConfigExtension.6.cs
         private bool TryGetParticleBounds(ParticleSystem ps, out Bounds bounds) {
             int particleCount = ps.particleCount;
             bounds = new Bounds(Vector3.zero, Vector3.zero);
@@ -268,6 +271,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions {
             }
             return true;
         }
+#endif
 
 
         public void CheckSDKConfigChildren() {

@@ -169,10 +169,12 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 			RenderTexture.active = null;
 			return texture.EncodeToJPG(-60);
 		}
+#if false // duplicate of RefreshTipJarUsage, kept in WorldSDKConfigExtension.3.cs
 		private void RefreshTipJarUsage()
 		{
 			GetTipJarUsage(OnTipJarUsageRefreshed);
 		}
+#endif
 		private byte[] GetRenderTextureJpgBytesArray(CustomRenderTexture crt)
 		{
 			if (crt == null)
@@ -285,6 +287,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 			Debug.LogError(Status.assemblyWarning + assemblyName);
 			return null;
 		}
+#if false // duplicate of IsVisualScriptingType, kept in WorldSDKConfigExtension.4.cs
 		private bool IsVisualScriptingType(Type type)
 		{
 			if (type == null)
@@ -303,6 +306,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
 			return type.BaseType != null && type.BaseType != typeof(object) && IsVisualScriptingComponent(type.BaseType);
 		}
+#endif
 		private void ValidateActiveScene()
 		{
 			var scene = SceneManager.GetActiveScene();
@@ -349,6 +353,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
 			return type.BaseType != null && type.BaseType != typeof(object) && IsVisualScriptingComponent(type.BaseType);
 		}
+#if false // duplicate of RequestTipJarUsage(Action<ResponseObject>), kept in WorldSDKConfigExtension.6.cs
 		public static void RequestTipJarUsage(Action<ResponseObject> tipJarResponse)
 		{
 			NetworkManager.CreateGetRequest(UrlHelper.BaseImportAddress + UrlHelper.TipJarUsage, (response) =>
@@ -367,6 +372,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 				}
 			}, DataController.Token);
 		}
+#endif
 		public (bool isValid, string message) ValidateAllCriticalParameters()
 		{
 			if (SDKBundleConfig.CheckedScriptingAssembly != SDKBundleConfig.ScriptingAssembly)
@@ -381,6 +387,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
 			return (false, Strings.AssembliesError);
 		}
+#if false // duplicate of ValidateScriptingAssembly, kept in WorldSDKConfigExtension.3.cs
 		public (bool isValid, string message) ValidateScriptingAssembly()
 		{
 			if (SDKBundleConfig.CheckedScriptingAssembly != SDKBundleConfig.ScriptingAssembly)
@@ -395,6 +402,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
 			return (false, Strings.ScriptingAssemblyInvalid);
 		}
+#endif
 		public (bool isValid, string message) CheckObjectLimit(int count, int maxCount)
 		{
 			if (count == 0)

@@ -239,6 +239,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             return issue;
         }
 
+#if false // duplicate of UpdateTipJarUsage, kept in WorldSDKConfigExtension.3.cs
         private void UpdateTipJarUsage()
         {
             var (tipJarUsed, error) = ValidateTipJarComponentsUsage();
@@ -250,6 +251,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 IssuesCollector.AddIssue(error);
             }
         }
+#endif
 
         private void ValidateComponentsInScene()
         {
@@ -450,6 +452,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             }
         }
 
+#if false // duplicate of ValidateRespawnSettings, kept in WorldSDKConfigExtension.2.cs
         private void ValidateRespawnSettings()
         {
             if (BundleConfig.RespawningBehavior != RespawningBehaviorType.FallDownOnPosition)
@@ -483,5 +486,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 }
             }
         }
+#endif
     }
 }
