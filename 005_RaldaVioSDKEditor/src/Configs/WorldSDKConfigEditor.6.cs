@@ -49,7 +49,7 @@ namespace RaldaVio.SDK.Editor.Configs
                 if (GUILayout.Button("Set As Project Assembly", GUILayout.Height(25)))
                 {
                     string oldAsm = Target.ScriptingAssembly;
-                    string[] findRecords = AssetDatabase.FindAssets("t:asmdef", new[] {"Codebase"});
+                    string[] findRecords = AssetDatabase.FindAssets("t:asmdef", new[] {AssemblyCreator.USER_FOLDER_RELATED_PATH});
                     string path = null;
                     foreach (string guid in findRecords)
                     {

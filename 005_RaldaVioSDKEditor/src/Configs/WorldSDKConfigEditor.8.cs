@@ -217,7 +217,7 @@ namespace RaldaVio.SDK.Editor.Configs
                 : 0;
         }
 
-        private void GetUploadWorldsCallback(ResponseObject response)
+        private void UpdateReplacableWorldListCompleted(ResponseObject response)
         {
             _uploadedWorldsServerInfo.Clear();
 
@@ -297,7 +297,7 @@ namespace RaldaVio.SDK.Editor.Configs
             }
         }
 
-        private void GetWorldLimitationsCallback(ResponseObject response)
+        private void OnHandleWorldLimitation(ResponseObject response)
         {
             switch (response)
             {

@@ -292,7 +292,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         public void SetValidationData(int rulesType, string value)
         {
             var valCoverage = SDKConfig.GetValidationData()
-                .Find(validationDataItem => validationDataItem.Type == rulesType);
+                .Find(validationDataItem => validationDataItem.InfoType == rulesType);
             if (valCoverage != null)
             {
                 valCoverage.Value = value;
@@ -372,7 +372,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
         public void UpdateValidationData(int rulesType, string value)
         {
-            var valCoverage = SDKConfig.GetValidationData().Find(validationDataItem => validationDataItem.Type == rulesType);
+            var valCoverage = SDKConfig.GetValidationData().Find(validationDataItem => validationDataItem.InfoType == rulesType);
             if (valCoverage != null)
             {
                 valCoverage.Value = value;

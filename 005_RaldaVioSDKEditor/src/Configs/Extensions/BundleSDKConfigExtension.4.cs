@@ -358,7 +358,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         // Validation rules logic update action
         public void UpdateValidationRule(int rulesType, string value)
         {
-            var validationRuleObj = SDKConfig.GetValidationData().Find(c => c.Type == rulesType);
+            var validationRuleObj = SDKConfig.GetValidationData().Find(c => c.InfoType == rulesType);
 
             if (validationRuleObj != null)
             {

@@ -216,7 +216,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         {
             if (SDKConfig.GetValidationData() is not null && SDKConfig.GetValidationData().Count > 0)
             {
-                var result = SDKConfig.GetValidationData().Find(item => item.Type == ruleType);
+                var result = SDKConfig.GetValidationData().Find(item => item.InfoType == ruleType);
                 if (result is null)
                     return GetDefaultValueByRuleType(ruleType, category);
 
@@ -229,7 +229,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         {
             if (SDKConfig.GetValidationData() is not null && SDKConfig.GetValidationData().Count > 0)
             {
-                var result = SDKConfig.GetValidationData().Find(item => item.Type == ruleType);
+                var result = SDKConfig.GetValidationData().Find(item => item.InfoType == ruleType);
                 if (result is null)
                     return GetDefaultValueByRuleType(ruleType, category);
 

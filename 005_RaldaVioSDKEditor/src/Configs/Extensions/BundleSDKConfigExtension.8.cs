@@ -362,6 +362,10 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
       this.Init(config);
     }
 
+    public BundleSDKConfigExtension()
+    {
+    }
+
     public void NestedConfigsError()
     {
       BundleSDKConfigExtension<SDKConfigType, BundleConfigType>.ge g = new BundleSDKConfigExtension<SDKConfigType, BundleConfigType>.ge();

@@ -49,7 +49,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         public void SetExtendedValidationData(int rulesType, string value)
         {
             ValidationDataItem validation = SDKConfig.GetValidationData().Find((data =>
-                data.RuleType == rulesType));
+                data.InfoType == rulesType));
 
             if (validation != null)
             {
@@ -151,7 +151,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 if (SDKConfig.GetValidationData().Count > 0)
                 {
                     var data = SDKConfig.GetValidationData().Find((item =>
-                        item.RuleType == ruleType));
+                        item.InfoType == ruleType));
 
                     if (data != null)
                     {

@@ -183,7 +183,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
             if (worldSDKConfig.WorldIdForUpload != 0)
             {
-                return tipJarUsage.UsedWorlds.Any(cu => cu.WorldId == worldSDKConfig.WorldIdForUpload);
+                return tipJarUsage.UsedWorlds.Any(cu => cu.Id == worldSDKConfig.WorldIdForUpload);
             }
 
             return false;
@@ -228,7 +228,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             return behaviour.enabled;
         }
 
-        private void OnTipJarValidationResponse(ResponseObject response)
+        private void OnTipJarValidationReceived(ResponseObject response)
         {
             switch ((ResponseStatus)response)
             {
@@ -360,7 +360,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             long maxSize = new SizeConverterValue((float)SDKBundleConfig.WorldSizeMB).Length;
             string fileSize = SizeConverter.GetSize(fileInfo)?.ToString();
 
-            if (SDKBundleConfig.blockchainType == BlockchainType.Polygon)
+            if (SDKBundleConfig.blockchainType == BlockchainType.Free)
             {
                 FreeLimitations freeLimitations = SDKBundleConfig.WorldLimitations?.Free;
                 if (freeLimitations == null)

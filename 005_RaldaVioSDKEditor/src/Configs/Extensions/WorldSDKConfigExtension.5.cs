@@ -303,7 +303,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 EditorCoroutineUtility.StartCoroutineOwnerless(CRTWaitForUpdate(
                     preview360CRT, () =>
                     {
-                        BundleConfig.Preview360Texture = preview360CRT.ToTexture2D();
+                        SDKBundleConfig.Preview360ImageData = CustomRenderTextureToJPEG(preview360CRT);
 
                         preview360CRT = null;
 
@@ -327,7 +327,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 EditorCoroutineUtility.StartCoroutineOwnerless(CRTWaitForUpdate(
                     preview360CRT, () =>
                     {
-                        BundleConfig.Preview360Texture = preview360CRT.ToTexture2D();
+                        SDKBundleConfig.Preview360ImageData = CustomRenderTextureToJPEG(preview360CRT);
 
                         preview360CRT = null;
 
@@ -351,7 +351,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 EditorCoroutineUtility.StartCoroutineOwnerless(CRTWaitForUpdate(
                     preview360CRT, () =>
                     {
-                        BundleConfig.Preview360Texture = preview360CRT.ToTexture2D();
+                        SDKBundleConfig.Preview360ImageData = CustomRenderTextureToJPEG(preview360CRT);
 
                         preview360CRT = null;
 

@@ -49,7 +49,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             string pattern = $"^[a-zA-Z][a-zA-Z0-9]*(?:\\.[a-zA-Z][a-zA-Z0-9]*)*\\.?$";
 
             bool containsPattern = Regex.Match(inputString, pattern, RegexOptions.Singleline).Success;
-            if(containsPattern)
+            if(!containsPattern)
                 return (false, ASSEMBLY_INVALID_STRING);
             
             return (true, string.Empty);
@@ -92,7 +92,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             if (worldSDKConfig.WorldIdForUpload == 0)
                 return false;
 
-            return tipJarUsage.UsedWorlds.Any(usedWorld => usedWorld.WorldId == worldSDKConfig.WorldIdForUpload);
+            return tipJarUsage.UsedWorlds.Any(usedWorld => usedWorld.Id == worldSDKConfig.WorldIdForUpload);
         }
 
         private void ValidateFarClippingPaneAgainstDegradation()
@@ -461,7 +461,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             if (worldSDKConfig.WorldIdForUpload == 0)
                 return false;
 
-            return tipJarUsage.UsedWorlds.Any(usedWorld => usedWorld.WorldId == worldSDKConfig.WorldIdForUpload);
+            return tipJarUsage.UsedWorlds.Any(usedWorld => usedWorld.Id == worldSDKConfig.WorldIdForUpload);
         }
     }
 }
