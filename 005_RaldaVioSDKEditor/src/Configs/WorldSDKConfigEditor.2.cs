@@ -1,6 +1,5 @@
 using UnityEditor;
 using UnityEngine;
-using RaldaVio.SDK.Builder.WebRequest;
 using RaldaVio.SDK.Controllers;
 using RaldaVio.SDK.Editor.Configs.Extensions;
 using RaldaVio.SDK.Editor.Helpers;
@@ -12,9 +11,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using AsmdefCreatingState = RaldaVio.SDK.Editor.Windows.AssemblyCreatingEditorWindow.AsmdefCreatingState;
 using RaldaVio.Common.SizeConvert;
-using RaldaVio.Bundles.Utility.Fields;
 using RaldaVio.Bundles.Worlds;
 using RaldaVio.SDK.Configs;
 using RaldaVio.SDK.Tools;

@@ -223,7 +223,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
             switch (response)
             {
-                case { Status: ResponseStatus.Success }:
+                case { Status: ResponseStatus.SUCCESS }:
 
                     foreach (var world in response.LoadAs<List<WorldDTO>>())
                     {
@@ -290,7 +290,7 @@ namespace RaldaVio.SDK.Editor.Configs
                     }
                     Repaint();
                     break;
-                case { Status: ResponseStatus.Failed }:
+                case { Status: ResponseStatus.ERROR }:
 
                     Debug.LogError("Failed to upload bundle. Reason" + response?.Error?.GetMessage());
                     break;
@@ -301,7 +301,7 @@ namespace RaldaVio.SDK.Editor.Configs
         {
             switch (response)
             {
-                case { Status: ResponseStatus.Success } limitationsResponse:
+                case { Status: ResponseStatus.SUCCESS } limitationsResponse:
 
                     Target.WorldLimitations = limitationsResponse.LoadAs<WorldLimitationsDTO>()?.Convert();
 
@@ -326,7 +326,7 @@ namespace RaldaVio.SDK.Editor.Configs
                     Repaint();
                     break;
 
-                case { Status: ResponseStatus.Failed }:
+                case { Status: ResponseStatus.ERROR }:
                     Debug.LogError("Failed to get status information. Reason" + response?.Error?.GetMessage());
                     break;
             }

@@ -16,9 +16,7 @@ using UnityEditor;
 using UnityEngine;
 using RaldaVio.User;
 using System.Reflection;
-using RaldaVio.SDK.Editor.Animations;
 using System.ComponentModel;
-using RaldaVio.SDK.Editor.VisualScripting;
 
 namespace RaldaVio.SDK.Editor.Configs
 {

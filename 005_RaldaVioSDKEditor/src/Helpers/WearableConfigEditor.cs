@@ -1,5 +1,4 @@
 using RaldaVio.Bundles.Configs;
-using RaldaVio.SDK.Bundles.Validations;
 using RaldaVio.SDK.Configs;
 using RaldaVio.SDK.Editor.Windows;
 using UnityEditor;

@@ -240,7 +240,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 return new List<Component>();
 
             return root.GetComponentsInChildren<Component>(true)
-                       .Where(c => IsValidRootComponent(c, allowComponents))
+                       .Where(c => AssetValidation.IsComponentIncludedInBuild(c, allowComponents))
                        .ToList();
         }
 
@@ -248,7 +248,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         {
             var allowedComponents = AssetValidation.GetAllowedComponentListByCategoryType(BundleConfig.Category);
             return BundleConfig.GetComponentsInChildren<Renderer>(includeInactive)
-                               .Where(r => IsRendererIncludedInBuild(r, allowedComponents))
+                               .Where(r => AssetValidation.IsComponentIncludedInBuild(r, allowedComponents))
                                .ToList();
         }
 
@@ -285,7 +285,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 return new List<Component>();
 
             return root.GetComponentsInChildren<Component>(true)
-                       .Where(c => IsValidRootComponent(c, allowComponents))
+                       .Where(c => AssetValidation.IsComponentIncludedInBuild(c, allowComponents))
                        .ToList();
         }
 

@@ -6,9 +6,7 @@ using RaldaVio.Bundles;
 using RaldaVio.Bundles.Configs;
 using RaldaVio.Bundles.Validation;
 using RaldaVio.SDK.Configs;
-using RaldaVio.SDK.Editor.Configs.UI;
 using RaldaVio.SDK.Editor.Controllers;
-using RaldaVio.SDK.Editor.Creator;
 using RaldaVio.SDK.Editor.Helpers;
 using RaldaVio.SDK.Editor.Validation;
 using RaldaVio.SDK.Helpers;
@@ -182,7 +180,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 IssuesCollector.AddIssue(new IssueInfo("Remove Directional Light",
                     $"<size=10> <b>{gameObjectName}</b></size> avatar isn't allowed to have a Directional <b>'Light'</b> component.",
                     IssueType.Error,
-                    light.gameObject, () => RemoveLight(light)));
+                    light.gameObject, () => DestroyRelatedLightComponents(light)));
             }
         }
 
@@ -309,7 +307,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 IssuesCollector.AddIssue(new IssueInfo("Remove Directional Light",
                     $"<size=10> <b>{gameObjectName}</b></size> avatar isn't allowed to have a Directional <b>'Light'</b> component.",
                     IssueType.Error,
-                    light.gameObject, () => RemoveLight(light)));
+                    light.gameObject, () => DestroyRelatedLightComponents(light)));
             }
         }
 

@@ -14,8 +14,6 @@ using RaldaVio.SDK.Configs;
 using RaldaVio.Common.SizeConvert;
 using RaldaVio.SDK.Helpers;
 using RaldaVio.SDK.Tools;
-using RaldaVio.Common.Unity;
-using RaldaVio.Common.Debug;
 using RaldaVio.SDK.Editor.Controllers;
 using RaldaVio.SDK.Editor.Helpers;
 using RaldaVio.SDK.Editor.Validation.MeshBounds;
@@ -199,7 +197,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                             "Volume '" + source.gameObject.name + "' has playOnAwake disabled.",
                             IssueType.Warning,
                             source.gameObject,
-                            fix: () => source.playOnAwake = true));
+                            fixAction: () => source.playOnAwake = true));
                 }
             }
         }
@@ -207,7 +205,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         #region Light Source          
         protected bool HasLightSource()
         {
-            return BundleHelper.GetCountComponent<Light>(BundleConfig, true) > 0;
+            return RaldaVio.SDK.Helpers.BundleHelper.GetCountComponent<Light>(BundleConfig, true) > 0;
         }
         #endregion
         #region Validation Data
@@ -308,7 +306,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             if (root == null) return new List<UnityEngine.Component>();
 
             return root.GetComponentsInChildren<UnityEngine.Component>(true)
-                .Where(item => !CheckHideFlags(item.hideFlags, allowComponents)).ToList();
+                .Where(item => !AssetValidation.IsComponentIncludedInBuild(item, allowComponents)).ToList();
         }
 
         private List<GameObject> GetObjectsWithMissingScripts(GameObject root)
@@ -316,7 +314,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             if (root == null) return new List<GameObject>();
 
             return root.GetComponentsInChildren<Transform>(true)
-                .Select(item => item.gameObject).Where(transform => transform.HasAnyMissingScripts()).ToList();
+                .Select(item => item.gameObject).Where(transform => GameObjectUtility.GetMonoBehavioursWithMissingScriptCount(transform) > 0).ToList();
         }
 
         private List<GameObject> GetObjectsWithMissingScriptsInHierarchy(GameObject root)
@@ -324,7 +322,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             if (root == null) return new List<GameObject>();
 
             return root.GetComponentsInChildren<Transform>(true)
-                .Select(item => item.gameObject).Where(gameObject => gameObject.HasAnyMissingScripts()).ToList();
+                .Select(item => item.gameObject).Where(gameObject => GameObjectUtility.GetMonoBehavioursWithMissingScriptCount(gameObject) > 0).ToList();
         }
 
 #if false // duplicate of IsRequiredByOtherComponent, kept in BundleSDKConfigExtension.cs

@@ -220,7 +220,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         /// </summary>
         protected virtual void CheckImportSettingsInternal()
         {
-            var modelFiles = BundleHelper.GetModelFiles(BundleConfig);
+            var modelFiles = RaldaVio.SDK.Editor.Helpers.BundleHelper.GetModelFiles(BundleConfig);
             
             if (modelFiles == null || modelFiles.Count <= 0)
                 return;
@@ -299,7 +299,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             File.Copy("Library/LastBuild.buildreport", "Library/LastBuild1.buildreport", true);
             AssetDatabase.ImportAsset("Assets/RaldaVioSDK/Editor/Data/LastBuild.buildreport");
             var report = AssetDatabase.LoadAssetAtPath<BuildReport>("Assets/RaldaVioSDK/Editor/Data/LastBuild.buildreport");
-            var size = report.packedAssets.Sum(p => (long)p.overheadSize);
+            var size = report.packedAssets.Sum(p => (long)p.overhead);
             AssetDatabase.DeleteAsset("Assets/RaldaVioSDK/Editor/Data/LastBuild.buildreport");
             return size;
         }

@@ -85,7 +85,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 			Texture[] textures = Resources.FindObjectsOfTypeAll<Texture>().ToArray();
 			EditorApplication.update += delegate
 			{
-				SetMipMapSettingsForTextures(textures.ToArray(), clamp: true);
+				SetMipMapSettingsForTextures(textures.ToArray(), forceForAll: true);
 			};
 		}
 

@@ -127,7 +127,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 IssuesCollector.AddIssue(new IssueInfo("No model in object.", $"{CategoryTypeHelper.GetItemName(BundleConfig.Category)} tag", IssueType.Error, BundleConfig.gameObject));
             }
 
-            if (BundleHelper.GetMeshes(GetRenderersIncludedInBuild(true)).Count <= 0)
+            if (RaldaVio.SDK.Helpers.BundleHelper.GetMeshes(GetRenderersIncludedInBuild(true)).Count <= 0)
             {
                 IssuesCollector.AddIssue(new IssueInfo("Something went wrong.", $"{CategoryTypeHelper.GetItemName(BundleConfig.Category)} Unable to detect object's mesh. Try to change type of the tag Build validation", IssueType.Error, BundleConfig.gameObject));
             }

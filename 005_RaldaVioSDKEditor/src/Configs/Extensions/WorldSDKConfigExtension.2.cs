@@ -424,13 +424,13 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 		}
 		private void OnTipJarUsageReceived(ResponseObject response)
 		{
-			var status = (ResponseStatus)response;
+			var status = response.Status;
 			switch (status)
 			{
-				case ResponseStatus.Success:
+				case ResponseStatus.SUCCESS:
 					GetTipJarUsage();
 					break;
-				case ResponseStatus.Error:
+				case ResponseStatus.ERROR:
 					SDKBundleConfig.TipJarUsageInfo = new TipJarUsage();
 					SDKBundleConfig.TIpJarServerError = response.Error.Title;
 					break;

@@ -3,7 +3,6 @@ using RaldaVio.Bundles.Worlds;
 using RaldaVio.Common.Response;
 using RaldaVio.SDK.Configs;
 using RaldaVio.SDK.Controllers;
-using RaldaVio.SDK.Editor.Configs.Extensions.Abstract;
 using RaldaVio.SDK.Editor.Controllers;
 using System;
 using System.Linq;
@@ -340,7 +339,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                     continue;
                 }
 
-                if (comp.GetType().FullName != typeof(WorldUrlAction).FullName)
+                if (comp.GetType().FullName != TIP_JAR_COMPONENT_NAME)
                 {
                     continue;
                 }

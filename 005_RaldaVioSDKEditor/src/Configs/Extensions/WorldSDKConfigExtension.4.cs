@@ -11,7 +11,6 @@ using RaldaVio.Bundles.Worlds;
 using RaldaVio.Common.Response;
 using RaldaVio.Common.SizeConvert;
 using RaldaVio.SDK.Configs;
-using RaldaVio.SDK.Configs.Extensions;
 using RaldaVio.SDK.Controllers;
 using RaldaVio.SDK.Editor.Controllers;
 using RaldaVio.SDK.Editor.Helpers;
@@ -230,14 +229,14 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
         private void OnTipJarValidationReceived(ResponseObject response)
         {
-            switch ((ResponseStatus)response)
+            switch (response.Status)
             {
-                case ResponseStatus.Success:
+                case ResponseStatus.SUCCESS:
                     SDKBundleConfig.TipJarUsageInfo = response.LoadAs<TipJarUsage>(7, true);
                     SDKBundleConfig.TIpJarServerError = string.Empty;
                     break;
 
-                case ResponseStatus.Error:
+                case ResponseStatus.ERROR:
                     SDKBundleConfig.TipJarUsageInfo = new TipJarUsage();
                     SDKBundleConfig.TIpJarServerError = response.Error.Title;
                     break;
@@ -450,7 +449,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
             string wildcardPattern = SDKBundleConfig.ScriptingAssembly + aa.ý.水f();
 
-            string[] directories = Directory.GetFiles(Application.dataPath, wildcardPattern, SearchOption.AllDirectories);
+            string[] directories = Directory.GetFiles(UnityEngine.Application.dataPath, wildcardPattern, SearchOption.AllDirectories);
 
             if (directories.Length == 0)
             {

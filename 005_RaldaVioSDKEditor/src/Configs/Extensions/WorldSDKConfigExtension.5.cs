@@ -22,6 +22,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 {
     public partial class WorldSDKConfigExtension : BundleSDKConfigExtension<WorldSDKConfig, WorldConfig>
     {
+        private static readonly Settings.Application Application = new Settings.Application();
         private static readonly string[] VisualScriptingTypeNames = new string[] { "Unity.VisualScripting.ScriptGraph", "Unity.VisualScripting.StateMachine", "Unity.VisualScripting.FlowMachine", "Unity.VisualScripting.ScriptMachine" };
 
         private void ValidateDirectionalLights(List<Light> lights)

@@ -202,7 +202,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 return;
             }
             
-            GetTipJarValidation(OnGetTipJarUsageResponse);
+            GetTipJarValidation(OnTipJarValidationReceived);
         }
 
         /// <summary>
@@ -352,7 +352,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 return;
 
             //First, we need to find out if the assembly exists. If it isn't it means we can't even find the .asmdef file.
-            Assembly systemAssembly = AssemblyHelper.FindSystemAssemblyByName(SDKBundleConfig.ScriptingAssembly);
+            System.Reflection.Assembly systemAssembly = AssemblyHelper.FindSystemAssemblyByName(SDKBundleConfig.ScriptingAssembly);
 
             if (systemAssembly == null)
             {
@@ -454,7 +454,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 if (camera == null)
                     continue;
 
-                if (camera.CompareTag(BundleConfig.ForbiddenCamera))
+                if (camera.CompareTag(SDKSettings.Instance.CameraForbiddenName))
                 {
                     forbiddenCamera = camera;
                     break;
@@ -466,7 +466,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 IssuesCollector.AddIssue(new IssueInfo(Language.Strings.World.Validation.CameraTitle,
                                                        Language.Strings.World.Validation.CameraDescription,
                                                        IssueType.Error, forbiddenCamera.gameObject,
-                                                       () => forbiddenCamera.tag = Constants.UntaggedCamera));
+                                                       () => forbiddenCamera.tag = SDKSettings.UntaggedTag));
             }
         }
         

@@ -3,8 +3,6 @@ using RaldaVio.Bundles.Configs;
 using RaldaVio.SDK.Configs;
 using RaldaVio.SDK.Editor;
 using RaldaVio.SDK.Editor.Controllers;
-using RaldaVio.SDK.Editor.Utility;
-using RaldaVio.SDK.Editor.Scripts;
 using RaldaVio.SDK.Editor.UI;
 using RaldaVio.Common;
 using UnityEngine;

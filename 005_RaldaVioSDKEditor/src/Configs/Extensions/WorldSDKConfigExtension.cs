@@ -69,7 +69,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         {
             if (gameObject != null)
             {
-                Component comp = gameObject.GetComponent(DORRANIXTIP_JAR_FULL_NAME);
+                Component comp = gameObject.GetComponent(TIP_JAR_COMPONENT_NAME);
                 if (comp == null)
                 {
                     return false;
