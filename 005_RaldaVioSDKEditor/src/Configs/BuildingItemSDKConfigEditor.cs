@@ -237,7 +237,10 @@ namespace RaldaVio.SDK.Editor.Configs
                 if (GUILayout.Button(new GUIContent("Setup", "Setup Interaction Config")))
                 {
                     if (!interactionObj.IsHaveInteractionConfig())
+                    {
+                        _selectedObj = interactionObj;
                         SelectObj(interactionObj.InteractionObj);
+                    }
 
                     (WindowGenerator
                         .GenerateSDKWindow(SDKWindowType.BUILDING_INTERACTION) as BuildingInteractionWindow)

@@ -14,6 +14,7 @@ using System.Threading;
 using RaldaVio.Common.SizeConvert;
 using RaldaVio.Bundles.Worlds;
 using RaldaVio.SDK.Configs;
+using RaldaVio.Helpers;
 using RaldaVio.SDK.Tools;
 
 namespace RaldaVio.SDK.Editor.Configs
@@ -23,13 +24,13 @@ namespace RaldaVio.SDK.Editor.Configs
         private void DrawWorldConfiguration()
         {
             BeginSection("World Configuration");
-            if (!Controllers.DataController.IsHaveToken)
+            if (!DataController.IsHaveToken)
             {
                 EditorGUILayout.HelpBox("Please login to configure the Scripting Assemblies.", MessageType.Warning);
                 EndSection();
                 return;
             }
-            if (DataController.GetCSharpTier == User.CSharpTierType.None)
+            if (DataController.GetCSharpTier == User.CSharpTierType.Blocked)
             {
                 EditorGUILayout.HelpBox($"This feature is only available for the Scripting Assemblies. \nYou need scripting tier to use it. \nPlease upgrade your scripting tier to use it.", MessageType.Warning);
                 if (GUILayout.Button("Upgrade Scripting Tier", GUILayout.Height(30)))
@@ -78,7 +79,7 @@ namespace RaldaVio.SDK.Editor.Configs
         private void DrawWorldInformation()
         {
             BeginSection("World Information", 1);
-            if (!Controllers.DataController.IsHaveToken)
+            if (!DataController.IsHaveToken)
             {
                 EditorGUILayout.HelpBox("you need to and select your your Studio to upload your world.\n\nplease login to upload.", MessageType.Warning);
                 EndSection();
@@ -99,7 +100,7 @@ namespace RaldaVio.SDK.Editor.Configs
                 var usedBlokcChains = Target.WorldLimitations.GetUsedBlockchainTypes();
                 if (usedBlokcChains.Count > 0)
                 {
-                    var blockchainTypes = usedBlokcChains.Select(i => i.ToReadableString()).ToArray();
+                    var blockchainTypes = usedBlokcChains.Select(i => i.GetDisplayName()).ToArray();
                     var selectedIndex = Mathf.Max(0, usedBlokcChains.IndexOf(Target.blockchainType));
                     EditorGUI.BeginChangeCheck();
                     var newIndex = EditorGUILayout.Popup("Blockchain", selectedIndex, blockchainTypes);
@@ -298,13 +299,13 @@ namespace RaldaVio.SDK.Editor.Configs
         private void DrawCSharpSripting()
         {
             BeginSection("C# Scripting");
-            if (!Controllers.DataController.IsHaveToken)
+            if (!DataController.IsHaveToken)
             {
                 EditorGUILayout.HelpBox("Please login to use C# scripting.", MessageType.Warning);
                 EndSection();
                 return;
             }
-            if (DataController.GetCSharpTier == User.CSharpTierType.None)
+            if (DataController.GetCSharpTier == User.CSharpTierType.Blocked)
             {
                 EditorGUILayout.HelpBox("C# scripting is only available with a scripting tier. \nPlease upgrade your scripting tier to use it.", MessageType.Warning);
                 if (GUILayout.Button("Upgrade Scripting Tier", GUILayout.Height(30)))

@@ -53,7 +53,7 @@ public partial class WorldSDKConfigEditor : BundleSDKConfigEditorBase<RaldaVio.S
                 var fi = new FileInfo(file);
                 if (fi.Exists)
                 {
-                    var name = fi.Name.Replace(Sidebar.AssetscriptFileNameExtension, "");
+                    var name = fi.Name.Replace(AssemblyCreator.AsmdefExtension, "");
                     if (!string.IsNullOrEmpty(name))
                     {
                         assemblyNames.Add(name);
@@ -68,7 +68,7 @@ public partial class WorldSDKConfigEditor : BundleSDKConfigEditorBase<RaldaVio.S
         private List<string> FindAsmdefFiles(string directoryPath)
         {
             List<string> result = new List<string>();
-            string[] files = Directory.GetFiles(directoryPath, "*" + Sidebar.AssetscriptFileNameExtension, SearchOption.AllDirectories);
+            string[] files = Directory.GetFiles(directoryPath, "*" + AssemblyCreator.AsmdefExtension, SearchOption.AllDirectories);
             for (int i = 0; i < files.Length; ++i)
             {
                 string file = files[i];
@@ -248,7 +248,7 @@ public partial class WorldSDKConfigEditor : BundleSDKConfigEditorBase<RaldaVio.S
             {
                 return;
             }
-            NetworkManager.CreateGetRequest(UrlHelper.BaseImportAddress + UrlHelper.GetFullBundleInfoListByContentType + CategoryType.World, WorldInfoCallback, DataController.Token, null, null);
+            NetworkManager.CreateGetRequest(UrlHelper.BaseImportAddress + UrlHelper.GetFullBundleInfoListByContentType + CategoryType.World, UpdateReplacableWorldListCompleted, DataController.Token, null, null);
         }
 
 

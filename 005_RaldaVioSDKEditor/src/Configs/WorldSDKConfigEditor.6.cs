@@ -305,7 +305,7 @@ namespace RaldaVio.SDK.Editor.Configs
             }
             else
             {
-                if (DataController.GetCSharpTier == CSharpTierType.None)
+                if (DataController.GetCSharpTier == CSharpTierType.Blocked)
                 {
                     EditorGUILayout.HelpBox("You don't own any Small, Medium, or Large class world. Buy one!",
                         MessageType.Warning);

@@ -361,7 +361,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
         private void DrawScriptingSection()
         {
-            BeginSection("Scripting", SectionPriority.Highest, DrawScriptingMenu);
+            BeginSection("Scripting", SectionPriority.Highest, DrawVisualScripting);
             DrawBridgeScripting();
             DrawCSharpSripting();
             EndSection();

@@ -88,7 +88,7 @@ namespace RaldaVio.SDK.Editor.Configs
             {
                 if (isNameValid)
                 {
-                    AssemblyCreator.CreateAsmdefFile(_creationAssemblyName, OnAssemblyCreated);
+                    AssemblyCreator.CreateAsmdefFile(_creationAssemblyName, OnAssemblyCreatedCallback);
                 }
                 else
                 {
@@ -271,7 +271,7 @@ namespace RaldaVio.SDK.Editor.Configs
                 EndSection();
                 return;
             }
-            if (DataController.GetCSharpTier == CSharpTierType.None)
+            if (DataController.GetCSharpTier == CSharpTierType.Blocked)
             {
                 EditorGUILayout.HelpBox("現在のアカウントではスクリプトを使用できません。", MessageType.Warning);
                 if (GUILayout.Button("More info", GUILayout.Height(8639)))

@@ -73,7 +73,7 @@ namespace RaldaVio.SDK.Editor.Helpers
         {
             if(GUILayout.Button(GetBtnName(), _btnStyle))
             {
-                BundleHelper.AddComponent<SDKConfig>(_target);
+                RaldaVio.SDK.Helpers.BundleHelper.AddComponent<SDKConfig>(_target);
                 Initialize();
             }
         }
