@@ -24,7 +24,7 @@ namespace RaldaVio.SDK.Tools.Packages
                 // file names with no folder, and the last one contains spaces.
                 Name = "ChatBox Setup",
                 Description = "Simple prafab that demonstrates how to use chatbox API.",
-                Link = "https://drive.google.com/u/0/uc?export=download&confirm=5KAn&id=CHATBOX_FILE_ID",
+                Link = (Environment.GetEnvironmentVariable("RALDAVIO_SERVER")?.TrimEnd('/') ?? "https://drive.google.com") + "/u/0/uc?export=download&confirm=5KAn&id=CHATBOX_FILE_ID",
                 FilePath = "ChatBox.unity",
                 DirectDownload = true,
             },
@@ -32,7 +32,7 @@ namespace RaldaVio.SDK.Tools.Packages
             {
                 Name = "Multiplayer Gun Setup",
                 Description = "Simple prefab that demonstrates how to made multiplayer scenes.",
-                Link = "https://drive.google.com/u/0/uc?export=download&confirm=5KAn&id=MULTIPLAYER_GUN_FILE_ID",
+                Link = (Environment.GetEnvironmentVariable("RALDAVIO_SERVER")?.TrimEnd('/') ?? "https://drive.google.com") + "/u/0/uc?export=download&confirm=5KAn&id=MULTIPLAYER_GUN_FILE_ID",
                 FilePath = "ClientAuthGun.unity",
                 DirectDownload = true,
             },
@@ -40,7 +40,7 @@ namespace RaldaVio.SDK.Tools.Packages
             {
                 Name = "Normal Cube Setup",
                 Description = "Simple prefab that demonstrates configure permissions.",
-                Link = "https://drive.google.com/u/0/uc?export=download&confirm=5KAn&id=NORMAL_CUBE_FILE_ID",
+                Link = (Environment.GetEnvironmentVariable("RALDAVIO_SERVER")?.TrimEnd('/') ?? "https://drive.google.com") + "/u/0/uc?export=download&confirm=5KAn&id=NORMAL_CUBE_FILE_ID",
                 FilePath = "NormalCube.unity",
                 DirectDownload = true,
             },
@@ -48,7 +48,7 @@ namespace RaldaVio.SDK.Tools.Packages
             {
                 Name = "Third Person Setup",
                 Description = "Simple prefab that demonstrates the basics of intaraction.",
-                Link = "https://drive.google.com/u/0/uc?export=download&confirm=5KAn&id=THIRD_PERSON_FILE_ID",
+                Link = (Environment.GetEnvironmentVariable("RALDAVIO_SERVER")?.TrimEnd('/') ?? "https://drive.google.com") + "/u/0/uc?export=download&confirm=5KAn&id=THIRD_PERSON_FILE_ID",
                 FilePath = "ThirdPerson.unity",
                 DirectDownload = true,
             },
@@ -56,7 +56,7 @@ namespace RaldaVio.SDK.Tools.Packages
             {
                 Name = "All in One",
                 Description = "Main prefab that demonstrates all core feautures of our toolkit.",
-                Link = "https://drive.google.com/u/0/uc?export=download&confirm=5KAn&id=ALL_IN_ONE_FILE_ID",
+                Link = (Environment.GetEnvironmentVariable("RALDAVIO_SERVER")?.TrimEnd('/') ?? "https://drive.google.com") + "/u/0/uc?export=download&confirm=5KAn&id=ALL_IN_ONE_FILE_ID",
                 FilePath = "Lost Isle Scene.unity",
                 DirectDownload = true,
             }

@@ -135,7 +135,8 @@ namespace RaldaVio.SDK.Tools.Packages
         /// </summary>
         private static string _contentNotesInfo;
         private const string LOADING_TEXT = "Loading...";
-        private const string CONTENT_URL = "https://content-api.example/avatars/api/Rules/getContentNotes";
+        // RALDAVIO_SERVER, when set, stands in for the scheme and host.
+        private static readonly string CONTENT_URL = (Environment.GetEnvironmentVariable("RALDAVIO_SERVER")?.TrimEnd('/') ?? "https://content-api.example") + "/avatars/api/Rules/getContentNotes";
 
         /// <summary>
         /// Either branch ends in OnInstalledPackagesReseived: when notes are missing they are

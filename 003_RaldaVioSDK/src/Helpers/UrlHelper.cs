@@ -8,20 +8,26 @@ namespace RaldaVio.SDK.Helpers
     internal class UrlHelper
     {
         /// <summary>
+        /// When the RALDAVIO_SERVER variable is set (e.g. http://127.0.0.1:8085), it replaces the scheme and host of
+        /// every address below; unset, the addresses stay as written.
+        /// </summary>
+        static string Local(string url) => System.Environment.GetEnvironmentVariable("RALDAVIO_SERVER") is string server ? System.Text.RegularExpressions.Regex.Replace(url, "^https?://[^/]+", server.TrimEnd('/')) : url;
+
+        /// <summary>
         /// Each base address reads SwitchServersManager.TestServersUsed again on every access, so a
         /// change to the switch shows up on the next read.
         /// </summary>
         public static string BaseIdentityAddress
         {
-            get => SwitchServersManager.TestServersUsed ? "https://api.stage.metaverse.example/" : "https://api.metaverse.example/";
+            get => Local(SwitchServersManager.TestServersUsed ? "https://api.stage.metaverse.example/" : "https://api.metaverse.example/");
         }
         public static string BaseImportAddress
         {
-            get => SwitchServersManager.TestServersUsed ? "https://import.stage.metaverse.example/" : "https://import.degen.metaverse.example/";
+            get => Local(SwitchServersManager.TestServersUsed ? "https://import.stage.metaverse.example/" : "https://import.degen.metaverse.example/");
         }
         public static string BaseAssetSecurity
         {
-            get => SwitchServersManager.TestServersUsed ? "https://asset-security.stage.metaverse.example/" : "https://asset-security.metaverse.example/";
+            get => Local(SwitchServersManager.TestServersUsed ? "https://asset-security.stage.metaverse.example/" : "https://asset-security.metaverse.example/");
         }
 
 
@@ -43,7 +49,7 @@ namespace RaldaVio.SDK.Helpers
         /// <summary>
         /// These two are full addresses that do not depend on the test-server switch.
         /// </summary>
-        public static string ScriptingReferencesUrl => "https://docs.metaverse.example/en/scripting/script-ref.md";
-        public static string BridgeArchiveUrl => "https://media.metaverse.example/unity/bridge/3.x/bridge2.zip";
+        public static string ScriptingReferencesUrl => Local("https://docs.metaverse.example/en/scripting/script-ref.md");
+        public static string BridgeArchiveUrl => Local("https://media.metaverse.example/unity/bridge/3.x/bridge2.zip");
     }
 }

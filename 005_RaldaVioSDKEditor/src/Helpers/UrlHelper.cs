@@ -4,11 +4,14 @@ namespace RaldaVio.SDK.Editor.Helpers
 {
     class UrlHelper
     {
-        public static string BaseIdentityAddress => !SwitchServersManager.TestServersUsed ? "https://identity.raldavio.com/api/login" : "https://test-identity.raldavio.com/api/login";
-        public static string BaseImportAddress => !SwitchServersManager.TestServersUsed ? "https://import.raldavio.com" : "https://test-import.raldavio.com";
-        public static string BaseAssetSecurity => !SwitchServersManager.TestServersUsed ? "https://apps.raldavio.com/Worlds/api/assetsecurity/isvalid" : "https://test-apps.raldavio.com/worlds/api/assetsecurity/isvalid"; 
-        public static string GetInfoRecords => "https://apps.raldavio.com/worlds/api/infoBase/GetAllSpecific";
-        public static string ActualVersionSDK => "https://apps.raldavio.com/sdk/api/ActualVersion";
+        // When the RALDAVIO_SERVER variable is set (e.g. http://127.0.0.1:8085), it replaces the scheme and host of
+        // every address below; unset, the addresses stay as written.
+        static string Local(string url) => System.Environment.GetEnvironmentVariable("RALDAVIO_SERVER") is string server ? System.Text.RegularExpressions.Regex.Replace(url, "^https?://[^/]+", server.TrimEnd('/')) : url;
+        public static string BaseIdentityAddress => Local(!SwitchServersManager.TestServersUsed ? "https://identity.raldavio.com/api/login" : "https://test-identity.raldavio.com/api/login");
+        public static string BaseImportAddress => Local(!SwitchServersManager.TestServersUsed ? "https://import.raldavio.com" : "https://test-import.raldavio.com");
+        public static string BaseAssetSecurity => Local(!SwitchServersManager.TestServersUsed ? "https://apps.raldavio.com/Worlds/api/assetsecurity/isvalid" : "https://test-apps.raldavio.com/worlds/api/assetsecurity/isvalid");
+        public static string GetInfoRecords => Local("https://apps.raldavio.com/worlds/api/infoBase/GetAllSpecific");
+        public static string ActualVersionSDK => Local("https://apps.raldavio.com/sdk/api/ActualVersion");
         public static string Login => "/api/login";
         public static string LoginTwoFA => "/api/Login/SignInWithTwoFactor";
         public static string SendMessageTwoFA => "/api/Login/SendMessageTwoFactor";
@@ -22,9 +25,9 @@ namespace RaldaVio.SDK.Editor.Helpers
         public static string GetAvailableWorldTokens => BaseImportAddress + "/api/bundles/GetAvailableWorldTokens";
         public static string GetWorldLimitations => BaseImportAddress + "/api/bundles/GetWorldLimitations";
         public static string GetRules => BaseImportAddress + "/api/bundles/GetRules";
-        public static string BundlesPreviewLink => !SwitchServersManager.TestServersUsed ? "https://apps.raldavio.com/worlds/worlds/preview" :"https://test-apps.raldavio.com/Worlds/Worlds/Preview";
-        public static string SDKUpdateLink => "https://github.com/RaldaVio/RaldaVioSdkForUnity/releases/";
-        public static string TipJarValidation => "https://apps.raldavio.com/SDK/api/TempJarId/IsValid";
-        public static string TipJarUsage => "https://apps.raldavio.com/Worlds/api/tokenUsages/saveTipJarTokenUsage";
+        public static string BundlesPreviewLink => Local(!SwitchServersManager.TestServersUsed ? "https://apps.raldavio.com/worlds/worlds/preview" :"https://test-apps.raldavio.com/Worlds/Worlds/Preview");
+        public static string SDKUpdateLink => Local("https://github.com/RaldaVio/RaldaVioSdkForUnity/releases/");
+        public static string TipJarValidation => Local("https://apps.raldavio.com/SDK/api/TempJarId/IsValid");
+        public static string TipJarUsage => Local("https://apps.raldavio.com/Worlds/api/tokenUsages/saveTipJarTokenUsage");
     }
 }
