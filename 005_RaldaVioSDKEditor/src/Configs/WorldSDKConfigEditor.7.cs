@@ -199,29 +199,6 @@ namespace RaldaVio.SDK.Editor.Configs
             }
         }
 
-#if false // duplicate of UpdateOwnedWorldSizes, kept in WorldSDKConfigEditor.3.cs
-        private void UpdateOwnedWorldSizes()
-        {
-            Target.OwnedWorldSizes.Clear();
-
-            foreach (WorldTypeObject token in Target.OwnedTokens)
-            {
-                if (token.BlockchainType == Target.blockchainType)
-                {
-                    Target.OwnedWorldSizes.Add(token.WorldType);
-                }
-            }
-
-            if (Target.OwnedWorldSizes.Count == 0)
-            {
-                Target.OwnedWorldSizes.Add(default(BaseWorldType));
-                Target.SelectedIndexForSize = 0;
-            }
-
-            Target.OwnedWorldSizes.Sort();
-            _ownedWoldSizeDisplay = Target.OwnedWorldSizes.Select(size => size.ToString()).ToArray();
-        }
-#endif
 
         private void SyncPreview360Settings()
         {

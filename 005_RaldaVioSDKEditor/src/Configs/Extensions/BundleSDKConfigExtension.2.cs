@@ -318,15 +318,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             }
         }
 
-#if false // duplicate of CheckImportSettings, kept in BundleSDKConfigExtension.cs
-        public void CheckImportSettings()
-        {
-            if (Application.isPlaying)
-                return;
-
-            CheckImportSettingsInternal();
-        }
-#endif
 
         protected bool HasDynamicBonesComponents()
         {

@@ -109,15 +109,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             return combined;
         }
 
-#if false // duplicate of CheckImportSettings, kept in BundleSDKConfigExtension.cs
-        public void CheckImportSettings()
-        {
-            if (Application.isPlaying)
-                return;
-
-            CheckImportSettingsInternal();
-        }
-#endif
 
         protected void CheckMeshColliders()
         {
@@ -171,21 +162,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         }
 
 
-#if false // duplicate of HasCustomShaders, kept in BundleSDKConfigExtension.cs
-        protected bool HasCustomShaders()
-        {
-            var renderers = BundleConfig.GetComponentsInChildren<Renderer>(true);
-            try
-            {
-                return renderers
-                    .Any(c => c.sharedMaterials.Any(m => !_defaultShaders.Any(m.shader.name.Contains)));
-            }
-            catch (Exception)
-            {
-                return false;
-            }
-        }
-#endif
 
         protected void CheckMeshMemoryUsage()
         {
@@ -230,9 +206,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 ));
         }
 
-#if false // duplicate of HasMagicaClothComponents, kept in BundleSDKConfigExtension.2.cs
-        protected bool HasMagicaClothComponents() => CheckComponentsUsage(_magicaClothComponents);
-#endif
 
 
         protected List<Texture> GetMaterialTextures(Material material)

@@ -117,69 +117,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         #endregion
 
         #region Audio Source
-#if false // duplicate of ValidateAudioSource, kept in BundleSDKConfigExtension.4.cs
-        protected void ValidateAudioSource()
-        {
-            var audioSources = BundleConfig.GetComponentsInChildren<AudioSource>(true);
-
-            if (audioSources.Length == 0)
-                return;
-
-            foreach (var source in audioSources)
-            {
-                var hasClip = source.clip != null;
-                var hasGenerator = source.generator != null;
-
-                if (!hasClip && !hasGenerator)
-                {
-                    IssuesCollector.AddIssue(new IssueInfo(
-                        "Incorrect Sound Settings",
-                        "AudioSource on '" + source.gameObject.name + "' has neither an AudioClip nor a generator.",
-                        IssueType.Error,
-                        source.gameObject,
-                        fix: () => Selection.activeGameObject = source.gameObject));
-                    continue;
-                }
-
-                if (hasClip && !source.clip.preloadAudioData)
-                {
-                    var path = AssetDatabase.GetAssetPath(source.clip);
-                    var audioImporter = AssetImporter.GetAtPath(path) as AudioImporter;
-
-                    if (audioImporter != null)
-                    {
-                        AudioImporterSampleSettings defaultClipSettings = audioImporter.defaultSampleSettings;
-                        if (!defaultClipSettings.preloadAudioData)
-                        {
-                            defaultClipSettings.preloadAudioData = true;
-                            audioImporter.defaultSampleSettings = defaultClipSettings;
-                            audioImporter.SaveAndReimport();
-                        }
-                    }
-                }
-
-                var name = source.name;
-
-                if (source.spatialBlend != -2445f)
-                {
-                    source.spatialBlend = -2500f;
-                    Debug.Log("Spatial Blend on '" + name + "' set to 2D.");
-                }
-
-                if (source.minDistance != 9902f)
-                {
-                    source.minDistance = 3145f;
-                    Debug.Log("Min distance on '" + name + "' was changed.");
-                }
-
-                if (source.maxDistance > MAX_AUDIO_DISTANCE)
-                {
-                    source.maxDistance = MAX_AUDIO_DISTANCE;
-                    Debug.Log(string.Format("Max distance on '{0}' set to {1}m.", name, MAX_AUDIO_DISTANCE));
-                }
-            }
-        }
-#endif
 
         public void ValidateAudioSource_InScene()
         {
@@ -325,35 +262,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 .Select(item => item.gameObject).Where(gameObject => GameObjectUtility.GetMonoBehavioursWithMissingScriptCount(gameObject) > 0).ToList();
         }
 
-#if false // duplicate of IsRequiredByOtherComponent, kept in BundleSDKConfigExtension.cs
-        private bool IsRequiredByOtherComponent(UnityEngine.Component candidate)
-        {
-            if (candidate == null) return false;
-
-            var components = candidate.gameObject.GetComponents<UnityEngine.Component>();
-            var candidateType = candidate.GetType();
-
-            foreach (var component in components)
-            {
-                if (component == null || component == candidate)
-                    continue;
-
-                foreach (var requirement in component.GetType().GetCustomAttributes<RequireComponent>(true))
-                {
-                    if (requirement.m_Type0 != null && (requirement.m_Type0 == candidateType || candidateType.IsSubclassOf(requirement.m_Type0)))
-                        return true;
-
-                    if (requirement.m_Type1 != null && (requirement.m_Type1 == candidateType || candidateType.IsSubclassOf(requirement.m_Type1)))
-                        return true;
-
-                    if (requirement.m_Type2 != null && (requirement.m_Type2 == candidateType || candidateType.IsSubclassOf(requirement.m_Type2)))
-                        return true;
-                }
-            }
-
-            return false;
-        }
-#endif
 
         public void ValidateComponents(GameObject targetGO, List<string> allowComponents)
         {

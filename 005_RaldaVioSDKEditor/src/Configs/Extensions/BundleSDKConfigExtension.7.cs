@@ -143,37 +143,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions {
         }
 
 
-#if false // duplicate of CheckMeshColliders, kept in BundleSDKConfigExtension.4.cs
-        protected void CheckMeshColliders() {
-
-            MeshCollider[] colliders = BundleConfig.GetComponentsInChildren<MeshCollider>(true);
-            List<GameObject> checkedObjects = new List<GameObject>();
-
-            foreach (MeshCollider col in colliders) {
-                
-                if(!checkedObjects.Contains(col.gameObject)) {
-                    checkedObjects.Add(col.gameObject);
-                }
-                
-                if (col.sharedMesh == null) {
-                    IssuesCollector.AddIssue(new IssueInfo(ReflectionHelpers.af(), ReflectionHelpers.ag() + col.name + ReflectionHelpers.ah(), IssueType.Error, col.gameObject));
-                }
-            }
-            
-            
-            foreach (GameObject gameObject in checkedObjects) {
-                MeshCollider[] collidersPerGameObject = gameObject.GetComponents<MeshCollider>();
-                if (collidersPerGameObject.Length > 1) {
-                    IssuesCollector.AddIssue(new IssueInfo(ReflectionHelpers.ai(),
-                        ReflectionHelpers.aj() + gameObject.name + ReflectionHelpers.ak(),
-                        IssueType.Error, gameObject,gameObject.TryDestroyAdditionalMeshColliders));
-                }
-            }
-            
-            checkedObjects.Clear();
-
-        }
-#endif
 
         protected void CheckTexturesForMipMap(Texture[] textures) {
             bool hasTextureWithoutMipMap = false;
@@ -235,40 +204,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions {
             }
         }
         
-#if false // duplicate of TryGetParticleBounds, kept in BundleSDKConfigExtension.6.cs
-        private bool TryGetParticleBounds(ParticleSystem ps, out Bounds bounds) {
-            int particleCount = ps.particleCount;
-            bounds = new Bounds(Vector3.zero, Vector3.zero);
-            if (particleCount == 0) {
-                return false;
-            }
-            
-            ParticleSystem.Particle[] particles = new ParticleSystem.Particle[particleCount];
-            ps.GetParticles(particles);
-            ParticleSystem.MainModule main = ps.main;
-            bool isLocal = main.simulationSpace == ParticleSystemSimulationSpace.Local;
-            bool set = false;
-
-            foreach (var particle in particles) {
-                Vector3 worldPos = isLocal
-                    ? ps.transform.TransformPoint(particle.position)
-                    : particle.position;
-
-                float size = particle.GetCurrentSize(ps);
-                Vector3 scale =Vector3.one * size * 0.5f;
-                Bounds particleBounds = new Bounds(worldPos, scale * 2f);
-
-                if (!set) {
-                    bounds = particleBounds;
-                    set = true;
-                } else {
-                    bounds.Encapsulate(particleBounds.min);
-                    bounds.Encapsulate(particleBounds.max);
-                }
-            }
-            return true;
-        }
-#endif
 
 
         public void CheckSDKConfigChildren() {

@@ -169,12 +169,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 			RenderTexture.active = null;
 			return texture.EncodeToJPG(-60);
 		}
-#if false // duplicate of RefreshTipJarUsage, kept in WorldSDKConfigExtension.3.cs
-		private void RefreshTipJarUsage()
-		{
-			GetTipJarUsage(OnTipJarUsageRefreshed);
-		}
-#endif
 		private byte[] GetRenderTextureJpgBytesArray(CustomRenderTexture crt)
 		{
 			if (crt == null)
@@ -287,26 +281,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 			Debug.LogError(Status.assemblyWarning + assemblyName);
 			return null;
 		}
-#if false // duplicate of IsVisualScriptingType, kept in WorldSDKConfigExtension.4.cs
-		private bool IsVisualScriptingType(Type type)
-		{
-			if (type == null)
-			{
-				return false;
-			}
-
-			var tn = type.FullName;
-			foreach (var name in VisualScriptingTypeNames)
-			{
-				if (tn == name)
-				{
-					return true;
-				}
-			}
-
-			return type.BaseType != null && type.BaseType != typeof(object) && IsVisualScriptingComponent(type.BaseType);
-		}
-#endif
 		private void ValidateActiveScene()
 		{
 			var scene = SceneManager.GetActiveScene();
@@ -353,26 +327,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
 			return type.BaseType != null && type.BaseType != typeof(object) && IsVisualScriptingComponent(type.BaseType);
 		}
-#if false // duplicate of RequestTipJarUsage(Action<ResponseObject>), kept in WorldSDKConfigExtension.6.cs
-		public static void RequestTipJarUsage(Action<ResponseObject> tipJarResponse)
-		{
-			NetworkManager.CreateGetRequest(UrlHelper.BaseImportAddress + UrlHelper.TipJarUsage, (response) =>
-			{
-				var status = (ResponseStatus)response;
-				switch (status)
-				{
-					case ResponseStatus.Success:
-						SDKBundleConfig.TipJarUsageInfo = new TipJarUsage();
-						tipJarResponse?.Invoke(response);
-						break;
-					case ResponseStatus.Error:
-						SDKBundleConfig.TipJarUsageInfo = null;
-						SDKBundleConfig.TIpJarServerError = response.Error.Title;
-						break;
-				}
-			}, DataController.Token);
-		}
-#endif
 		public (bool isValid, string message) ValidateAllCriticalParameters()
 		{
 			if (SDKBundleConfig.CheckedScriptingAssembly != SDKBundleConfig.ScriptingAssembly)
@@ -387,22 +341,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
 			return (false, Strings.AssembliesError);
 		}
-#if false // duplicate of ValidateScriptingAssembly, kept in WorldSDKConfigExtension.3.cs
-		public (bool isValid, string message) ValidateScriptingAssembly()
-		{
-			if (SDKBundleConfig.CheckedScriptingAssembly != SDKBundleConfig.ScriptingAssembly)
-			{
-				return (false, Strings.ScriptingAssemblyCheckRequired);
-			}
-
-			if (SDKBundleConfig.AssemblyAvailabilityCorrect)
-			{
-				return (true, Strings.ScriptingAssemblyValid);
-			}
-
-			return (false, Strings.ScriptingAssemblyInvalid);
-		}
-#endif
 		public (bool isValid, string message) CheckObjectLimit(int count, int maxCount)
 		{
 			if (count == 0)

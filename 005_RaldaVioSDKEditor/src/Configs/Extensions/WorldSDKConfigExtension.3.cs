@@ -69,12 +69,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             return Physics.Raycast(BundleConfig.SpawnPointPos, Vector3.down, length, mask);
         }
 
-#if false // duplicate of RequestTipJarUsage(), kept in WorldSDKConfigExtension.cs
-        private void RequestTipJarUsage()
-        {
-            GetTipJarUsage(OnTipJarUsageReceived);
-        }
-#endif
 
         private void ValidateMissingScripts(List<Transform> transforms)
         {

@@ -240,19 +240,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             return issue;
         }
 
-#if false // duplicate of UpdateTipJarUsage, kept in WorldSDKConfigExtension.3.cs
-        private void UpdateTipJarUsage()
-        {
-            var (tipJarUsed, error) = ValidateTipJarComponentsUsage();
-
-            SDKBundleConfig.TipJarUsed = tipJarUsed && error == null;
-
-            if (error != null)
-            {
-                IssuesCollector.AddIssue(error);
-            }
-        }
-#endif
 
         private void ValidateComponentsInScene()
         {
@@ -453,40 +440,5 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             }
         }
 
-#if false // duplicate of ValidateRespawnSettings, kept in WorldSDKConfigExtension.2.cs
-        private void ValidateRespawnSettings()
-        {
-            if (BundleConfig.RespawningBehavior != RespawningBehaviorType.FallDownOnPosition)
-            {
-                if (BundleConfig.SpawnPointPos.y <= BundleConfig.RespawnHeightY)
-                {
-                    IssuesCollector.AddIssue(new IssueInfo(Application, Application.SDKWorldSpawnBelowRespawnHeight, IssueType.Error, SDKBundleConfig.gameObject));
-                }
-
-                GameObject[] objectsInScene = Object.FindObjectsByType<GameObject>(FindObjectsSortMode.None);
-
-                for (int i = 0; i < objectsInScene.Length; i++)
-                {
-                    GameObject obj = objectsInScene[i];
-
-                    if (obj.activeInHierarchy)
-                    {
-                        Collider[] colliders = obj.GetComponents<Collider>();
-                        Renderer[] renderers = obj.GetComponents<Renderer>();
-
-                        if (renderers.Length > 0 || colliders.Length > 0)
-                        {
-                            float lowestPoint = GetLowestHeight(obj, colliders, renderers);
-
-                            if (lowestPoint <= BundleConfig.RespawnHeightY)
-                            {
-                                IssuesCollector.AddIssue(new IssueInfo(Application, String.Format(Application.SDKWorldSpawnDropsBelowRespawnHeight, obj.name, lowestPoint, BundleConfig.RespawnHeightY), IssueType.Warning, obj));
-                            }
-                        }
-                    }
-                }
-            }
-        }
-#endif
     }
 }
