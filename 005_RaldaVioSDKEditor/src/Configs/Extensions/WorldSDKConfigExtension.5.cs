@@ -22,6 +22,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 {
     public partial class WorldSDKConfigExtension : BundleSDKConfigExtension<WorldSDKConfig, WorldConfig>
     {
+        private static readonly Settings.Application Application = new Settings.Application();
         private static readonly string[] VisualScriptingTypeNames = new string[] { "Unity.VisualScripting.ScriptGraph", "Unity.VisualScripting.StateMachine", "Unity.VisualScripting.FlowMachine", "Unity.VisualScripting.ScriptMachine" };
 
         private void ValidateDirectionalLights(List<Light> lights)
@@ -239,17 +240,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             return issue;
         }
 
-        private void UpdateTipJarUsage()
-        {
-            var (tipJarUsed, error) = ValidateTipJarComponentsUsage();
-
-            SDKBundleConfig.TipJarUsed = tipJarUsed && error == null;
-
-            if (error != null)
-            {
-                IssuesCollector.AddIssue(error);
-            }
-        }
 
         private void ValidateComponentsInScene()
         {
@@ -301,7 +291,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 EditorCoroutineUtility.StartCoroutineOwnerless(CRTWaitForUpdate(
                     preview360CRT, () =>
                     {
-                        BundleConfig.Preview360Texture = preview360CRT.ToTexture2D();
+                        SDKBundleConfig.Preview360ImageData = CustomRenderTextureToJPEG(preview360CRT);
 
                         preview360CRT = null;
 
@@ -325,7 +315,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 EditorCoroutineUtility.StartCoroutineOwnerless(CRTWaitForUpdate(
                     preview360CRT, () =>
                     {
-                        BundleConfig.Preview360Texture = preview360CRT.ToTexture2D();
+                        SDKBundleConfig.Preview360ImageData = CustomRenderTextureToJPEG(preview360CRT);
 
                         preview360CRT = null;
 
@@ -349,7 +339,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 EditorCoroutineUtility.StartCoroutineOwnerless(CRTWaitForUpdate(
                     preview360CRT, () =>
                     {
-                        BundleConfig.Preview360Texture = preview360CRT.ToTexture2D();
+                        SDKBundleConfig.Preview360ImageData = CustomRenderTextureToJPEG(preview360CRT);
 
                         preview360CRT = null;
 
@@ -450,38 +440,5 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             }
         }
 
-        private void ValidateRespawnSettings()
-        {
-            if (BundleConfig.RespawningBehavior != RespawningBehaviorType.FallDownOnPosition)
-            {
-                if (BundleConfig.SpawnPointPos.y <= BundleConfig.RespawnHeightY)
-                {
-                    IssuesCollector.AddIssue(new IssueInfo(Application, Application.SDKWorldSpawnBelowRespawnHeight, IssueType.Error, SDKBundleConfig.gameObject));
-                }
-
-                GameObject[] objectsInScene = Object.FindObjectsByType<GameObject>(FindObjectsSortMode.None);
-
-                for (int i = 0; i < objectsInScene.Length; i++)
-                {
-                    GameObject obj = objectsInScene[i];
-
-                    if (obj.activeInHierarchy)
-                    {
-                        Collider[] colliders = obj.GetComponents<Collider>();
-                        Renderer[] renderers = obj.GetComponents<Renderer>();
-
-                        if (renderers.Length > 0 || colliders.Length > 0)
-                        {
-                            float lowestPoint = GetLowestHeight(obj, colliders, renderers);
-
-                            if (lowestPoint <= BundleConfig.RespawnHeightY)
-                            {
-                                IssuesCollector.AddIssue(new IssueInfo(Application, String.Format(Application.SDKWorldSpawnDropsBelowRespawnHeight, obj.name, lowestPoint, BundleConfig.RespawnHeightY), IssueType.Warning, obj));
-                            }
-                        }
-                    }
-                }
-            }
-        }
     }
 }

@@ -49,7 +49,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             string pattern = $"^[a-zA-Z][a-zA-Z0-9]*(?:\\.[a-zA-Z][a-zA-Z0-9]*)*\\.?$";
 
             bool containsPattern = Regex.Match(inputString, pattern, RegexOptions.Singleline).Success;
-            if(containsPattern)
+            if(!containsPattern)
                 return (false, ASSEMBLY_INVALID_STRING);
             
             return (true, string.Empty);
@@ -69,7 +69,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         {
             if (gameObject != null)
             {
-                Component comp = gameObject.GetComponent(DORRANIXTIP_JAR_FULL_NAME);
+                Component comp = gameObject.GetComponent(TIP_JAR_COMPONENT_NAME);
                 if (comp == null)
                 {
                     return false;
@@ -92,7 +92,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             if (worldSDKConfig.WorldIdForUpload == 0)
                 return false;
 
-            return tipJarUsage.UsedWorlds.Any(usedWorld => usedWorld.WorldId == worldSDKConfig.WorldIdForUpload);
+            return tipJarUsage.UsedWorlds.Any(usedWorld => usedWorld.Id == worldSDKConfig.WorldIdForUpload);
         }
 
         private void ValidateFarClippingPaneAgainstDegradation()
@@ -461,7 +461,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             if (worldSDKConfig.WorldIdForUpload == 0)
                 return false;
 
-            return tipJarUsage.UsedWorlds.Any(usedWorld => usedWorld.WorldId == worldSDKConfig.WorldIdForUpload);
+            return tipJarUsage.UsedWorlds.Any(usedWorld => usedWorld.Id == worldSDKConfig.WorldIdForUpload);
         }
     }
 }
