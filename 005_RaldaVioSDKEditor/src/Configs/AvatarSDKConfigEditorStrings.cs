@@ -1,19 +1,19 @@
 // The label and message sources the avatar inspector pieces name (Localization, SDKStrings, Strings, Loc,
-// ConfigInspectorNames, Constants, ELocale). No piece of the first commit holds them; texts follow the labels of
-// the pieces' twins that spell them out, names used as property paths hold the EyeMovementConfig field they name.
+// ConfigInspectorNames, Constants, ELocale). Their texts are not in the project, so each returns its own name;
+// members the pieces use as property paths hold the field they name, a format string the text its twin spells out.
 using RaldaVio.Bundles.Configs.Avatar;
 
 namespace RaldaVio.SDK.Editor.Configs
 {
     public static class Localization
     {
-        public const string BundleType = "Gender";
-        public const string FaceAnimation = "Face & Animations";
-        public const string CheckMovement = "Check Movement";
-        public const string EyeMovementCheck = "Eye Movement Check";
-        public const string EyeMovementCheckDescription = "Moves the eyes to test the gaze settings";
-        public const string Standard = "Standard";
-        public const string StandardAnime = "Standard Anime";
+        public static string BundleType => nameof(BundleType);
+        public static string FaceAnimation => nameof(FaceAnimation);
+        public static string CheckMovement => nameof(CheckMovement);
+        public static string EyeMovementCheck => nameof(EyeMovementCheck);
+        public static string EyeMovementCheckDescription => nameof(EyeMovementCheckDescription);
+        public static string Standard => nameof(Standard);
+        public static string StandardAnime => nameof(StandardAnime);
         public const string EyeMovementLeft = nameof(EyeMovementConfig.EyeBoneLeft);
         public const string EyeMovementRight = nameof(EyeMovementConfig.EyeBoneRight);
         public const string EyeMovementLeftHuman = nameof(EyeMovementConfig.EyeBoneLeft);
@@ -22,90 +22,90 @@ namespace RaldaVio.SDK.Editor.Configs
 
     public static class SDKStrings
     {
-        public const string Parameter = "Parameter";
-        public const string NoAnimator = "No animator";
-        public const string ParameterNameAndType = "{0} ({1}) - {2}, synced: {3}";
-        public const string AvailableParameters = "Available parameters";
-        public const string DefaultValue = "Default value";
-        public const string NetworkSync = "Network synced";
-        public const string SelectAnimator = "Select Animator";
-        public const string EyeMovement = "Eye Movement";
-        public const string EyeMovements = "the bone is not a child of the avatar";
-        public const string EyeMovementHintBlendshapeProcedural = "Gaze and blinking are driven by eye bones or blendshapes while the avatar is used in game.";
-        public const string CameraOffset = "Camera View Offset";
-        public const string CameraOffsetHintFirstPerson = "Set the first person camera position of your avatar.";
-        public const string Offset = "Offset";
-        public const string FirstPersonCameraPosition = "Camera Position";
-        public const string OffserVectorX = "(X:";
-        public const string OffserVectorY = " Y:";
-        public const string OffserVectorZ = " Z:";
-        public const string OffserVectorEnd = ")";
-        public const string AllowFreeEdit = "Unlocks so you can make changes to camera view";
-        public const string DisableFreeEdit = "Saves the changes you have made and locks everything";
-        public const string ShowFirstPersonCamera = "Show eyeline display";
-        public const string HideFirstPersonCamera = "Hide eyeline display";
-        public const string ResetToDefault = "Reset To Default";
-        public const string Save = "Save";
+        public static string Parameter => nameof(Parameter);
+        public static string NoAnimator => nameof(NoAnimator);
+        public const string ParameterNameAndType = "{0} / {1} / {2} / synced: {3}";
+        public static string AvailableParameters => nameof(AvailableParameters);
+        public static string DefaultValue => nameof(DefaultValue);
+        public static string NetworkSync => nameof(NetworkSync);
+        public static string SelectAnimator => nameof(SelectAnimator);
+        public static string EyeMovement => nameof(EyeMovement);
+        public static string EyeMovements => nameof(EyeMovements);
+        public static string EyeMovementHintBlendshapeProcedural => nameof(EyeMovementHintBlendshapeProcedural);
+        public static string CameraOffset => nameof(CameraOffset);
+        public static string CameraOffsetHintFirstPerson => nameof(CameraOffsetHintFirstPerson);
+        public static string Offset => nameof(Offset);
+        public static string FirstPersonCameraPosition => nameof(FirstPersonCameraPosition);
+        public static string OffserVectorX => nameof(OffserVectorX);
+        public static string OffserVectorY => nameof(OffserVectorY);
+        public static string OffserVectorZ => nameof(OffserVectorZ);
+        public static string OffserVectorEnd => nameof(OffserVectorEnd);
+        public static string AllowFreeEdit => nameof(AllowFreeEdit);
+        public static string DisableFreeEdit => nameof(DisableFreeEdit);
+        public static string ShowFirstPersonCamera => nameof(ShowFirstPersonCamera);
+        public static string HideFirstPersonCamera => nameof(HideFirstPersonCamera);
+        public static string ResetToDefault => nameof(ResetToDefault);
+        public static string Save => nameof(Save);
     }
 
-    public static partial class Strings
+    public static class Strings
     {
-        public const string LIPSYNCH_TITLE = ":";
-        public const string AUTO_ASSIGN = "Auto Assign";
-        public const string SHOW_LIPSYNCH = "Lip Sync";
-        public const string LIPSYNCH_TYPE = "Type";
-        public const string TRACK_MESH = "Track Mesh";
-        public const string LIPSYNCH_AUTO_ASSIGN = "Auto Assign";
-        public const string BLENDSHAPE = "Blendshape";
-        public const string SHOW_LIPSYNCH_VISUALIZATION = "Visualize";
-        public const string LIPSYNCH_VISUALIZE_VALUE = "Value";
-        public const string BONE_REFERENCE = "Jaw Bone";
-        public const string JAW_BONE_REF = "Jaw bone ";
-        public const string JAW_BONE_ERROR = " is not a child of the avatar";
-        public const string JAW_BONE_MISSING_INFO = "Jaw bone is missing";
-        public const string ROTATE_AXIS = "Rotate Axis";
-        public const string JAW_TRANSFORM = "Angle";
-        public const string IS_INVERSE = "Is Inverse";
-        public const string SHOW_LIPSYNCH_HELPBOX_SHOW = "Lip sync only works during play mode.";
-        public const string VISEMES_ASSIGNMENTS = "Visemes";
-        public const string AUTO_ASSIGN_VISEMES = "Auto Assign Visemes";
-        public const string LIPSYNCH_SETTINGS = "Viseme";
-        public const string ANIMATIONS_TITLE = "Blendshape";
-        public const string LIPSYNCH_NO_ASSIGN = "Not assigned";
+        public static string LIPSYNCH_TITLE => nameof(LIPSYNCH_TITLE);
+        public static string AUTO_ASSIGN => nameof(AUTO_ASSIGN);
+        public static string SHOW_LIPSYNCH => nameof(SHOW_LIPSYNCH);
+        public static string LIPSYNCH_TYPE => nameof(LIPSYNCH_TYPE);
+        public static string TRACK_MESH => nameof(TRACK_MESH);
+        public static string LIPSYNCH_AUTO_ASSIGN => nameof(LIPSYNCH_AUTO_ASSIGN);
+        public static string BLENDSHAPE => nameof(BLENDSHAPE);
+        public static string SHOW_LIPSYNCH_VISUALIZATION => nameof(SHOW_LIPSYNCH_VISUALIZATION);
+        public static string LIPSYNCH_VISUALIZE_VALUE => nameof(LIPSYNCH_VISUALIZE_VALUE);
+        public static string BONE_REFERENCE => nameof(BONE_REFERENCE);
+        public static string JAW_BONE_REF => nameof(JAW_BONE_REF);
+        public static string JAW_BONE_ERROR => nameof(JAW_BONE_ERROR);
+        public static string JAW_BONE_MISSING_INFO => nameof(JAW_BONE_MISSING_INFO);
+        public static string ROTATE_AXIS => nameof(ROTATE_AXIS);
+        public static string JAW_TRANSFORM => nameof(JAW_TRANSFORM);
+        public static string IS_INVERSE => nameof(IS_INVERSE);
+        public static string SHOW_LIPSYNCH_HELPBOX_SHOW => nameof(SHOW_LIPSYNCH_HELPBOX_SHOW);
+        public static string VISEMES_ASSIGNMENTS => nameof(VISEMES_ASSIGNMENTS);
+        public static string AUTO_ASSIGN_VISEMES => nameof(AUTO_ASSIGN_VISEMES);
+        public static string LIPSYNCH_SETTINGS => nameof(LIPSYNCH_SETTINGS);
+        public static string ANIMATIONS_TITLE => nameof(ANIMATIONS_TITLE);
+        public static string LIPSYNCH_NO_ASSIGN => nameof(LIPSYNCH_NO_ASSIGN);
         public const string X_AXIS_PROPERTY = nameof(EyeMovementConfig.GazeAngleX);
         public const string Y_AXIS_PROPERTY = nameof(EyeMovementConfig.GazeAngleY);
-        public const string AXIS_X = "Look Up Angle";
-        public const string AXIS_Y = "Look Right And Left Angle";
-        public const string UP__DOWN_MOVEMENT = "Angle at which vertical eye movement ends";
-        public const string LEFT__RIGHT_MOVEMENT = "Angle at which horizontal eye movement ends";
+        public static string AXIS_X => nameof(AXIS_X);
+        public static string AXIS_Y => nameof(AXIS_Y);
+        public static string UP__DOWN_MOVEMENT => nameof(UP__DOWN_MOVEMENT);
+        public static string LEFT__RIGHT_MOVEMENT => nameof(LEFT__RIGHT_MOVEMENT);
     }
 
     public static class Loc
     {
-        public const string AvatarConfig_EyeMovementSettings = "Gaze";
-        public const string AvatarConfig_EyeMovementType = "Type";
-        public const string AvatarConfig_BlinkingSettings = "Blinking";
-        public const string AvatarConfig_BlinkType = "Type";
-        public const string AvatarConfig_BlinkSpeed = "Blink Speed";
-        public const string AvatarConfig_BlinkInterval = "Blink Interval";
-        public const string AvatarConfig_BlinkDuration = "Blink Duration";
-        public const string AvatarConfig_BoneBlinkingInfo = "Bone blinking uses the eyelid bones of the humanoid rig.";
-        public const string AvatarConfig_BlinkingSkinMesh = "Skinned Mesh";
-        public const string AvatarConfig_NoBlendshapesFoundInSkinMesh = "Selected mesh has no blendshapes for blinking";
-        public const string AvatarConfig_BlendshapeDropdownSelection = "Blendshapes";
-        public const string AvatarConfig_LeftEyeClosed = "Eye Close Left";
-        public const string AvatarConfig_RightEyeClosed = "Eye Close Right";
-        public const string AvatarConfig_AutoAssignNotFoundStandardBlendshapes = "One or both blendshapes are not defined";
-        public const string AvatarConfig_SingleParamSameNames = "parameter ";
-        public const string AvatarConfig_SingleParamMixedNames = "parameters ";
-        public const string AvatarConfig_SingleParamPatternStart = "Blendshape shared with ";
-        public const string AvatarConfig_SingleParamPatternMiddle = ": ";
-        public const string AvatarConfig_SingleParamPatternEnd = "";
-        public const string AvatarConfig_MultiParamSameNames = "parameter ";
-        public const string AvatarConfig_MultiParamMixedNames = "parameters ";
-        public const string AvatarConfig_MultiParamPatternStart = "Blendshapes shared with ";
-        public const string AvatarConfig_MultiParamPatternMiddle = ": ";
-        public const string AvatarConfig_MultiParamPatternEnd = "";
+        public static string AvatarConfig_EyeMovementSettings => nameof(AvatarConfig_EyeMovementSettings);
+        public static string AvatarConfig_EyeMovementType => nameof(AvatarConfig_EyeMovementType);
+        public static string AvatarConfig_BlinkingSettings => nameof(AvatarConfig_BlinkingSettings);
+        public static string AvatarConfig_BlinkType => nameof(AvatarConfig_BlinkType);
+        public static string AvatarConfig_BlinkSpeed => nameof(AvatarConfig_BlinkSpeed);
+        public static string AvatarConfig_BlinkInterval => nameof(AvatarConfig_BlinkInterval);
+        public static string AvatarConfig_BlinkDuration => nameof(AvatarConfig_BlinkDuration);
+        public static string AvatarConfig_BoneBlinkingInfo => nameof(AvatarConfig_BoneBlinkingInfo);
+        public static string AvatarConfig_BlinkingSkinMesh => nameof(AvatarConfig_BlinkingSkinMesh);
+        public static string AvatarConfig_NoBlendshapesFoundInSkinMesh => nameof(AvatarConfig_NoBlendshapesFoundInSkinMesh);
+        public static string AvatarConfig_BlendshapeDropdownSelection => nameof(AvatarConfig_BlendshapeDropdownSelection);
+        public static string AvatarConfig_LeftEyeClosed => nameof(AvatarConfig_LeftEyeClosed);
+        public static string AvatarConfig_RightEyeClosed => nameof(AvatarConfig_RightEyeClosed);
+        public static string AvatarConfig_AutoAssignNotFoundStandardBlendshapes => nameof(AvatarConfig_AutoAssignNotFoundStandardBlendshapes);
+        public static string AvatarConfig_SingleParamSameNames => nameof(AvatarConfig_SingleParamSameNames);
+        public static string AvatarConfig_SingleParamMixedNames => nameof(AvatarConfig_SingleParamMixedNames);
+        public static string AvatarConfig_SingleParamPatternStart => nameof(AvatarConfig_SingleParamPatternStart);
+        public static string AvatarConfig_SingleParamPatternMiddle => nameof(AvatarConfig_SingleParamPatternMiddle);
+        public static string AvatarConfig_SingleParamPatternEnd => nameof(AvatarConfig_SingleParamPatternEnd);
+        public static string AvatarConfig_MultiParamSameNames => nameof(AvatarConfig_MultiParamSameNames);
+        public static string AvatarConfig_MultiParamMixedNames => nameof(AvatarConfig_MultiParamMixedNames);
+        public static string AvatarConfig_MultiParamPatternStart => nameof(AvatarConfig_MultiParamPatternStart);
+        public static string AvatarConfig_MultiParamPatternMiddle => nameof(AvatarConfig_MultiParamPatternMiddle);
+        public static string AvatarConfig_MultiParamPatternEnd => nameof(AvatarConfig_MultiParamPatternEnd);
         public const string Segment_AnimatorActions = nameof(RaldaVio.Bundles.Configs.Gesture.AnimatorActions);
     }
 
@@ -125,48 +125,48 @@ namespace RaldaVio.SDK.Editor.Configs
         public const string NameParameter = nameof(RaldaVio.Bundles.Configs.TransitionParameter.Name);
         public const string ObjectParameter = nameof(RaldaVio.Bundles.Configs.TransitionParameter.Animator);
         public const string TypeParameter = nameof(RaldaVio.Bundles.Configs.TransitionParameter.ValueType);
-        public const string TextForBlink = "Blinking";
-        public const string TextForBlinkType = "Type";
-        public const string TextForDurationCloseEye = "Close Duration";
-        public const string TextForDurationOpenEye = "Open Duration";
-        public const string TextForDurationBetweenType = "Interval";
-        public const string TextForBlinkAnimationInfo = "Bone blinking uses the eyelid bones of the humanoid rig.";
-        public const string TextEyeFor = "Skinned Mesh";
-        public const string TextNoBlendShapes = "Selected mesh has no blendshapes for blinking";
-        public const string TextForBlinkSkinnedMesh = "Blendshapes";
-        public const string TextForEyeCloseLeft = "Eye Close Left";
-        public const string TextForEyeCloseRight = "Eye Close Right";
-        public const string TextEyeNotAssigned = "One or both blendshapes are not defined";
-        public const string TextForGaze = "Gaze";
-        public const string TextForGazeType = "Type";
-        public const string ForCommonRandomSpeed = "Speed";
-        public const string ForCommonRandomDelay = "Delay";
-        public const string ForCommonBlendShapeWeight = "Blendshape Weight";
-        public const string TextRoundBlendShape = "Weight of the gaze blendshapes";
-        public const string TextForTags = "Tags";
-        public const string TestDebugParameters = "Parameters updated";
+        public static string TextForBlink => nameof(TextForBlink);
+        public static string TextForBlinkType => nameof(TextForBlinkType);
+        public static string TextForDurationCloseEye => nameof(TextForDurationCloseEye);
+        public static string TextForDurationOpenEye => nameof(TextForDurationOpenEye);
+        public static string TextForDurationBetweenType => nameof(TextForDurationBetweenType);
+        public static string TextForBlinkAnimationInfo => nameof(TextForBlinkAnimationInfo);
+        public static string TextEyeFor => nameof(TextEyeFor);
+        public static string TextNoBlendShapes => nameof(TextNoBlendShapes);
+        public static string TextForBlinkSkinnedMesh => nameof(TextForBlinkSkinnedMesh);
+        public static string TextForEyeCloseLeft => nameof(TextForEyeCloseLeft);
+        public static string TextForEyeCloseRight => nameof(TextForEyeCloseRight);
+        public static string TextEyeNotAssigned => nameof(TextEyeNotAssigned);
+        public static string TextForGaze => nameof(TextForGaze);
+        public static string TextForGazeType => nameof(TextForGazeType);
+        public static string ForCommonRandomSpeed => nameof(ForCommonRandomSpeed);
+        public static string ForCommonRandomDelay => nameof(ForCommonRandomDelay);
+        public static string ForCommonBlendShapeWeight => nameof(ForCommonBlendShapeWeight);
+        public static string TextRoundBlendShape => nameof(TextRoundBlendShape);
+        public static string TextForTags => nameof(TextForTags);
+        public static string TestDebugParameters => nameof(TestDebugParameters);
     }
 
     public static class Constants
     {
-        public const string EYE_MOVEMENT_BLINK_TYPE = "Blinking";
-        public const string EYE_MOVEMENT_BLINK_TYPE_LABEL = "Type";
-        public const string EYE_MOVEMENT_BLINK_CLOSE_THRESH = "Close Threshold";
-        public const string EYE_MOVEMENT_BLINK_DURATION_LABEL = "Blink Duration";
-        public const string EYE_MOVEMENT_BLINK_INTERVAL_LABEL = "Blink Interval";
-        public const string EYE_MOVEMENT_VRM_BLINK_WARNING = "Bone blinking uses the eyelid bones of the humanoid rig.";
-        public const string EYE_MOVEMENT_BLINK_SKIN_MESH_LABEL = "Skinned Mesh";
-        public const string EYE_MOVEMENT_BLINK_BLENDSHAPES = "Blendshapes";
-        public const string EYE_MOVEMENT_BLINK_BLENDSHAPES_LABEL_CLOSE_LEFT = "Eye Close Left";
-        public const string EYE_MOVEMENT_BLINK_BLENDSHAPES_LABEL_CLOSE_RIGHT = "Eye Close Right";
-        public const string EYE_MOVEMENT_BLINK_WARNING = "One or both blendshapes are not defined";
-        public const string EYE_MOVEMENT_NEED_BLENDSHAPES_WARNING = "Selected mesh has no blendshapes for blinking";
-        public const string EYE_MOVEMENT_LEFT_RIGHT_DISTANCE = "Left/Right Distance";
-        public const string EYE_MOVEMENT_UP_DOWN_DISTANCE = "Up/Down Distance";
-        public const string EYE_MOVEMENT_EYE_GAZE_SPEED_LABEL = "Gaze Speed";
-        public const string EYE_MOVEMENT_EYE_GAZE_SPEED_TOOLTIP = "Speed of the gaze transition";
-        public const string EYE_MOVEMENT_TESTING_HORIZONTAL_PARAMETER = "Horizontal";
-        public const string EYE_MOVEMENT_TESTING_VERTICAL_PARAMETER = "Vertical";
+        public static string EYE_MOVEMENT_BLINK_TYPE => nameof(EYE_MOVEMENT_BLINK_TYPE);
+        public static string EYE_MOVEMENT_BLINK_TYPE_LABEL => nameof(EYE_MOVEMENT_BLINK_TYPE_LABEL);
+        public static string EYE_MOVEMENT_BLINK_CLOSE_THRESH => nameof(EYE_MOVEMENT_BLINK_CLOSE_THRESH);
+        public static string EYE_MOVEMENT_BLINK_DURATION_LABEL => nameof(EYE_MOVEMENT_BLINK_DURATION_LABEL);
+        public static string EYE_MOVEMENT_BLINK_INTERVAL_LABEL => nameof(EYE_MOVEMENT_BLINK_INTERVAL_LABEL);
+        public static string EYE_MOVEMENT_VRM_BLINK_WARNING => nameof(EYE_MOVEMENT_VRM_BLINK_WARNING);
+        public static string EYE_MOVEMENT_BLINK_SKIN_MESH_LABEL => nameof(EYE_MOVEMENT_BLINK_SKIN_MESH_LABEL);
+        public static string EYE_MOVEMENT_BLINK_BLENDSHAPES => nameof(EYE_MOVEMENT_BLINK_BLENDSHAPES);
+        public static string EYE_MOVEMENT_BLINK_BLENDSHAPES_LABEL_CLOSE_LEFT => nameof(EYE_MOVEMENT_BLINK_BLENDSHAPES_LABEL_CLOSE_LEFT);
+        public static string EYE_MOVEMENT_BLINK_BLENDSHAPES_LABEL_CLOSE_RIGHT => nameof(EYE_MOVEMENT_BLINK_BLENDSHAPES_LABEL_CLOSE_RIGHT);
+        public static string EYE_MOVEMENT_BLINK_WARNING => nameof(EYE_MOVEMENT_BLINK_WARNING);
+        public static string EYE_MOVEMENT_NEED_BLENDSHAPES_WARNING => nameof(EYE_MOVEMENT_NEED_BLENDSHAPES_WARNING);
+        public static string EYE_MOVEMENT_LEFT_RIGHT_DISTANCE => nameof(EYE_MOVEMENT_LEFT_RIGHT_DISTANCE);
+        public static string EYE_MOVEMENT_UP_DOWN_DISTANCE => nameof(EYE_MOVEMENT_UP_DOWN_DISTANCE);
+        public static string EYE_MOVEMENT_EYE_GAZE_SPEED_LABEL => nameof(EYE_MOVEMENT_EYE_GAZE_SPEED_LABEL);
+        public static string EYE_MOVEMENT_EYE_GAZE_SPEED_TOOLTIP => nameof(EYE_MOVEMENT_EYE_GAZE_SPEED_TOOLTIP);
+        public static string EYE_MOVEMENT_TESTING_HORIZONTAL_PARAMETER => nameof(EYE_MOVEMENT_TESTING_HORIZONTAL_PARAMETER);
+        public static string EYE_MOVEMENT_TESTING_VERTICAL_PARAMETER => nameof(EYE_MOVEMENT_TESTING_VERTICAL_PARAMETER);
     }
 
     public enum ELocale
