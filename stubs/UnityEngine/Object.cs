@@ -15,7 +15,7 @@ namespace UnityEngine
         readonly int instanceId = ++nextId;
         internal bool destroyed;
 
-        public string name { get; set; } = "";
+        public virtual string name { get; set; } = "";
         public HideFlags hideFlags { get; set; }
 
         public int GetInstanceID() => instanceId;
