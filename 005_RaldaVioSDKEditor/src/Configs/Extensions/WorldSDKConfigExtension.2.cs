@@ -169,10 +169,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 			RenderTexture.active = null;
 			return texture.EncodeToJPG(-60);
 		}
-		private void RefreshTipJarUsage()
-		{
-			GetTipJarUsage(OnTipJarUsageRefreshed);
-		}
 		private byte[] GetRenderTextureJpgBytesArray(CustomRenderTexture crt)
 		{
 			if (crt == null)
@@ -285,24 +281,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 			Debug.LogError(Status.assemblyWarning + assemblyName);
 			return null;
 		}
-		private bool IsVisualScriptingType(Type type)
-		{
-			if (type == null)
-			{
-				return false;
-			}
-
-			var tn = type.FullName;
-			foreach (var name in VisualScriptingTypeNames)
-			{
-				if (tn == name)
-				{
-					return true;
-				}
-			}
-
-			return type.BaseType != null && type.BaseType != typeof(object) && IsVisualScriptingComponent(type.BaseType);
-		}
 		private void ValidateActiveScene()
 		{
 			var scene = SceneManager.GetActiveScene();
@@ -349,24 +327,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
 			return type.BaseType != null && type.BaseType != typeof(object) && IsVisualScriptingComponent(type.BaseType);
 		}
-		public static void RequestTipJarUsage(Action<ResponseObject> tipJarResponse)
-		{
-			NetworkManager.CreateGetRequest(UrlHelper.BaseImportAddress + UrlHelper.TipJarUsage, (response) =>
-			{
-				var status = (ResponseStatus)response;
-				switch (status)
-				{
-					case ResponseStatus.Success:
-						SDKBundleConfig.TipJarUsageInfo = new TipJarUsage();
-						tipJarResponse?.Invoke(response);
-						break;
-					case ResponseStatus.Error:
-						SDKBundleConfig.TipJarUsageInfo = null;
-						SDKBundleConfig.TIpJarServerError = response.Error.Title;
-						break;
-				}
-			}, DataController.Token);
-		}
 		public (bool isValid, string message) ValidateAllCriticalParameters()
 		{
 			if (SDKBundleConfig.CheckedScriptingAssembly != SDKBundleConfig.ScriptingAssembly)
@@ -380,20 +340,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 			}
 
 			return (false, Strings.AssembliesError);
-		}
-		public (bool isValid, string message) ValidateScriptingAssembly()
-		{
-			if (SDKBundleConfig.CheckedScriptingAssembly != SDKBundleConfig.ScriptingAssembly)
-			{
-				return (false, Strings.ScriptingAssemblyCheckRequired);
-			}
-
-			if (SDKBundleConfig.AssemblyAvailabilityCorrect)
-			{
-				return (true, Strings.ScriptingAssemblyValid);
-			}
-
-			return (false, Strings.ScriptingAssemblyInvalid);
 		}
 		public (bool isValid, string message) CheckObjectLimit(int count, int maxCount)
 		{
@@ -416,13 +362,13 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 		}
 		private void OnTipJarUsageReceived(ResponseObject response)
 		{
-			var status = (ResponseStatus)response;
+			var status = response.Status;
 			switch (status)
 			{
-				case ResponseStatus.Success:
+				case ResponseStatus.SUCCESS:
 					GetTipJarUsage();
 					break;
-				case ResponseStatus.Error:
+				case ResponseStatus.ERROR:
 					SDKBundleConfig.TipJarUsageInfo = new TipJarUsage();
 					SDKBundleConfig.TIpJarServerError = response.Error.Title;
 					break;
