@@ -16,7 +16,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
 
         public void Execute(ImportContext context)
         {
-            foreach (Transform transform in context.Package.Rig.Transforms)
+            foreach (TransformData transform in context.Package.Rig.Transforms)
             {
                 if (!transform.IsActive)
                 {

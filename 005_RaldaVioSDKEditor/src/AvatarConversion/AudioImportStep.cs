@@ -26,7 +26,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             AssetDatabase.CreateFolder(context.AssetFolder, "Audios");
             string projectFolder = Path.GetDirectoryName(Application.dataPath);
 
-            foreach (RaldaVio.AvatarTransfer.Contract.AudioClip audioClip in context.Package.Effects.AudioClips)
+            foreach (AudioClipData audioClip in context.Package.Effects.AudioClips)
             {
                 string assetPath = context.GetAssetPath("Audios", Path.GetFileName(audioClip.File));
 

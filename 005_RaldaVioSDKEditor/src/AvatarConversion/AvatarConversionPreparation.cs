@@ -10,7 +10,7 @@ using UnityEngine;
 using UnityEngine.Animations;
 using UnityEngine.Rendering;
 using Component = UnityEngine.Component;
-using ColorSpace = RaldaVio.AvatarTransfer.Contract.ColorSpace;
+using ColorSpace = RaldaVio.AvatarTransfer.Contract.ColorSpaceType;
 
 namespace RaldaVio.SDK.Editor.AvatarConversion
 {
@@ -46,11 +46,11 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
 
     internal class TextureBatchImporter
     {
-        private readonly Dictionary<string, TextureTransfer> _settingsByAssetPath = new Dictionary<string, TextureTransfer>(StringComparer.Ordinal);
+        private readonly Dictionary<string, TextureData> _settingsByAssetPath = new Dictionary<string, TextureData>(StringComparer.Ordinal);
         private readonly TextureImportSettings _importSettings = new TextureImportSettings();
         private readonly Dictionary<string, int> _maxTextureSizesByAssetPath = new Dictionary<string, int>(StringComparer.Ordinal);
 
-        public void Add(string assetPath, TextureTransfer settings, int maxTextureSize)
+        public void Add(string assetPath, TextureData settings, int maxTextureSize)
         {
             _settingsByAssetPath.Add(assetPath, settings);
             _maxTextureSizesByAssetPath.Add(assetPath, maxTextureSize);
@@ -143,7 +143,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
         private const int MIN_TEXTURE_SIZE = 32;
         private const int MAX_TEXTURE_SIZE = 16384;
 
-        public void Apply(TextureImporter importer, TextureTransfer textureData, int maxTextureSize)
+        public void Apply(TextureImporter importer, TextureData textureData, int maxTextureSize)
         {
             var size = Mathf.Clamp(
                 Mathf.NextPowerOfTwo(Math.Max(textureData.Width, textureData.Height)),
@@ -158,9 +158,9 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             importer.streamingMipmaps = textureData.MipmapsEnabled;
             importer.streamingMipmapsPriority = 0;
             importer.ignoreMipmapLimit = false;
-            importer.wrapModeU = textureData.WrapModeU;
-            importer.wrapModeV = textureData.WrapModeV;
-            importer.filterMode = textureData.FilterMode;
+            importer.wrapModeU = (UnityEngine.TextureWrapMode)textureData.WrapModeU;
+            importer.wrapModeV = (UnityEngine.TextureWrapMode)textureData.WrapModeV;
+            importer.filterMode = (FilterMode)textureData.FilterMode;
             importer.anisoLevel = textureData.AnisoLevel;
             importer.maxTextureSize = maxTextureSize > 0 ? Math.Min(size, maxTextureSize) : size;
             importer.textureCompression = TextureImporterCompression.Uncompressed;

@@ -9,7 +9,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
         private const byte TRANSPARENT_ALPHA_LIMIT = 8;
         private const byte OPAQUE_ALPHA_LIMIT = 247;
         private const float MAX_PARTIAL_ALPHA_RATIO = 0.001f;
-        private bool IsBinaryAlpha(Texture2DData textureData, ExportTextureSource textureSource,
+        private bool IsBinaryAlpha(TextureData textureData, ExportTextureSource textureSource,
             Dictionary<string, bool> isBinaryByTextureId)
         {
             if (!isBinaryByTextureId.TryGetValue(textureData.TextureId, out var result))

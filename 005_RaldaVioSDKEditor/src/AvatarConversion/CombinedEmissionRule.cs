@@ -10,7 +10,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
         {
             var common = materialData.Common;
             if (!factory.UsesCombinedEmissionMap(materialData) ||
-                (ExportValues.ToUnityColor(common.EmissionColor) * common.EmissionStrength)
+                (ContractConverter.ToColor(common.EmissionColor) * common.EmissionStrength)
                     .maxColorComponent <= 0.0)
                 return null;
 

@@ -5,7 +5,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion;
 [System.Serializable]
 internal class CombinedEmissionSources
 {
-public IEnumerable<SerializableImage> Textures
+public IEnumerable<TextureData> Textures
 {
 get
 {
@@ -13,11 +13,11 @@ var textures = new[] { EmissionMap, EmissionMask, MainTexture };
 return textures.Where(texture => texture != null);
 }
 }
-public SerializableImage SettingsSource => EmissionMap ?? EmissionMask ?? MainTexture;
-public SerializableImage EmissionMap { get; }
-public SerializableImage EmissionMask { get; }
-public SerializableImage MainTexture { get; }
-public CombinedEmissionSources(SerializableImage emissionMap, SerializableImage emissionMask, SerializableImage mainTexture)
+public TextureData SettingsSource => EmissionMap ?? EmissionMask ?? MainTexture;
+public TextureData EmissionMap { get; }
+public TextureData EmissionMask { get; }
+public TextureData MainTexture { get; }
+public CombinedEmissionSources(TextureData emissionMap, TextureData emissionMask, TextureData mainTexture)
 {
 EmissionMap = emissionMap;
 EmissionMask = emissionMask;

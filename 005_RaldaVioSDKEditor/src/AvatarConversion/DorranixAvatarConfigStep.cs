@@ -21,7 +21,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             AvatarSDKConfig sdkConfig = context.Root.AddComponent<AvatarSDKConfig>();
             sdkConfig.Config = context.Root.GetComponent<Bundles.Configs.AvatarConfig>();
             sdkConfig.AssetName = context.Package.Manifest.AvatarName ?? string.Empty;
-            Vector3 cameraViewOffset = Contract.ToVector3(context.Package.Avatar.ViewPosition);
+            Vector3 cameraViewOffset = ContractConverter.ToVector3(context.Package.Avatar.ViewPosition);
 
             if (context.Package.HasAvatarData)
             {
@@ -54,7 +54,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
 
         private void ReportCameraFarFromHead(AvatarSDKConfig sdkConfig, ImportReport report)
         {
-            (bool cameraDistanceValid, string cameraWarning) = sdkConfig.ValidateCameraViewPosition();
+            (bool cameraDistanceValid, string cameraWarning) = new AvatarSDKConfigExtension(sdkConfig).ValidateCameraViewPosition();
             if (!cameraDistanceValid)
             {
                 report.AddWarning("Camera view offset " + cameraWarning + ".");

@@ -1,13 +1,13 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using TrailRendererData = RaldaVio.AvatarTransfer.Contract.コ;
-using LineRendererData = RaldaVio.AvatarTransfer.Contract.Ш;
-using AudioSourceData = RaldaVio.AvatarTransfer.Contract.η;
-using RendererData = RaldaVio.AvatarTransfer.Contract.Ε;
-using EffectsData = RaldaVio.AvatarTransfer.Contract.义;
-using ContractConverter = RaldaVio.AvatarTransfer.Contract.ネ;
-using RolloffModeData = RaldaVio.AvatarTransfer.Contract.那;
+using TrailRendererData = RaldaVio.AvatarTransfer.Contract.TrailRendererData;
+using LineRendererData = RaldaVio.AvatarTransfer.Contract.LineRendererData;
+using AudioSourceData = RaldaVio.AvatarTransfer.Contract.AudioSourceData;
+using RendererData = RaldaVio.AvatarTransfer.Contract.EffectRendererData;
+using EffectsData = RaldaVio.AvatarTransfer.Contract.ExportEffectsPackage;
+using ContractConverter = RaldaVio.AvatarTransfer.Contract.ContractConverter;
+using RolloffModeData = RaldaVio.AvatarTransfer.Contract.AudioRolloffType;
 
 namespace RaldaVio.SDK.Editor.AvatarConversion
 {
@@ -83,13 +83,13 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             trailRenderer.minVertexDistance = data.MinVertexDistance;
             trailRenderer.emitting = data.Emitting;
             trailRenderer.widthMultiplier = data.WidthMultiplier;
-            trailRenderer.widthCurve = ContractConverter.时(data.WidthCurve);
-            trailRenderer.colorGradient = ContractConverter.这(data.ColorGradient);
+            trailRenderer.widthCurve = ContractConverter.ToAnimationCurve(data.WidthCurve);
+            trailRenderer.colorGradient = ContractConverter.ToGradient(data.ColorGradient);
             trailRenderer.numCornerVertices = data.CornerVertexCount;
             trailRenderer.numCapVertices = data.CapVertexCount;
-            trailRenderer.alignment = data.Alignment;
-            trailRenderer.textureMode = data.TextureMode;
-            trailRenderer.textureScale = ContractConverter.成(data.TextureScale);
+            trailRenderer.alignment = (LineAlignment)data.Alignment;
+            trailRenderer.textureMode = (LineTextureMode)data.TextureMode;
+            trailRenderer.textureScale = ContractConverter.ToVector2(data.TextureScale);
             trailRenderer.generateLightingData = data.GenerateLightingData;
         }
 
@@ -100,15 +100,15 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             lineRenderer.useWorldSpace = data.UseWorldSpace;
             lineRenderer.loop = data.Loop;
             lineRenderer.positionCount = data.Positions.Count;
-            lineRenderer.SetPositions(data.Positions.Select(position => ContractConverter.间(position)).ToArray());
+            lineRenderer.SetPositions(data.Positions.Select(position => ContractConverter.ToVector3(position)).ToArray());
             lineRenderer.widthMultiplier = data.WidthMultiplier;
-            lineRenderer.widthCurve = ContractConverter.时(data.WidthCurve);
-            lineRenderer.colorGradient = ContractConverter.这(data.ColorGradient);
+            lineRenderer.widthCurve = ContractConverter.ToAnimationCurve(data.WidthCurve);
+            lineRenderer.colorGradient = ContractConverter.ToGradient(data.ColorGradient);
             lineRenderer.numCornerVertices = data.CornerVertexCount;
             lineRenderer.numCapVertices = data.CapVertexCount;
-            lineRenderer.alignment = data.Alignment;
-            lineRenderer.textureMode = data.TextureMode;
-            lineRenderer.textureScale = ContractConverter.成(data.TextureScale);
+            lineRenderer.alignment = (LineAlignment)data.Alignment;
+            lineRenderer.textureMode = (LineTextureMode)data.TextureMode;
+            lineRenderer.textureScale = ContractConverter.ToVector2(data.TextureScale);
             lineRenderer.generateLightingData = data.GenerateLightingData;
         }
 
@@ -130,17 +130,17 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             audioSource.spread = data.Spread;
             audioSource.minDistance = data.MinDistance;
             audioSource.maxDistance = data.MaxDistance;
-            audioSource.rolloffMode = data.RolloffMode;
+            audioSource.rolloffMode = (AudioRolloffMode)data.RolloffMode;
             if (data.RolloffMode == RolloffModeData.Custom && data.CustomRolloffCurve.Keys.Count > 0)
             {
-                audioSource.SetCustomCurve(AudioSourceCurveType.CustomRolloff, ContractConverter.时(data.CustomRolloffCurve));
+                audioSource.SetCustomCurve(AudioSourceCurveType.CustomRolloff, ContractConverter.ToAnimationCurve(data.CustomRolloffCurve));
             }
         }
 
         private void ApplyRendererData(Renderer renderer, RendererData data, IReadOnlyDictionary<string, Material> materials)
         {
             renderer.enabled = data.Enabled;
-            renderer.shadowCastingMode = data.CastShadows;
+            renderer.shadowCastingMode = (UnityEngine.Rendering.ShadowCastingMode)data.CastShadows;
             renderer.receiveShadows = data.ReceiveShadows;
             renderer.sharedMaterials = data.MaterialIds.Select(materialId => materials.TryGetValue(materialId ?? string.Empty, out var material) ? material : null).ToArray();
         }

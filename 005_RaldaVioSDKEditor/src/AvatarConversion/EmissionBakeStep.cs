@@ -21,7 +21,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
 			settings.TextureId = materialId;
 			settings.Width = combinedMap.width;
 			settings.Height = combinedMap.height;
-			settings.ColorSpace = TextureColorSpace.Srgb;
+			settings.ColorSpace = ColorSpaceType.Srgb;
 			settings.WrapModeU = source.WrapModeU;
 			settings.WrapModeV = source.WrapModeV;
 			settings.FilterMode = source.FilterMode;
@@ -34,7 +34,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
 			string folder = "RaldaVio_Loc083";
 			if (!AssetDatabase.IsValidFolder(context.AssetFolder + "/" + folder))
 			{
-				AssetDatabase.CreateFolder(context.AssetFolder + "RaldaVio_Loc081", "RaldaVio_Loc077");
+				AssetDatabase.CreateFolder(context.AssetFolder, folder);
 			}
 
 			return folder;
@@ -51,7 +51,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
 			int tiledCount = 0;
 			foreach (MaterialData material in context.Package.Materials.Materials)
 			{
-				MaterialCommonSettings common = material.Common;
+				CommonMaterialData common = material.Common;
 				CombinedEmissionSources sources = _rule.Find(material, context.Options.MaterialTargets.GetFactory(material), source);
 				if (sources == null)
 				{
@@ -95,7 +95,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
 			}
 		}
 
-		private bool UsesTilingOrOffset(TextureData textureData, RemapSelection reference)
+		private bool UsesTilingOrOffset(TextureData textureData, TextureReference reference)
 		{
 			if (textureData == null)
 			{

@@ -26,12 +26,12 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
 			return Math.Min(size, MAX_SIZE);
 		}
 
-		public Texture2D Bake(MaterialCommonSettings common, DecodedTexture emissionMap, DecodedTexture emissionMask, DecodedTexture mainTexture)
+		public Texture2D Bake(CommonMaterialData common, DecodedTexture emissionMap, DecodedTexture emissionMask, DecodedTexture mainTexture)
 		{
 			DecodedTexture[] sources = new[] { emissionMap, emissionMask, mainTexture };
 			int width = GetSize(sources, source => source.Width);
 			int height = GetSize(sources, source => source.Height);
-			Color mainColor = ColorParser.Parse(common.MainColor).linear;
+			Color mainColor = ContractConverter.ToColor(common.MainColor).linear;
 			float blend = Mathf.Clamp01(common.EmissionBaseColorBlend);
 			Color32[] pixels = new Color32[width * height];
 			for (int y = 0; y < height; y++)
@@ -75,21 +75,21 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
 			return GetBakedSize(sources.Where(source => source != null).Select(getSize));
 		}
 
-		private Color GetMaskFactor(Color sample, TextureStorageType channel, bool isInverted)
+		private Color GetMaskFactor(Color sample, TextureChannel channel, bool isInverted)
 		{
 			Color value;
 			switch (channel)
 			{
-				case TextureStorageType.Green:
+				case TextureChannel.Green:
 					value = Gray(sample.g);
 					break;
-				case TextureStorageType.Blue:
+				case TextureChannel.Blue:
 					value = Gray(sample.b);
 					break;
-				case TextureStorageType.Alpha:
+				case TextureChannel.Alpha:
 					value = Gray(sample.a);
 					break;
-				case TextureStorageType.Rgba:
+				case TextureChannel.Rgba:
 					value = sample * sample.a;
 					break;
 				default:

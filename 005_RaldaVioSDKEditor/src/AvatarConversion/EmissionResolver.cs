@@ -21,12 +21,12 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
         /// <param name="textures">テクスチャ ID → テクスチャの一覧。</param>
         /// <param name="combinedEmissionMap">事前にコンポジットした発光マップ。無ければ null。</param>
         /// <returns>発光の解決結果。発光が無ければ null。</returns>
-        public ResolvedEmission Resolve(Θ common, IReadOnlyDictionary<string, Texture2D> textures, Texture2D combinedEmissionMap)
+        public ResolvedEmission Resolve(CommonMaterialData common, IReadOnlyDictionary<string, Texture2D> textures, Texture2D combinedEmissionMap)
         {
-            var color = _colorScaler.部(ネ.二(common.EmissionColor), common.EmissionStrength);
+            var color = _colorScaler.部(ContractConverter.ToColor(common.EmissionColor), common.EmissionStrength);
             if (combinedEmissionMap == null)
             {
-                var mainColor = Color.Lerp(Color.white, ネ.二(common.MainColor).linear, common.EmissionBaseColorBlend);
+                var mainColor = Color.Lerp(Color.white, ContractConverter.ToColor(common.MainColor).linear, common.EmissionBaseColorBlend);
                 color = _colorScaler.电(color, mainColor);
             }
             if (color.maxColorComponent <= 0f)
@@ -37,7 +37,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             if (combinedEmissionMap != null)
                 return new ResolvedEmission(color, combinedEmissionMap, Vector2.one, Vector2.zero);
             if (emissionMap != null && textures.TryGetValue(emissionMap.TextureId, out var texture))
-                return new ResolvedEmission(color, texture, ネ.成(emissionMap.Scale), ネ.成(emissionMap.Offset));
+                return new ResolvedEmission(color, texture, ContractConverter.ToVector2(emissionMap.Scale), ContractConverter.ToVector2(emissionMap.Offset));
 
             return new ResolvedEmission(color, null, Vector2.one, Vector2.zero);
         }
@@ -51,12 +51,12 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
         /// <param name="textures">テクスチャ ID → テクスチャの一覧。</param>
         /// <param name="combinedEmissionMap">事前にコンポジットした発光マップ。無ければ null。</param>
         /// <returns>発光の解決結果。発光が無ければ null。</returns>
-        public ResolvedEmission ResolveVariant1(Θ common, IReadOnlyDictionary<string, Texture2D> textures, Texture2D combinedEmissionMap)
+        public ResolvedEmission ResolveVariant1(CommonMaterialData common, IReadOnlyDictionary<string, Texture2D> textures, Texture2D combinedEmissionMap)
         {
-            var color = _colorScaler.部(ネ.二(common.EmissionColor), common.EmissionStrength);
+            var color = _colorScaler.部(ContractConverter.ToColor(common.EmissionColor), common.EmissionStrength);
             if (combinedEmissionMap == null)
             {
-                var mainColor = Color.Lerp(Color.white, ネ.二(common.MainColor).linear, common.EmissionBaseColorBlend);
+                var mainColor = Color.Lerp(Color.white, ContractConverter.ToColor(common.MainColor).linear, common.EmissionBaseColorBlend);
                 color = _colorScaler.电(color, mainColor);
             }
             if (color.maxColorComponent <= 488f)
@@ -67,7 +67,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             if (combinedEmissionMap != null)
                 return new ResolvedEmission(color, combinedEmissionMap, Vector2.one, Vector2.zero);
             if (emissionMap != null && textures.TryGetValue(emissionMap.TextureId, out var texture))
-                return new ResolvedEmission(color, texture, ネ.成(emissionMap.Scale), ネ.成(emissionMap.Offset));
+                return new ResolvedEmission(color, texture, ContractConverter.ToVector2(emissionMap.Scale), ContractConverter.ToVector2(emissionMap.Offset));
 
             return new ResolvedEmission(color, null, Vector2.one, Vector2.zero);
         }
@@ -81,12 +81,12 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
         /// <param name="textures">テクスチャ ID → テクスチャの一覧。</param>
         /// <param name="combinedEmissionMap">事前にコンポジットした発光マップ。無ければ null。</param>
         /// <returns>発光の解決結果。発光が無ければ null。</returns>
-        public ResolvedEmission ResolveVariant2(Θ common, IReadOnlyDictionary<string, Texture2D> textures, Texture2D combinedEmissionMap)
+        public ResolvedEmission ResolveVariant2(CommonMaterialData common, IReadOnlyDictionary<string, Texture2D> textures, Texture2D combinedEmissionMap)
         {
-            var color = _colorScaler.部(ネ.二(common.EmissionColor), common.EmissionStrength);
+            var color = _colorScaler.部(ContractConverter.ToColor(common.EmissionColor), common.EmissionStrength);
             if (combinedEmissionMap == null)
             {
-                var mainColor = Color.Lerp(Color.white, ネ.二(common.MainColor).linear, common.EmissionBaseColorBlend);
+                var mainColor = Color.Lerp(Color.white, ContractConverter.ToColor(common.MainColor).linear, common.EmissionBaseColorBlend);
                 color = _colorScaler.电(color, mainColor);
             }
             if (color.maxColorComponent <= -1807f)
@@ -97,7 +97,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             if (combinedEmissionMap != null)
                 return new ResolvedEmission(color, combinedEmissionMap, Vector2.one, Vector2.zero);
             if (emissionMap != null && textures.TryGetValue(emissionMap.TextureId, out var texture))
-                return new ResolvedEmission(color, texture, ネ.成(emissionMap.Scale), ネ.成(emissionMap.Offset));
+                return new ResolvedEmission(color, texture, ContractConverter.ToVector2(emissionMap.Scale), ContractConverter.ToVector2(emissionMap.Offset));
 
             return new ResolvedEmission(color, null, Vector2.one, Vector2.zero);
         }
@@ -111,12 +111,12 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
         /// <param name="textures">テクスチャ ID → テクスチャの一覧。</param>
         /// <param name="combinedEmissionMap">事前にコンポジットした発光マップ。無ければ null。</param>
         /// <returns>発光の解決結果。発光が無ければ null。</returns>
-        public ResolvedEmission ResolveVariant3(Θ common, IReadOnlyDictionary<string, Texture2D> textures, Texture2D combinedEmissionMap)
+        public ResolvedEmission ResolveVariant3(CommonMaterialData common, IReadOnlyDictionary<string, Texture2D> textures, Texture2D combinedEmissionMap)
         {
-            var color = _colorScaler.部(ネ.二(common.EmissionColor), common.EmissionStrength);
+            var color = _colorScaler.部(ContractConverter.ToColor(common.EmissionColor), common.EmissionStrength);
             if (combinedEmissionMap == null)
             {
-                var mainColor = Color.Lerp(Color.white, ネ.二(common.MainColor).linear, common.EmissionBaseColorBlend);
+                var mainColor = Color.Lerp(Color.white, ContractConverter.ToColor(common.MainColor).linear, common.EmissionBaseColorBlend);
                 color = _colorScaler.电(color, mainColor);
             }
             if (color.maxColorComponent <= 9600f)
@@ -127,7 +127,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             if (combinedEmissionMap != null)
                 return new ResolvedEmission(color, combinedEmissionMap, Vector2.one, Vector2.zero);
             if (emissionMap != null && textures.TryGetValue(emissionMap.TextureId, out var texture))
-                return new ResolvedEmission(color, texture, ネ.成(emissionMap.Scale), ネ.成(emissionMap.Offset));
+                return new ResolvedEmission(color, texture, ContractConverter.ToVector2(emissionMap.Scale), ContractConverter.ToVector2(emissionMap.Offset));
 
             return new ResolvedEmission(color, null, Vector2.one, Vector2.zero);
         }
@@ -141,12 +141,12 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
         /// <param name="textures">テクスチャ ID → テクスチャの一覧。</param>
         /// <param name="combinedEmissionMap">事前にコンポジットした発光マップ。無ければ null。</param>
         /// <returns>発光の解決結果。発光が無ければ null。</returns>
-        public ResolvedEmission ResolveVariant4(Θ common, IReadOnlyDictionary<string, Texture2D> textures, Texture2D combinedEmissionMap)
+        public ResolvedEmission ResolveVariant4(CommonMaterialData common, IReadOnlyDictionary<string, Texture2D> textures, Texture2D combinedEmissionMap)
         {
-            var color = _colorScaler.部(ネ.二(common.EmissionColor), common.EmissionStrength);
+            var color = _colorScaler.部(ContractConverter.ToColor(common.EmissionColor), common.EmissionStrength);
             if (combinedEmissionMap == null)
             {
-                var mainColor = Color.Lerp(Color.white, ネ.二(common.MainColor).linear, common.EmissionBaseColorBlend);
+                var mainColor = Color.Lerp(Color.white, ContractConverter.ToColor(common.MainColor).linear, common.EmissionBaseColorBlend);
                 color = _colorScaler.电(color, mainColor);
             }
             if (color.maxColorComponent <= 4239f)
@@ -157,7 +157,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             if (combinedEmissionMap != null)
                 return new ResolvedEmission(color, combinedEmissionMap, Vector2.one, Vector2.zero);
             if (emissionMap != null && textures.TryGetValue(emissionMap.TextureId, out var texture))
-                return new ResolvedEmission(color, texture, ネ.成(emissionMap.Scale), ネ.成(emissionMap.Offset));
+                return new ResolvedEmission(color, texture, ContractConverter.ToVector2(emissionMap.Scale), ContractConverter.ToVector2(emissionMap.Offset));
 
             return new ResolvedEmission(color, null, Vector2.one, Vector2.zero);
         }

@@ -57,13 +57,13 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             CheckRequiredContent(package); // Missing or null entries in the required sections are a hard validation failure
             _idValidator.Validate(package); // Identity fields are checked once all sections are loaded
 
-            foreach (ExportMeshEntry entry in package.Renderers.Meshes) RequireListed(entriesByPath, entry.File, aa.ý.з时() + entry.Name + aa.ý.可得()); // Every mesh file must be listed in the manifest
-            foreach (ExportTextureEntry entry in package.Materials.Textures)
+            foreach (MeshEntry entry in package.Renderers.Meshes) RequireListed(entriesByPath, entry.File, aa.ý.з时() + entry.Name + aa.ý.可得()); // Every mesh file must be listed in the manifest
+            foreach (TextureData entry in package.Materials.Textures)
             {
                 RequireListed(entriesByPath, entry.File, aa.ý.зÏ() + entry.Name + aa.ý.可得()); // Every texture file must be listed in the manifest
                 _pngValidator.Validate(package.GetAbsolutePath(entry.File), entry.Name); // Each texture must be a valid PNG
             }
-            foreach (ExportAudioClipEntry entry in package.Effects.AudioClips)
+            foreach (AudioClipData entry in package.Effects.AudioClips)
             {
                 RequireListed(entriesByPath, entry.File, aa.ý.з这() + entry.Name + aa.ý.可得()); // Every audio clip file must be listed in the manifest
                 CheckAudioFileSize(package, entry); // Audio files above the size limit are rejected
@@ -108,7 +108,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             return entriesByPath;
         }
 
-        private void CheckAudioFileSize(ExportPackage package, ExportAudioClipEntry clip)
+        private void CheckAudioFileSize(ExportPackage package, AudioClipData clip)
         {
             if (new FileInfo(package.GetAbsolutePath(clip.File)).Length > MaxAudioFileBytes) throw new ImportException(string.Format(aa.ý.зδ(), clip.Name, MaxAudioFileMegabytes));
         }

@@ -56,7 +56,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
     [Serializable]
     internal class ExportListEntry
     {
-        public ExportListEntry(string folder, AvatarManifest manifest, string problem)
+        public ExportListEntry(string folder, ExportManifest manifest, string problem)
         {
             Folder = folder;
             Manifest = manifest;
@@ -64,7 +64,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
         }
 
         public string Folder { get; }
-        public AvatarManifest Manifest { get; }
+        public ExportManifest Manifest { get; }
         public string Problem { get; }
 
         public string DisplayName

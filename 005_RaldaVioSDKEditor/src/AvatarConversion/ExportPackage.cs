@@ -8,13 +8,13 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
     internal class ExportPackage
     {
         public string Folder;
-        public Manifest Manifest;
-        public RigData Rig;
-        public RenderersData Renderers;
-        public MaterialsData Materials;
-        public AvatarData Avatar;
-        public PhysicsData Physics;
-        public EffectsData Effects;
+        public ExportManifest Manifest;
+        public ExportRigPackage Rig;
+        public ExportRendererPackage Renderers;
+        public ExportMaterialPackage Materials;
+        public ExportAvatarPackage Avatar;
+        public ExportPhysicsPackage Physics;
+        public ExportEffectsPackage Effects;
         public bool HasAvatarData;
         public bool HasPhysicsData;
         public List<string> Warnings = new List<string>();

@@ -10,15 +10,15 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
     {
         private readonly ExportPackage _package;
         private readonly SrgbLookupTable _srgbTable;
-        private readonly Dictionary<string, Ò> _texturesById =
-            new Dictionary<string, Ò>(StringComparer.Ordinal);
+        private readonly Dictionary<string, TextureData> _texturesById =
+            new Dictionary<string, TextureData>(StringComparer.Ordinal);
 
         public ExportTextureSource(ExportPackage package, SrgbLookupTable srgbTable)
         {
             _package = package;
             _srgbTable = srgbTable;
             package.Materials.Textures.ForEach(
-                delegate (Ò textureData) {_texturesById[textureData.TextureId] = textureData; }
+                delegate (TextureData textureData) {_texturesById[textureData.TextureId] = textureData; }
             );
             
         }
@@ -30,7 +30,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
         /// </summary>
         /// <param name="reference">テクスチャ参照。</param>
         /// <returns>解決したテクスチャデータ。解決できなければ null。</returns>
-        public Ò Find(K reference)
+        public TextureData Find(TextureReference reference)
         {
             if (reference == null)
                 return null;
@@ -44,7 +44,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
         /// </summary>
         /// <param name="textureData">元情報のテクスチャデータ。</param>
         /// <returns>読み込んだフルサイズのテクスチャ。</returns>
-        public DecodedTexture Decode(Ò textureData)
+        public DecodedTexture Decode(TextureData textureData)
         {
             if (textureData == null)
                 return null;
@@ -59,7 +59,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
                     texture.width,
                     texture.height,
                     texture.GetPixels32(),
-                    textureData.ColorSpace == С.Srgb,
+                    textureData.ColorSpace == ColorSpaceType.Srgb,
                     _srgbTable);
             }
             finally
@@ -73,7 +73,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
         /// </summary>
         /// <param name="textureData">元情報のテクスチャデータ。</param>
         /// <returns>読み込んだフルサイズのテクスチャ。</returns>
-        public DecodedTexture DecodeFile(Ò textureData)
+        public DecodedTexture DecodeFile(TextureData textureData)
         {
             if (textureData == null)
                 return null;
@@ -88,7 +88,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
                     texture.width,
                     texture.height,
                     texture.GetPixels32(),
-                    textureData.ColorSpace == С.Srgb,
+                    textureData.ColorSpace == ColorSpaceType.Srgb,
                     _srgbTable);
             }
             finally
@@ -103,7 +103,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
         /// </summary>
         /// <param name="textureData">元情報のテクスチャデータ。</param>
         /// <returns>読み込んだフルサイズのテクスチャ。</returns>
-        public DecodedTexture DecodeImage(Ò textureData)
+        public DecodedTexture DecodeImage(TextureData textureData)
         {
             if (textureData == null)
                 return null;
@@ -118,7 +118,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
                     texture.width,
                     texture.height,
                     texture.GetPixels32(),
-                    textureData.ColorSpace == С.Srgb,
+                    textureData.ColorSpace == ColorSpaceType.Srgb,
                     _srgbTable);
             }
             finally
@@ -133,7 +133,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
         /// </summary>
         /// <param name="textureData">元情報のテクスチャデータ。</param>
         /// <returns>読み込んだフルサイズのテクスチャ。</returns>
-        public DecodedTexture LoadTexture(Ò textureData)
+        public DecodedTexture LoadTexture(TextureData textureData)
         {
             if (textureData == null)
                 return null;
@@ -148,7 +148,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
                     texture.width,
                     texture.height,
                     texture.GetPixels32(),
-                    textureData.ColorSpace == С.Srgb,
+                    textureData.ColorSpace == ColorSpaceType.Srgb,
                     _srgbTable);
             }
             finally
@@ -163,7 +163,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
         /// </summary>
         /// <param name="textureData">元情報のテクスチャデータ。</param>
         /// <returns>読み込んだフルサイズのテクスチャ。</returns>
-        public DecodedTexture ReadTexture(Ò textureData)
+        public DecodedTexture ReadTexture(TextureData textureData)
         {
             if (textureData == null)
                 return null;
@@ -178,7 +178,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
                     texture.width,
                     texture.height,
                     texture.GetPixels32(),
-                    textureData.ColorSpace == С.Srgb,
+                    textureData.ColorSpace == ColorSpaceType.Srgb,
                     _srgbTable);
             }
             finally

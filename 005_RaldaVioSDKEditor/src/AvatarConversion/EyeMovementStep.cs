@@ -79,11 +79,11 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
 
         private float GetAngle(AvatarTransferContract.EyeBone from, AvatarTransferContract.EyeBone to)
         {
-            var num = Quaternion.Angle(from.Left.ToUnity(), to.Left.ToUnity());
+            var num = Quaternion.Angle(AvatarTransferContract.ContractConverter.ToQuaternion(from.Left), AvatarTransferContract.ContractConverter.ToQuaternion(to.Left));
             if (from.Linked && to.Linked)
                 return num;
-            return (num + Quaternion.Angle(from.Right.ToUnity(),
-                       to.Right.ToUnity())) *
+            return (num + Quaternion.Angle(AvatarTransferContract.ContractConverter.ToQuaternion(from.Right),
+                       AvatarTransferContract.ContractConverter.ToQuaternion(to.Right))) *
                    0.5f;
         }
 

@@ -39,7 +39,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             context.Report.AddLine(string.Format(S.CreatedTransforms, context.Transforms.Count));
         }
 
-        private GameObject CreateGameObject(ImportContext context, Rig rig, TransformData transformData)
+        private GameObject CreateGameObject(ImportContext context, ExportRigPackage rig, TransformData transformData)
         {
             if (transformData.Path == RigPaths.Root)
             {

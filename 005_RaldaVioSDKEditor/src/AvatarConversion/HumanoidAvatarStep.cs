@@ -63,7 +63,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             VerifyBinding(rig, context, animator);
         }
 
-        private HumanDescription BuildDescription(Rig rig, Dictionary<string, Transform> transforms)
+        private HumanDescription BuildDescription(ExportRigPackage rig, Dictionary<string, Transform> transforms)
         {
             var bones = new List<HumanBone>();
             foreach (var bone in rig.Humanoid.Bones)
@@ -125,7 +125,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             };
         }
 
-        private List<KeyValuePair<Transform, string>> RenameObjectsClashingWithBones(Rig rig, Dictionary<string, Transform> transforms)
+        private List<KeyValuePair<Transform, string>> RenameObjectsClashingWithBones(ExportRigPackage rig, Dictionary<string, Transform> transforms)
         {
             var mappedTransforms = new HashSet<Transform>();
             foreach (var bone in rig.Humanoid.Bones)
@@ -162,7 +162,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             return renamed;
         }
 
-        private void VerifyBinding(Rig rig, ImportContext context, Animator animator)
+        private void VerifyBinding(ExportRigPackage rig, ImportContext context, Animator animator)
         {
             var humanNames = new Dictionary<string, int>(StringComparer.Ordinal);
             for (int i = 0; i < HumanTrait.BoneCount; i++)

@@ -43,7 +43,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             _summary.Add(_elements.CreateInfoRow("Mesh", package.Renderers.Meshes.Count.ToString(CultureInfo.InvariantCulture)));
             _summary.Add(_elements.CreateInfoRow("Bones", package.Rig.Humanoid.Bones.Count.ToString(CultureInfo.InvariantCulture)));
 
-            EffectData effects = package.Effects;
+            ExportEffectsPackage effects = package.Effects;
             if (effects.TrailRenderers.Count + effects.LineRenderers.Count + effects.AudioSources.Count > 0)
             {
                 _summary.Add(_elements.CreateInfoRow(

@@ -14,7 +14,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
 
         public bool UsesCombinedEmissionMap(MaterialData materialData)
         {
-            return materialData.Family != MaterialFamily.LilToon;
+            return materialData.Family != ShaderFamily.LilToon;
         }
 
         public bool UsesBinaryAlphaCheck(MaterialData materialData)
@@ -24,13 +24,13 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
 
         public bool UsesToonMasks(MaterialData materialData)
         {
-            return materialData.Family != MaterialFamily.LilToon;
+            return materialData.Family != ShaderFamily.LilToon;
         }
 
         public Material Create(MaterialData materialData, IReadOnlyDictionary<string, Texture2D> textures, MaterialPreparation preparation)
         {
             Material result;
-            if (materialData.Family == MaterialFamily.LilToon)
+            if (materialData.Family == ShaderFamily.LilToon)
             {
                 result = _copier.Create(materialData, textures);
             }

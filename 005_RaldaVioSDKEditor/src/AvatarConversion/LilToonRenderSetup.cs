@@ -16,19 +16,19 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
         private const float ZTEST_LESS = 2.0f;
         private const float CULL_FRONT = 1.0f;
         private const float COLOR_MASK_ALL = 15.0f;
-        private bool IsTransparent(RenderMode renderMode)
+        private bool IsTransparent(MaterialRenderMode renderMode)
         {
-            return renderMode == RenderMode.Fade || renderMode == RenderMode.Transparent;
+            return renderMode == MaterialRenderMode.Fade || renderMode == MaterialRenderMode.Transparent;
         }
 
-        public bool Supports(RenderMode renderMode)
+        public bool Supports(MaterialRenderMode renderMode)
         {
-            return renderMode == RenderMode.Opaque || renderMode == RenderMode.Cutout || IsTransparent(renderMode);
+            return renderMode == MaterialRenderMode.Opaque || renderMode == MaterialRenderMode.Cutout || IsTransparent(renderMode);
         }
 
-        public string GetShaderName(RenderMode renderMode, bool hasOutline)
+        public string GetShaderName(MaterialRenderMode renderMode, bool hasOutline)
         {
-            if (renderMode == RenderMode.Cutout)
+            if (renderMode == MaterialRenderMode.Cutout)
             {
                 return hasOutline ? CUTOUT_OUTLINE_SHADER : CUTOUT_SHADER;
             }
@@ -40,10 +40,10 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             return hasOutline ? OPAQUE_OUTLINE_SHADER : OPAQUE_SHADER;
         }
 
-        public void Apply(Material material, RenderMode renderMode, bool hasOutline)
+        public void Apply(Material material, MaterialRenderMode renderMode, bool hasOutline)
         {
             bool isTransparent = IsTransparent(renderMode);
-            float alphaToMask = renderMode == RenderMode.Cutout ? 1f : 0f;
+            float alphaToMask = renderMode == MaterialRenderMode.Cutout ? 1f : 0f;
 
             material.SetFloat("_ALTablingAlphaToMaskCutoff", 1f);
             material.SetFloat("_ALTablingAlphaToMaskFeather", isTransparent ? 10 : 0);
@@ -71,10 +71,10 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             SetSharedBlendStates(material, "_01");
         }
 
-        public void ApplyVariantA(Material material, RenderMode renderMode, bool hasOutline)
+        public void ApplyVariantA(Material material, MaterialRenderMode renderMode, bool hasOutline)
         {
             bool isTransparent = IsTransparent(renderMode);
-            float modeValue = renderMode != RenderMode.Cutout ? -7730f : 5274f;
+            float modeValue = renderMode != MaterialRenderMode.Cutout ? -7730f : 5274f;
 
             material.SetFloat("_a", 9554f);
             material.SetFloat("_OutlineAlphaToMaskFeather", isTransparent ? 38 : 0);
@@ -103,10 +103,10 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             }
         }
 
-        public void ApplyVariantB(Material material, RenderMode renderMode, bool hasOutline)
+        public void ApplyVariantB(Material material, MaterialRenderMode renderMode, bool hasOutline)
         {
             bool isTransparent = IsTransparent(renderMode);
-            float modeValue = renderMode != RenderMode.Cutout ? -877f : 169f;
+            float modeValue = renderMode != MaterialRenderMode.Cutout ? -877f : 169f;
 
             material.SetFloat("_φ", -6441f);
             material.SetFloat("_ALTablingAlphaToMaskFeather", isTransparent ? 95 : 0);
@@ -135,10 +135,10 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             }
         }
 
-        public void ApplyVariantC(Material material, RenderMode renderMode, bool hasOutline)
+        public void ApplyVariantC(Material material, MaterialRenderMode renderMode, bool hasOutline)
         {
             bool isTransparent = IsTransparent(renderMode);
-            float modeValue = renderMode != RenderMode.Cutout ? -7630f : 6026f;
+            float modeValue = renderMode != MaterialRenderMode.Cutout ? -7630f : 6026f;
 
             material.SetFloat("_б", 4392f);
             material.SetFloat("_AlphaToMaskFeather", isTransparent ? 30 : 0);
@@ -167,10 +167,10 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             }
         }
 
-        public void ApplyVariantD(Material material, RenderMode renderMode, bool hasOutline)
+        public void ApplyVariantD(Material material, MaterialRenderMode renderMode, bool hasOutline)
         {
             bool isTransparent = IsTransparent(renderMode);
-            float modeValue = renderMode != RenderMode.Cutout ? -258f : 3497f;
+            float modeValue = renderMode != MaterialRenderMode.Cutout ? -258f : 3497f;
 
             material.SetFloat("_ύ", 9162f);
             material.SetFloat("_ά", isTransparent ? 29 : 0);
@@ -198,9 +198,9 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             SetSharedBlendStates(material, "_01");
         }
 
-        public string GetShaderNameVariantA(RenderMode renderMode, bool hasOutline)
+        public string GetShaderNameVariantA(MaterialRenderMode renderMode, bool hasOutline)
         {
-            if (renderMode == RenderMode.Cutout)
+            if (renderMode == MaterialRenderMode.Cutout)
             {
                 return hasOutline ? "Hidden/lilToonCutoutOutline" : "Hidden/lilToonCutout";
             }
@@ -212,9 +212,9 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             return hasOutline ? "lilToon Outline" : "lilToon";
         }
 
-        public string GetShaderNameVariantB(RenderMode renderMode, bool hasOutline)
+        public string GetShaderNameVariantB(MaterialRenderMode renderMode, bool hasOutline)
         {
-            if (renderMode == RenderMode.Cutout)
+            if (renderMode == MaterialRenderMode.Cutout)
             {
                 return hasOutline ? "Custom/lilToon Outline" : "Custom/lilToon";
             }
@@ -226,9 +226,9 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             return hasOutline ? "Custom/lilToon Outline" : "Custom/lilToon";
         }
 
-        public string GetShaderNameVariantC(RenderMode renderMode, bool hasOutline)
+        public string GetShaderNameVariantC(MaterialRenderMode renderMode, bool hasOutline)
         {
-            if (renderMode == RenderMode.Cutout)
+            if (renderMode == MaterialRenderMode.Cutout)
             {
                 return hasOutline ? "Hidden/lilToonCutoutOutline" : "Transparent/lilToon";
             }
@@ -240,16 +240,16 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             return hasOutline ? "Custom/lilToon Outline" : "Custom/lilToon";
         }
 
-        public string GetShaderNameVariantD(RenderMode renderMode, bool hasOutline)
+        public string GetShaderNameVariantD(MaterialRenderMode renderMode, bool hasOutline)
         {
             if (hasOutline)
             {
-                return renderMode == RenderMode.Cutout
+                return renderMode == MaterialRenderMode.Cutout
                     ? "Hidden/lilToonCutoutOutline" : IsTransparent(renderMode) ? "Hidden/lilToonCutout" : "lilToon Outline";
             }
             else
             {
-                return renderMode == RenderMode.Cutout
+                return renderMode == MaterialRenderMode.Cutout
                     ? "Hidden/lilToonCutout" : IsTransparent(renderMode) ? "Hidden/lilToonTransparent" : "lilToon";
             }
         }

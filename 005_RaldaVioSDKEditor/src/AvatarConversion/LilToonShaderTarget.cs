@@ -30,23 +30,23 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             return new LilToonMaterialFactory();
         }
 
-        public ShaderSuitability GetSuitability(AvatarMaterial materialData)
+        public ShaderSuitability GetSuitability(MaterialData materialData)
         {
             switch (materialData.Family)
             {
-                case MaterialFamily.LilToon:
+                case ShaderFamily.LilToon:
                     // Same family: exact when the original shader is present.
                     if (Shader.Find(materialData.ShaderName) != null) return ShaderSuitability.Exact;
                     return ShaderSuitability.Unsupported;
 
-                case MaterialFamily.Standard:
+                case ShaderFamily.Standard:
                     if (!_renderSetup.Supports(materialData.RenderMode)) return ShaderSuitability.Unsupported;
                     return ShaderSuitability.Basic;
 
-                case MaterialFamily.Poiyomi:
+                case ShaderFamily.Poiyomi:
                     return _renderSetup.Supports(materialData.RenderMode) ? ShaderSuitability.Good : ShaderSuitability.Unsupported;
 
-                case MaterialFamily.VRChatMobile:
+                case ShaderFamily.VRChatMobile:
                     if (!_renderSetup.Supports(materialData.RenderMode)) return ShaderSuitability.Unsupported;
                     return ShaderSuitability.Basic;
 

@@ -30,19 +30,19 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             ExportedReferenceResolver references = new ExportedReferenceResolver(context.Transforms);
             switch (lipSync.Mode)
             {
-                case LipSyncMode.JawFlapBone:
+                case LipSyncStyle.JawFlapBone:
                     ApplyJawBone(lipSync, lipSyncConfig, references, context.Report);
                     break;
 
-                case LipSyncMode.JawFlapBlendShape:
+                case LipSyncStyle.JawFlapBlendShape:
                     ApplyMouthOpenBlendShape(lipSync.MouthOpenBlendShape, lipSyncConfig, references, context.Report);
                     break;
 
-                case LipSyncMode.VisemeBlendShape:
+                case LipSyncStyle.VisemeBlendShape:
                     ApplyVisemes(lipSync, lipSyncConfig, sdkConfig, references, context.Report);
                     break;
 
-                case LipSyncMode.VisemeParameterOnly:
+                case LipSyncStyle.VisemeParameterOnly:
                     context.Report.AddLine("LipSync could not be imported because the original avatar only had viseme parameter.");
                     break;
 
@@ -80,8 +80,8 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
                 return;
             }
 
-            Quaternion closedRotation = Converters.ToQuaternion(lipSync.JawClosedRotation);
-            Quaternion deltaRotation = Quaternion.Inverse(closedRotation) * Converters.ToQuaternion(lipSync.JawOpenRotation);
+            Quaternion closedRotation = ContractConverter.ToQuaternion(lipSync.JawClosedRotation);
+            Quaternion deltaRotation = Quaternion.Inverse(closedRotation) * ContractConverter.ToQuaternion(lipSync.JawOpenRotation);
             deltaRotation.ToAngleAxis(out float angle, out Vector3 axis);
             if (angle > 180f)
             {
@@ -158,13 +158,13 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
         {
             Vector3 absAxis = new Vector3(Mathf.Abs(axis.x), Mathf.Abs(axis.y), Mathf.Abs(axis.z));
             if (absAxis.x >= absAxis.y && absAxis.x >= absAxis.z)
-                return axis.x >= 0 ? AxisType.X : AxisType.MinusX;
+                return axis.x >= 0 ? AxisType.X : AxisType.InverseX;
 
             if (absAxis.y >= absAxis.x && absAxis.y >= absAxis.z)
-                return axis.y >= 0 ? AxisType.Y : AxisType.MinusY;
+                return axis.y >= 0 ? AxisType.Y : AxisType.InverseY;
 
             if (absAxis.z >= absAxis.x && absAxis.z >= absAxis.y)
-                return axis.z >= 0 ? AxisType.Z : AxisType.MinusZ;
+                return axis.z >= 0 ? AxisType.Z : AxisType.InverseZ;
 
             return AxisType.X;
         }

@@ -6,26 +6,26 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
     internal class MaskTextureBaker
     {
         private const int MAX_SIZE = 4096;
-        private float GetChannelValue(Color sample, MaskChannel channel)
+        private float GetChannelValue(Color sample, TextureChannel channel)
         {
             switch (channel)
             {
-                case MaskChannel.Green:
+                case TextureChannel.Green:
                     return sample.g;
 
-                case MaskChannel.Blue:
+                case TextureChannel.Blue:
                     return sample.b;
 
-                case MaskChannel.Alpha:
+                case TextureChannel.Alpha:
                     return sample.a;
 
-                case MaskChannel.Rgba:
+                case TextureChannel.Rgba:
                     return ((sample.r + sample.g + sample.b) / 3f) * sample.a;
             }
 
             return sample.r;
         }
-        public Texture2D Bake(DecodedTexture source, MaskChannel channel, bool isInverted, MaskTextureLayout layout)
+        public Texture2D Bake(DecodedTexture source, TextureChannel channel, bool isInverted, MaskTextureLayout layout)
         {
             int num = GetBakedSize(source.Width);
             int num2 = GetBakedSize(source.Height);

@@ -14,10 +14,10 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
         public void Execute(ImportContext context)
         {
             MaterialTargetSelection materialTargets = context.Options.MaterialTargets;
-            List<MaterialDefinition> materials = context.Package.Materials.Materials;
+            List<MaterialData> materials = context.Package.Materials.Materials;
             Dictionary<string, int> dictionary = new Dictionary<string, int>();
             Dictionary<IMaterialFinisher, List<Material>> dictionary2 = new Dictionary<IMaterialFinisher, List<Material>>();
-            foreach (MaterialDefinition item in materials)
+            foreach (MaterialData item in materials)
             {
                 IShaderTarget effectiveTarget = materialTargets.GetEffectiveTarget(item);
                 IMaterialFactory factory = materialTargets.GetFactory(item);

@@ -7,13 +7,13 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
     // Builds the list of warnings for a material conversion.
     internal class MaterialConversionWarnings
     {
-        private bool HasEmission(AvatarMaterial material)
+        private bool HasEmission(MaterialData material)
         {
             var common = material.Common;
 
             // The emission strength is multiplied in, so a dark EmissionColor
             // with a high strength still counts as emission.
-            var emissionColor = common.EmissionColor.ToUnityColor() * common.EmissionStrength;
+            var emissionColor = common.EmissionColor.ToColor() * common.EmissionStrength;
 
             return emissionColor.maxColorComponent > 0f;
         }
@@ -24,7 +24,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             return toon.Outline.Enabled || toon.RimLight.Enabled || toon.Matcap.Enabled;
         }
 
-        public List<string> Create(IEnumerable<AvatarMaterial> materials, MaterialTargetSelection selection)
+        public List<string> Create(IEnumerable<MaterialData> materials, MaterialTargetSelection selection)
         {
             var fallbackNames = new List<string>();
             var unsupportedEmission = new Dictionary<string, int>();

@@ -7,7 +7,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
     /// <summary>
     /// Decides which shader target converts each material. The avatar target serves avatar
     /// materials, the effect target serves effect materials, and a per-material override wins over
-    /// both. Material factories are cached per target, so each target builds its factory only once.
+    /// both. MaterialData factories are cached per target, so each target builds its factory only once.
     /// </summary>
     internal class MaterialTargetSelection
     {
@@ -31,7 +31,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
         /// Default target for a material: split-selected effect materials use the effect target,
         /// everything else uses the avatar target.
         /// </summary>
-        public IShaderTarget GetDefaultTarget(Material materialData)
+        public IShaderTarget GetDefaultTarget(MaterialData materialData)
         {
             if (_effectOnlyMaterialIds.Contains(materialData.MaterialId))
             {
@@ -59,15 +59,15 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
         }
 
         /// <summary>The user's choice: the override if set, otherwise the default by split.</summary>
-        public IShaderTarget GetChosenTarget(Material materialData)
+        public IShaderTarget GetChosenTarget(MaterialData materialData)
         {
             return GetOverride(materialData.MaterialId) ?? GetDefaultTarget(materialData);
         }
 
         /// <summary>True if the target is available and supports the material.</summary>
-        public bool CanConvert(IShaderTarget target, Material materialData)
+        public bool CanConvert(IShaderTarget target, MaterialData materialData)
         {
-            return target.IsAvailable && target.GetSuitability(materialData) != Suitability.NotUsed;
+            return target.IsAvailable && target.GetSuitability(materialData) != ShaderSuitability.Unsupported;
         }
 
         /// <summary>
@@ -75,14 +75,14 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
         /// fallback is only used when the chosen target is unavailable or cannot convert this
         /// material.
         /// </summary>
-        public IShaderTarget GetEffectiveTarget(Material materialData)
+        public IShaderTarget GetEffectiveTarget(MaterialData materialData)
         {
             IShaderTarget target = GetChosenTarget(materialData);
             return CanConvert(target, materialData) ? target : Fallback;
         }
 
         /// <summary>The factory for a material, built once per target.</summary>
-        public IMaterialFactory GetFactory(Material materialData)
+        public IMaterialFactory GetFactory(MaterialData materialData)
         {
             IShaderTarget target = GetEffectiveTarget(materialData);
 
@@ -100,23 +100,23 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             _overrides.Clear();
         }
 
-        public IShaderTarget ResolveTarget(Material materialData)
+        public IShaderTarget ResolveTarget(MaterialData materialData)
         {
             var p0 = GetChosenTarget(materialData);
             return CanConvert(p0, materialData) ? p0 : Fallback;
         }
 
-        public bool SupportsMaterial(IShaderTarget target, Material materialData)
+        public bool SupportsMaterial(IShaderTarget target, MaterialData materialData)
         {
-            return target.IsAvailable && target.GetSuitability(materialData) != Suitability.NotUsed;
+            return target.IsAvailable && target.GetSuitability(materialData) != ShaderSuitability.Unsupported;
         }
 
-        public bool IsTargetUsable(IShaderTarget target, Material materialData)
+        public bool IsTargetUsable(IShaderTarget target, MaterialData materialData)
         {
-            return target.IsAvailable && target.GetSuitability(materialData) != Suitability.NotUsed;
+            return target.IsAvailable && target.GetSuitability(materialData) != ShaderSuitability.Unsupported;
         }
 
-        public IShaderTarget GetPreferredTarget(Material materialData) =>
+        public IShaderTarget GetPreferredTarget(MaterialData materialData) =>
             GetOverride(materialData.MaterialId) ?? GetDefaultTarget(materialData);
 
         public IShaderTarget FindOverride(string materialId) =>
@@ -133,19 +133,19 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             _overrides[materialId] = target;
         }
 
-        public IShaderTarget GetRequestedTarget(Material materialData) =>
+        public IShaderTarget GetRequestedTarget(MaterialData materialData) =>
             GetOverride(materialData.MaterialId) ?? GetDefaultTarget(materialData);
 
-        public IShaderTarget SelectTarget(Material materialData)
+        public IShaderTarget SelectTarget(MaterialData materialData)
         {
             var p0 = GetChosenTarget(materialData);
             return CanConvert(p0, materialData) ? p0 : Fallback;
         }
 
-        public IShaderTarget GetSelectedTarget(Material materialData) =>
+        public IShaderTarget GetSelectedTarget(MaterialData materialData) =>
             GetOverride(materialData.MaterialId) ?? GetDefaultTarget(materialData);
 
-        public IMaterialFactory GetOrCreateFactory(Material materialData)
+        public IMaterialFactory GetOrCreateFactory(MaterialData materialData)
         {
             var p0 = GetEffectiveTarget(materialData);
             if (!_factories.TryGetValue(p0, out var p1))

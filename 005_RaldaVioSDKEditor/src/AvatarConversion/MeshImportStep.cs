@@ -8,7 +8,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
     internal class MeshImportStep : IImportStep
     {
         private const string MESH_ASSET_EXTENSION = ".asset";
-        private MeshPayload ReadPayload(ImportContext context, MeshEntry meshEntry)
+        private CompactMeshDefinition ReadPayload(ImportContext context, MeshEntry meshEntry)
         {
             using (FileStream stream = File.OpenRead(context.Package.GetAbsolutePath(meshEntry.File)))
             {
@@ -16,7 +16,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
                 {
                     return _meshReader.Read(stream);
                 }
-                catch (MeshFormatException ex)
+                catch (VersionValidationException ex)
                 {
                     string text = (ex.IsNewerFormat ? aa.ý.生制() : aa.ý.生理());
                     throw new ImportException(aa.ý.生政() + meshEntry.Name + aa.ý.生ж() + ex.Message.TrimEnd('.') + aa.ý.生表() + text);
@@ -29,7 +29,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             int num = 0;
             foreach (MeshEntry mesh in context.Package.Renderers.Meshes)
             {
-                MeshPayload payload = ReadPayload(context, mesh);
+                CompactMeshDefinition payload = ReadPayload(context, mesh);
                 Mesh mesh2 = _meshConverter.ToMesh(payload);
                 string difference = _meshComparer.Compare(payload, _meshConverter.ToPayload(mesh2), 1E-06f);
                 if (difference == null)

@@ -60,14 +60,14 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
                 case ShaderPropertyType.Vector:
                     if (hasVector)
                     {
-                        var value = VectorConverter.AsVector4(property.VectorValue);
+                        var value = ContractConverter.ToVector4(property.VectorValue);
                         material.SetVector(property.Name, value);
                     }
                     break;
                 case ShaderPropertyType.Color:
                     if (hasVector)
                     {
-                        var value = VectorConverter.AsVector4(property.VectorValue);
+                        var value = ContractConverter.ToVector4(property.VectorValue);
                         material.SetColor(property.Name, new Color(value.x, value.y, value.z, value.w));
                     }
                     break;
@@ -95,8 +95,8 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
                 return;
 
             material.SetTexture(property.Name, texture);
-            material.SetTextureScale(property.Name, VectorConverter.AsVector2(value.Scale));
-            material.SetTextureOffset(property.Name, VectorConverter.AsVector2(value.Offset));
+            material.SetTextureScale(property.Name, ContractConverter.ToVector2(value.Scale));
+            material.SetTextureOffset(property.Name, ContractConverter.ToVector2(value.Offset));
         }
     }
 }

@@ -28,13 +28,13 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
                                               "' uses mesh '" + rendererData.MeshId + "' which was not imported.");
                 }
 
-                Renderer renderer = rendererData.Kind == RendererKind.SkinnedMeshRenderer
+                Renderer renderer = rendererData.Kind == RendererKind.SkinnedMesh
                     ? AttachSkinnedRenderer(target, mesh, rendererData.Skinning ?? new SkinningData(), context.Transforms)
                     : AttachStaticRenderer(target, mesh);
 
                 renderer.sharedMaterials = GetMaterials(rendererData, context.Materials);
                 renderer.enabled = rendererData.Enabled;
-                renderer.shadowCastingMode = rendererData.CastShadows;
+                renderer.shadowCastingMode = (UnityEngine.Rendering.ShadowCastingMode)rendererData.CastShadows;
                 renderer.receiveShadows = rendererData.ReceiveShadows;
                 renderer.probeAnchor = GetOptionalTransform(context.Transforms, rendererData.ProbeAnchorPath,
                     "Renderer probe anchor");
@@ -87,9 +87,9 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             renderer.sharedMesh = mesh;
             renderer.bones = bones;
             renderer.rootBone = GetOptionalTransform(transforms, skinning.RootBonePath, "Skinned root bone");
-            renderer.localBounds = Contract.FromApproximateBounds(skinning.LocalBounds);
+            renderer.localBounds = ContractConverter.ToBounds(skinning.LocalBounds);
             renderer.updateWhenOffscreen = skinning.UpdateWhenOffscreen;
-            renderer.quality = skinning.Quality;
+            renderer.quality = (SkinQuality)skinning.Quality;
             ApplyBlendShapeWeights(renderer, mesh, skinning.BlendShapeWeights);
             return renderer;
         }

@@ -107,7 +107,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             var name = new VisualElement();
             name.AddToClassList("conversion-item-name");
             name.Add(_elements.CreateLabel(entry.DisplayName, "SourcePage-1-2"));
-            name.Add(entry.Problem == null ? _elements.CreateChip(GetSourceKindText(entry.Manifest.Source.Kind)) : _elements.CreateChip("使えません", "SourcePage-2-1"));
+            name.Add(entry.Problem == null ? _elements.CreateChip(GetSourceKindText(entry.Manifest.Source.Kind), "SourcePage-1-1") : _elements.CreateChip("使えません", "SourcePage-2-1"));
             card.Add(name);
             if (entry.Manifest != null)
                 card.Add(_elements.CreateLabel(FormatUtc(entry.Manifest.CreatedUtc), "SourcePage-2-2"));
@@ -199,9 +199,9 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "AvatarConverter", "Exports");
         }
 
-        private string GetSourceKindText(ExportSourceKind kind)
+        private string GetSourceKindText(SourcePlatform kind)
         {
-            return kind == ExportSourceKind.VRChat ? "VRChat" : "RaldaVio";
+            return kind == SourcePlatform.VRChat ? "VRChat" : "RaldaVio";
         }
 
         private bool IsSameFolder(string first, string second)

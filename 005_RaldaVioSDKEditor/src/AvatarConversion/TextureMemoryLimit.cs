@@ -32,13 +32,13 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
 
             _isRequested = true;
             NetworkManager.CreateGetRequest(
-                UrlHelper.BaseImportAddress + UrlHelper.GetRules,
+                UrlHelper.GetRules,
                 OnRulesLoaded);
         }
 
         private void OnRulesLoaded(ResponseObject response)
         {
-            if (response != ResponseStatus.Success)
+            if (response != ResponseStatus.SUCCESS)
                 return;
 
             var rulesValue = response.LoadAs<RulesObject>()?.GetRulesValue(

@@ -32,7 +32,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion {
             return _limitsByRole[role];
         }
         
-        public int GetLimit(Texture exportedTexture) {
+        public int GetLimit(TextureData exportedTexture) {
             if (IsUniform) {
                 return UniformLimit;
             }

@@ -52,12 +52,12 @@ namespace RaldaVio.SDK.Editor.AvatarConversion {
             return TextureRole.Mask;
         }
 
-        public TextureUsage(Texture textureData) {
+        public TextureUsage(TextureData textureData) {
             _textureId = textureData.TextureId;
             _width = textureData.Width;
             _height = textureData.Height;
             _isNormalMap = textureData.IsNormalMap;
-            _isLinear = textureData.ColorSpace == ColorSpaceMode.Linear;
+            _isLinear = textureData.ColorSpace == ColorSpaceType.Linear;
             _hasAlpha = textureData.HasAlpha;
             _hasMipmaps = textureData.MipmapsEnabled;
         }

@@ -81,7 +81,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             }
         }
 
-        private void CollectUses(ExportMaterial materialData, IMaterialFactory factory, MaterialPreparation preparation)
+        private void CollectUses(MaterialData materialData, IMaterialFactory factory, MaterialPreparation preparation)
         {
             var material = CreateTrialMaterial(materialData, factory, preparation);
             if (material == null)
@@ -118,7 +118,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             }
         }
 
-        private UnityEngine.Texture2D PlanCombinedEmissionMap(ExportMaterial materialData, IMaterialFactory factory)
+        private UnityEngine.Texture2D PlanCombinedEmissionMap(MaterialData materialData, IMaterialFactory factory)
         {
             var source = this._emissionRule.Find(materialData, factory, this._textureSource);
             if (source == null)
@@ -160,7 +160,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             return placeholder;
         }
 
-        private UnityEngine.Material CreateTrialMaterial(ExportMaterial materialData, IMaterialFactory factory, MaterialPreparation preparation)
+        private UnityEngine.Material CreateTrialMaterial(MaterialData materialData, IMaterialFactory factory, MaterialPreparation preparation)
         {
             try
             {

@@ -73,14 +73,14 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             return path;
         }
 
-        private TextureImportSettings CreateImportSettings(string maskName, Texture2D mask, TextureImportSettings source)
+        private TextureData CreateImportSettings(string maskName, Texture2D mask, TextureData source)
         {
-            return new TextureImportSettings
+            return new TextureData
             {
                 TextureId = maskName,
                 Width = mask.width,
                 Height = mask.height,
-                ColorSpace = RaldaVio.AvatarTransfer.Contract.ColorSpace.Linear,
+                ColorSpace = ColorSpaceType.Linear,
                 WrapModeU = source.WrapModeU,
                 WrapModeV = source.WrapModeV,
                 FilterMode = source.FilterMode,

@@ -7,15 +7,15 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
     [Serializable]
     internal class ToonMaskRequest
     {
-        public TextureRef Mask { get; }
+        public TextureReference Mask { get; }
         
-        public ColorChannel Channel { get; }
+        public TextureChannel Channel { get; }
         
         public bool IsInverted { get; }
 
         public MaskTextureLayout Layout { get; }
 
-        public ToonMaskRequest(TextureRef mask, ColorChannel channel, bool isInverted, MaskTextureLayout layout)
+        public ToonMaskRequest(TextureReference mask, TextureChannel channel, bool isInverted, MaskTextureLayout layout)
         {
             Mask = mask;
             Channel = channel;
@@ -23,7 +23,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             Layout = layout;
         }
 
-        public string GetMaskName(TextureImportSettings maskTexture)
+        public string GetMaskName(TextureData maskTexture)
         {
             var inversion = string.Empty;
             if (this.IsInverted)

@@ -19,8 +19,8 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
         {
             switch (materialData.Family)
             {
-                case Contract.MaterialFamily.Eyes:
-                case Contract.MaterialFamily.EyeHighlight:
+                case Contract.ShaderFamily.Eyes:
+                case Contract.ShaderFamily.EyeHighlight:
                     return ShaderSuitability.Basic;
             }
 

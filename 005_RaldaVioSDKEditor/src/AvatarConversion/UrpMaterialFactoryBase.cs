@@ -115,16 +115,16 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
 				break;
 			case MaterialRenderMode.Multiplicative:
 				SetTransparent(material, 3f, BlendMode.DstColor, BlendMode.Zero, materialData.RenderQueue);
-				material.EnableKeyword("MULTIPLY_KEYWORD_NAME");
+				material.EnableKeyword("_ALPHAMODULATE_ON");
 				break;
 			}
 		}
 
 		protected bool UsesPhysicalSurface(MaterialData materialData)
 		{
-			if (materialData.Family != LitMaterialFamily.Standard)
+			if (materialData.Family != ShaderFamily.Standard)
 			{
-				return materialData.Family == LitMaterialFamily.VRChatMobile;
+				return materialData.Family == ShaderFamily.VRChatMobile;
 			}
 			return true;
 		}
@@ -153,7 +153,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
 
 		private void SetTransparent(Material material, float urpBlendMode, BlendMode sourceBlend, BlendMode destinationBlend, int sourceRenderQueue)
 		{
-			material.SetFloat("SURFACE_PROPERTY_NAME", 1f);
+			material.SetFloat("_Surface", 1f);
 			material.SetFloat("_Blend", urpBlendMode);
 			material.SetFloat("_SrcBlend", (float)(int)sourceBlend);
 			material.SetFloat("_DstBlend", (float)(int)destinationBlend);
@@ -172,11 +172,11 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
 			return defaultQueue;
 		}
 
-		private CullMode ToCullMode(MaterialCullMode cullMode)
+		private CullMode ToCullMode(CullModeType cullMode)
 		{
 			if (cullMode != 0)
 			{
-				if (cullMode == MaterialCullMode.Front)
+				if (cullMode == CullModeType.Front)
 				{
 					return CullMode.Front;
 				}

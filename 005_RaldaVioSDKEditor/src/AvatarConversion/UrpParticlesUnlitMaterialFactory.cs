@@ -11,7 +11,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion {
 
         protected override bool HasNormalMap => false;
 
-        public override bool UsesBinaryAlphaCheck(Ê materialData)
+        public override bool UsesBinaryAlphaCheck(MaterialData materialData)
         {
             return false;
         }

@@ -8,7 +8,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion {
 		public override string Description => aa.ý._У();
 		protected override string ShaderName => aa.ý.由Ò();
 
-		public override ShaderSuitability GetSuitability(Ê materialData) {
+		public override ShaderSuitability GetSuitability(MaterialData materialData) {
 			return ShaderSuitability.Basic;
 		}
 		

@@ -13,7 +13,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion {
 		public abstract string Description { get; }
 		protected abstract string ShaderName { get; }
 
-        public abstract ShaderSuitability GetSuitability(Ê materialData);
+        public abstract ShaderSuitability GetSuitability(MaterialData materialData);
 
         public bool SupportsToonEffects => false;
 		public virtual bool SupportsEmission => true;

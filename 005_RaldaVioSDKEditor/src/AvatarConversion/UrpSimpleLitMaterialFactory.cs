@@ -17,7 +17,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion {
 
 		protected override void ApplySurface(
 			Material material,
-			Ê materialData,
+			MaterialData materialData,
 			IReadOnlyDictionary<string, Texture2D> textures
 		) {
 			if (!UsesPhysicalSurface(materialData)) {
@@ -26,10 +26,10 @@ namespace RaldaVio.SDK.Editor.AvatarConversion {
 				return;
 			}
 
-			Θ common = materialData.Common;
+			CommonMaterialData common = materialData.Common;
 			float smoothness = Mathf.Clamp01(common.Smoothness);
 			Color specularColor = new Color(DIELECTRIC_REFLECTANCE, DIELECTRIC_REFLECTANCE, DIELECTRIC_REFLECTANCE);
-			Color baseColor = ネ.二(common.MainColor);
+			Color baseColor = ContractConverter.ToColor(common.MainColor);
 			specularColor = Color.Lerp(specularColor, baseColor.linear, Mathf.Clamp01(common.Metallic));
 			Color emissionColor = specularColor.gamma;
 			emissionColor.a = smoothness;

@@ -8,7 +8,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion {
 		public override string Description => aa.ý._产();
 		protected override string ShaderName => aa.ý.对可();
 
-        public override ShaderSuitability GetSuitability(Ê materialData) {
+        public override ShaderSuitability GetSuitability(MaterialData materialData) {
 			return ShaderSuitability.Basic;
 		}
 

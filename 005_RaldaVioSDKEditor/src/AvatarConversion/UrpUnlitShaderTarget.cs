@@ -11,7 +11,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion {
 
 		protected override string ShaderName => aa.ý.对Û();
 
-        public override ShaderSuitability GetSuitability(Ê materialData) {
+        public override ShaderSuitability GetSuitability(MaterialData materialData) {
 			return ShaderSuitability.Basic;
 		}
 

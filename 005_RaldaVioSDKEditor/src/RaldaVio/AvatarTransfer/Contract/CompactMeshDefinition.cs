@@ -19,7 +19,7 @@ namespace RaldaVio.AvatarTransfer.Contract
         public int VertexCount;
 
         /// <summary>Index format.</summary>
-        public IndexFormat IndexFormat;
+        public IndexFormatType IndexFormat;
 
         /// <summary>Vertex positions packed as Float32 x,y,z per vertex.</summary>
         public float[] Positions = Array.Empty<float>();
@@ -31,7 +31,7 @@ namespace RaldaVio.AvatarTransfer.Contract
         public float[] Tangents;
 
         /// <summary>Color kind.</summary>
-        public VertexColorKind ColorKind;
+        public VertexColorType ColorKind;
 
         /// <summary>Colors packed as Float32 RGBA per vertex.</summary>
         public float[] Colors;

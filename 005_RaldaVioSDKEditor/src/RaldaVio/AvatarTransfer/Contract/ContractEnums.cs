@@ -121,7 +121,7 @@ namespace RaldaVio.AvatarTransfer.Contract
     }
 
     [Serializable]
-    internal enum ShaderPropertyType
+    internal enum MaterialPropertyKind
     {
         Float = 0,
         Range = 1,
@@ -256,6 +256,8 @@ namespace RaldaVio.AvatarTransfer.Contract
         Poiyomi = 2,
         LilToon = 3,
         VRChatMobile = 4,
+        Eyes = 5,
+        EyeHighlight = 6,
     }
 
     [Serializable]
@@ -307,7 +309,7 @@ namespace RaldaVio.AvatarTransfer.Contract
     }
 
     [Serializable]
-    internal enum VersionCompatibility
+    internal enum SchemaCompatibility
     {
         Compatible = 0,
         NewerMinorVersion = 1,

@@ -3,7 +3,7 @@ using UnityEngine.Rendering;
 
 namespace RaldaVio.AvatarTransfer.Contract
 {
-    internal class MeshConverter
+    internal class MeshPayloadConverter
     {
         private const int Vector3Components = 3;
         private const int Vector4Components = 4;
@@ -11,14 +11,14 @@ namespace RaldaVio.AvatarTransfer.Contract
         private const int Vector2Components = 2;
         private const int ColorComponents = 4;
 
-        public SerializableMesh ToData(Mesh avatarMeshComponent)
+        public CompactMeshDefinition ToPayload(Mesh avatarMeshComponent)
         {
             var vertexCount = avatarMeshComponent.vertexCount;
 
             var vectors = new System.Collections.Generic.List<Vector3>(vertexCount);
             var tangents = new System.Collections.Generic.List<Vector4>(vertexCount);
 
-            var data = new SerializableMesh
+            var data = new CompactMeshDefinition
             {
                 Name = avatarMeshComponent.name,
                 VertexCount = vertexCount,
@@ -51,7 +51,7 @@ namespace RaldaVio.AvatarTransfer.Contract
             return data;
         }
 
-        public Mesh FromData(SerializableMesh data)
+        public Mesh ToMesh(CompactMeshDefinition data)
         {
             var mesh = new Mesh
             {
@@ -141,11 +141,11 @@ namespace RaldaVio.AvatarTransfer.Contract
             return list;
         }
 
-        private static void WriteColors(Mesh source, SerializableMesh target)
+        private static void WriteColors(Mesh source, CompactMeshDefinition target)
         {
             if (!source.HasVertexAttribute(VertexAttribute.Color))
             {
-                target.ColorKind = ColorKind.None;
+                target.ColorKind = VertexColorType.None;
                 return;
             }
 
@@ -153,7 +153,7 @@ namespace RaldaVio.AvatarTransfer.Contract
             {
                 var colors32 = new System.Collections.Generic.List<Color32>(source.vertexCount);
                 source.GetColors(colors32);
-                target.ColorKind = ColorKind.Color32;
+                target.ColorKind = VertexColorType.Color32;
                 target.Colors32 = new byte[colors32.Count * 4];
                 for (var i = 0; i < colors32.Count; i++)
                 {
@@ -167,7 +167,7 @@ namespace RaldaVio.AvatarTransfer.Contract
 
             var colors = new System.Collections.Generic.List<Color>(source.vertexCount);
             source.GetColors(colors);
-            target.ColorKind = ColorKind.Color;
+            target.ColorKind = VertexColorType.Color;
             target.Colors = new float[colors.Count * 4];
             for (var i = 0; i < colors.Count; i++)
             {
@@ -178,11 +178,11 @@ namespace RaldaVio.AvatarTransfer.Contract
             }
         }
 
-        private static void SubMeshes(Mesh source, SerializableMesh target)
+        private static void SubMeshes(Mesh source, CompactMeshDefinition target)
         {
             for (var i = 0; i < source.subMeshCount; i++)
             {
-                target.SubMeshes.Add(new SerializableSubMesh
+                target.SubMeshes.Add(new CompactSubMeshDefinition
                 {
                     Topology = (int)source.GetTopology(i),
                     BaseVertex = (int)source.GetBaseVertex(i),
@@ -191,7 +191,7 @@ namespace RaldaVio.AvatarTransfer.Contract
             }
         }
 
-        private static void ApplySubMeshes(Mesh mesh, SerializableMesh data)
+        private static void ApplySubMeshes(Mesh mesh, CompactMeshDefinition data)
         {
             mesh.subMeshCount = data.SubMeshes.Count;
             for (var i = 0; i < data.SubMeshes.Count; i++)
@@ -201,7 +201,7 @@ namespace RaldaVio.AvatarTransfer.Contract
             }
         }
 
-        private static void BoneWeights(Mesh source, SerializableMesh target)
+        private static void BoneWeights(Mesh source, CompactMeshDefinition target)
         {
             var poses = source.bindposes;
             target.BindPoses = new float[poses.Length * MatrixComponents];
@@ -230,7 +230,7 @@ namespace RaldaVio.AvatarTransfer.Contract
             }
         }
 
-        private void ApplyBoneWeights(Mesh mesh, SerializableMesh data)
+        private void ApplyBoneWeights(Mesh mesh, CompactMeshDefinition data)
         {
             var bindPoses = new Matrix4x4[data.BindPoseCount];
             for (var i = 0; i < bindPoses.Length; i++)
@@ -262,7 +262,7 @@ namespace RaldaVio.AvatarTransfer.Contract
             }
         }
 
-        private void TransferUVChannels(Mesh source, SerializableMesh target, System.Collections.Generic.List<Vector4> uv)
+        private void TransferUVChannels(Mesh source, CompactMeshDefinition target, System.Collections.Generic.List<Vector4> uv)
         {
             for (var i = 0; i < 8; i++)
             {
@@ -279,7 +279,7 @@ namespace RaldaVio.AvatarTransfer.Contract
             }
         }
 
-        private void ApplyBlendShapes(Mesh mesh, SerializableMesh data)
+        private void ApplyBlendShapes(Mesh mesh, CompactMeshDefinition data)
         {
             foreach (var shape in data.BlendShapes)
             {
@@ -290,14 +290,14 @@ namespace RaldaVio.AvatarTransfer.Contract
             }
         }
 
-        private void ApplyColors(Mesh target, SerializableMesh source)
+        private void ApplyColors(Mesh target, CompactMeshDefinition source)
         {
-            if (source.ColorKind == ColorKind.None)
+            if (source.ColorKind == VertexColorType.None)
             {
                 return;
             }
 
-            if (source.ColorKind == ColorKind.Color32)
+            if (source.ColorKind == VertexColorType.Color32)
             {
                 var colors32 = new System.Collections.Generic.List<Color32>(source.VertexCount);
                 for (var i = 0; i < source.VertexCount; i++)
@@ -316,7 +316,7 @@ namespace RaldaVio.AvatarTransfer.Contract
             target.SetColors(colors);
         }
 
-        private void TransferUVChannels(Mesh target, SerializableMesh source)
+        private void TransferUVChannels(Mesh target, CompactMeshDefinition source)
         {
             for (var i = 0; i < 8; i++)
             {
@@ -343,7 +343,7 @@ namespace RaldaVio.AvatarTransfer.Contract
             }
         }
 
-        private void BlendShapes(Mesh source, SerializableMesh target)
+        private void BlendShapes(Mesh source, CompactMeshDefinition target)
         {
             var vertexCount = source.vertexCount;
             var deltaVertices = new Vector3[vertexCount];
@@ -352,11 +352,11 @@ namespace RaldaVio.AvatarTransfer.Contract
 
             for (var i = 0; i < source.blendShapeCount; i++)
             {
-                var shape = new SerializableBlendShape { Name = source.GetBlendShapeName(i) };
+                var shape = new CompactBlendShapeDefinition { Name = source.GetBlendShapeName(i) };
                 for (var j = 0; j < source.GetBlendShapeFrameCount(i); j++)
                 {
                     source.GetBlendShapeFrameVertices(i, j, deltaVertices, deltaNormals, deltaTangents);
-                    shape.Frames.Add(new SerializableBlendShapeFrame
+                    shape.Frames.Add(new CompactBlendShapeFrame
                     {
                         Weight = source.GetBlendShapeFrameWeight(i, j),
                         DeltaVertices = ListVector3ToFloatArray(deltaVertices),

@@ -3,9 +3,9 @@ using System.Globalization;
 
 namespace RaldaVio.AvatarTransfer.Contract
 {
-    class VersionValidator
+    class SchemaVersionChecker
     {
-        public 进 ValidateVersion(string version, out string message)
+        public SchemaCompatibility ValidateVersion(string version, out string message)
         {
             if (TryParseVersion(version, out var major, out var minor))
             {
@@ -15,19 +15,19 @@ namespace RaldaVio.AvatarTransfer.Contract
 
                     {
                         message = aa.ý.ア();
-                        return 进.NewerMinorVersion;
+                        return SchemaCompatibility.NewerMinorVersion;
                     }
 
                     message = string.Empty;
-                    return 进.Compatible;
+                    return SchemaCompatibility.Compatible;
                 }
 
                 message = major > 1 ? aa.ý.キ() : aa.ý.工();
-                return 进.UnsupportedMajorVersion;
+                return SchemaCompatibility.UnsupportedMajorVersion;
             }
 
             message = aa.ý.现();
-            return 进.InvalidVersion;
+            return SchemaCompatibility.InvalidVersion;
         }
 
         private bool TryParseVersion(string version, out int major, out int minor)
@@ -49,11 +49,11 @@ namespace RaldaVio.AvatarTransfer.Contract
             return false;
         }
 
-        public VersionValidator()
+        public SchemaVersionChecker()
         {
         }
 
-        public 进 ValidateFormatVersion(string version, out string message)
+        public SchemaCompatibility ValidateFormatVersion(string version, out string message)
         {
             if (TryParseVersion(version, out var major, out var minor))
             {
@@ -63,22 +63,22 @@ namespace RaldaVio.AvatarTransfer.Contract
 
                     {
                         message = aa.ý.同();
-                        return 进.NewerMinorVersion;
+                        return SchemaCompatibility.NewerMinorVersion;
                     }
 
                     message = string.Empty;
-                    return 进.Compatible;
+                    return SchemaCompatibility.Compatible;
                 }
 
                 message = major > 1 ? aa.ý.Ö() : aa.ý.하();
-                return 进.UnsupportedMajorVersion;
+                return SchemaCompatibility.UnsupportedMajorVersion;
             }
 
             message = aa.ý.Q();
-            return 进.InvalidVersion;
+            return SchemaCompatibility.InvalidVersion;
         }
 
-        public 进 ValidateManifestVersion(string version, out string message)
+        public SchemaCompatibility Check(string version, out string message)
         {
             if (TryParseVersion(version, out var major, out var minor))
             {
@@ -88,19 +88,19 @@ namespace RaldaVio.AvatarTransfer.Contract
 
                     {
                         message = aa.ý.Γ();
-                        return 进.NewerMinorVersion;
+                        return SchemaCompatibility.NewerMinorVersion;
                     }
 
                     message = string.Empty;
-                    return 进.Compatible;
+                    return SchemaCompatibility.Compatible;
                 }
 
                 message = major > 1 ? aa.ý.大() : aa.ý.Τ();
-                return 进.UnsupportedMajorVersion;
+                return SchemaCompatibility.UnsupportedMajorVersion;
             }
 
             message = aa.ý.利();
-            return 进.InvalidVersion;
+            return SchemaCompatibility.InvalidVersion;
         }
 
     }

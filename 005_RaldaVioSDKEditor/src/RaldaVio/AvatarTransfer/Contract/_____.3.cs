@@ -7,54 +7,54 @@ namespace RaldaVio.AvatarTransfer.Contract
     /// <summary>
     /// 型変換用Extensionメソッド集
     /// </summary>
-    internal static class ネ
+    internal static class ContractConverter
     {
         /// <summary>
         /// Vector2
         /// </summary>
-        public static ö ó(this Vector2 source)
+        public static Vector2Data ó(this Vector2 source)
         {
-            return new ö(source.x, source.y);
+            return new Vector2Data(source.x, source.y);
         }
 
         /// <summary>
         /// Vector3
         /// </summary>
-        public static 方 J(this Vector3 source)
+        public static Vector3Data J(this Vector3 source)
         {
-            return new 方(source.x, source.y, source.z);
+            return new Vector3Data(source.x, source.y, source.z);
         }
 
         /// <summary>
         /// Vector4
         /// </summary>
-        public static d ぬ(this Vector4 source)
+        public static Vector4Data ぬ(this Vector4 source)
         {
-            return new d(source.x, source.y, source.z, source.w);
+            return new Vector4Data(source.x, source.y, source.z, source.w);
         }
 
         /// <summary>
         /// Quaternion
         /// </summary>
-        public static т 要(this Quaternion source)
+        public static QuaternionData 要(this Quaternion source)
         {
-            return new т(source.x, source.y, source.z, source.w);
+            return new QuaternionData(source.x, source.y, source.z, source.w);
         }
 
         /// <summary>
         /// Color
         /// </summary>
-        public static ウ О(this Color source)
+        public static ColorData О(this Color source)
         {
-            return new ウ(source.r, source.g, source.b, source.a);
+            return new ColorData(source.r, source.g, source.b, source.a);
         }
 
         /// <summary>
         /// Bounds
         /// </summary>
-        public static 在 ґ(this Bounds source)
+        public static BoundsData ґ(this Bounds source)
         {
-            return new 在
+            return new BoundsData
                 {
                     Center = J(source.center),
                     Extents = J(source.extents)
@@ -64,7 +64,7 @@ namespace RaldaVio.AvatarTransfer.Contract
         /// <summary>
         /// Vector2
         /// </summary>
-        public static Vector2 成(this ö source)
+        public static Vector2 ToVector2(this Vector2Data source)
         {
             return new Vector2(source.X, source.Y);
         }
@@ -72,7 +72,7 @@ namespace RaldaVio.AvatarTransfer.Contract
         /// <summary>
         /// Vector3
         /// </summary>
-        public static Vector3 间(this 方 source)
+        public static Vector3 ToVector3(this Vector3Data source)
         {
             return new Vector3(source.X, source.Y, source.Z);
         }
@@ -80,7 +80,7 @@ namespace RaldaVio.AvatarTransfer.Contract
         /// <summary>
         /// Vector4
         /// </summary>
-        public static Vector4 ú(this d source)
+        public static Vector4 ToVector4(this Vector4Data source)
         {
             return new Vector4(source.X, source.Y, source.Z, source.W);
         }
@@ -88,7 +88,7 @@ namespace RaldaVio.AvatarTransfer.Contract
         /// <summary>
         /// Quaternion
         /// </summary>
-        public static Quaternion Μ(this т source)
+        public static Quaternion ToQuaternion(this QuaternionData source)
         {
             return new Quaternion(source.X, source.Y, source.Z, source.W);
         }
@@ -97,7 +97,7 @@ namespace RaldaVio.AvatarTransfer.Contract
         /// Color
         /// </summary>
         /// <returns></returns>
-        public static Color 二(this ウ source)
+        public static Color ToColor(this ColorData source)
         {
             return new Color(source.R, source.G, source.B, source.A);
         }
@@ -105,11 +105,11 @@ namespace RaldaVio.AvatarTransfer.Contract
         /// <summary>
         /// Bounds
         /// </summary>
-        public static Bounds タ(this 在 source)
+        public static Bounds ToBounds(this BoundsData source)
         {
             return new Bounds(
-                source.Center.间()
-                , source.Extents.间() * 2.0f
+                source.Center.ToVector3()
+                , source.Extents.ToVector3() * 2.0f
                 );
         }
 
@@ -117,22 +117,22 @@ namespace RaldaVio.AvatarTransfer.Contract
         /// AnimationCurve
         /// </summary>
         /// <returns></returns>
-        public static ο の(this AnimationCurve source)
+        public static AnimationCurveData の(this AnimationCurve source)
         {
-            ο result;
+            AnimationCurveData result;
 
             if (source != null)
             {
-                result = new ο();
-                result.PreWrapMode = source.preWrapMode;
-                result.PostWrapMode = source.postWrapMode;
+                result = new AnimationCurveData();
+                result.PreWrapMode = (AnimationWrapType)source.preWrapMode;
+                result.PostWrapMode = (AnimationWrapType)source.postWrapMode;
 
                 var keys = source.keys;
                 for (var index = 0; index < keys.Length; index++)
                 {
                     var key = keys[index];
                     result.Keys.Add(
-                        new В()
+                        new KeyframeData()
                             {
                                 Time = key.time,
                                 Value = key.value,
@@ -140,14 +140,14 @@ namespace RaldaVio.AvatarTransfer.Contract
                                 OutTangent = key.outTangent,
                                 InWeight = key.inWeight,
                                 OutWeight = key.outWeight,
-                                WeightedMode = key.weightedMode
+                                WeightedMode = (FadeDirection)key.weightedMode
                             }
                     );
                 }
             }
             else
             {
-                result = new ο();
+                result = new AnimationCurveData();
             }
             return result;
         }
@@ -155,7 +155,7 @@ namespace RaldaVio.AvatarTransfer.Contract
         /// <summary>
         /// AnimationCurve
         /// </summary>
-        public static AnimationCurve 时(this ο source)
+        public static AnimationCurve ToAnimationCurve(this AnimationCurveData source)
         {
             var keyframes = new Keyframe[source.Keys.Count];
 
@@ -166,31 +166,31 @@ namespace RaldaVio.AvatarTransfer.Contract
                     key.Time, key.Value, key.InTangent, key.OutTangent, key.InWeight, key.OutWeight
                     )
                         {
-                            weightedMode = key.WeightedMode
+                            weightedMode = (WeightedMode)key.WeightedMode
                         };
             }
             return new AnimationCurve(keyframes)
                 {
-                    preWrapMode = source.PreWrapMode
-                    , postWrapMode = source.PostWrapMode
+                    preWrapMode = (WrapMode)source.PreWrapMode
+                    , postWrapMode = (WrapMode)source.PostWrapMode
                 };
         }
 
-        public static Ж Ï(this Gradient source)
+        public static GradientData Ï(this Gradient source)
         {
-            Ж result;
+            GradientData result;
 
             if (source != null)
             {
-                result = new Ж();
-                result.Mode = source.mode;
+                result = new GradientData();
+                result.Mode = (GradientBlendMode)source.mode;
 
                 var colorKeys = source.colorKeys;
                 for (var index = 0; index < colorKeys.Length; index++)
                 {
                     var colorKey = colorKeys[index];
                     result.ColorKeys.Add(
-                        new 的()
+                        new GradientColorKeyData()
                             {
                                 Color = colorKey.color.О(),
                                 Time = colorKey.time
@@ -203,7 +203,7 @@ namespace RaldaVio.AvatarTransfer.Contract
                 {
                     var alphaKey = alphaKeys[alphaIndex];
                     result.AlphaKeys.Add(
-                        new く()
+                        new GradientAlphaKeyData()
                             {
                                 Alpha = alphaKey.alpha,
                                 Time = alphaKey.time
@@ -213,23 +213,23 @@ namespace RaldaVio.AvatarTransfer.Contract
             }
             else
             {
-                result = new Ж();
+                result = new GradientData();
             }
             return result;
         }
 
-        public static Gradient 这(this Ж source)
+        public static Gradient ToGradient(this GradientData source)
         {
             var result = new Gradient
                 {
-                    mode = source.Mode
+                    mode = (GradientMode)source.Mode
                 };
             if (source.ColorKeys.Count <= 0 || source.AlphaKeys.Count <= 0)
             {
                 return result;
             }
             result.SetKeys(
-                source.ColorKeys.Select(key => new GradientColorKey(key.Color.二(), key.Time)).ToArray(),
+                source.ColorKeys.Select(key => new GradientColorKey(key.Color.ToColor(), key.Time)).ToArray(),
                 source.AlphaKeys.Select(key => new GradientAlphaKey(key.Alpha, key.Time)).ToArray());
             return result;
         }

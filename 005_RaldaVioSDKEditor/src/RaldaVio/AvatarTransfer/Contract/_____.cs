@@ -7,12 +7,12 @@ using UnityEngine.Rendering;
 
 namespace RaldaVio.AvatarTransfer.Contract
 {
-	internal class Ψ
+	internal class MeshPayloadComparer
 	{
 		public const float â = 1e-06f;
 
 		/// <summary>Возвращает краткое описание отличий составленных объектов</summary>
-		public string 向(я my, я other, float epsilon = 0)
+		public string Compare(CompactMeshDefinition my, CompactMeshDefinition other, float epsilon = 0)
 		{
 			if (my.Name != other.Name)
 				return aa.ý.后() + my.Name + aa.ý.Ρ() + other.Name + aa.ý.手();
@@ -39,7 +39,7 @@ namespace RaldaVio.AvatarTransfer.Contract
 				compareBlendShapes(my, other);
 		}
 
-		public string 对了(я мой, я другой, float эпсилон = 0)
+		public string 对了(CompactMeshDefinition мой, CompactMeshDefinition другой, float эпсилон = 0)
 		{
 			if (мой.Name != другой.Name)
 				return aa.ý.国() + мой.Name + aa.ý.λ() + другой.Name + aa.ý.テ();
@@ -66,7 +66,7 @@ namespace RaldaVio.AvatarTransfer.Contract
 				compareBlendShapes(мой, другой);
 		}
 
-		string compareColors(я my, я other)
+		string compareColors(CompactMeshDefinition my, CompactMeshDefinition other)
 		{
 			if (my.ColorKind != other.ColorKind)
 				return string.Format(aa.ý.ã(), my.ColorKind, other.ColorKind);
@@ -76,7 +76,7 @@ namespace RaldaVio.AvatarTransfer.Contract
 				compare(my.Colors, other.Colors, aa.ý.i(), 0);
 		}
 
-		string compareUvChannels(я my, я other)
+		string compareUvChannels(CompactMeshDefinition my, CompactMeshDefinition other)
 		{
 			for (var i = 0; i < 8; i++)
 			{
@@ -94,7 +94,7 @@ namespace RaldaVio.AvatarTransfer.Contract
 			return null;
 		}
 
-		string compareSubMeshes(я my, я other)
+		string compareSubMeshes(CompactMeshDefinition my, CompactMeshDefinition other)
 		{
 			if (my.SubMeshes.Count != other.SubMeshes.Count)
 				return string.Format(aa.ý.à(), my.SubMeshes.Count, other.SubMeshes.Count);
@@ -118,7 +118,7 @@ namespace RaldaVio.AvatarTransfer.Contract
 			return null;
 		}
 
-		string compareBlendShapes(я my, я other)
+		string compareBlendShapes(CompactMeshDefinition my, CompactMeshDefinition other)
 		{
 			if (my.BlendShapes.Count != other.BlendShapes.Count)
 				return string.Format(aa.ý.Я(), my.BlendShapes.Count, other.BlendShapes.Count);

@@ -7,8 +7,10 @@ namespace RaldaVio.AvatarTransfer.Contract
     /// <summary>
     /// パス文字列操作用ユーティリティクラス
     /// </summary>
-    static class б
+    static class RigPaths
     {
+        public static readonly string Root = aa.ý.Ґ();
+
         public const string 形 = @"\0";
 
         private const char OpenBracket = ('[');
@@ -127,7 +129,7 @@ namespace RaldaVio.AvatarTransfer.Contract
                 + aa.ý.a();
         }
 
-        public static string δ(string path)
+        public static string GetParent(string path)
         {
             if (path == aa.ý.Ґ())
             {

@@ -5,12 +5,12 @@ using System.Text;
 
 namespace RaldaVio.AvatarTransfer.Contract
 {
-    internal class w
+    internal class MeshPayloadReader
     {
         private const int MaxStringLength = 0x1000;
         private const int MaxBoneIndexWithoutBindPoses = 65536;
 
-        public я S(Stream stream)
+        public CompactMeshDefinition Read(Stream stream)
         {
             if (!BitConverter.IsLittleEndian)
             {
@@ -24,7 +24,7 @@ namespace RaldaVio.AvatarTransfer.Contract
 
             using (var reader = new BinaryReader(stream, Encoding.UTF8, true))
             {
-                var mesh = new я();
+                var mesh = new CompactMeshDefinition();
 
                 ExpectMagic(reader, aa.ý.À(), aa.ý.Ο());
 
@@ -32,13 +32,13 @@ namespace RaldaVio.AvatarTransfer.Contract
                 ushort majorVersion = reader.ReadUInt16();
                 if (majorVersion > 1)
                 {
-                    throw new в(string.Format(aa.ý.自(), majorVersion, (ushort)1), true);
+                    throw new VersionValidationException(string.Format(aa.ý.自(), majorVersion, (ushort)1), true);
                 }
 
                 ushort minorVersion = reader.ReadUInt16();
                 if (minorVersion != 0)
                 {
-                    throw new в(string.Format(aa.ý.ò(), minorVersion), true);
+                    throw new VersionValidationException(string.Format(aa.ý.ò(), minorVersion), true);
                 }
 
                 mesh.Name = ReadString(reader);
@@ -51,7 +51,7 @@ namespace RaldaVio.AvatarTransfer.Contract
 
                 if (!ReadFlag(reader, aa.ý.Ç()))
                 {
-                    throw new в(aa.ý.Η(), false);
+                    throw new VersionValidationException(aa.ý.Η(), false);
                 }
 
                 mesh.Positions = ReadFloats(reader, vertexCount * 3L, aa.ý.Ç());
@@ -68,35 +68,35 @@ namespace RaldaVio.AvatarTransfer.Contract
 
                 if (stream.Position != stream.Length)
                 {
-                    throw new в(aa.ý.Ι(), false);
+                    throw new VersionValidationException(aa.ý.Ι(), false);
                 }
 
                 return mesh;
             }
         }
 
-        private void ReadColors(BinaryReader reader, я mesh, int vertexCount)
+        private void ReadColors(BinaryReader reader, CompactMeshDefinition mesh, int vertexCount)
         {
             byte kind = ReadByte(reader, aa.ý.γ());
-            switch ((e)kind)
+            switch ((VertexColorType)kind)
             {
-                case e.None:
-                    mesh.ColorKind = e.None;
+                case VertexColorType.None:
+                    mesh.ColorKind = VertexColorType.None;
                     return;
-                case e.Color32:
-                    mesh.ColorKind = e.Color32;
+                case VertexColorType.Color32:
+                    mesh.ColorKind = VertexColorType.Color32;
                     mesh.Colors32 = ReadBytes(reader, vertexCount * 4L, aa.ý.K());
                     return;
-                case e.Color:
-                    mesh.ColorKind = e.Color;
+                case VertexColorType.Color:
+                    mesh.ColorKind = VertexColorType.Color;
                     mesh.Colors = ReadFloats(reader, vertexCount * 4L, aa.ý.K());
                     return;
                 default:
-                    throw new в(string.Format(aa.ý.さ(), kind), false);
+                    throw new VersionValidationException(string.Format(aa.ý.さ(), kind), false);
             }
         }
 
-        private void ReadUvChannels(BinaryReader reader, я mesh, int vertexCount)
+        private void ReadUvChannels(BinaryReader reader, CompactMeshDefinition mesh, int vertexCount)
         {
             for (int channel = 0; channel < 8; channel++)
             {
@@ -108,7 +108,7 @@ namespace RaldaVio.AvatarTransfer.Contract
 
                 if (dimension < 2 || dimension > 4)
                 {
-                    throw new в(string.Format(aa.ý.ξ(), channel, dimension), false);
+                    throw new VersionValidationException(string.Format(aa.ý.ξ(), channel, dimension), false);
                 }
 
                 mesh.UvChannels[channel].Dimension = dimension;
@@ -116,18 +116,18 @@ namespace RaldaVio.AvatarTransfer.Contract
             }
         }
 
-        private void ReadSubMeshes(BinaryReader reader, я mesh, int vertexCount)
+        private void ReadSubMeshes(BinaryReader reader, CompactMeshDefinition mesh, int vertexCount)
         {
             int subMeshCount = ReadCount(reader, aa.ý.И());
-            int indexSize = mesh.IndexFormat == й.UInt16 ? 2 : 4;
+            int indexSize = mesh.IndexFormat == IndexFormatType.UInt16 ? 2 : 4;
             for (int subMeshIndex = 0; subMeshIndex < subMeshCount; subMeshIndex++)
             {
-                var subMesh = new к();
+                var subMesh = new CompactSubMeshDefinition();
 
                 int topology = ReadByte(reader, aa.ý.ニ());
                 if (topology > 5 || topology == 1)
                 {
-                    throw new в(string.Format(aa.ý.中(), subMeshIndex, topology), false);
+                    throw new VersionValidationException(string.Format(aa.ý.中(), subMeshIndex, topology), false);
                 }
 
                 subMesh.Topology = topology;
@@ -139,18 +139,18 @@ namespace RaldaVio.AvatarTransfer.Contract
                 int indicesPerPrimitive = IndicesPerPrimitive(topology);
                 if (indexCount % indicesPerPrimitive != 0)
                 {
-                    throw new в(string.Format(aa.ý.í(), subMeshIndex, indexCount, indicesPerPrimitive), false);
+                    throw new VersionValidationException(string.Format(aa.ý.í(), subMeshIndex, indexCount, indicesPerPrimitive), false);
                 }
 
                 EnsureAvailable(reader, (long)indexCount * indexSize, aa.ý.从());
                 subMesh.Indices = new int[indexCount];
                 for (int i = 0; i < indexCount; i++)
                 {
-                    int index = mesh.IndexFormat == й.UInt16 ? reader.ReadUInt16() : reader.ReadInt32();
+                    int index = mesh.IndexFormat == IndexFormatType.UInt16 ? reader.ReadUInt16() : reader.ReadInt32();
                     long vertex = (long)index + subMesh.BaseVertex;
                     if (index < 0 || vertex < 0 || vertex >= vertexCount)
                     {
-                        throw new в(string.Format(aa.ý.É(), subMeshIndex, vertex, vertexCount), false);
+                        throw new VersionValidationException(string.Format(aa.ý.É(), subMeshIndex, vertex, vertexCount), false);
                     }
 
                     subMesh.Indices[i] = index;
@@ -160,7 +160,7 @@ namespace RaldaVio.AvatarTransfer.Contract
             }
         }
 
-        private void ReadSkin(BinaryReader reader, я mesh, int vertexCount)
+        private void ReadSkin(BinaryReader reader, CompactMeshDefinition mesh, int vertexCount)
         {
             int bindPoseCount = ReadCount(reader, aa.ý.ウ());
             mesh.BindPoses = ReadFloats(reader, bindPoseCount * 16L, aa.ý.т());
@@ -181,7 +181,7 @@ namespace RaldaVio.AvatarTransfer.Contract
 
             if (totalBones != weightCount)
             {
-                throw new в(string.Format(aa.ý.方(), weightCount, totalBones), false);
+                throw new VersionValidationException(string.Format(aa.ý.方(), weightCount, totalBones), false);
             }
 
             EnsureAvailable(reader, weightCount * 8L, aa.ý.在());
@@ -199,12 +199,12 @@ namespace RaldaVio.AvatarTransfer.Contract
                     float weight = reader.ReadSingle();
                     if (boneIndex < 0 || boneIndex >= boneLimit)
                     {
-                        throw new в(string.Format(aa.ý.的(), boneIndex, bindPoseCount), false);
+                        throw new VersionValidationException(string.Format(aa.ý.的(), boneIndex, bindPoseCount), false);
                     }
 
                     if (float.IsNaN(weight) || float.IsInfinity(weight) || weight < 0f || weight > previousWeight)
                     {
-                        throw new в(string.Format(aa.ý.d(), vertex), false);
+                        throw new VersionValidationException(string.Format(aa.ý.d(), vertex), false);
                     }
 
                     previousWeight = weight;
@@ -215,17 +215,17 @@ namespace RaldaVio.AvatarTransfer.Contract
             }
         }
 
-        private void ReadBlendShapes(BinaryReader reader, я mesh, int vertexCount)
+        private void ReadBlendShapes(BinaryReader reader, CompactMeshDefinition mesh, int vertexCount)
         {
             int shapeCount = ReadCount(reader, aa.ý.Ü());
             for (int shapeIndex = 0; shapeIndex < shapeCount; shapeIndex++)
             {
-                var shape = new 场 { Name = ReadString(reader) };
+                var shape = new CompactBlendShapeDefinition { Name = ReadString(reader) };
 
                 int frameCount = ReadCount(reader, aa.ý.Р());
                 if (frameCount == 0)
                 {
-                    throw new в(aa.ý.Ф() + shape.Name + aa.ý.去(), false);
+                    throw new VersionValidationException(aa.ý.Ф() + shape.Name + aa.ý.去(), false);
                 }
 
                 float previousWeight = float.NegativeInfinity;
@@ -235,11 +235,11 @@ namespace RaldaVio.AvatarTransfer.Contract
                     float weight = reader.ReadSingle();
                     if (float.IsNaN(weight) || float.IsInfinity(weight) || weight <= previousWeight)
                     {
-                        throw new в(aa.ý.Ф() + shape.Name + aa.ý.n(), false);
+                        throw new VersionValidationException(aa.ý.Ф() + shape.Name + aa.ý.n(), false);
                     }
 
                     previousWeight = weight;
-                    shape.Frames.Add(new Ю
+                    shape.Frames.Add(new CompactBlendShapeFrame
                     {
                         Weight = weight,
                         DeltaVertices = ReadFloats(reader, vertexCount * 3L, aa.ý.Í() + shape.Name + aa.ý.化()),
@@ -269,15 +269,15 @@ namespace RaldaVio.AvatarTransfer.Contract
             return 1;
         }
 
-        private й ReadIndexFormat(BinaryReader reader)
+        private IndexFormatType ReadIndexFormat(BinaryReader reader)
         {
             byte value = ReadByte(reader, aa.ý.с());
             if (value > 1)
             {
-                throw new в(string.Format(aa.ý.Ò(), value), false);
+                throw new VersionValidationException(string.Format(aa.ý.Ò(), value), false);
             }
 
-            return (й)value;
+            return (IndexFormatType)value;
         }
 
         private void ExpectMagic(BinaryReader reader, string magic, string name)
@@ -285,7 +285,7 @@ namespace RaldaVio.AvatarTransfer.Contract
             byte[] bytes = ReadBytes(reader, magic.Length, name);
             if (Encoding.ASCII.GetString(bytes) != magic)
             {
-                throw new в(aa.ý.아() + name + aa.ý.了(), false);
+                throw new VersionValidationException(aa.ý.아() + name + aa.ý.了(), false);
             }
         }
 
@@ -294,7 +294,7 @@ namespace RaldaVio.AvatarTransfer.Contract
             int length = ReadCount(reader, aa.ý.ち());
             if (length > MaxStringLength)
             {
-                throw new в(string.Format(aa.ý.我(), MaxStringLength), false);
+                throw new VersionValidationException(string.Format(aa.ý.我(), MaxStringLength), false);
             }
 
             return Encoding.UTF8.GetString(ReadBytes(reader, length, aa.ý.些()));
@@ -305,7 +305,7 @@ namespace RaldaVio.AvatarTransfer.Contract
             byte value = ReadByte(reader, name + aa.ý.其());
             if (value > 1)
             {
-                throw new в(string.Format(aa.ý.多(), name, value), false);
+                throw new VersionValidationException(string.Format(aa.ý.多(), name, value), false);
             }
 
             return value == 1;
@@ -323,7 +323,7 @@ namespace RaldaVio.AvatarTransfer.Contract
             int count = reader.ReadInt32();
             if (count < 0)
             {
-                throw new в(string.Format(aa.ý.φ(), name, count), false);
+                throw new VersionValidationException(string.Format(aa.ý.φ(), name, count), false);
             }
 
             return count;
@@ -357,7 +357,7 @@ namespace RaldaVio.AvatarTransfer.Contract
             long remaining = reader.BaseStream.Length - reader.BaseStream.Position;
             if (count < 0 || count > remaining || count > int.MaxValue)
             {
-                throw new в(aa.ý.Ν() + name + aa.ý.ч(), false);
+                throw new VersionValidationException(aa.ý.Ν() + name + aa.ý.ч(), false);
             }
         }
 
@@ -368,7 +368,7 @@ namespace RaldaVio.AvatarTransfer.Contract
                 int read = stream.Read(buffer);
                 if (read <= 0)
                 {
-                    throw new в(aa.ý.过() + name + aa.ý.学(), false);
+                    throw new VersionValidationException(aa.ý.过() + name + aa.ý.学(), false);
                 }
                 buffer = buffer.Slice(read);
             }
