@@ -103,8 +103,8 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
     /// <summary>Prefix and headings of the converter's log.</summary>
     internal static class Messages
     {
-        public const string INFO = "[AvatarConverter]";
-        public const string Exception = "[AvatarConverter] Unexpected error";
+        public const string INFO = AvatarConversionInfo.LOG_PREFIX;
+        public const string Exception = AvatarConversionInfo.LOG_PREFIX + " Unexpected error";
     }
 
     /// <summary>Texts of the import steps.</summary>
