@@ -26,7 +26,7 @@ namespace RaldaVio.AvatarTransfer.Contract
             {
                 var mesh = new CompactMeshDefinition();
 
-                ExpectMagic(reader, aa.ý.À(), aa.ý.Ο());
+                ExpectMagic(reader, ArchiveFormat.HEADER_MAGIC, aa.ý.Ο());
 
                 EnsureAvailable(reader, 4, aa.ý.他());
                 ushort majorVersion = reader.ReadUInt16();
@@ -64,7 +64,7 @@ namespace RaldaVio.AvatarTransfer.Contract
                 ReadSkin(reader, mesh, vertexCount);
                 ReadBlendShapes(reader, mesh, vertexCount);
 
-                ExpectMagic(reader, aa.ý.け(), aa.ý.D());
+                ExpectMagic(reader, ArchiveFormat.FOOTER_MAGIC, aa.ý.D());
 
                 if (stream.Position != stream.Length)
                 {
