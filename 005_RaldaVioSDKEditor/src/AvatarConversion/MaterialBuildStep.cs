@@ -22,7 +22,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
                 IShaderTarget effectiveTarget = materialTargets.GetEffectiveTarget(item);
                 IMaterialFactory factory = materialTargets.GetFactory(item);
                 Material material = factory.Create(item, context.Textures, context.GetMaterialPreparation(item.MaterialId));
-                AssetDatabase.CreateAsset(material, context.GetAssetPath(aa.ý.Ωа(), item.MaterialId + aa.ý.生H()));
+                AssetDatabase.CreateAsset(material, context.GetAssetPath(AvatarConversionInfo.MATERIALS_FOLDER, item.MaterialId + MATERIAL_FILE_EXTENSION));
                 context.Materials.Add(item.MaterialId, material);
                 if (factory is IMaterialFinisher materialFinisher)
                 {

@@ -40,7 +40,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
                 {
                     context.Report.AddWarning(aa.ý.生政() + mesh.Name + aa.ý.生然() + difference + aa.ý.生다());
                 }
-                AssetDatabase.CreateAsset(mesh2, context.GetAssetPath(aa.ý.Ûさ(), mesh.MeshId + aa.ý.生д()));
+                AssetDatabase.CreateAsset(mesh2, context.GetAssetPath(AvatarConversionInfo.MESHES_FOLDER, mesh.MeshId + MESH_ASSET_EXTENSION));
                 context.Meshes.Add(mesh.MeshId, mesh2);
             }
             context.Report.AddLine(string.Format(aa.ý.生Т(), num, context.Package.Renderers.Meshes.Count));
