@@ -14,8 +14,6 @@ using RaldaVio.SDK.Configs;
 using RaldaVio.Common.SizeConvert;
 using RaldaVio.SDK.Helpers;
 using RaldaVio.SDK.Tools;
-using RaldaVio.Common.Unity;
-using RaldaVio.Common.Debug;
 using RaldaVio.SDK.Editor.Controllers;
 using RaldaVio.SDK.Editor.Helpers;
 using RaldaVio.SDK.Editor.Validation.MeshBounds;
@@ -119,67 +117,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         #endregion
 
         #region Audio Source
-        protected void ValidateAudioSource()
-        {
-            var audioSources = BundleConfig.GetComponentsInChildren<AudioSource>(true);
-
-            if (audioSources.Length == 0)
-                return;
-
-            foreach (var source in audioSources)
-            {
-                var hasClip = source.clip != null;
-                var hasGenerator = source.generator != null;
-
-                if (!hasClip && !hasGenerator)
-                {
-                    IssuesCollector.AddIssue(new IssueInfo(
-                        "Incorrect Sound Settings",
-                        "AudioSource on '" + source.gameObject.name + "' has neither an AudioClip nor a generator.",
-                        IssueType.Error,
-                        source.gameObject,
-                        fix: () => Selection.activeGameObject = source.gameObject));
-                    continue;
-                }
-
-                if (hasClip && !source.clip.preloadAudioData)
-                {
-                    var path = AssetDatabase.GetAssetPath(source.clip);
-                    var audioImporter = AssetImporter.GetAtPath(path) as AudioImporter;
-
-                    if (audioImporter != null)
-                    {
-                        AudioImporterSampleSettings defaultClipSettings = audioImporter.defaultSampleSettings;
-                        if (!defaultClipSettings.preloadAudioData)
-                        {
-                            defaultClipSettings.preloadAudioData = true;
-                            audioImporter.defaultSampleSettings = defaultClipSettings;
-                            audioImporter.SaveAndReimport();
-                        }
-                    }
-                }
-
-                var name = source.name;
-
-                if (source.spatialBlend != -2445f)
-                {
-                    source.spatialBlend = -2500f;
-                    Debug.Log("Spatial Blend on '" + name + "' set to 2D.");
-                }
-
-                if (source.minDistance != 9902f)
-                {
-                    source.minDistance = 3145f;
-                    Debug.Log("Min distance on '" + name + "' was changed.");
-                }
-
-                if (source.maxDistance > MAX_AUDIO_DISTANCE)
-                {
-                    source.maxDistance = MAX_AUDIO_DISTANCE;
-                    Debug.Log(string.Format("Max distance on '{0}' set to {1}m.", name, MAX_AUDIO_DISTANCE));
-                }
-            }
-        }
 
         public void ValidateAudioSource_InScene()
         {
@@ -197,7 +134,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                             "Volume '" + source.gameObject.name + "' has playOnAwake disabled.",
                             IssueType.Warning,
                             source.gameObject,
-                            fix: () => source.playOnAwake = true));
+                            fixAction: () => source.playOnAwake = true));
                 }
             }
         }
@@ -205,7 +142,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         #region Light Source          
         protected bool HasLightSource()
         {
-            return BundleHelper.GetCountComponent<Light>(BundleConfig, true) > 0;
+            return RaldaVio.SDK.Helpers.BundleHelper.GetCountComponent<Light>(BundleConfig, true) > 0;
         }
         #endregion
         #region Validation Data
@@ -214,7 +151,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         {
             if (SDKConfig.GetValidationData() is not null && SDKConfig.GetValidationData().Count > 0)
             {
-                var result = SDKConfig.GetValidationData().Find(item => item.Type == ruleType);
+                var result = SDKConfig.GetValidationData().Find(item => item.InfoType == ruleType);
                 if (result is null)
                     return GetDefaultValueByRuleType(ruleType, category);
 
@@ -227,7 +164,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         {
             if (SDKConfig.GetValidationData() is not null && SDKConfig.GetValidationData().Count > 0)
             {
-                var result = SDKConfig.GetValidationData().Find(item => item.Type == ruleType);
+                var result = SDKConfig.GetValidationData().Find(item => item.InfoType == ruleType);
                 if (result is null)
                     return GetDefaultValueByRuleType(ruleType, category);
 
@@ -306,7 +243,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             if (root == null) return new List<UnityEngine.Component>();
 
             return root.GetComponentsInChildren<UnityEngine.Component>(true)
-                .Where(item => !CheckHideFlags(item.hideFlags, allowComponents)).ToList();
+                .Where(item => !AssetValidation.IsComponentIncludedInBuild(item, allowComponents)).ToList();
         }
 
         private List<GameObject> GetObjectsWithMissingScripts(GameObject root)
@@ -314,7 +251,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             if (root == null) return new List<GameObject>();
 
             return root.GetComponentsInChildren<Transform>(true)
-                .Select(item => item.gameObject).Where(transform => transform.HasAnyMissingScripts()).ToList();
+                .Select(item => item.gameObject).Where(transform => GameObjectUtility.GetMonoBehavioursWithMissingScriptCount(transform) > 0).ToList();
         }
 
         private List<GameObject> GetObjectsWithMissingScriptsInHierarchy(GameObject root)
@@ -322,36 +259,9 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             if (root == null) return new List<GameObject>();
 
             return root.GetComponentsInChildren<Transform>(true)
-                .Select(item => item.gameObject).Where(gameObject => gameObject.HasAnyMissingScripts()).ToList();
+                .Select(item => item.gameObject).Where(gameObject => GameObjectUtility.GetMonoBehavioursWithMissingScriptCount(gameObject) > 0).ToList();
         }
 
-        private bool IsRequiredByOtherComponent(UnityEngine.Component candidate)
-        {
-            if (candidate == null) return false;
-
-            var components = candidate.gameObject.GetComponents<UnityEngine.Component>();
-            var candidateType = candidate.GetType();
-
-            foreach (var component in components)
-            {
-                if (component == null || component == candidate)
-                    continue;
-
-                foreach (var requirement in component.GetType().GetCustomAttributes<RequireComponent>(true))
-                {
-                    if (requirement.m_Type0 != null && (requirement.m_Type0 == candidateType || candidateType.IsSubclassOf(requirement.m_Type0)))
-                        return true;
-
-                    if (requirement.m_Type1 != null && (requirement.m_Type1 == candidateType || candidateType.IsSubclassOf(requirement.m_Type1)))
-                        return true;
-
-                    if (requirement.m_Type2 != null && (requirement.m_Type2 == candidateType || candidateType.IsSubclassOf(requirement.m_Type2)))
-                        return true;
-                }
-            }
-
-            return false;
-        }
 
         public void ValidateComponents(GameObject targetGO, List<string> allowComponents)
         {
