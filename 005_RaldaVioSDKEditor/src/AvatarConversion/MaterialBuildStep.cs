@@ -14,15 +14,15 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
         public void Execute(ImportContext context)
         {
             MaterialTargetSelection materialTargets = context.Options.MaterialTargets;
-            List<MaterialDefinition> materials = context.Package.Materials.Materials;
+            List<MaterialData> materials = context.Package.Materials.Materials;
             Dictionary<string, int> dictionary = new Dictionary<string, int>();
             Dictionary<IMaterialFinisher, List<Material>> dictionary2 = new Dictionary<IMaterialFinisher, List<Material>>();
-            foreach (MaterialDefinition item in materials)
+            foreach (MaterialData item in materials)
             {
                 IShaderTarget effectiveTarget = materialTargets.GetEffectiveTarget(item);
                 IMaterialFactory factory = materialTargets.GetFactory(item);
                 Material material = factory.Create(item, context.Textures, context.GetMaterialPreparation(item.MaterialId));
-                AssetDatabase.CreateAsset(material, context.GetAssetPath(aa.ý.Ωа(), item.MaterialId + aa.ý.生H()));
+                AssetDatabase.CreateAsset(material, context.GetAssetPath(AvatarConversionInfo.MATERIALS_FOLDER, item.MaterialId + MATERIAL_FILE_EXTENSION));
                 context.Materials.Add(item.MaterialId, material);
                 if (factory is IMaterialFinisher materialFinisher)
                 {
