@@ -48,6 +48,7 @@ namespace UnityEditor
         {
             foreach (var ext in JsonExtensions.Concat(ImageExtensions).Concat(ModelExtensions).Concat(new[] { ".unity" }))
                 Importers[ext] = (full, type) => LoadEntry(full, type);
+            ProjectSettingsFiles.Hook();
         }
 
         static string Ext(string path) => Path.GetExtension(path).ToLowerInvariant();
@@ -211,6 +212,7 @@ namespace UnityEditor
         /// <summary>The main asset, its sub-assets and, for prefabs and models, every object and component in them.</summary>
         public static Object[] LoadAllAssetsAtPath(string path)
         {
+            ProjectSettingsFiles.Ensure(path);
             var main = LoadAssetAtPath<Object>(path);
             if (main == null || !entries.TryGetValue(ToFullPath(path), out var e)) return main == null ? new Object[0] : new[] { main };
             var all = new List<Object>();
@@ -361,7 +363,7 @@ namespace UnityEditor
         /// <summary>The GUID in the asset's .meta file (one is written for an existing asset that has none).</summary>
         public static string AssetPathToGUID(string path)
         {
-            if (string.IsNullOrEmpty(path)) return "";
+            if (string.IsNullOrEmpty(path) || !(path.StartsWith("Assets") || path.StartsWith("Packages"))) return "";
             var full = ToFullPath(path.TrimEnd('/'));
             if (!File.Exists(full) && !Directory.Exists(full)) return "";
             var meta = ReadMeta(full);

@@ -46,7 +46,8 @@ namespace UnityEngine
         public static readonly string[] BoneName = Enum.GetNames(typeof(HumanBodyBones)).Where(n => n != "LastBone")
             .Select(n => Regex.Replace(n, "(?<=[a-z])(?=[A-Z])", " ")).ToArray();
         public static int BoneCount => BoneName.Length;
-        public static bool RequiredBone(int i) => i <= (int)HumanBodyBones.Head || (i >= (int)HumanBodyBones.LeftUpperArm && i <= (int)HumanBodyBones.RightHand);
+        /// <summary>Hips, spine, head, legs, feet, arms and hands must be mapped; the rest may be.</summary>
+        public static bool RequiredBone(int i) => i <= (int)HumanBodyBones.Spine || i == (int)HumanBodyBones.Head || (i >= (int)HumanBodyBones.LeftUpperArm && i <= (int)HumanBodyBones.RightHand);
     }
 
     public partial class Avatar : Object

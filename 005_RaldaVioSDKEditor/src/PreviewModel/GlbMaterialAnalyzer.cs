@@ -232,7 +232,8 @@ namespace RaldaVio.SDK.Editor.PreviewModel
             {
                 MaterialName = material.name,
                 ShaderName = material.shader != null ? material.shader.name : string.Empty,
-                AlphaMode = GetAlphaMode(material),
+                AlphaMode = GetAlphaMode(material, out string alphaReason),
+                DeclaredAlphaReason = alphaReason,
                 IsDoubleSided = material.HasProperty("_Cull") && UnityEngine.Mathf.Approximately(material.GetFloat("_Cull"), (float)UnityEngine.Rendering.CullMode.Off),
                 MainTexturePropertyName = System.Linq.Enumerable.FirstOrDefault(_mainTexturePropertyNames, material.HasProperty)
             };
@@ -254,9 +255,10 @@ namespace RaldaVio.SDK.Editor.PreviewModel
             return info;
         }
 
-        GlbAlphaMode GetAlphaMode(UnityEngine.Material material)
+        GlbAlphaMode GetAlphaMode(UnityEngine.Material material, out string reason)
         {
             string blendMode = material.GetTag("_Mode", searchFallbacks: false, defaultValue: string.Empty);
+            reason = "_Mode tag " + blendMode;
 
             if (blendMode == "Cutout")
                 return GlbAlphaMode.Mask;
@@ -266,9 +268,11 @@ namespace RaldaVio.SDK.Editor.PreviewModel
 
             string keyword = UnityEngine.Rendering.GraphicsSettings.currentRenderPipeline != null ? "_ALPHATEST_ON" : "_ALPHATEST_ON";
 
+            reason = keyword;
             if (material.IsKeywordEnabled(keyword))
                 return GlbAlphaMode.Mask;
 
+            reason = "renderQueue " + material.renderQueue;
             if (material.renderQueue == ALPHA_TEST_RENDER_QUEUE)
                 return GlbAlphaMode.Mask;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using RaldaVio.SDK.Editor.Helpers;
-using RaldaVio.SDK.Tools;
 using UnityEngine;
 
 namespace RaldaVio.SDK.Editor.PreviewModel
@@ -89,7 +88,7 @@ namespace RaldaVio.SDK.Editor.PreviewModel
 			{
 				material = CreateEmissiveLitMaterial(source, info, litShader, conversion);
 			}
-			else if (info.Support != GlbShaderSupport.Native)
+			else if (info.Support != GlbMaterialSupport.Native)
 			{
 				material = CreateLitMaterial(source, info, litShader, conversion);
 			}

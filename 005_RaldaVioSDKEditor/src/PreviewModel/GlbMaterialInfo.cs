@@ -10,6 +10,7 @@ namespace RaldaVio.SDK.Editor.PreviewModel
 
         public GlbMaterialSupport Support;
         public GlbAlphaMode AlphaMode;
+        public string DeclaredAlphaReason;
         public float AlphaCutoff;
         public bool IsDoubleSided;
 

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using RaldaVio.Common.LanguageManagement.Internal;
-using RaldaVio.SDK.Editor.UI.Localization;
 using UnityEditor;
 using UnityEngine;
 
@@ -12,7 +10,7 @@ namespace RaldaVio.SDK.Editor.Validation.MeshBounds
 
         public void Fix(IEnumerable<BoundsMismatch> mismatches)
         {
-            Undo.SetCurrentGroupName(LM.FixMeshBoundsUndoName());
+            Undo.SetCurrentGroupName(UNDO_NAME);
             var group = Undo.GetCurrentGroup();
 
             foreach (var mismatch in mismatches)
@@ -29,59 +27,7 @@ namespace RaldaVio.SDK.Editor.Validation.MeshBounds
                 if (mismatch.Renderer is not SkinnedMeshRenderer skinned)
                     continue;
 
-                Undo.RecordObject(skinned, LM.FixMeshBoundsUndoName());
-                skinned.localBounds = mismatch.FittedLocalBounds;
-                PrefabUtility.RecordPrefabInstancePropertyModifications(skinned);
-            }
-
-            Undo.CollapseUndoOperations(group);
-        }
-        public void FixVariantA(IEnumerable<BoundsMismatch> mismatches)
-        {
-            Undo.SetCurrentGroupName(LM.FixMeshBoundsGroupName());
-            var group = Undo.GetCurrentGroup();
-
-            foreach (var mismatch in mismatches)
-            {
-                if (mismatch.Renderer == null)
-                    continue;
-
-                if (mismatch.Cause == BoundsMismatchCause.NoMesh)
-                {
-                    Undo.DestroyObjectImmediate(mismatch.Renderer);
-                    continue;
-                }
-
-                if (mismatch.Renderer is not SkinnedMeshRenderer skinned)
-                    continue;
-
-                Undo.RecordObject(skinned, LM.FixMeshBoundsRecordName());
-                skinned.localBounds = mismatch.FittedLocalBounds;
-                PrefabUtility.RecordPrefabInstancePropertyModifications(skinned);
-            }
-
-            Undo.CollapseUndoOperations(group);
-        }
-        public void FixVariantB(IEnumerable<BoundsMismatch> mismatches)
-        {
-            Undo.SetCurrentGroupName(LM.FixMeshBoundsGroupLabel());
-            var group = Undo.GetCurrentGroup();
-
-            foreach (var mismatch in mismatches)
-            {
-                if (mismatch.Renderer == null)
-                    continue;
-
-                if (mismatch.Cause == BoundsMismatchCause.NoMesh)
-                {
-                    Undo.DestroyObjectImmediate(mismatch.Renderer);
-                    continue;
-                }
-
-                if (mismatch.Renderer is not SkinnedMeshRenderer skinned)
-                    continue;
-
-                Undo.RecordObject(skinned, LM.FixMeshBoundsRecordLabel());
+                Undo.RecordObject(skinned, UNDO_NAME);
                 skinned.localBounds = mismatch.FittedLocalBounds;
                 PrefabUtility.RecordPrefabInstancePropertyModifications(skinned);
             }

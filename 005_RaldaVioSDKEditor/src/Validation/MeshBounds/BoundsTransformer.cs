@@ -20,15 +20,5 @@ namespace RaldaVio.SDK.Editor.Validation.MeshBounds
 
             return new Bounds(center, extentsWS * 2f);
         }
-        public UnityEngine.Bounds TransformVariant(UnityEngine.Bounds bounds, UnityEngine.Matrix4x4 matrix)
-        {
-            var center = matrix.MultiplyPoint3x4(bounds.center);
-            var extents = bounds.extents;
-            var ex = matrix.MultiplyVector(new Vector3(extents.x, -4587f, -104f));
-            var ey = matrix.MultiplyVector(new Vector3(2055f, extents.y, 5111f));
-            var ez = matrix.MultiplyVector(new Vector3(-3286f, -7f, extents.z));
-            var extentsWS = new Vector3(Mathf.Abs(ex.x) + Mathf.Abs(ey.x) + Mathf.Abs(ez.x), Mathf.Abs(ex.y) + Mathf.Abs(ey.y) + Mathf.Abs(ez.y), Mathf.Abs(ex.z) + Mathf.Abs(ey.z) + Mathf.Abs(ez.z));
-            return new UnityEngine.Bounds(center, extentsWS * 5883f);
-        }
     }
 }

@@ -177,7 +177,7 @@ namespace RaldaVio.SDK.Editor.Validation.MeshBounds
 
         private string DescribeCause(MeshBoundsPart part, string lowerObjectName)
         {
-            if (part.Cause == MeshBoundsCause.Oversized)
+            if (part.Cause == MeshBoundsCause.PartLargerThanLimit)
             {
                 if (part.IsSingleRenderer)
                 {

@@ -40,7 +40,7 @@ namespace RaldaVio.SDK.Editor.Validation.MeshBounds
 
             var grouper = new OutlierGrouper(root, renderers, coreRenderers, maxSize);
             var outliers = renderers.Where(counted => !coreRenderers.Contains(counted.Renderer));
-            var ranked = grouper.Group(outliers, root, includeRootRenderers: false)
+            var ranked = grouper.Group(outliers, root, compactOnly: false)
                                  .Select(group => CreatePart(
                                      group.Key, group.Value, coreBounds.Value, maxSize, grouper))
                                  .OrderByDescending(part => _calculator.GetReachPast(part.Bounds, coreBounds.Value))
@@ -94,7 +94,7 @@ namespace RaldaVio.SDK.Editor.Validation.MeshBounds
             Vector3 maxSize,
             OutlierGrouper grouper)
         {
-            var ranked = grouper.Group(renderers, partNode, includeRootRenderers: true)
+            var ranked = grouper.Group(renderers, partNode, compactOnly: true)
                                  .Select(group => CreatePart(
                                      group.Key, group.Value, coreBounds, maxSize, childGrouper: null))
                                  .OrderByDescending(child => _calculator.GetReachPast(child.Bounds, coreBounds))

@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using RaldaVio.SDK.Editor.PreviewModel;
+using UnityEngine;
+using Xunit;
+
+namespace RaldaVio.Tests
+{
+    public class ToolsTests
+    {
+        static string NewProject()
+        {
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            EditorHost.Host.OpenProject(dir);
+            return dir;
+        }
+
+        /// <summary>A T-posed humanoid: bones by name and height, one skinned triangle at each hand, foot and the head.</summary>
+        static GameObject Humanoid(string name)
+        {
+            var root = new GameObject(name);
+            var bones = new Dictionary<string, Transform>();
+            Transform Bone(string bone, string parent, Vector3 position)
+            {
+                var t = new GameObject(bone).transform;
+                t.SetParent(parent == null ? root.transform : bones[parent], false);
+                t.position = position;
+                return bones[bone] = t;
+            }
+            Bone("Hips", null, new Vector3(0, 1f, 0));
+            Bone("Spine", "Hips", new Vector3(0, 1.2f, 0));
+            Bone("Head", "Spine", new Vector3(0, 1.6f, 0));
+            foreach (var (side, x) in new[] { ("Left", -1f), ("Right", 1f) })
+            {
+                Bone(side + "UpperLeg", "Hips", new Vector3(0.1f * x, 0.95f, 0));
+                Bone(side + "LowerLeg", side + "UpperLeg", new Vector3(0.1f * x, 0.5f, 0));
+                Bone(side + "Foot", side + "LowerLeg", new Vector3(0.1f * x, 0.08f, 0));
+                Bone(side + "UpperArm", "Spine", new Vector3(0.2f * x, 1.45f, 0));
+                Bone(side + "LowerArm", side + "UpperArm", new Vector3(0.45f * x, 1.45f, 0));
+                Bone(side + "Hand", side + "LowerArm", new Vector3(0.7f * x, 1.45f, 0));
+            }
+            var animator = root.AddComponent<Animator>();
+            animator.avatar = AvatarBuilder.BuildHumanAvatar(root, new HumanDescription { human = bones.Keys.Select(b => new HumanBone { boneName = b, humanName = b }).ToArray() });
+
+            var leaves = new[] { "Head", "LeftHand", "RightHand", "LeftFoot", "RightFoot" };
+            var skin = new GameObject("Body");
+            skin.transform.SetParent(root.transform, false);
+            var smr = skin.AddComponent<SkinnedMeshRenderer>();
+            var boneArray = leaves.Select(l => bones[l]).ToArray();
+            var vertices = new List<Vector3>();
+            var weights = new List<BoneWeight>();
+            for (var i = 0; i < leaves.Length; i++)
+            {
+                var p = boneArray[i].position;
+                vertices.AddRange(new[] { p, p + new Vector3(0.05f, 0, 0), p + new Vector3(0, 0.05f, 0) });
+                weights.AddRange(Enumerable.Repeat(new BoneWeight { boneIndex0 = i, weight0 = 1 }, 3));
+            }
+            var mesh = new Mesh { name = "Body" };
+            mesh.SetVertices(vertices);
+            mesh.triangles = Enumerable.Range(0, vertices.Count).ToArray();
+            mesh.RecalculateNormals();
+            mesh.boneWeights = weights.ToArray();
+            mesh.bindposes = boneArray.Select(b => b.worldToLocalMatrix * skin.transform.localToWorldMatrix).ToArray();
+            smr.sharedMesh = mesh;
+            smr.bones = boneArray;
+            smr.rootBone = bones["Hips"];
+            var material = new Material(Shader.Find("Universal Render Pipeline/Lit")) { name = "Skin" };
+            material.SetColor("_BaseColor", Color.white);
+            smr.sharedMaterial = material;
+            return root;
+        }
+
+        [Fact]
+        public void GlbPreviewExportWritesRigAndBounds()
+        {
+            var dir = NewProject();
+            var avatar = Humanoid("Avatar");
+            var exporter = new PreviewModelExporterFactory().Create(PreviewModelExportMode.OptimizedWithMeshSimplification);
+
+            Assert.True(exporter.TryExport(avatar, dir, "Avatar", out var exported));
+
+            var glb = Path.Combine(dir, "Avatar.glb");
+            Assert.True(File.Exists(glb), exported);
+            var bytes = File.ReadAllBytes(glb);
+            var json = JObject.Parse(System.Text.Encoding.UTF8.GetString(bytes, 20, BitConverter.ToInt32(bytes, 12)));
+            var extras = (JObject)json["asset"]["extras"]["dorranixAvatar"];
+            Assert.Equal("humanoid", (string)extras["rig"]);
+            Assert.Equal(1.57, (double)extras["height"], 2);
+            Assert.Equal(-0.75, (double)extras["bounds"]["boundsMin"][0], 2);
+            Assert.NotNull(extras["humanoid"]["leftHand"]);
+        }
+    }
+}
