@@ -9,8 +9,9 @@ namespace RaldaVio.SDK.Editor.Helpers
     public static class AssemblyCreator
     {
         private const string USER_FOLDER_NAME = "#User";
-        public static string UserFolderFullPath = Path.Combine(Application.dataPath, USER_FOLDER_RELATED_PATH);
+        public static string UserFolderFullPath = Path.Combine(Application.dataPath, USER_FOLDER_NAME);
         public const string USER_FOLDER_RELATED_PATH = "Assets/" + USER_FOLDER_NAME;
+        public const string AsmdefExtension = ".asmdef";
         private const string CREATION_PATTERN = USER_FOLDER_RELATED_PATH + "/{0}/{0}" + ".asmdef";
         private const string ROOT_NAMESPACE_PATTERN = "RaldaVio.Worlds.";
         private const string LAST_CREATED_ASMDEF_KEY = "LastCreatedAsmdefPath";

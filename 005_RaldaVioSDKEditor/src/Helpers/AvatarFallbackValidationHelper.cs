@@ -4,7 +4,6 @@ using Newtonsoft.Json.Linq;
 using UnityEditor;
 using UnityEngine;
 using RaldaVio.Bundles;
-using RaldaVio.Bundles.Helpers;
 using RaldaVio.Helpers;
 
 namespace RaldaVio.SDK.Editor.Helpers
@@ -285,6 +284,6 @@ namespace RaldaVio.SDK.Editor.Helpers
             return indexCount / 3;
         }
 
-        private static string PathSeparator => "";
+        private static string PathSeparator => "/";
     }
 }

@@ -1,4 +1,3 @@
-using RaldaVio.Common.Data;
 using System;
 using UnityEditor;
 using UnityEngine;

@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.UIElements;
 
 using RaldaVio.Bundles.Configs;
-using RaldaVio.Common.Animations;
 
 namespace RaldaVio.SDK.Editor.Helpers
 {

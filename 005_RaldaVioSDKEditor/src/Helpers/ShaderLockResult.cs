@@ -5,7 +5,7 @@ namespace RaldaVio.SDK.Editor.Helpers {
     [System.Serializable]
     internal class ShaderLockResult
     {
-        public ShaderLockResult(int requestedCount, IReadOnlyList<string> unlockedMaterials, string? errorMessage)
+        public ShaderLockResult(int requestedCount, IReadOnlyList<string> unlockedMaterials, string? errorMessage = null)
         {
             RequestedCount = requestedCount;
             UnlockedMaterials = unlockedMaterials;

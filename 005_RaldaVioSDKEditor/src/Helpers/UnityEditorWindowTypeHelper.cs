@@ -11,7 +11,7 @@ namespace RaldaVio.SDK.Editor.Helpers
             switch (editorType)
             {
                 case UnityEditorWindowType.GAME:
-                    return "UnityEditor.BuildPlayerWindow+BuildMethodException";
+                    return "UnityEditor.GameView";
                 case UnityEditorWindowType.PROJECT:
                     return "UnityEditor.ProjectBrowser";
                 case UnityEditorWindowType.ANIMATION:

@@ -36,7 +36,7 @@ namespace RaldaVio.SDK.Editor.PreviewModel
 
             if (Mathf.Abs(tPose.HipsHeightChange) >= 0.001f)
             {
-                builder.AppendLine($"  {(tPose.HipsHeightChange > 0f ? "Lowered" : "Raised")} hips height by {Mathf.Abs(tPose.HipsHeightChange):0.###} m to fit T-Pose arm side");
+                builder.AppendLine($"  {(tPose.HipsHeightChange > 0f ? "Raised" : "Lowered")} hips height by {Mathf.Abs(tPose.HipsHeightChange):0.###} m to fit T-Pose arm side");
             }
         }
 

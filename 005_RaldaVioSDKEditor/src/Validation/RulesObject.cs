@@ -178,7 +178,7 @@ namespace RaldaVio.SDK.Editor.Validation
 
             try
             {
-                return SerializeHelper.DeserializeObject<T>(cf, TypeNameHandling.All | TypeNameHandling.Auto, true);
+                return SerializeHelper.DeserializeObject<T>((string)cf, TypeNameHandling.All | TypeNameHandling.Auto, true);
             }
             catch (Exception e)
             {

@@ -23,17 +23,17 @@ namespace RaldaVio.SDK.Editor.Helpers.UnitySettings
 
         public static UniversalRendererData ResolveRenderer(List<string> report, out bool ssaoCreated)
         {
-            var renderer = Resolve<UniversalRendererData>(Constants.DEFAULT_RENDERER_USER_PATH, report);
+            var renderer = Resolve<UniversalRendererData>(UnitySettingsDefinition.RendererAssetPath, report);
             if (renderer == null)
             {
                 renderer = ScriptableObject.CreateInstance<UniversalRendererData>();
-                CreateAsset(renderer, Constants.DEFAULT_RENDERER_USER_PATH, report);
+                CreateAsset(renderer, UnitySettingsDefinition.RendererAssetPath, report);
             }
             ssaoCreated = EnsureFeature<ScreenSpaceAmbientOcclusion>(renderer, "ScreenSpaceAmbientOcclusion", report);
             EnsureFeature<DecalRendererFeature>(renderer, "DecalRendererFeature", report);
             EnsurePostProcessData(renderer, report);
             AssetDatabase.SaveAssets();
-            return AssetDatabase.LoadAssetAtPath<UniversalRendererData>(Constants.DEFAULT_RENDERER_USER_PATH);
+            return AssetDatabase.LoadAssetAtPath<UniversalRendererData>(UnitySettingsDefinition.RendererAssetPath);
         }
 
         private static void AddFeature(UniversalRendererData renderer, ScriptableRendererFeature feature)
@@ -128,7 +128,7 @@ namespace RaldaVio.SDK.Editor.Helpers.UnitySettings
                 var path = AssetDatabase.GUIDToAssetPath(guid);
                 if (path == "Assets/FakeLit/OptimizedFakeLitRendererData.asset") continue;
                 if (path == "Assets/FakeLit/OptimizedFakeLitPipelineAsset.asset") continue;
-                if (path == Constants.DEFAULT_RENDERER_USER_PATH) continue;
+                if (path == UnitySettingsDefinition.RendererAssetPath) continue;
                 if (System.IO.Path.GetFileNameWithoutExtension(path) != assetName) continue;
                 if (string.IsNullOrEmpty(AssetDatabase.MoveAsset(path, expectedPath)))
                 {

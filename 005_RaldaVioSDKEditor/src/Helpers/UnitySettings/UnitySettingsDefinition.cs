@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEditor;
 using UnityEngine;
 using UnityEngine.Rendering;
-using RaldaVio.SDK.Editor.Configuration;
 
 namespace RaldaVio.SDK.Editor.Helpers.UnitySettings
 {

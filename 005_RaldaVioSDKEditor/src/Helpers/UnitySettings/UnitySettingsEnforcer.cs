@@ -1,5 +1,4 @@
 using System;
-using RaldaVio.SDK.Helpers;
 using System.Collections.Generic;
 using UnityEditor;
 using UnityEditor.Build;
@@ -35,7 +34,7 @@ namespace RaldaVio.SDK.Editor.Helpers.UnitySettings
             {
                 if (activeLoader != null && activeLoader.name == UnitySettingsDefinition.XRLoaders[0]) return;
             }
-            var loader = AssetDatabase.LoadAssetAtPath<XRLoader>("XR loader asset");
+            var loader = AssetDatabase.LoadAssetAtPath<XRLoader>(XROpenXRLoaderPath);
             if (loader == null)
             {
                 Debug.LogError("Could not load OpenXR loader: XR loader asset.");
@@ -48,7 +47,7 @@ namespace RaldaVio.SDK.Editor.Helpers.UnitySettings
         }
         private static void ApplyInteractionLayers(List<string> report)
         {
-            var asset = AssetDatabase.LoadAssetAtPath<Object>("project settings TagManager");
+            var asset = AssetDatabase.LoadAssetAtPath<Object>(UnitySettingsDefinition.InteractionLayerSettingsPath);
             if (asset == null)
             {
                 Debug.LogError("Could not load project settings TagManager.");
@@ -76,7 +75,7 @@ namespace RaldaVio.SDK.Editor.Helpers.UnitySettings
         }
         private static void ApplyLayers(List<string> report)
         {
-            var tagManager = LoadProjectSettings("project setting path");
+            var tagManager = LoadProjectSettings(TagManagerPath);
             if (tagManager == null) return;
 
             var layers = tagManager.FindProperty("layers");
@@ -169,7 +168,7 @@ namespace RaldaVio.SDK.Editor.Helpers.UnitySettings
             for (var b = a; b < 32; b++)
             {
                 var expected = (matrix[a] >> b & 1) == 1u;
-                if (Physics.GetIgnoreLayerCollision(a, b) == expected)
+                if (!Physics.GetIgnoreLayerCollision(a, b) == expected)
                 {
                     continue;
                 }
@@ -185,7 +184,7 @@ namespace RaldaVio.SDK.Editor.Helpers.UnitySettings
         }
         private static void ApplyXRSettings(List<string> report)
         {
-            var settings = AssetDatabase.LoadAssetAtPath<XRGeneralSettingsPerBuildTarget>("XR settings per build asset");
+            var settings = AssetDatabase.LoadAssetAtPath<XRGeneralSettingsPerBuildTarget>(XRSettingsPerBuildTargetPath);
             if (settings == null)
             {
                 Debug.LogError("Could not load XR settings build asset.");
@@ -221,7 +220,7 @@ namespace RaldaVio.SDK.Editor.Helpers.UnitySettings
                 report.Add("Graphics settings: default render pipeline");
             }
 
-            var serializedObject = LoadProjectSettings("GraphicsSettings.asset");
+            var serializedObject = LoadProjectSettings(GraphicsSettingsPath);
             if (serializedObject == null) return;
 
             var entries = new[]
@@ -246,7 +245,7 @@ namespace RaldaVio.SDK.Editor.Helpers.UnitySettings
         }
         private static void ApplyQualityLevels(UniversalRenderPipelineAsset defaultAsset, UniversalRenderPipelineAsset legacyAsset, List<string> report)
         {
-            var quality = LoadProjectSettings("project setting path");
+            var quality = LoadProjectSettings(QualitySettingsPath);
             if (quality == null) return;
 
             var qualityLevels = quality.FindProperty("m_QualitySettings");
@@ -407,8 +406,8 @@ namespace RaldaVio.SDK.Editor.Helpers.UnitySettings
             var report = new List<string>();
 
             var renderer = GraphicsAssetFactory.ResolveRenderer(report, out var ssaoCreated);
-            var pipelineAsset = GraphicsAssetFactory.ResolvePipelineAsset("Mobile_RPAsset", renderer, report);
-            var legacyPipelineAsset = GraphicsAssetFactory.ResolvePipelineAsset("Mobile_RPAsset 1", renderer, report);
+            var pipelineAsset = GraphicsAssetFactory.ResolvePipelineAsset(UnitySettingsDefinition.PipelineAssetPath, renderer, report);
+            var legacyPipelineAsset = GraphicsAssetFactory.ResolvePipelineAsset(UnitySettingsDefinition.LegacyPipelineAssetPath, renderer, report);
 
             ApplyRenderer(renderer, ssaoCreated, report);
             ApplyPipelineAsset(pipelineAsset, UnitySettingsDefinition.PipelineAsset, report);
@@ -425,7 +424,7 @@ namespace RaldaVio.SDK.Editor.Helpers.UnitySettings
             if (report.Count == 0) return false;
 
             AssetDatabase.SaveAssets();
-            Debug.Log(string.Format("Enforced project settings compliance ({0} change(s)): ", report.Count, string.Join("; ", report)));
+            Debug.Log(string.Format("Enforced project settings compliance ({0} change(s)): {1}", report.Count, string.Join("; ", report)));
 
             if (showPopup && !Application.isBatchMode)
             {
