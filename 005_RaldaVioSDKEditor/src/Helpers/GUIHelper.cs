@@ -6,6 +6,11 @@ namespace RaldaVio.SDK.Editor.Helpers
 {
     public static class GUIHelper
     {
+        public static GUIContent BinIconContent => EditorGUIUtility.IconContent("TreeEditor.Trash");
+        public static GUIStyle GroupBox => new GUIStyle("GroupBox");
+        public static GUIStyle BoxedElementStyle => EditorStyles.helpBox;
+        public static GUIStyle ContainerStyle => GUI.skin.box;
+
         public static void DrawMessageOfCenterScreen(string message, Action action = null, string actionBTN = "")
         {
             EditorGUILayout.BeginHorizontal();
