@@ -27,11 +27,11 @@ namespace UnityEngine
                     SetPixel(destX + x, destY + y, rt.GetPixel((int)source.x + x, (int)source.y + y));
         }
 
-        /// <summary>Packs the textures into this one (at most maximumAtlasSize square) and returns each one's
+        /// <summary>Packs the textures into this one (at most maximumSize square) and returns each one's
         /// rectangle in 0..1 UV space.</summary>
         public Rect[] PackTextures(Texture2D[] textures, int padding) => PackTextures(textures, padding, 2048);
-        public Rect[] PackTextures(Texture2D[] textures, int padding, int maximumAtlasSize) => PackTextures(textures, padding, maximumAtlasSize, false);
-        public Rect[] PackTextures(Texture2D[] textures, int padding, int maximumAtlasSize, bool makeNoLongerReadable)
+        public Rect[] PackTextures(Texture2D[] textures, int padding, int maximumSize) => PackTextures(textures, padding, maximumSize, false);
+        public Rect[] PackTextures(Texture2D[] textures, int padding, int maximumSize, bool makeNoLongerReadable)
         {
             for (var scale = 1f; ; scale *= 0.5f)
             {
@@ -41,15 +41,15 @@ namespace UnityEngine
                 int x = 0, y = 0, rowHeight = 0, usedWidth = 0;
                 foreach (var i in order)
                 {
-                    if (x > 0 && x + sizes[i].x > maximumAtlasSize) { x = 0; y += rowHeight + padding; rowHeight = 0; }
+                    if (x > 0 && x + sizes[i].x > maximumSize) { x = 0; y += rowHeight + padding; rowHeight = 0; }
                     pos[i] = new Vector2Int(x, y);
                     x += sizes[i].x + padding;
                     usedWidth = Math.Max(usedWidth, x - padding);
                     rowHeight = Math.Max(rowHeight, sizes[i].y);
                 }
                 var usedHeight = y + rowHeight;
-                if ((usedWidth > maximumAtlasSize || usedHeight > maximumAtlasSize) && scale > 1f / 4096) continue;
-                int w = Math.Min(maximumAtlasSize, Mathf.NextPowerOfTwo(usedWidth)), h = Math.Min(maximumAtlasSize, Mathf.NextPowerOfTwo(usedHeight));
+                if ((usedWidth > maximumSize || usedHeight > maximumSize) && scale > 1f / 4096) continue;
+                int w = Math.Min(maximumSize, Mathf.NextPowerOfTwo(usedWidth)), h = Math.Min(maximumSize, Mathf.NextPowerOfTwo(usedHeight));
                 Reinitialize(w, h);
                 var rects = new Rect[textures.Length];
                 for (var i = 0; i < textures.Length; i++)
