@@ -1,4 +1,5 @@
-// The start: `mono build/EditorHost/EditorHost.exe [--project DIR] [--menu PATH] [--frames N]`.
+// The start: `mono build/EditorHost/EditorHost.exe [--project DIR] [--menu PATH] [--inspect PATH] [--frames N]
+// [--click TEXT] [--set NAME=VALUE] [--answer yes|no]...` (input is applied in order after the first frames).
 using System;
 using System.Linq;
 using System.Threading;
@@ -11,7 +12,8 @@ namespace EditorHost
         public static int Main(string[] args)
         {
             var frames = 10;
-            string project = null, menu = null;
+            string project = null, menu = null, inspect = null;
+            var input = new System.Collections.Generic.List<(string, string)>();
             for (var i = 0; i < args.Length; i++)
             {
                 var value = i + 1 < args.Length ? args[i + 1] : null;
@@ -20,6 +22,8 @@ namespace EditorHost
                     case "--project": project = value; i++; break;
                     case "--menu": menu = value; i++; break;
                     case "--frames": frames = int.Parse(value); i++; break;
+                    case "--inspect": inspect = value; i++; break;
+                    case "--click": case "--set": case "--answer": input.Add((args[i], value)); i++; break;
                     default: Console.Error.WriteLine("Unknown argument " + args[i]); return 2;
                 }
             }
@@ -35,11 +39,14 @@ namespace EditorHost
                 Console.WriteLine("Menu: " + menu);
                 Host.RunMenu(menu);
             }
+            if (inspect != null) Host.Inspect(inspect);
             for (var i = 0; i < frames; i++)
             {
                 Host.Pump(1);
                 Thread.Sleep(10);
             }
+            Host.RunInput(input, frames);
+            Console.Write(Host.DescribeUI());
             Console.WriteLine("Log:");
             lock (Debug.Entries)
                 foreach (var (type, message) in Debug.Entries.Skip(printed)) Console.WriteLine($"  [{type}] {message}");
