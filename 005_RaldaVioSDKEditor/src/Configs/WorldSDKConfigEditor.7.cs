@@ -199,27 +199,6 @@ namespace RaldaVio.SDK.Editor.Configs
             }
         }
 
-        private void UpdateOwnedWorldSizes()
-        {
-            Target.OwnedWorldSizes.Clear();
-
-            foreach (WorldTypeObject token in Target.OwnedTokens)
-            {
-                if (token.BlockchainType == Target.blockchainType)
-                {
-                    Target.OwnedWorldSizes.Add(token.WorldType);
-                }
-            }
-
-            if (Target.OwnedWorldSizes.Count == 0)
-            {
-                Target.OwnedWorldSizes.Add(default(BaseWorldType));
-                Target.SelectedIndexForSize = 0;
-            }
-
-            Target.OwnedWorldSizes.Sort();
-            _ownedWoldSizeDisplay = Target.OwnedWorldSizes.Select(size => size.ToString()).ToArray();
-        }
 
         private void SyncPreview360Settings()
         {
@@ -359,7 +338,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
         private void DrawScriptingSection()
         {
-            BeginSection("Scripting", SectionPriority.Highest, DrawScriptingMenu);
+            BeginSection("Scripting", SectionPriority.Highest, DrawVisualScripting);
             DrawBridgeScripting();
             DrawCSharpSripting();
             EndSection();

@@ -217,13 +217,13 @@ namespace RaldaVio.SDK.Editor.Configs
                 : 0;
         }
 
-        private void GetUploadWorldsCallback(ResponseObject response)
+        private void UpdateReplacableWorldListCompleted(ResponseObject response)
         {
             _uploadedWorldsServerInfo.Clear();
 
             switch (response)
             {
-                case { Status: ResponseStatus.Success }:
+                case { Status: ResponseStatus.SUCCESS }:
 
                     foreach (var world in response.LoadAs<List<WorldDTO>>())
                     {
@@ -290,18 +290,18 @@ namespace RaldaVio.SDK.Editor.Configs
                     }
                     Repaint();
                     break;
-                case { Status: ResponseStatus.Failed }:
+                case { Status: ResponseStatus.ERROR }:
 
                     Debug.LogError("Failed to upload bundle. Reason" + response?.Error?.GetMessage());
                     break;
             }
         }
 
-        private void GetWorldLimitationsCallback(ResponseObject response)
+        private void OnHandleWorldLimitation(ResponseObject response)
         {
             switch (response)
             {
-                case { Status: ResponseStatus.Success } limitationsResponse:
+                case { Status: ResponseStatus.SUCCESS } limitationsResponse:
 
                     Target.WorldLimitations = limitationsResponse.LoadAs<WorldLimitationsDTO>()?.Convert();
 
@@ -326,7 +326,7 @@ namespace RaldaVio.SDK.Editor.Configs
                     Repaint();
                     break;
 
-                case { Status: ResponseStatus.Failed }:
+                case { Status: ResponseStatus.ERROR }:
                     Debug.LogError("Failed to get status information. Reason" + response?.Error?.GetMessage());
                     break;
             }

@@ -240,7 +240,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 return new List<Component>();
 
             return root.GetComponentsInChildren<Component>(true)
-                       .Where(c => IsValidRootComponent(c, allowComponents))
+                       .Where(c => AssetValidation.IsComponentIncludedInBuild(c, allowComponents))
                        .ToList();
         }
 
@@ -248,7 +248,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         {
             var allowedComponents = AssetValidation.GetAllowedComponentListByCategoryType(BundleConfig.Category);
             return BundleConfig.GetComponentsInChildren<Renderer>(includeInactive)
-                               .Where(r => IsRendererIncludedInBuild(r, allowedComponents))
+                               .Where(r => AssetValidation.IsComponentIncludedInBuild(r, allowedComponents))
                                .ToList();
         }
 
@@ -285,14 +285,14 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 return new List<Component>();
 
             return root.GetComponentsInChildren<Component>(true)
-                       .Where(c => IsValidRootComponent(c, allowComponents))
+                       .Where(c => AssetValidation.IsComponentIncludedInBuild(c, allowComponents))
                        .ToList();
         }
 
         public void SetValidationData(int rulesType, string value)
         {
             var valCoverage = SDKConfig.GetValidationData()
-                .Find(validationDataItem => validationDataItem.Type == rulesType);
+                .Find(validationDataItem => validationDataItem.InfoType == rulesType);
             if (valCoverage != null)
             {
                 valCoverage.Value = value;
@@ -318,13 +318,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             }
         }
 
-        public void CheckImportSettings()
-        {
-            if (Application.isPlaying)
-                return;
-
-            CheckImportSettingsInternal();
-        }
 
         protected bool HasDynamicBonesComponents()
         {
@@ -370,7 +363,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
         public void UpdateValidationData(int rulesType, string value)
         {
-            var valCoverage = SDKConfig.GetValidationData().Find(validationDataItem => validationDataItem.Type == rulesType);
+            var valCoverage = SDKConfig.GetValidationData().Find(validationDataItem => validationDataItem.InfoType == rulesType);
             if (valCoverage != null)
             {
                 valCoverage.Value = value;

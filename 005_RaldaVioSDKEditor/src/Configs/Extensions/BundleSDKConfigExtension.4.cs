@@ -4,12 +4,9 @@ using System.Linq;
 using RaldaVio.Bundles;
 using RaldaVio.Bundles.Configs;
 using RaldaVio.Common.SizeConvert;
-using RaldaVio.ECS;
 using RaldaVio.Helpers;
 using RaldaVio.SDK.Configs;
 using RaldaVio.SDK.Editor.Controllers;
-using RaldaVio.SDK.Entities.Portals;
-using RaldaVio.SDK.Utils.Visibility;
 using RaldaVio.SDK.Validation;
 using UnityEditor;
 using UnityEngine;
@@ -112,13 +109,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             return combined;
         }
 
-        public void CheckImportSettings()
-        {
-            if (Application.isPlaying)
-                return;
-
-            CheckImportSettingsInternal();
-        }
 
         protected void CheckMeshColliders()
         {
@@ -172,19 +162,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         }
 
 
-        protected bool HasCustomShaders()
-        {
-            var renderers = BundleConfig.GetComponentsInChildren<Renderer>(true);
-            try
-            {
-                return renderers
-                    .Any(c => c.sharedMaterials.Any(m => !_defaultShaders.Any(m.shader.name.Contains)));
-            }
-            catch (Exception)
-            {
-                return false;
-            }
-        }
 
         protected void CheckMeshMemoryUsage()
         {
@@ -229,7 +206,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 ));
         }
 
-        protected bool HasMagicaClothComponents() => CheckComponentsUsage(_magicaClothComponents);
 
 
         protected List<Texture> GetMaterialTextures(Material material)
@@ -352,7 +328,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         // Validation rules logic update action
         public void UpdateValidationRule(int rulesType, string value)
         {
-            var validationRuleObj = SDKConfig.GetValidationData().Find(c => c.Type == rulesType);
+            var validationRuleObj = SDKConfig.GetValidationData().Find(c => c.InfoType == rulesType);
 
             if (validationRuleObj != null)
             {

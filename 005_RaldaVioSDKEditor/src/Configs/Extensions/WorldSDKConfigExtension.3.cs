@@ -3,7 +3,6 @@ using RaldaVio.Bundles.Worlds;
 using RaldaVio.Common.Response;
 using RaldaVio.SDK.Configs;
 using RaldaVio.SDK.Controllers;
-using RaldaVio.SDK.Editor.Configs.Extensions.Abstract;
 using RaldaVio.SDK.Editor.Controllers;
 using System;
 using System.Linq;
@@ -70,10 +69,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             return Physics.Raycast(BundleConfig.SpawnPointPos, Vector3.down, length, mask);
         }
 
-        private void RequestTipJarUsage()
-        {
-            GetTipJarUsage(OnTipJarUsageReceived);
-        }
 
         private void ValidateMissingScripts(List<Transform> transforms)
         {
@@ -338,7 +333,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                     continue;
                 }
 
-                if (comp.GetType().FullName != typeof(WorldUrlAction).FullName)
+                if (comp.GetType().FullName != TIP_JAR_COMPONENT_NAME)
                 {
                     continue;
                 }
