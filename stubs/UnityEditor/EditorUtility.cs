@@ -1,5 +1,5 @@
 // Stand-in for UnityEditor.EditorUtility (dialogs answered by the host's scripted answers, the progress bar,
-// dirty flags, file panels), Selection and Undo (plain: changes are not recorded for undo).
+// file panels) and Selection.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,8 +12,6 @@ namespace UnityEditor
     {
         /// <summary>Scripted answers for the next dialogs and file panels, taken in order ("yes", "no", or a path).</summary>
         public static readonly Queue<string> Answers = new Queue<string>();
-        /// <summary>Objects marked dirty since they were last saved.</summary>
-        public static readonly HashSet<Object> Dirty = new HashSet<Object>();
         /// <summary>The progress bar shown now (null when none).</summary>
         public static (string title, string info, float progress)? ProgressBar;
 
@@ -51,10 +49,6 @@ namespace UnityEditor
         public static void OpenWithDefaultApp(string fileName) => Debug.Log("[Open] " + fileName);
         public static void RevealInFinder(string path) => Debug.Log("[Reveal] " + path);
         public static void FocusProjectWindow() { }
-
-        public static void SetDirty(Object target) { if (target) Dirty.Add(target); }
-        public static bool IsDirty(Object target) => Dirty.Contains(target);
-        public static void ClearDirty(Object target) => Dirty.Remove(target);
     }
 
     public static class Selection
@@ -74,25 +68,5 @@ namespace UnityEditor
         public static GameObject[] gameObjects => objects.OfType<GameObject>().ToArray();
         public static Transform[] transforms => gameObjects.Select(g => g.transform).ToArray();
         public static bool Contains(Object obj) => objects.Contains(obj);
-    }
-
-    public static class Undo
-    {
-        static int group;
-        public static event Action undoRedoPerformed;
-        public static void RecordObject(Object objectToUndo, string name) { }
-        public static void RecordObjects(Object[] objectsToUndo, string name) { }
-        public static void RegisterCompleteObjectUndo(Object objectToUndo, string name) { }
-        public static void RegisterCreatedObjectUndo(Object objectToUndo, string name) { }
-        public static void RegisterFullObjectHierarchyUndo(Object objectToUndo, string name) { }
-        public static void SetTransformParent(Transform transform, Transform newParent, string name) => transform.SetParent(newParent);
-        public static void DestroyObjectImmediate(Object objectToUndo) => Object.DestroyImmediate(objectToUndo);
-        public static T AddComponent<T>(GameObject gameObject) where T : Component => gameObject.AddComponent<T>();
-        public static Component AddComponent(GameObject gameObject, Type type) => gameObject.AddComponent(type);
-        public static void SetCurrentGroupName(string name) { }
-        public static int GetCurrentGroup() => group;
-        public static void IncrementCurrentGroup() => group++;
-        public static void CollapseUndoOperations(int groupIndex) { }
-        public static void PerformUndo() => undoRedoPerformed?.Invoke();
     }
 }
