@@ -3,9 +3,15 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
+using RaldaVio.SDK.Editor.Helpers.UnitySettings;
 using RaldaVio.SDK.Editor.PreviewModel;
+using UnityEditor;
+using UnityEditor.Build;
 using UnityEngine;
 using Xunit;
+
+// The stand-ins keep process-wide state (open project, scenes, settings): tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace RaldaVio.Tests
 {
@@ -91,6 +97,28 @@ namespace RaldaVio.Tests
             Assert.Equal(1.57, (double)extras["height"], 2);
             Assert.Equal(-0.75, (double)extras["bounds"]["boundsMin"][0], 2);
             Assert.NotNull(extras["humanoid"]["leftHand"]);
+        }
+
+        [Fact]
+        public void SettingsEnforcerRepairsWrongSettingAndKeepsRightOne()
+        {
+            NewProject();
+            EditorHost.Host.Start();
+            PlayerSettings.colorSpace = ColorSpace.Gamma;
+            PlayerSettings.SetScriptingBackend(NamedBuildTarget.Standalone, ScriptingImplementation.Mono2x);
+            var matrix = UnitySettingsDefinition.CollisionMatrix;
+            for (var a = 0; a < 32; a++)
+                for (var b = a; b < 32; b++) Physics.IgnoreLayerCollision(a, b, (matrix[a] >> b & 1) == 0);
+            Physics.IgnoreLayerCollision(3, 5, !Physics.GetIgnoreLayerCollision(3, 5));
+            var logged = Debug.Entries.Count;
+
+            EditorApplication.RaisePlayModeStateChanged(PlayModeStateChange.ExitingEditMode);
+
+            Assert.Equal(ColorSpace.Linear, PlayerSettings.colorSpace);
+            var report = Debug.Entries.Skip(logged).Select(e => e.message).Single(m => m.StartsWith("Enforced project settings"));
+            Assert.Contains("Collision matrix: repaired layer pairs: 1;", report + ";");
+            Assert.DoesNotContain("Scripting backend", report);
+            Assert.Equal((matrix[3] >> 5 & 1) == 0, Physics.GetIgnoreLayerCollision(3, 5));
         }
     }
 }

@@ -77,7 +77,7 @@ namespace UnityEditor
         static bool IsLeaf(Type t) => t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || t == typeof(Vector2) || t == typeof(Vector3) || t == typeof(Vector4)
                                       || t == typeof(Color) || t == typeof(Quaternion) || t == typeof(Rect) || t == typeof(Vector2Int) || t == typeof(Vector3Int) || t == typeof(LayerMask) || t == typeof(Color32);
 
-        static object New(Type t) => t == typeof(string) ? "" : t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : t.IsValueType || t.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(t, true) : System.Runtime.Serialization.FormatterServices.GetUninitializedObject(t);
+        static object New(Type t) => typeof(Object).IsAssignableFrom(t) ? null : t == typeof(string) ? "" : t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : t.IsValueType || t.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(t, true) : System.Runtime.Serialization.FormatterServices.GetUninitializedObject(t);
 
         /// <summary>(value, declared type) at a path of one target; null type when the path leads nowhere.</summary>
         static (object value, Type type) Resolve(object root, string path)
