@@ -1,4 +1,4 @@
-// The start: `mono build/EditorHost/EditorHost.exe [--project DIR] [--menu PATH] [--inspect PATH] [--frames N]
+// The start: `mono build/EditorHost/EditorHost.exe [--project DIR] [--scene PATH] [--menu PATH] [--inspect PATH] [--frames N]
 // [--click TEXT] [--set NAME=VALUE] [--answer yes|no]...` (input is applied in order after the first frames).
 using System;
 using System.Linq;
@@ -12,7 +12,7 @@ namespace EditorHost
         public static int Main(string[] args)
         {
             var frames = 10;
-            string project = null, menu = null, inspect = null;
+            string project = null, menu = null, inspect = null, scene = null;
             var input = new System.Collections.Generic.List<(string, string)>();
             for (var i = 0; i < args.Length; i++)
             {
@@ -22,6 +22,7 @@ namespace EditorHost
                     case "--project": project = value; i++; break;
                     case "--menu": menu = value; i++; break;
                     case "--frames": frames = int.Parse(value); i++; break;
+                    case "--scene": scene = value; i++; break;
                     case "--inspect": inspect = value; i++; break;
                     case "--click": case "--set": case "--answer": input.Add((args[i], value)); i++; break;
                     default: Console.Error.WriteLine("Unknown argument " + args[i]); return 2;
@@ -34,6 +35,7 @@ namespace EditorHost
             Console.WriteLine("Parts loaded: " + string.Join(", ", Host.Parts.Select(a => a.GetName().Name)));
             Console.WriteLine("Menu items:");
             foreach (var item in Host.MenuItems.Keys) Console.WriteLine("  " + item);
+            if (scene != null) UnityEditor.SceneManagement.EditorSceneManager.OpenScene(scene);
             if (menu != null)
             {
                 Console.WriteLine("Menu: " + menu);

@@ -2,6 +2,7 @@
 // and "+"/"-" buttons that add or remove an element through the callbacks or the serialized array.
 using System;
 using System.Collections;
+using System.Linq;
 using UnityEditor;
 using UnityEngine;
 
@@ -19,6 +20,7 @@ namespace UnityEditorInternal
         public delegate void ChangedCallbackDelegate(ReorderableList list);
         public delegate void ReorderCallbackDelegate(ReorderableList list);
         public delegate bool CanRemoveCallbackDelegate(ReorderableList list);
+        public delegate bool CanAddCallbackDelegate(ReorderableList list);
 
         public HeaderCallbackDelegate drawHeaderCallback;
         public FooterCallbackDelegate drawFooterCallback;
@@ -30,6 +32,7 @@ namespace UnityEditorInternal
         public ChangedCallbackDelegate onChangedCallback;
         public ReorderCallbackDelegate onReorderCallback;
         public CanRemoveCallbackDelegate onCanRemoveCallback;
+        public CanAddCallbackDelegate onCanAddCallback;
 
         public SerializedProperty serializedProperty { get; set; }
         public IList list { get; set; }
@@ -53,6 +56,9 @@ namespace UnityEditorInternal
         public void ClearSelection() => index = -1;
         public bool IsSelected(int index) => this.index == index;
 
+        public bool HasKeyboardControl() => false;
+        public float GetHeight() => headerHeight + footerHeight + Enumerable.Range(0, count).Sum(i => elementHeightCallback?.Invoke(i) ?? elementHeight);
+
         public void DoLayoutList() => DoList(new Rect(0, 0, EditorGUIUtility.currentViewWidth, headerHeight));
         public void DoList(Rect rect)
         {
@@ -65,7 +71,7 @@ namespace UnityEditorInternal
                 else if (serializedProperty != null) EditorGUI.PropertyField(r, serializedProperty.GetArrayElementAtIndex(i));
             }
             drawFooterCallback?.Invoke(rect);
-            if (displayAdd && GUIRecorder.Button("ListAdd", "+"))
+            if (displayAdd && GUIRecorder.Button("ListAdd", "+") && (onCanAddCallback?.Invoke(this) ?? true))
             {
                 if (onAddCallback != null) onAddCallback(this);
                 else if (serializedProperty != null) { serializedProperty.arraySize++; index = count - 1; }

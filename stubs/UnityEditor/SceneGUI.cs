@@ -40,6 +40,7 @@ namespace UnityEditor
         public static Action<SceneView> duringSceneGui;
         /// <summary>The host has no scene view.</summary>
         public static SceneView lastActiveSceneView => null;
+        public Camera camera { get; }
         public static void RepaintAll() { }
     }
 
