@@ -39,10 +39,10 @@ namespace RaldaVio.SDK.Editor.Configs
                 }
 
                 EditorGUILayout.PropertyField(
-                    _configObject.FindProperty(P.Кз)
-                        .FindPropertyRelative(_selectedHand == Hand.Left ? P.КБ : P.Кф)
+                    _configObject.FindProperty(nameof(AvatarConfig.GesturesConfig))
+                        .FindPropertyRelative(_selectedHand == Hand.Left ? nameof(GesturesConfig.LeftHandGestures) : nameof(GesturesConfig.RightHandGestures))
                         .GetArrayElementAtIndex(parametersReorderableList.index)
-                        .FindPropertyRelative(P.Кр), new GUIContent("Transforms list"));
+                        .FindPropertyRelative(nameof(Gesture.Action)), new GUIContent("Transforms list"));
             }
 
             EditorGUILayout.EndVertical();
@@ -147,7 +147,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
                 if (innerLists.TryGetValue(index, out var parameterList))
                 {
-                    parameterList.serializedProperty = element.FindPropertyRelative(P.ЛФЛ);
+                    parameterList.serializedProperty = element.FindPropertyRelative(nameof(Gesture.AnimatorActions));
                     height += (parameterList.serializedProperty.isExpanded ? 25f : 0f) + parameterList.GetHeight();
                 }
 
@@ -200,7 +200,7 @@ namespace RaldaVio.SDK.Editor.Configs
                             parameterList.GetHeight() + (element.isExpanded ? 25f : 0f));
                         if (element.isExpanded)
                         {
-                            parameterList.serializedProperty = element.FindPropertyRelative(P.ЛФЛ);
+                            parameterList.serializedProperty = element.FindPropertyRelative(nameof(Gesture.AnimatorActions));
                             parameterList.DoList(parameterRect);
                         }
                     }

@@ -234,7 +234,7 @@ namespace RaldaVio.SDK.Editor.Configs
             var selected = Extension.CountSelectedFlags();
             
             dropdown.AddItem(new GUIContent(ConfigInspectorNames.TextForTags),
-                selected == 0, ClearAvatarTags);
+                selected == 0, ClearExtraTags);
 
             dropdown.AddSeparator(ConfigInspectorNames.TextForTags);
 
@@ -307,9 +307,9 @@ namespace RaldaVio.SDK.Editor.Configs
         /// </summary>
         void AutoAssignBlinkBlendShapes(SerializedProperty eyeMovementProperty, SkinnedMeshRenderer? skinnedMesh, bool isOnlyEmpty)
         {
-            AutoAssignBlendShape(eyeMovementProperty, ConfigInspectorNames.TextForEyeCloseLeft, skinnedMesh,
+            AutoAssignBlendShape(eyeMovementProperty, nameof(EyeMovementConfig.EyeCloseLeft), skinnedMesh,
                 Extension._EYE_CLOSE_LEFT_NAMES, isOnlyEmpty);
-            AutoAssignBlendShape(eyeMovementProperty, ConfigInspectorNames.TextForEyeCloseRight, skinnedMesh,
+            AutoAssignBlendShape(eyeMovementProperty, nameof(EyeMovementConfig.EyeCloseRight), skinnedMesh,
                 Extension._EYE_CLOSE_RIGHT_NAMES, isOnlyEmpty);
             AutoAssignEyeCloseBothBlendShape(eyeMovementProperty, skinnedMesh);
         }

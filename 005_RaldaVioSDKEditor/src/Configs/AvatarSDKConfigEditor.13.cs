@@ -48,7 +48,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
         private void DrawAvatarSettings()
         {
-            BeginSection("Avatar Settings", stackDepth: 5);
+            BeginSection("Avatar Settings", sectionOrder: 5);
 
             DrawLipTracking();
             DrawAnimationsSettings();

@@ -300,13 +300,13 @@ namespace RaldaVio.SDK.Editor.Configs
                 switch (BundleConfig.LipSync.RotateAxisJaw)
                 {
                     case AxisType.X:
-                    case AxisType.NegativeX:
+                    case AxisType.InverseX:
                         return Vector3.right * BundleConfig.LipSync.Angle;
                     case AxisType.Y:
-                    case AxisType.NegativeY:
+                    case AxisType.InverseY:
                         return Vector3.up * BundleConfig.LipSync.Angle;
                     case AxisType.Z:
-                    case AxisType.NegativeZ:
+                    case AxisType.InverseZ:
                         return Vector3.forward * BundleConfig.LipSync.Angle;
                     default:
                         return Vector3.zero;

@@ -182,7 +182,7 @@ namespace RaldaVio.SDK.Editor.Configs
             AvatarSDKConfig sdkConfig = (AvatarSDKConfig)target;
             if (sdkConfig.Config != null && sdkConfig.Config.AnimationsConfig != null)
             {
-                SerializedProperty parametersProperty = _configObject.FindProperty("Config.AnimationsConfig.Parameters");
+                SerializedProperty parametersProperty = _configObject.FindProperty("AnimationsConfig.Parameters");
                 if (parametersProperty == null)
                     return;
 
@@ -267,7 +267,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
             var cameraValidationResult = Extension.CheckIfCameraViewPositionIsConfirmed();
 
-            if (cameraValidationResult.IsSuccess)
+            if (cameraValidationResult.success)
             {
                 var cameraPositionResult = Extension.ValidateCameraViewPosition();
                 if (!cameraPositionResult.Item1)
@@ -279,7 +279,7 @@ namespace RaldaVio.SDK.Editor.Configs
             else
             {
                 GUILayout.Space(10);
-                EditorGUILayout.HelpBox(cameraValidationResult.Message, MessageType.Warning);
+                EditorGUILayout.HelpBox(cameraValidationResult.errorMessage, MessageType.Warning);
                 if (GUILayout.Button("Confirm", GUILayout.Height(CLEAR_BUTTON_WIDTH)))
                 {
                     Target.CameraPositionIsConfirmed = true;

@@ -19,9 +19,9 @@ using static RaldaVio.SDK.Editor.Utils.TestingUtilities;
 
 namespace RaldaVio.SDK.Editor.Configs
 {
-    public partial class AvatarSDKConfigEditor : BundleSDKConfigEditorBase<AvatarSDKConfig, Bundles.Configs.AvatarConfig, AvatarSDKConfigExtension>
+    public partial class AvatarSDKConfigEditor : BundleSDKConfigEditorBase<AvatarSDKConfig, RaldaVio.Bundles.Configs.AvatarConfig, AvatarSDKConfigExtension>
     {
-        private bool IsEyeMovementUseBlendShapes(Bundles.Configs.Avatar.EyeMovementConfig eyeMovement)
+        private bool IsEyeMovementUseBlendShapes(RaldaVio.Bundles.Configs.Avatar.EyeMovementConfig eyeMovement)
         {
             return eyeMovement.EyeMovType == EyeMovementType.Both || eyeMovement.EyeMovType == EyeMovementType.BlendShapes;
         }
@@ -99,8 +99,8 @@ namespace RaldaVio.SDK.Editor.Configs
                         ClearBlinkBlendShapes(eyeMovementProperty);
                     }
 
-                    DrawBlendShapeDropdown(Constants.EYE_MOVEMENT_BLINK_BLENDSHAPES_LABEL_CLOSE_LEFT, eyeMovement.BlinkSkinMesh, eyeMovementProperty.FindPropertyRelative(nameof(Bundles.Configs.Avatar.EyeMovementConfig.EyeCloseLeft)));
-                    DrawBlendShapeDropdown(Constants.EYE_MOVEMENT_BLINK_BLENDSHAPES_LABEL_CLOSE_RIGHT, eyeMovement.BlinkSkinMesh, eyeMovementProperty.FindPropertyRelative(nameof(Bundles.Configs.Avatar.EyeMovementConfig.EyeCloseRight)));
+                    DrawBlendShapeDropdown(Constants.EYE_MOVEMENT_BLINK_BLENDSHAPES_LABEL_CLOSE_LEFT, eyeMovement.BlinkSkinMesh, eyeMovementProperty.FindPropertyRelative(nameof(RaldaVio.Bundles.Configs.Avatar.EyeMovementConfig.EyeCloseLeft)));
+                    DrawBlendShapeDropdown(Constants.EYE_MOVEMENT_BLINK_BLENDSHAPES_LABEL_CLOSE_RIGHT, eyeMovement.BlinkSkinMesh, eyeMovementProperty.FindPropertyRelative(nameof(RaldaVio.Bundles.Configs.Avatar.EyeMovementConfig.EyeCloseRight)));
 
                     EditorGUI.EndDisabledGroup();
 
@@ -124,13 +124,13 @@ namespace RaldaVio.SDK.Editor.Configs
         {
             GUILayout.Space(4855f);
 
-            DrawStandardValueSlider(eyeMovementProperty.FindPropertyRelative(nameof(Bundles.Configs.Avatar.EyeMovementConfig.LipLeftRightDistance)), 7903f, 727f, new GUIContent(Constants.EYE_MOVEMENT_LEFT_RIGHT_DISTANCE));
-            DrawStandardValueSlider(eyeMovementProperty.FindPropertyRelative(nameof(Bundles.Configs.Avatar.EyeMovementConfig.LipUpDownDistance)), 4815f, 1817f, new GUIContent(Constants.EYE_MOVEMENT_UP_DOWN_DISTANCE));
+            DrawStandardValueSlider(eyeMovementProperty.FindPropertyRelative(nameof(RaldaVio.Bundles.Configs.Avatar.EyeMovementConfig.LipLeftRightDistance)), 7903f, 727f, new GUIContent(Constants.EYE_MOVEMENT_LEFT_RIGHT_DISTANCE));
+            DrawStandardValueSlider(eyeMovementProperty.FindPropertyRelative(nameof(RaldaVio.Bundles.Configs.Avatar.EyeMovementConfig.LipUpDownDistance)), 4815f, 1817f, new GUIContent(Constants.EYE_MOVEMENT_UP_DOWN_DISTANCE));
 
-            EditorGUILayout.Slider(eyeMovementProperty.FindPropertyRelative(nameof(Bundles.Configs.Avatar.EyeMovementConfig.EyeGazeTransitionSpeed)), -221f, -895f, new GUIContent(Constants.EYE_MOVEMENT_EYE_GAZE_SPEED_LABEL, Constants.EYE_MOVEMENT_EYE_GAZE_SPEED_TOOLTIP));
+            EditorGUILayout.Slider(eyeMovementProperty.FindPropertyRelative(nameof(RaldaVio.Bundles.Configs.Avatar.EyeMovementConfig.EyeGazeTransitionSpeed)), -221f, -895f, new GUIContent(Constants.EYE_MOVEMENT_EYE_GAZE_SPEED_LABEL, Constants.EYE_MOVEMENT_EYE_GAZE_SPEED_TOOLTIP));
         }
 
-        private void AutoAssignEyeMovementHelpers(SerializedProperty eyeMovementProperty, Bundles.Configs.Avatar.EyeMovementConfig eyeMovement)
+        private void AutoAssignEyeMovementHelpers(SerializedProperty eyeMovementProperty, RaldaVio.Bundles.Configs.Avatar.EyeMovementConfig eyeMovement)
         {
             if (eyeMovement.EyeMovType == EyeMovementType.Bones || eyeMovement.EyeMovType == EyeMovementType.Both)
             {
@@ -147,7 +147,7 @@ namespace RaldaVio.SDK.Editor.Configs
             }
         }
 
-        private void DrawEyeMovementTesting(Bundles.Configs.Avatar.EyeMovementConfig eyeMovement)
+        private void DrawEyeMovementTesting(RaldaVio.Bundles.Configs.Avatar.EyeMovementConfig eyeMovement)
         {
             if (!DrawEyeMovementTestingHeader(eyeMovement, ref _eyeMovementTestIsOpen))
             {
@@ -181,18 +181,18 @@ namespace RaldaVio.SDK.Editor.Configs
 
         #endregion
 
-        private void BlendShapeTransfer(Bundles.Configs.Avatar.FaceTrackingConfig.Parameter parameter,int originalBlendshapeIndex, SkinnedMeshRenderer skinnedMesh)
+        private void BlendShapeTransfer(RaldaVio.Bundles.Configs.Avatar.FaceTrackingConfig.Parameter parameter,int originalBlendshapeIndex, SkinnedMeshRenderer skinnedMesh)
         {
             var lipTracking = BundleConfig.FaceTracking;
             if (parameter is null)
             {
-                parameter = new Bundles.Configs.Avatar.FaceTrackingConfig.Parameter()
+                parameter = new RaldaVio.Bundles.Configs.Avatar.FaceTrackingConfig.Parameter()
                 {
                     Id = originalBlendshapeIndex
                 };
                 lipTracking.Parameters.Add(parameter);
             }
-            parameter.Matchs.Add(new Bundles.Configs.Avatar.FaceTrackingConfig.MeshRendererMatch() { RendererRef = skinnedMesh, BlendshapeId = 0, Strength = -42 });
+            parameter.Matchs.Add(new RaldaVio.Bundles.Configs.Avatar.FaceTrackingConfig.MeshRendererMatch() { RendererRef = skinnedMesh, BlendshapeId = 0, Strength = -42 });
         }
 
         #region Gestures

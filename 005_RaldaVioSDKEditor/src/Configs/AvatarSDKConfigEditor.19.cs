@@ -44,7 +44,7 @@ namespace RaldaVio.SDK.Editor.Configs
                     }
 
                     EditorGUILayout.PropertyField(_configObject.FindProperty("ГестурыНаРуках")
-                            .FindPropertyRelative((_selectedHand == Hand.Левая) ? "ЛеваяРука" : "ПраваяРука")
+                            .FindPropertyRelative((_selectedHand == Hand.Left) ? "ЛеваяРука" : "ПраваяРука")
                             .GetArrayElementAtIndex(parametersReorderableList.index)
                             .FindPropertyRelative("НаПоворотКисти"), 
                             new GUIContent("Upturn Gesture")); 
@@ -92,7 +92,7 @@ namespace RaldaVio.SDK.Editor.Configs
                         }
 
                         EditorGUILayout.PropertyField(_configObject.FindProperty("ГестурыНаРуках")
-                                .FindPropertyRelative((_selectedHand == Hand.Левая) ? "ЛеваяРука" : "ПраваяРука")
+                                .FindPropertyRelative((_selectedHand == Hand.Left) ? "ЛеваяРука" : "ПраваяРука")
                                 .GetArrayElementAtIndex(parametersReorderableList.index)
                                 .FindPropertyRelative("НаВнешнийНаклонКисти"), 
                             new GUIContent("Outward Wrist Gesture")); 
@@ -271,13 +271,13 @@ namespace RaldaVio.SDK.Editor.Configs
         
         private void ClearEyeBones(SerializedProperty eyeMovementProperty)
         {
-            var leftEyeBoneProperty = eyeMovementProperty.FindPropertyRelative("ЛевыйГлазкакость");
+            var leftEyeBoneProperty = eyeMovementProperty.FindPropertyRelative(nameof(EyeMovementConfig.EyeBoneLeft));
             if (leftEyeBoneProperty != null)
             {
                 leftEyeBoneProperty.objectReferenceValue = null;
             }
 
-            var rightEyeBoneProperty = eyeMovementProperty.FindPropertyRelative("ПравыйГлазкакость");
+            var rightEyeBoneProperty = eyeMovementProperty.FindPropertyRelative(nameof(EyeMovementConfig.EyeBoneRight));
             if (rightEyeBoneProperty != null)
             {
                 rightEyeBoneProperty.objectReferenceValue = null;
@@ -294,11 +294,11 @@ namespace RaldaVio.SDK.Editor.Configs
 
             return new ReorderableList(configObject, listProperty, true, true, true, true)
             {
-                drawHeaderCallback = DrawParametersListHeaderCallback,
-                drawElementCallback = DrawParametersListElementCallback,
-                elementHeightCallback = ParametersListElementHeightCallback,
-                onAddCallback = OnParametersListAddCallback,
-                onCanAddCallback = OnParametersListCanAddCallback,
+                drawHeaderCallback = DrawAnimatorActionsHeader,
+                drawElementCallback = DrawAnimatorActionElement,
+                elementHeightCallback = GetAnimatorActionElementHeight,
+                onAddCallback = HandleAddAnimatorAction,
+                onCanAddCallback = CanAddAnimatorAction,
             };
         }
         

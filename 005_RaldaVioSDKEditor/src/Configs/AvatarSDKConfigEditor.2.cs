@@ -53,7 +53,7 @@ namespace RaldaVio.SDK.Editor.Configs
                     parametersProperty.InsertArrayElementAtIndex(parametersProperty.arraySize);
                     _configObject.ApplyModifiedProperties();
                 },
-                onCanAddCallback = (list) => config.Config.AnimationsConfig.Parameters != null && config.Config.AnimationsConfig.Parameters.Count < Extension._PARAMETERS_MAX_COUNT
+                onCanAddCallback = (list) => config.Config.AnimationsConfig.Parameters != null && config.Config.AnimationsConfig.Parameters.Count < AnimationsConfig.MAX_PARAMETERS_COUNT
             };
 
             _animationsParametersList.Select(_animationsParametersList.index, false);
@@ -333,9 +333,9 @@ namespace RaldaVio.SDK.Editor.Configs
         private void AutoAssignEyeBones(SerializedProperty eyeMovementProperty, bool isOnlyEmpty)
         {
             //left
-            AutoAssignEyeBone(eyeMovementProperty, Extension.EyeMovementBoneLeftName, HumanBodyBones.LeftEye, true, isOnlyEmpty);
+            AutoAssignEyeBone(eyeMovementProperty, nameof(EyeMovementConfig.EyeBoneLeft), HumanBodyBones.LeftEye, true, isOnlyEmpty);
             //Right
-            AutoAssignEyeBone(eyeMovementProperty, Extension.EyeMovementBoneRightName, HumanBodyBones.RightEye, false, isOnlyEmpty);
+            AutoAssignEyeBone(eyeMovementProperty, nameof(EyeMovementConfig.EyeBoneRight), HumanBodyBones.RightEye, false, isOnlyEmpty);
         }
 
         private void SaveEyeMovementTestWeights(EyeMovementConfig eyeMovement)
@@ -398,8 +398,8 @@ namespace RaldaVio.SDK.Editor.Configs
 
         private void AutoAssignEyeCloseBothBlendShape(SerializedProperty eyeMovementProperty, SkinnedMeshRenderer skinnedMesh)
         {
-            var leftProperty = eyeMovementProperty.FindPropertyRelative("BlinkLeftBlendShape");
-            var rightProperty = eyeMovementProperty.FindPropertyRelative("BlinkRightBlendShape");
+            var leftProperty = eyeMovementProperty.FindPropertyRelative(nameof(EyeMovementConfig.EyeCloseLeft));
+            var rightProperty = eyeMovementProperty.FindPropertyRelative(nameof(EyeMovementConfig.EyeCloseRight));
             if (leftProperty == null || rightProperty == null)
                 return;
 

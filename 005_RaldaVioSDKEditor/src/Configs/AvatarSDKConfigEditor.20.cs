@@ -44,8 +44,8 @@ namespace RaldaVio.SDK.Editor.Configs
 
         private void ClearAllFacialBlendShapes(SerializedProperty eyeMovementProperty)
         {
-            ClearBlendShape(eyeMovementProperty, Extension._EYE_CLOSE_LEFT_BLENDSHAPE);
-            ClearBlendShape(eyeMovementProperty, Extension._EYE_CLOSE_RIGHT_BLENDSHAPE);
+            ClearBlendShape(eyeMovementProperty, nameof(EyeMovementConfig.EyeCloseLeft));
+            ClearBlendShape(eyeMovementProperty, nameof(EyeMovementConfig.EyeCloseRight));
         }
 
         private void DrawSliderMark(Rect trackRect, float markValue, float minValue, float maxValue)

@@ -24,7 +24,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
         protected void DrawFallbackAvatar()
         {
-            BeginSection(L.Ω外(), maxHeight: 8);
+            BeginSection(L.Ω外(), sectionOrder: 8);
 
             if (Target.FallbackRequired)
             {
@@ -211,7 +211,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
         private void AutoAssignEyeSkinnedMesh(SerializedProperty eyeMovementProperty)
         {
-            var skinnedMeshProperty = eyeMovementProperty.FindPropertyRelative(L.内主());
+            var skinnedMeshProperty = eyeMovementProperty.FindPropertyRelative(nameof(EyeMovementConfig.BlinkSkinMesh));
             if (skinnedMeshProperty == null) return;
 
             if (skinnedMeshProperty.objectReferenceValue != null) return;

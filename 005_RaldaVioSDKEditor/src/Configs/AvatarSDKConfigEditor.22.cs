@@ -199,7 +199,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
             if (isLeftEmpty || isRightEmpty)
             {
-                string eyeCloseBlendshape = skinnedMesh.FindEyeCloseBothBlendshape();
+                string eyeCloseBlendshape = Extension.FindEyeCloseBothBlendshape(skinnedMesh);
                 if (!string.IsNullOrEmpty(eyeCloseBlendshape))
                 {
                     if (isLeftEmpty)

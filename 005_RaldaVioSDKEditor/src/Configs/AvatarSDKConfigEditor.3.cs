@@ -196,8 +196,8 @@ namespace RaldaVio.SDK.Editor.Configs
 
         void ClearBlinkBlendShapes(SerializedProperty eyeMovementProperty)
         {
-            ClearBlendShape(eyeMovementProperty, EyeMovement.BLINK_LEFT);
-            ClearBlendShape(eyeMovementProperty, EyeMovement.BLINK_RIGHT);
+            ClearBlendShape(eyeMovementProperty, nameof(EyeMovementConfig.EyeCloseLeft));
+            ClearBlendShape(eyeMovementProperty, nameof(EyeMovementConfig.EyeCloseRight));
         }
 
         public void ResetFaceTrackingParametersSetting()
@@ -331,7 +331,7 @@ namespace RaldaVio.SDK.Editor.Configs
                         elementHeightCallback = index => EditorGUIUtility.singleLineHeight + 4,
                         onReorderCallback = reorderableList =>
                         {
-                            UpdateSortingForAllElements();
+                            DrawParameterListReorder(reorderableList);
                         },
                         onAddCallback = list =>
                         {
@@ -471,7 +471,7 @@ namespace RaldaVio.SDK.Editor.Configs
         {
             EditorGUILayout.Slider
             (
-                eyeMovementProperty.FindPropertyRelative("_upAngle"),
+                eyeMovementProperty.FindPropertyRelative(nameof(EyeMovementConfig.GazeAngleY)),
                 0f,
                 45f,
                 new GUIContent("Look Up Angle", "Sets up the angle of head at which will vertical eyes movement is finished")
@@ -479,7 +479,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
             EditorGUILayout.Slider
             (
-                eyeMovementProperty.FindPropertyRelative("_rightAndLeftAngle"),
+                eyeMovementProperty.FindPropertyRelative(nameof(EyeMovementConfig.GazeAngleX)),
                 0f,
                 45f,
                 new GUIContent("Look Right And Left Angle", "Sets up the angle of head at which will horizontal eyes movement is finished")

@@ -86,7 +86,7 @@ namespace RaldaVio.SDK.Editor.Configs
                 
                 var cameraPositionConfirmationMessage = Extension.CheckIfCameraViewPositionIsConfirmed();
                 
-                if (cameraPositionConfirmationMessage.isValid)
+                if (cameraPositionConfirmationMessage.success)
                 {
                     var cameraPositionValidationMessage = Extension.ValidateCameraViewPosition();
 
@@ -99,7 +99,7 @@ namespace RaldaVio.SDK.Editor.Configs
                 else
                 {
                     GUILayout.Space(2 * BUTTON_HEIGHT);
-                    EditorGUILayout.HelpBox(cameraPositionConfirmationMessage.message, MessageType.Warning);
+                    EditorGUILayout.HelpBox(cameraPositionConfirmationMessage.errorMessage, MessageType.Warning);
                     
                     if (GUILayout.Button("Test".ToLoc(), GUILayout.Height(BUTTON_HEIGHT)))
                     {
@@ -151,10 +151,10 @@ namespace RaldaVio.SDK.Editor.Configs
 
             string _propertyPath = blendShapeProperty.propertyPath;
             BlendShapeDropdown dropdown = new BlendShapeDropdown(blendShapeNames, (selectedName) => {
-                SerializedProperty targetProperty = serializedObject.FindProperty(_propertyPath);
+                SerializedProperty targetProperty = blendShapeProperty.serializedObject.FindProperty(_propertyPath);
 
                 targetProperty.stringValue = selectedName;
-                serializedObject.ApplyModifiedProperties();
+                blendShapeProperty.serializedObject.ApplyModifiedProperties();
             });
 
             dropdown.Show(valueRect);

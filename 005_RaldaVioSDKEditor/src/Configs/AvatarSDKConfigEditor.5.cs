@@ -12,7 +12,7 @@ using UnityGLTF;
 
 namespace RaldaVio.SDK.Editor.Configs
 {
-    public partial class AvatarSDKConfigEditor : BundleSDKConfigEditorBase<AvatarSDKConfig, Bundles.Configs.AvatarConfig, Extensions.AvatarSDKConfigExtension>
+    public partial class AvatarSDKConfigEditor : BundleSDKConfigEditorBase<AvatarSDKConfig, RaldaVio.Bundles.Configs.AvatarConfig, Extensions.AvatarSDKConfigExtension>
     {
         #region GUI
 
@@ -97,14 +97,14 @@ namespace RaldaVio.SDK.Editor.Configs
                         continue;
 
                     //check if this blendshape index was assigned
-                    var existingParameter = faceTracking.Parameters.FirstOrDefault(param => param.Index == originalBlendshapeIndex);
+                    var existingParameter = faceTracking.Parameters.FirstOrDefault(param => param.Id == originalBlendshapeIndex);
                     var hasAnyValidMatchingParam = false;
                     foreach (SkinnedMeshRenderer skinnedMesh in smrs)
                     {
                         if (skinnedMesh.sharedMesh == null || skinnedMesh.sharedMesh.blendShapeCount == 0)
                             continue;
 
-                        if (existingParameter?.Matchs.FirstOrDefault(match => match.MeshRenderIndex == this.BundleConfig.transform.GetChildIndex(skinnedMesh.transform)) != null)
+                        if (existingParameter?.Matchs.FirstOrDefault(match => match.RendererRef == skinnedMesh) != null)
                         {
                             hasAnyValidMatchingParam = true;
                             break;
@@ -137,7 +137,7 @@ namespace RaldaVio.SDK.Editor.Configs
                             continue;
 
                         //get all matching parameters for this blendshape
-                        var currentMatchingParameters = existingParameter?.Matchs.Where(m => m.MeshRenderIndex == this.BundleConfig.transform.GetChildIndex(skinnedMesh.transform)).ToList();
+                        var currentMatchingParameters = existingParameter?.Matchs.Where(m => m.RendererRef == skinnedMesh).ToList();
                         if (currentMatchingParameters == null)
                             currentMatchingParameters = new List<FaceTrackingConfig.MeshRendererMatch>();
 
@@ -172,7 +172,6 @@ namespace RaldaVio.SDK.Editor.Configs
                                 EditorGUILayout.LabelField(skinnedMesh.gameObject.name, GUILayout.Width(EditorGUIUtility.labelWidth));
 
                                 EditorGUI.BeginDisabledGroup(Target.FaceTrackingIsVisualise[originalBlendshapeIndex]);
-                                {
                                     //visualisation slider and strength label
                                     EditorGUI.BeginChangeCheck();
                                     var int_value = EditorGUILayout.IntField(param.Strength, GUILayout.Width(30));
@@ -195,7 +194,6 @@ namespace RaldaVio.SDK.Editor.Configs
                                         if (existingParameter.Matchs.Count == 0)
                                             faceTracking.Parameters.Remove(existingParameter);
                                     }
-                                }
                                 EditorGUI.EndDisabledGroup();
                                 EditorGUILayout.EndHorizontal();
 

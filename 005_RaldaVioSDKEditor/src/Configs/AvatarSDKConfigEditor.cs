@@ -363,6 +363,8 @@ namespace RaldaVio.SDK.Editor.Configs
 
         public override void OnEnable()
         {
+            base.OnEnable();
+
             #region Load Resources
             // load icons
             _lockIcon = (Texture)EditorGUIUtility.Load(AssetsDir + "lock.png");
@@ -447,8 +449,6 @@ namespace RaldaVio.SDK.Editor.Configs
                 Extension.SetupDefalutCameraViewPosition();
             }
 
-            base.OnEnable();
-
             Extension.DetectModelGeneralInfo();
 
             if (Target.isActiveAndEnabled)
@@ -465,7 +465,7 @@ namespace RaldaVio.SDK.Editor.Configs
                 {
                     DrawGesturesParametersList(ref _leftGesturesParametersList,
                         _leftGesturesAnimatorActionsLists, out _leftGesturesAnimatorActionsList,
-                        leftGestures, Localization.LeftHand);
+                        leftGestures, "GesturesConfig.LeftHandGestures");
                 }
 
                 List<Gesture> rightGestures = BundleConfig.GesturesConfig.RightHandGestures;
@@ -473,7 +473,7 @@ namespace RaldaVio.SDK.Editor.Configs
                 {
                     DrawGesturesParametersList(ref _rightGesturesParametersList,
                         _rightGesturesAnimatorActionsLists, out _rightGesturesAnimatorActionsList,
-                        rightGestures, Localization.RightHand);
+                        rightGestures, "GesturesConfig.RightHandGestures");
                 }
             }
             #endregion

@@ -175,9 +175,37 @@ namespace RaldaVio.SDK.Editor.Configs
         AvatarSdk_Gaze_Type
     }
 
-    public static class ELocaleExtensions
+    // No translation table ships with the project: a key reads as itself.
+    public static class LocalizationExtensions
     {
-        // No translation table ships with the project: a key reads as its own name.
         public static string Get(this ELocale key) => key.ToString();
+
+        public static string ToLoc(this string key) => key;
+    }
+
+    public static class I18n
+    {
+        public static string TranslateStatic(string key) => key;
+    }
+}
+
+namespace RaldaVio.Bundles.Configs.Avatar
+{
+    // Names of the avatar inspector's animator action and gaze range fields (AvatarSDKConfigEditor.23.cs)
+    public static class Extension
+    {
+        public const string FIELD_VIS = nameof(AvatarConfig.EyeMovement);
+        public const string METHOD_PARAMETERS = nameof(Gesture.AnimatorActions);
+        public const string FIELD_GAZE_RANGE = nameof(EyeMovementConfig.GazeRangeVertical);
+        public const string PROP_GAZE_RANGE_UP = "y";
+        public const string PROP_GAZE_RANGE_SIDE = "x";
+        public const string PROP_EYE_LIMIT_MULTIPLIER_MX = nameof(EyeMovementConfig.GazeRangeHorizontal);
+        public static string SETTINGS_GAZE_RANGE => nameof(SETTINGS_GAZE_RANGE);
+        public static string ANIMATOR_ACTION => nameof(ANIMATOR_ACTION);
+        public static string ANIMATOR_OBJECT => nameof(ANIMATOR_OBJECT);
+        public static string TRANSITION_VALUE => nameof(TRANSITION_VALUE);
+        public static string VALUE => nameof(VALUE);
+        public static string TRANSITIONS_NULL => nameof(TRANSITIONS_NULL);
+        public static string ANIMATOR_NULL => nameof(ANIMATOR_NULL);
     }
 }

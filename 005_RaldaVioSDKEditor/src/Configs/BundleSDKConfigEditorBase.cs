@@ -778,7 +778,7 @@ namespace RaldaVio.SDK.Editor.Configs
             BuildWindow = WindowBuildAndUpload.GetOrCreateWindow(Category, Target.gameObject);
 
             NetworkManager.CreateGetRequest(
-                UrlHelper.BaseImportAddress + UrlHelper.CheckUploadPermission + Category, CheckUploadPermissionSuccess,
+                UrlHelper.CheckUploadPermission + Category, CheckUploadPermissionSuccess,
                 DataController.Token);
         }
 

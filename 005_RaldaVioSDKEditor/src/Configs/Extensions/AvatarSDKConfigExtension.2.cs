@@ -202,7 +202,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             {
                 string blendShapeName = skinnedMesh.sharedMesh.GetBlendShapeName(i);
                 string comparedName = GetComparedName(blendShapeName);
-                if (standardNames.Any(standardName => IsBlendshapeNameMatch(comparedName, standardName, matchType)))
+                if (standardNames.Any(standardName => IsBlendshapeNamesMatch(comparedName, standardName, matchType)))
                     return blendShapeName;
             }
             return string.Empty;
@@ -264,7 +264,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             {
                 string blendShapeName = skinnedMesh.sharedMesh.GetBlendShapeName(i);
                 string comparedName = GetComparedName(blendShapeName);
-                if (standardNames.Any(standardName => IsBlendshapeNameMatch(comparedName, standardName, matchType)))
+                if (standardNames.Any(standardName => IsBlendshapeNamesMatch(comparedName, standardName, matchType)))
                     return blendShapeName;
             }
             return string.Empty;

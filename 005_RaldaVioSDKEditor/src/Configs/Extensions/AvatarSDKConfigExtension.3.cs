@@ -341,28 +341,28 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         {
             switch (attributeType)
             {
-                case AvatarAttributeType.HasAnimations:
+                case AvatarAttributeType.CUSTOM_ANIMATION:
                     return HasAnimations();
 
-                case AvatarAttributeType.HasDocBone:
+                case AvatarAttributeType.DYNAMIC_BONES:
                     return HasDynamicBonesComponents();
 
-                case AvatarAttributeType.HasFingerBones:
+                case AvatarAttributeType.FINGER_TRACKING:
                     return HasFingerBones();
 
-                case AvatarAttributeType.HasLipSync:
+                case AvatarAttributeType.LIP_TRACKING:
                     return IsEnableLipSync;
 
-                case AvatarAttributeType.HasLightSource:
+                case AvatarAttributeType.LIGHT_SOURCE:
                     return HasLightSource();
 
-                case AvatarAttributeType.HasFaceTracking:
+                case AvatarAttributeType.FACE_TRACKING:
                     return BundleConfig.FaceTracking?.IsValid() == true;
 
-                case AvatarAttributeType.HasCustomShaders:
+                case AvatarAttributeType.CUSTOM_SHADERS:
                     return HasCustomShaders();
 
-                case AvatarAttributeType.HasMagicaClothComponents:
+                case AvatarAttributeType.MAGICA_CLOTH:
                     return HasMagicaClothComponents();
 
                 default:
@@ -458,9 +458,9 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 {
                     switch (matchType)
                     {
-                        case BlendshapeNameMatchType.ExactMatch:
+                        case BlendshapeNameMatchType.Exact:
                             return comparedName.Equals(standardName);
-                        case BlendshapeNameMatchType.Contains:
+                        case BlendshapeNameMatchType.Any:
                             return comparedName.Contains(standardName);
                         default:
                             return false;

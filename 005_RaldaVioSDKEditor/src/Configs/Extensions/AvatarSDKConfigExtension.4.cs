@@ -13,7 +13,7 @@ using RaldaVio.SDK.Editor.Helpers;
 
 namespace RaldaVio.SDK.Editor.Configs.Extensions
 {
-	public partial class AvatarSDKConfigExtension : BundleSDKConfigExtension<AvatarSDKConfig, Bundles.Configs.AvatarConfig>
+	public partial class AvatarSDKConfigExtension : BundleSDKConfigExtension<AvatarSDKConfig, RaldaVio.Bundles.Configs.AvatarConfig>
 	{
 		private LipSyncConfig _lipSync => BundleConfig.LipSync;
 
@@ -218,7 +218,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 				{
 					return comparedName == comparedStandardName;
 				}
-				case BlendshapeNameMatchType.Contain:
+				case BlendshapeNameMatchType.Any:
 				{
 					return comparedName.Contains(comparedStandardName);
 				}
@@ -283,7 +283,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
 			string comparedName = GetComparedName(boneName);
 
-			if (!comparedName.Contains("Eye"))
+			if (!comparedName.Contains("eye"))
 			{
 				return INVALID_DEPTH;
 			}
@@ -293,8 +293,8 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 				return INVALID_DEPTH;
 			}
 
-			string comparedSideName = isLeft ? "Left" : "Right";
-			string comparedReverseSideName = isLeft ? "Right" : "Left";
+			string comparedSideName = isLeft ? "left" : "right";
+			string comparedReverseSideName = isLeft ? "right" : "left";
 
 			if (comparedName.Contains(comparedReverseSideName))
 			{
@@ -316,12 +316,12 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 				return INVALID_DEPTH;
 			}
 
-			string comparedSideShortName = isLeft ? "L" : "R";
+			string comparedSideShortName = isLeft ? "l" : "r";
 
-			if (comparedName == "Eye" + comparedSideName
-			    || comparedName == comparedSideName + "Eye"
-			    || comparedName == "Eye" + comparedSideShortName
-			    || comparedName == comparedSideShortName + "Eye")
+			if (comparedName == "eye" + comparedSideName
+			    || comparedName == comparedSideName + "eye"
+			    || comparedName == "eye" + comparedSideShortName
+			    || comparedName == comparedSideShortName + "eye")
 			{
 				score += 2;
 			}

@@ -83,7 +83,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         {
             switch (matchType)
             {
-                case BlendshapeNameMatchType.Exactly:
+                case BlendshapeNameMatchType.Exact:
                     return comparedName == comparedStandardName;
                 case BlendshapeNameMatchType.End:
                     return comparedName.EndsWith(comparedStandardName);

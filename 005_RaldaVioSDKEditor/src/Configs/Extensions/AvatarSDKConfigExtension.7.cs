@@ -445,17 +445,17 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 		{
 			switch (axis)
 			{
-				case AxisType.Left:
+				case AxisType.X:
 					return Vector3.right * angle;
-				case AxisType.Right:
+				case AxisType.InverseX:
 					return Vector3.left * angle;
-				case AxisType.Back:
+				case AxisType.Z:
 					return Vector3.forward * angle;
-				case AxisType.Forward:
+				case AxisType.InverseZ:
 					return Vector3.back * angle;
-				case AxisType.Up:
+				case AxisType.Y:
 					return Vector3.up * angle;
-				case AxisType.Down:
+				case AxisType.InverseY:
 					return Vector3.down * angle;
 			}
 

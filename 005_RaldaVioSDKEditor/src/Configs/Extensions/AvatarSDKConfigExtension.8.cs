@@ -177,7 +177,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         {
             return matchType switch
             {
-                BlendshapeNameMatchType.Full => comparedName == comparedStandardName,
+                BlendshapeNameMatchType.Exact => comparedName == comparedStandardName,
                 BlendshapeNameMatchType.End => comparedName.EndsWith(comparedStandardName),
                 _ => comparedName.Contains(comparedStandardName),
             };

@@ -212,7 +212,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
         Transform GetBoneByType(HumanBodyBones boneType)
         {
-            Animator animator = SDKBundleConfig.AvatarAnimator;
+            Animator animator = BundleConfig.GetComponent<Animator>();
 
             if (animator == null)
                 return null;
@@ -233,7 +233,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 GetAttributeValueByType(type));
         }
 
-        private string FindBestLevel2BlendshapeName(SkinnedMeshRenderer skinnedMesh, string[] standardNames, BlendshapeNameMatchType matchType = BlendshapeNameMatchType.HasContains)
+        private string FindBestLevel2BlendshapeName(SkinnedMeshRenderer skinnedMesh, string[] standardNames, BlendshapeNameMatchType matchType = BlendshapeNameMatchType.Any)
         {
             for (int i = 0; i < skinnedMesh.sharedMesh.blendShapeCount; i++)
             {
@@ -247,9 +247,9 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
                     switch (matchType)
                     {
-                        case BlendshapeNameMatchType.ExactMatch:
+                        case BlendshapeNameMatchType.Exact:
                                return comparedName == x;
-                        case BlendshapeNameMatchType.HasContains:
+                        case BlendshapeNameMatchType.Any:
                                return comparedName.Contains(x) || x.Contains(comparedName);
                     }
                     return false;
