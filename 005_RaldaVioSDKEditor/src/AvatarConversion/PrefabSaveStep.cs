@@ -9,7 +9,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
         public string ProgressText => aa.ý.生j();
         public void Execute(ImportContext context)
         {
-            string text = context.AssetFolder + '/' + _nameSanitizer.ToSafeName(context.Root.name) + PREFAB_EXTENSION;
+            string text = context.AssetFolder + aa.ý.Ґ() + _nameSanitizer.ToSafeName(context.Root.name) + PREFAB_EXTENSION;
             bool success;
             UnityEngine.GameObject val = PrefabUtility.SaveAsPrefabAssetAndConnect(context.Root, text, InteractionMode.AutomatedAction, out success);
             if (!success || val == null)
