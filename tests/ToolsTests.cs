@@ -4,7 +4,9 @@ using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using RaldaVio.SDK.Editor.Helpers.UnitySettings;
+using RaldaVio.SDK.Editor.Helpers;
 using RaldaVio.SDK.Editor.PreviewModel;
+using RaldaVio.SDK.Editor.Validation.MeshBounds;
 using UnityEditor;
 using UnityEditor.Build;
 using UnityEngine;
@@ -97,6 +99,7 @@ namespace RaldaVio.Tests
             Assert.Equal(1.57, (double)extras["height"], 2);
             Assert.Equal(-0.75, (double)extras["bounds"]["boundsMin"][0], 2);
             Assert.NotNull(extras["humanoid"]["leftHand"]);
+            UnityEngine.Object.DestroyImmediate(avatar);
         }
 
         [Fact]
@@ -119,6 +122,27 @@ namespace RaldaVio.Tests
             Assert.Contains("Collision matrix: repaired layer pairs: 1;", report + ";");
             Assert.DoesNotContain("Scripting backend", report);
             Assert.Equal((matrix[3] >> 5 & 1) == 0, Physics.GetIgnoreLayerCollision(3, 5));
+        }
+
+        [Fact]
+        public void MeshBoundsCheckFindsOversizedBoundsAndFixShrinksThem()
+        {
+            NewProject();
+            var avatar = Humanoid("Oversized");
+            var body = avatar.GetComponentInChildren<SkinnedMeshRenderer>();
+            body.localBounds = new Bounds(Vector3.zero, Vector3.one * 20f);
+            var maxSize = new Vector3(5f, 6f, 5f);
+            var size = MeshBoundsHelper.GetCombinedMeshBounds(avatar).size;
+            Assert.False(MeshBoundsHelper.IsBoundsFit(size, maxSize));
+
+            var issues = new MeshBoundsIssueFactory().CreateIssues(avatar, avatar.name, size, maxSize);
+
+            var fixable = issues.Single(issue => issue.FixAction != null);
+            Assert.Same(body.gameObject, fixable.RelatedGameObject);
+            fixable.FixAction();
+            Assert.True(body.localBounds.size.y < 2f);
+            Assert.True(MeshBoundsHelper.IsBoundsFit(MeshBoundsHelper.GetCombinedMeshBounds(avatar).size, maxSize));
+            UnityEngine.Object.DestroyImmediate(avatar);
         }
     }
 }
