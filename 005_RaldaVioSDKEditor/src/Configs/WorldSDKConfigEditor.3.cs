@@ -226,7 +226,7 @@ namespace RaldaVio.SDK.Editor.Configs
         private void GetWorldLimitations()
         {
             if (!DataController.IsHaveToken) return;
-            NetworkManager.CreateGetRequest(UrlHelper.BaseImportAddress + UrlHelper.GetWorldLimitations,
+            NetworkManager.CreateGetRequest(UrlHelper.GetWorldLimitations,
                 OnHandleWorldLimitation, DataController.Token, null, null);
         }
         

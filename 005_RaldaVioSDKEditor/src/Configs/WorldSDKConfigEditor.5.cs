@@ -157,7 +157,7 @@ public partial class WorldSDKConfigEditor : BundleSDKConfigEditorBase<RaldaVio.S
             {
                 return;
             }
-            NetworkManager.CreateGetRequest(UrlHelper.BaseImportAddress + UrlHelper.GetFullBundleInfoListByContentType + CategoryType.World, UpdateReplacableWorldListCompleted, DataController.Token, null, null);
+            NetworkManager.CreateGetRequest(UrlHelper.GetFullBundleInfoListByContentType + CategoryType.World, UpdateReplacableWorldListCompleted, DataController.Token, null, null);
         }
 
 

@@ -382,7 +382,7 @@ namespace RaldaVio.SDK.Editor.Configs
             if (DataController.IsHaveToken)
             {
                 NetworkManager.CreateGetRequest(
-                    UrlHelper.BaseImportAddress + UrlHelper.GetFullBundleInfoListByContentType +
+                    UrlHelper.GetFullBundleInfoListByContentType +
                     CategoryType.RaldaVioWorldBundle, result =>
                     {
                         if (result.Status)

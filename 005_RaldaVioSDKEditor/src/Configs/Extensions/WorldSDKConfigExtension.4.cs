@@ -60,7 +60,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         public static void GetTipJarValidation(Action<ResponseObject> tipJarResponse)
         {
             NetworkManager.CreateGetRequest(
-                UrlHelper.BaseIdentityAddress + UrlHelper.TipJarValidation,
+                UrlHelper.TipJarValidation,
                 response => tipJarResponse?.Invoke(response), DataController.Token);
         }
 

@@ -495,7 +495,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         /// <param name="tipJarResponse">The callback when we get the data.</param>
         public static void GetTipJarUsage(Action<ResponseObject> tipJarResponse)
         {
-            NetworkManager.CreateGetRequest(UrlHelper.BaseImportAddress + UrlHelper.TipJarUsage, OnGetTipJarUsage, DataController.Token);
+            NetworkManager.CreateGetRequest(UrlHelper.TipJarUsage, OnGetTipJarUsage, DataController.Token);
             
             //Get the tip jar usage for the artist/user
             void OnGetTipJarUsage(ResponseObject response) => tipJarResponse?.Invoke(response);
@@ -507,7 +507,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         /// <param name="tipJarResponse">The callback when we get the data.</param>
         public static void RequestTipJarUsage(Action<ResponseObject> tipJarResponse)
         {
-            NetworkManager.CreateGetRequest(UrlHelper.BaseImportAddress + UrlHelper.TipJarUsage, OnTipJarUsageReceived, DataController.Token);
+            NetworkManager.CreateGetRequest(UrlHelper.TipJarUsage, OnTipJarUsageReceived, DataController.Token);
 
             void OnTipJarUsageReceived(ResponseObject response) => tipJarResponse?.Invoke(response);
         }
