@@ -1,7 +1,7 @@
 // Stand-in for UnityEditor.AssetDatabase's file work: creating, saving, importing, moving, copying, deleting and
 // finding assets in the project folder; GUIDs kept in .meta files beside the assets (JSON, with the import
 // settings); scenes, prefabs and other assets stored in the stand-in's JSON form (AssetJson); images read
-// through Texture2D.LoadImage; models read from .glb/.gltf (GltfModelReader).
+// through Texture2D.LoadImage (a cube-shaped import also gives its Cubemap); models read from .glb/.gltf (GltfModelReader).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -88,6 +88,7 @@ namespace UnityEditor
                 tex.isReadable = importer?.isReadable ?? false;
                 tex.alphaIsTransparency = importer?.alphaIsTransparency ?? false;
                 e.main = tex;
+                if (importer?.textureShape == TextureImporterShape.TextureCube) e.subs.Add(Cubemap.FromStrip(tex));
             }
             else if (ModelExtensions.Contains(ext))
             {
