@@ -238,7 +238,12 @@ namespace UnityEditor
             foreach (var pair in entries.ToList())
                 if (IsJson(pair.Key) && !(pair.Value.main is GameObject) && pair.Value.main && File.Exists(pair.Key)) WriteEntry(pair.Key, pair.Value);
         }
-        public static void SaveAssetIfDirty(Object asset) => SaveAssets();
+        /// <summary>Writes the JSON asset file that holds the object.</summary>
+        public static void SaveAssetIfDirty(Object asset)
+        {
+            var path = GetAssetPath(asset);
+            if (path != "" && IsJson(path) && entries.TryGetValue(ToFullPath(path), out var e) && !(e.main is GameObject)) WriteEntry(ToFullPath(path), e);
+        }
 
         public static void ImportAsset(string path) => ImportAsset(path, ImportAssetOptions.Default);
         /// <summary>Reads the file again (a JSON asset held in memory stays as it is) and runs the postprocessors.</summary>

@@ -63,7 +63,7 @@ namespace UnityEditor
         internal static void Hook()
         {
             ProjectSettingsLoader.LoadHook = Load;
-            ProjectSettingsLoader.SaveHook = o => { if (AssetDatabase.Contains(o)) AssetDatabase.SaveAssets(); };
+            ProjectSettingsLoader.SaveHook = AssetDatabase.SaveAssetIfDirty;
         }
     }
 
@@ -87,7 +87,7 @@ namespace UnityEditor
         [SerializeField] List<LightmapEncoding> m_BuildTargetGroupLightmapEncodingQuality = new List<LightmapEncoding>();
 
         static PlayerSettings Current => (PlayerSettings)ProjectSettingsFiles.Load("ProjectSettings/ProjectSettings.asset", typeof(PlayerSettings));
-        static void Save() => AssetDatabase.SaveAssets();
+        static void Save() => AssetDatabase.SaveAssetIfDirty(Current);
 
         static string Get(List<string> list, string key) => list.Where(e => e.StartsWith(key + "=")).Select(e => e.Substring(key.Length + 1)).FirstOrDefault();
         static void Set(List<string> list, string key, string value) { list.RemoveAll(e => e.StartsWith(key + "=")); list.Add(key + "=" + value); Save(); }
