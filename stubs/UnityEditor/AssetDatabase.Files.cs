@@ -246,6 +246,7 @@ namespace UnityEditor
             var full = ToFullPath(path);
             if (!IsJson(path)) Forget(full);
             AssetPathToGUID(path);
+            if (ImageExtensions.Contains(Ext(path))) PreprocessTexture(path);
             if (File.Exists(full)) scanned[full] = File.GetLastWriteTimeUtc(full);
             Postprocess(new[] { path }, new string[0], new string[0], new string[0]);
         }

@@ -87,8 +87,8 @@ namespace UnityEngine
         public Vector3[] vertices { get => (Vector3[])vertices_.Clone(); set => vertices_ = (Vector3[])(value ?? new Vector3[0]).Clone(); }
         public Vector3[] normals { get => (Vector3[])normals_.Clone(); set => normals_ = (Vector3[])(value ?? new Vector3[0]).Clone(); }
         public Vector4[] tangents { get => (Vector4[])tangents_.Clone(); set => tangents_ = (Vector4[])(value ?? new Vector4[0]).Clone(); }
-        public Color[] colors { get => (Color[])colors_.Clone(); set => colors_ = (Color[])(value ?? new Color[0]).Clone(); }
-        public Color32[] colors32 { get => colors_.Select(c => (Color32)c).ToArray(); set => colors_ = (value ?? new Color32[0]).Select(c => (Color)c).ToArray(); }
+        public Color[] colors { get => (Color[])colors_.Clone(); set { colors_ = (Color[])(value ?? new Color[0]).Clone(); colorsAre8Bit = false; } }
+        public Color32[] colors32 { get => colors_.Select(c => (Color32)c).ToArray(); set { colors_ = (value ?? new Color32[0]).Select(c => (Color)c).ToArray(); colorsAre8Bit = true; } }
         public Vector2[] uv { get => ToV2(uv0); set => uv0 = ToV4(value); }
         public Vector2[] uv2 { get => ToV2(uv1); set => uv1 = ToV4(value); }
         public Vector2[] uv3 { get => ToV2(uv2_); set => uv2_ = ToV4(value); }

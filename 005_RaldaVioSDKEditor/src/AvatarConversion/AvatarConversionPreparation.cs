@@ -7,7 +7,6 @@ using RaldaVio.SDK.Editor;
 using RaldaVio.SDK.Editor.Controllers;
 using UnityEditor;
 using UnityEngine;
-using UnityEngine.Animations;
 using UnityEngine.Rendering;
 using Component = UnityEngine.Component;
 using ColorSpace = RaldaVio.AvatarTransfer.Contract.ColorSpaceType;
