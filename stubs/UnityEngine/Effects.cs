@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.AnimationCurve, Keyframe, Gradient, TrailRenderer, LineRenderer, AudioSource and
-// AudioClip: they keep the settings they are given.
+// Stand-in for UnityEngine.AnimationCurve, Keyframe, Gradient, TrailRenderer, LineRenderer and the AudioSource
+// settings the converter sets: they keep the values they are given.
 using System;
 using System.Collections.Generic;
 
@@ -101,26 +101,18 @@ namespace UnityEngine
         public bool generateLightingData { get; set; }
     }
 
-    public partial class AudioClip : Object { }
-
     public partial class AudioSource : Behaviour
     {
         readonly Dictionary<AudioSourceCurveType, AnimationCurve> curves = new Dictionary<AudioSourceCurveType, AnimationCurve>();
 
-        public AudioClip clip { get; set; }
         public float volume { get; set; } = 1;
         public float pitch { get; set; } = 1;
-        public bool loop { get; set; }
-        public bool playOnAwake { get; set; } = true;
         public bool mute { get; set; }
         public int priority { get; set; } = 128;
         public float panStereo { get; set; }
-        public float spatialBlend { get; set; }
         public float reverbZoneMix { get; set; } = 1;
         public float dopplerLevel { get; set; } = 1;
         public float spread { get; set; }
-        public float minDistance { get; set; } = 1;
-        public float maxDistance { get; set; } = 500;
         public AudioRolloffMode rolloffMode { get; set; }
         public void SetCustomCurve(AudioSourceCurveType type, AnimationCurve curve) => curves[type] = curve;
     }
