@@ -8,7 +8,7 @@ using UnityEngine;
 
 namespace UnityEditorInternal
 {
-    public class ReorderableList
+    public partial class ReorderableList
     {
         public delegate void HeaderCallbackDelegate(Rect rect);
         public delegate void FooterCallbackDelegate(Rect rect);
