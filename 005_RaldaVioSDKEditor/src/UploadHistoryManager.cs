@@ -101,7 +101,7 @@ namespace RaldaVio.SDK.Editor
             
             switch (response.Status)
             {
-                case ResponseStatus.Success:
+                case ResponseStatus.SUCCESS:
                     _historyRecords = response.LoadAs<List<UploadHistoryRecord>>() ?? new List<UploadHistoryRecord>();
                     
                     if (window != null)
@@ -115,7 +115,7 @@ namespace RaldaVio.SDK.Editor
                     }
 
                     break;
-                case ResponseStatus.Error:
+                case ResponseStatus.ERROR:
                     var errorMessage = response.Error?.GetMessage();
                     Debug.LogError(errorMessage);
                     
@@ -177,7 +177,7 @@ namespace RaldaVio.SDK.Editor
         private static bool IsActiveRecord(UploadHistoryRecord record)
         {
             return record != null && (
-                record.Status == StatusType.InProgress ||
+                record.Status == StatusType.Pending ||
                 record.Status == StatusType.Uploaded ||
                 record.Status == StatusType.Validated);
         }

@@ -34,6 +34,7 @@ namespace UnityEditor
         public static void PingObject(Object obj) { }
         public static void PingObject(int targetInstanceID) { }
         public static void AddCursorRect(Rect position, MouseCursor mouse) { }
+        public static void AddCursorRect(Rect position, MouseCursor mouse, int controlID) { }
         public static GUIContent IconContent(string name) => new GUIContent();
         public static GUIContent TrTextContent(string text, string tooltip = null) => new GUIContent(text, tooltip);
         /// <summary>An asset under "Assets/Editor Default Resources/", else at the path itself.</summary>

@@ -138,3 +138,11 @@ namespace UnityEditor.IMGUI.Controls
         }
     }
 }
+
+namespace UnityEditorInternal
+{
+    public static class InternalEditorUtility
+    {
+        public static void RepaintAllViews() { }
+    }
+}

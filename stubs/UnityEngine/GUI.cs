@@ -135,6 +135,7 @@ namespace UnityEngine
         public static int GetControlID(FocusType focus) => ++nextId;
         public static int GetControlID(int hint, FocusType focus) => ++nextId;
         public static int GetControlID(FocusType focus, Rect position) => ++nextId;
+        public static int GetControlID(int hint, FocusType focus, Rect position) => ++nextId;
         public static void ExitGUI() { }
     }
 

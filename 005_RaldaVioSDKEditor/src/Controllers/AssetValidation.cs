@@ -287,12 +287,12 @@ namespace RaldaVio.SDK.Editor.Controllers
         {
             switch ((ResponseStatus)response)
             {
-                case ResponseStatus.Ok:
+                case ResponseStatus.SUCCESS:
                     ValidationRulesIsLoaded(response.LoadAs<RulesObject>(SerializerType.newtonSoftJson, true));
                     onRulesLoadedCallback.Invoke(true);
                     break;
 
-                case ResponseStatus.Error:
+                case ResponseStatus.ERROR:
                     Debug.LogError("[AssetValidation]--LoadRule: " + response?.Error?.GetMessage());
                     onRulesLoadedCallback.Invoke(false);
                     break;
@@ -341,6 +341,12 @@ namespace RaldaVio.SDK.Editor.Controllers
             RulesForCategory.HeavyPercent = RulesObject.HeavyPercent;
 
             return RulesForCategory;
+        }
+
+        /// <summary>Removes the components whose script is missing from the object holding this component.</summary>
+        public static void FixMissingScript(Component component)
+        {
+            UnityEditor.GameObjectUtility.RemoveMonoBehavioursWithMissingScript(component.gameObject);
         }
     }
 }

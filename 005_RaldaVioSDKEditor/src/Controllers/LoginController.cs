@@ -62,7 +62,7 @@ namespace RaldaVio.SDK.Editor.Controllers
         {
             switch ((ResponseStatus)response)
             {
-                case ResponseStatus.Success:
+                case ResponseStatus.SUCCESS:
                     if (response?.Data?.Contains(TwoFactorForLoginKey) is true)
                     {
                         TwoFactorDTO twoFADTO = response.LoadAs<TwoFactorDTO>();
@@ -77,7 +77,7 @@ namespace RaldaVio.SDK.Editor.Controllers
                     }
                     SetupReceivedUserData(response.LoadAs<SDKUserDTO>());
                     break;
-                case ResponseStatus.Error:
+                case ResponseStatus.ERROR:
                     _loginErrorCallback?.Invoke(response?.Error?.GetMessage());
                     break;
                 default:
@@ -120,10 +120,10 @@ namespace RaldaVio.SDK.Editor.Controllers
         {
             switch ((ResponseStatus)response)
             {
-                case ResponseStatus.Success:
+                case ResponseStatus.SUCCESS:
                     SetupReceivedUserData(response.LoadAs<SDKUserDTO>());
                     break;
-                case ResponseStatus.Error:
+                case ResponseStatus.ERROR:
                     _loginErrorCallback?.Invoke(response?.Error?.GetMessage());
                     break;
                 default:

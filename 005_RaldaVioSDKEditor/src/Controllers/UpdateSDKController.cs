@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using RaldaVio.Common.Enums;
 using RaldaVio.Common.Response;
 using RaldaVio.SDK.Controllers;
 using RaldaVio.SDK.Editor.Helpers;
@@ -9,6 +8,7 @@ using RaldaVio.SDK.Helpers;
 using RaldaVio.SDK.Managers;
 using UnityEditor;
 using UnityEngine;
+using UrlHelper = RaldaVio.SDK.Editor.Helpers.UrlHelper;
 
 namespace RaldaVio.SDK.Editor.Controllers
 {
@@ -94,7 +94,7 @@ namespace RaldaVio.SDK.Editor.Controllers
                     VersionChecked(IsActualVersionSDK);
                 }
 			}
-			else if (response.Status == ResponseStatus.FAIL)
+			else if (response.Status == ResponseStatus.ERROR)
 			{
 				Debug.LogError("UpdateSDKController: SDK version hash receipt error " + response?.Error?.GetMessage());
 

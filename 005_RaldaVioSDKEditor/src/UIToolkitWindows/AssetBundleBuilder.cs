@@ -632,10 +632,10 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
 
                         switch ((ResponseStatus)response)
                         {
-                            case ResponseStatus.Success:
+                            case ResponseStatus.SUCCESS:
                                 UploadFileToCDN(response.Data, pathToSavedBundleFile, bundleCategory);
                                 break;
-                            case ResponseStatus.Error:
+                            case ResponseStatus.ERROR:
                             {
                                 Debug.LogError("Fail upload asset: " +
                                                response.Error.Title + " : " + response.Error
@@ -734,7 +734,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
                 _uploadToken,
                 _responseTimeout.Wrap((response) =>
                 {
-                    if ((ResponseStatus)response != ResponseStatus.Success ||
+                    if ((ResponseStatus)response != ResponseStatus.SUCCESS ||
                         string.IsNullOrEmpty(response.Data))
                     {
                         FailPreviewModelUpload(
@@ -759,7 +759,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
                 _uploadProgress.Report,
                 (responseCDN) =>
                 {
-                    var isUploaded = (ResponseStatus)responseCDN == ResponseStatus.Success;
+                    var isUploaded = (ResponseStatus)responseCDN == ResponseStatus.SUCCESS;
 
                     UploadBundle.ConfirmPreviewModelUploadCdn(
                         previewModelUrl,
@@ -777,7 +777,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
 
                             switch ((ResponseStatus)responseConfirm)
                             {
-                                case ResponseStatus.Success:
+                                case ResponseStatus.SUCCESS:
                                     onFinished(true);
                                     break;
                                 default:
@@ -804,7 +804,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
             _uploadProgress.StartStage("Bundle upload");
             UploadBundle.UploadFileToCDN(url, bundlePath, _uploadProgress.Report, responseCDN =>
             {
-                var isUploaded = (ResponseStatus)responseCDN == ResponseStatus.Success;
+                var isUploaded = (ResponseStatus)responseCDN == ResponseStatus.SUCCESS;
 
                 void ConfirmWorldUploadToServer(bool isPreviewModelUploaded)
                 {
@@ -819,7 +819,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
                     {
                         switch ((ResponseStatus)responseConfirm)
                         {
-                            case ResponseStatus.Success:
+                            case ResponseStatus.SUCCESS:
                                 if (bundleCategory == CategoryType.Avatar &&
                                     !string.IsNullOrEmpty(_previewModelFilePath))
                                 {
@@ -831,7 +831,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
                                 ShowUploadSuccess(bundlePath);
                                 break;
 
-                            case ResponseStatus.Error:
+                            case ResponseStatus.ERROR:
                                 Debug.LogError("Fail upload asset: " +
                                                responseConfirm.Error.Title + " : " + responseConfirm.Error
                                                    .Description);

@@ -31,13 +31,13 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
 
                 switch ((ResponseStatus)response)
                 {
-                    case ResponseStatus.Ok:
+                    case ResponseStatus.SUCCESS:
                         {
                             bundleInfos = response.LoadAs<List<WorldDTO>>();
                             onResultReceived.Invoke(bundleInfos);
                             break;
                         }
-                    case ResponseStatus.Error:
+                    case ResponseStatus.ERROR:
                         {
                             WindowPopUpInfo.ShowError(WarningLocalization.ErrorWhenLoading,
                                 LocalizationWindows.ErrorWhenLoadingBundles + CategoryType.Worlds.ToString() + ": " + response?.Error?.GetMessage());
@@ -67,13 +67,13 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
 
                 switch ((ResponseStatus)response)
                 {
-                    case ResponseStatus.Ok:
+                    case ResponseStatus.SUCCESS:
                         {
                             bundleInfos = response.LoadAs<List<AssetBundleDTO>>();
                             onResultReceived.Invoke(bundleInfos);
                             break;
                         }
-                    case ResponseStatus.Error:
+                    case ResponseStatus.ERROR:
                         {
                             WindowPopUpInfo.ShowError(WarningLocalization.ErrorWhenLoading,
                                 LocalizationWindows.ErrorWhenLoadingBundles + type.ToString() + ": " + response?.Error?.GetMessage());
@@ -91,12 +91,12 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
             {
                 switch ((ResponseStatus)response)
                 {
-                    case ResponseStatus.Ok:
+                    case ResponseStatus.SUCCESS:
                         {
                             onDeleteComplete.Invoke(true);
                             break;
                         }
-                    case ResponseStatus.Error:
+                    case ResponseStatus.ERROR:
                         {
                             UnityEngine.Debug.LogError(LocalizationWindows.DeleteError + response?.Error?.GetMessage());
                             onDeleteComplete.Invoke(false);
@@ -111,12 +111,12 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
             {
                 switch ((ResponseStatus)response)
                 {
-                    case ResponseStatus.Ok:
+                    case ResponseStatus.SUCCESS:
                         {
                             onDeleteComplete.Invoke(true);
                             break;
                         }
-                    case ResponseStatus.Error:
+                    case ResponseStatus.ERROR:
                         {
                             UnityEngine.Debug.LogError(LocalizationWindows.DeleteError + response?.Error?.GetMessage());
                             onDeleteComplete.Invoke(false);
@@ -131,7 +131,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
             {
                 switch ((ResponseStatus)response)
                 {
-                    case ResponseStatus.Ok:
+                    case ResponseStatus.SUCCESS:
                         {
                             Texture2D texture2D = new Texture2D(2, 2);
                             texture2D.LoadImage(response.RawData);
@@ -140,7 +140,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
                             onDownloadCompleted.Invoke(texture2D);
                             break;
                         }
-                    case ResponseStatus.Error:
+                    case ResponseStatus.ERROR:
                         {
                             UnityEngine.Debug.LogError(LocalizationWindows.DownloadError + response?.Error?.GetMessage());
                             break;
@@ -154,12 +154,12 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
             {
                 switch ((ResponseStatus)responseObject)
                 {
-                    case ResponseStatus.Ok:
+                    case ResponseStatus.SUCCESS:
                         {
                             onSwitchComplete?.Invoke(true);
                             break;
                         }
-                    case ResponseStatus.Error:
+                    case ResponseStatus.ERROR:
                         {
                             UnityEngine.Debug.LogError(LocalizationWindows.SwitchPrivacy + responseObject?.Error?.GetMessage());
                             onSwitchComplete?.Invoke(false);

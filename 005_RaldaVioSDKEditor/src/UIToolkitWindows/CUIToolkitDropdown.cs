@@ -26,7 +26,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
         void SwitchStateAndInvokeExternalCallback(string buttonName, int buttonIndex)
         {
             SelectedOptionButtonName = buttonName;
-            SelectedOptionText.text = ButtonsList[buttonIndex].NormalElement.text;
+            SelectedOptionText.text = ButtonsList[buttonIndex].Textlabel.text;
             if (OnOptionSelectedCallback != null)
             {
                 OnOptionSelectedCallback(buttonName);

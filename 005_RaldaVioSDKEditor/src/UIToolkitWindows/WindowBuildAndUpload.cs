@@ -259,10 +259,10 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
 		{
 			switch (performanceRank)
 			{
-				case PerformanceRankType.Poor:      return section.Q("Poor");
-				case PerformanceRankType.Medium:    return section.Q("Medium");
-				case PerformanceRankType.Good:      return section.Q("Good");
-				case PerformanceRankType.Excellent: return section.Q("Excellent");
+				case PerformanceRankType.Heavy:       return section.Q("Poor");
+				case PerformanceRankType.Unoptimized: return section.Q("Medium");
+				case PerformanceRankType.Balanced:    return section.Q("Good");
+				case PerformanceRankType.Efficient:   return section.Q("Excellent");
 			}
 
 			return section.Q("Poor");
@@ -348,16 +348,16 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
 					string title,
 					string components,
 					string credits,
-					PerformanceRankType rank = PerformanceRankType.Poor,
+					PerformanceRankType rank = PerformanceRankType.Heavy,
 					Action callback = null
 			)
 			{
 				AttributeColors = new Dictionary<PerformanceRankType, Color>
 				{
-					{ PerformanceRankType.Poor, UIToolkitHelper.ColorHex(Consts.RANK_COLOR_POOR) },
-					{ PerformanceRankType.Medium, UIToolkitHelper.ColorHex(Consts.RANK_COLOR_MEDIUM) },
-					{ PerformanceRankType.Good, UIToolkitHelper.ColorHex(Consts.RANK_COLOR_GOOD) },
-					{ PerformanceRankType.Excellent, UIToolkitHelper.ColorHex(Consts.RANK_COLOR_EXCELLENT) }
+					{ PerformanceRankType.Heavy, UIToolkitHelper.ColorHex(Consts.RANK_COLOR_POOR) },
+					{ PerformanceRankType.Unoptimized, UIToolkitHelper.ColorHex(Consts.RANK_COLOR_MEDIUM) },
+					{ PerformanceRankType.Balanced, UIToolkitHelper.ColorHex(Consts.RANK_COLOR_GOOD) },
+					{ PerformanceRankType.Efficient, UIToolkitHelper.ColorHex(Consts.RANK_COLOR_EXCELLENT) }
 				};
 
 				VisualElement row = template.Instantiate();

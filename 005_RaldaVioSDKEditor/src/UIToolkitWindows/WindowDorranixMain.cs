@@ -9,7 +9,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
 {
     public class WindowDorranixMain : EditorWindow
     {
-        private const string UXMLMainWindow = "Assets/RaldaVio/Resources/UIToolkit/WindowDorranix.uxml";
+        internal const string UXMLMainWindow = "Assets/RaldaVio/Resources/UIToolkit/WindowDorranix.uxml";
         public VisualElement Root;
         private Vector2 WindowSize = new Vector2(960, 594);
         public static void GetWindow() => GetWindow<WindowDorranixMain>(true);

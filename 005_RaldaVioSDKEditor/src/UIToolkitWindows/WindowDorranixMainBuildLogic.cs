@@ -91,7 +91,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
 
             _authenticationMethodForm = _window.GetPage(LoginViews.AuthenticationMethodForm);
             _buttonAuthenticationApp = new CUIToolkitButton(_authenticationMethodForm, Texts.AUTHENTICATION_APP, () => { SelectTwoFAMethod(TwoFactorType.Authenticator); });
-            _buttonSMS = new CUIToolkitButton(_authenticationMethodForm, Texts.SMS, () => { SelectTwoFAMethod(TwoFactorType.Sms); });
+            _buttonSMS = new CUIToolkitButton(_authenticationMethodForm, Texts.SMS, () => { SelectTwoFAMethod(TwoFactorType.SMS); });
             new CUIToolkitButton(_authenticationMethodForm, Texts.BACKUP_CODE, () => { SelectTwoFAMethod(TwoFactorType.BackupCode); });
             new CUIToolkitButton(_authenticationMethodForm, Texts.BACK, () => { ShowLoginForm(LoginFormType.Login); });
 
@@ -333,6 +333,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
         
         private void SetupAssetbundlesOfCategory(List<AssetBundleDTO> assetsList, CUIToolkitButton buttonCategory)
         {
+            assetsList ??= new List<AssetBundleDTO>();
             SetupQuantityLabel(buttonCategory,assetsList.Count);
             
             ClearPreviousItems();
@@ -345,6 +346,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
 
         private void SetupAssetbundlesOfCategory(List<WorldDTO> assetsList, CUIToolkitButton buttonCategory)
         {
+            assetsList ??= new List<WorldDTO>();
             SetupQuantityLabel(buttonCategory,assetsList.Count);
             
             ClearPreviousItems();
@@ -617,7 +619,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
                         }
                     }
 
-                    Texture2D icon1 = AssetDatabase.LoadAssetAtPath<Texture2D>(iconsFolder);
+                    Texture2D icon1 = AssetDatabase.LoadAssetAtPath<Texture2D>(iconsFolder + "icon.png");
                     iconElement.style.backgroundImage = icon1;
                     UIToolkitHelper.SetActive(iconElement, true);
                 }
@@ -865,10 +867,10 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
                     _textFieldCode.SetupBackupFieldCodeSettings();
                     _authenticationInfo.text = Texts.BACKUP_CODE_INPUT_INFO_TEXT;
                     break;
-                case TwoFactorType.Sms:
+                case TwoFactorType.SMS:
                     LoginController.SendMessageTwoFA(response =>
                     {
-                        if ((ResponseStatus)response == ResponseStatus.Error)
+                        if ((ResponseStatus)response == ResponseStatus.ERROR)
                         {
                             WindowPopUpInfo.ShowWarning(response.Error.Title, response.Error.Description);
                         }

@@ -25,8 +25,8 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
 
             readonly Dictionary<IssueType, Color> IssueColors = new()
             {
-                { IssueType.Warning, UIToolkitHelper.ColorHex("#FF9445")},
-                { IssueType.Error, UIToolkitHelper.ColorHex("#FF5858")}
+                { IssueType.Warning, UIToolkitHelper.ColorHex("FF9445")},
+                { IssueType.Error, UIToolkitHelper.ColorHex("FF5858")}
             };
             
             public IssueItem(VisualElement rootContainer,VisualTreeAsset template,IssueInfo issueInfo, Action<IssueInfo> onRefreshInfo)

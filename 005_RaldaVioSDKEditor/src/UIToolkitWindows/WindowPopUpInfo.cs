@@ -60,10 +60,10 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
 
         private readonly Dictionary<PopUpType, Color> _popUpTypeColors = new Dictionary<PopUpType, Color>
         {
-            { PopUpType.Info, UIToolkitHelper.ColorHex("#40484E") },
-            { PopUpType.Warning, UIToolkitHelper.ColorHex("#E27D60") },
-            { PopUpType.Error, UIToolkitHelper.ColorHex("#A93B59") },
-            { PopUpType.Success, UIToolkitHelper.ColorHex("#659A90") }
+            { PopUpType.Info, UIToolkitHelper.ColorHex("40484E") },
+            { PopUpType.Warning, UIToolkitHelper.ColorHex("E27D60") },
+            { PopUpType.Error, UIToolkitHelper.ColorHex("A93B59") },
+            { PopUpType.Success, UIToolkitHelper.ColorHex("659A90") }
         };
 
         #endregion

@@ -4,7 +4,6 @@ using RaldaVio.SDK.Controllers;
 using RaldaVio.SDK.Editor.Controllers;
 using RaldaVio.SDK.Tools.Packages;
 using UnityEditor;
-using UnityEditor.UIElements;
 using UnityEngine;
 using UnityEngine.UIElements;
 

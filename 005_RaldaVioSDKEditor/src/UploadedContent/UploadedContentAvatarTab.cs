@@ -21,7 +21,7 @@ namespace RaldaVio.SDK.Editor.UploadedContent
 
         private void SwitchPrivacySuccessCompleted(ResponseObject response)
         {
-            switch (response)
+            switch ((ResponseStatus)response)
             {
                 case ResponseStatus.SUCCESS:
                     LoadTabContent();

@@ -3,7 +3,6 @@ using UnityEditor;
 using UnityEngine;
 using RaldaVio.SDK.Clients;
 using RaldaVio.SDK.Controllers;
-using RaldaVio.SDK.Editor.Events;
 using RaldaVio.SDK.Editor.Helpers;
 using RaldaVio.SDK.Managers;
 using RaldaVio.Common.Response;
@@ -84,8 +83,8 @@ namespace RaldaVio.SDK.Editor.UploadedContent
 
         public UploadedContentTab(CategoryType tabType)
         {
-            _contentBg = new Color32(64, 69, 74, 255).GetTextureWithColor();
-            _devideLineBg = Color.white.GetTextureWithColor();
+            _contentBg = GUIHelper.GetTextureWithColor(new Color32(64, 69, 74, 255));
+            _devideLineBg = GUIHelper.GetTextureWithColor(Color.white);
 
             _sourceSansPro_Regular = (Font)EditorGUIUtility.Load("Fonts/SourceSansPro/Source Sans Pro Regular.otf");
 
@@ -299,7 +298,7 @@ namespace RaldaVio.SDK.Editor.UploadedContent
         {
             switch (response.Status)
             {
-                case ResponseStatus.Success:
+                case ResponseStatus.SUCCESS:
 
                     ClearTab();
 
@@ -308,7 +307,7 @@ namespace RaldaVio.SDK.Editor.UploadedContent
 
                     break;
 
-                case ResponseStatus.Failed:
+                case ResponseStatus.ERROR:
 
                     Debug.LogError($"Load {_tabType} content failed: {response?.Error?.GetMessage()}");
 
@@ -324,13 +323,13 @@ namespace RaldaVio.SDK.Editor.UploadedContent
         {
             switch (response.Status)
             {
-                case ResponseStatus.Success:
+                case ResponseStatus.SUCCESS:
 
                     LoadTabContent();
 
                     break;
 
-                case ResponseStatus.Failed:
+                case ResponseStatus.ERROR:
 
                     Debug.LogError($"Delete bundle failed: {response?.Error?.GetMessage()}");
 

@@ -145,14 +145,14 @@ namespace RaldaVio.SDK.Editor.UploadedContent
         private void LoadPreviewCompleted(ResponseObject response)
         {
             ResponseStatus status = (ResponseStatus)response;
-            if (status == ResponseStatus.Success)
+            if (status == ResponseStatus.SUCCESS)
             {
                 var texture = new Texture2D(2, 2);
                 texture.LoadImage(response.RawData);
                 texture.Apply();
                 _previewRef = texture;
             }
-            else if (status == ResponseStatus.Error)
+            else if (status == ResponseStatus.ERROR)
             {
                 Debug.LogError("Load preview Error: " + response?.Error?.GetMessage());
                 return;

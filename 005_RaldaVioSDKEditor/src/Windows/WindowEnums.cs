@@ -8,6 +8,7 @@ namespace RaldaVio.SDK.Editor.Windows
         IMPORT = 0,
         SELECT_OBJECT = 1,
         BUILDING_INTERACTION = 2,
+        EXHIBITION_ROOM = 3,
     }
 
     [Serializable]
@@ -18,5 +19,6 @@ namespace RaldaVio.SDK.Editor.Windows
         ANIMATION = 3,
         SCENE = 4,
         INSPECTOR = 5,
+        CONSOLE = 6,
     }
 }
