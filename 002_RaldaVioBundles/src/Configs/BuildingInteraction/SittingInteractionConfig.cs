@@ -8,7 +8,7 @@ namespace RaldaVio.Bundles.Configs.BuildingInteraction
 {
     public class SittingInteractionConfig : BuildingInteractionConfigBase
     {
-        public const BuildingInteractionType InteractionType = BuildingInteractionType.SITTING;
+        public const BuildingInteractionType InteractionType = BuildingInteractionType.Sitting;
         [HideInInspector]
         public bool IsVisualise;
         [HideInInspector]
