@@ -17,14 +17,14 @@ namespace RaldaVio.SDK.Editor.Helpers
 
         static AvatarFallbackMaterialsHelper.EmissionMode GetEmissionMode(FallbackShaderType material)
         {
-            return material == FallbackShaderType.BakedUnlit
+            return material == FallbackShaderType.Unlit
                 ? AvatarFallbackMaterialsHelper.EmissionMode.BakedIntoAlbedo
                 : AvatarFallbackMaterialsHelper.EmissionMode.SeparateMap;
         }
 
         static bool ShouldAnimateCrossFading(FallbackShaderType material)
         {
-            return material == FallbackShaderType.SD2_Unlit;
+            return material == FallbackShaderType.Unlit;
         }
 
         static bool IsRequiredType(System.Type requiredType, System.Type candidateType)

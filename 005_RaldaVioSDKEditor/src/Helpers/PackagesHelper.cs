@@ -16,8 +16,8 @@ namespace RaldaVio.SDK.Editor.Helpers
         private static AddRequest _addRequest = null; 
         private static List<PackagesType> _requiredPackages = new List<PackagesType>()
         {
-            PackagesType.BASE,
-            PackagesType.BASE_3D
+            PackagesType.RENDER_PIPELINE,
+            PackagesType.XR
         };
         
         [InitializeOnLoadMethod]
