@@ -284,13 +284,22 @@ namespace UnityEditor
         }
 
         /// <summary>Calls OnPostprocessAllAssets of every AssetPostprocessor subclass.</summary>
+        static MethodInfo[] postprocessors;
+        static int postprocessorAssemblies;
+
         static void Postprocess(string[] imported, string[] deleted, string[] moved, string[] movedFrom)
         {
-            foreach (var type in AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
-                         .Where(t => t.IsSubclassOf(typeof(AssetPostprocessor))))
+            var assemblies = AppDomain.CurrentDomain.GetAssemblies();
+            if (postprocessors == null || postprocessorAssemblies != assemblies.Length)
             {
-                var m = type.GetMethod("OnPostprocessAllAssets", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
-                if (m == null) continue;
+                postprocessorAssemblies = assemblies.Length;
+                postprocessors = assemblies.SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
+                    .Where(t => t.IsSubclassOf(typeof(AssetPostprocessor)))
+                    .Select(t => t.GetMethod("OnPostprocessAllAssets", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                    .Where(m => m != null).ToArray();
+            }
+            foreach (var m in postprocessors)
+            {
                 var args = m.GetParameters().Length == 5 ? new object[] { imported, deleted, moved, movedFrom, false } : new object[] { imported, deleted, moved, movedFrom };
                 try { m.Invoke(null, args); }
                 catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
