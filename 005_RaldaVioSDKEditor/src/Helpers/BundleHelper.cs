@@ -116,10 +116,10 @@ namespace RaldaVio.SDK.Editor.Helpers
         {
             switch (bundleConfig.Category)
             {
-                case CategoryType.AVATAR: return new AvatarSDKConfigExtension(bundleConfig.GetComponent<SDKConfigWrapper<AvatarConfig>>());
-                case CategoryType.WEARABLE: return new WearableSDKConfigExtension(bundleConfig.GetComponent<SDKConfigWrapper<WearableConfig>>());
-                case CategoryType.WORLD: return new WorldSDKConfigExtension(bundleConfig.GetComponent<SDKConfigWrapper<WorldConfig>>());
-                case CategoryType.BUILDING_ITEM: return new BuildingItemSDKConfigExtension(bundleConfig.GetComponent<SDKConfigWrapper<BuildingItemConfig>>());
+                case CategoryType.Avatars: return new AvatarSDKConfigExtension(bundleConfig.GetComponent<SDKConfigWrapper<AvatarConfig>>());
+                case CategoryType.Wearables: return new WearableSDKConfigExtension(bundleConfig.GetComponent<SDKConfigWrapper<WearableConfig>>());
+                case CategoryType.Worlds: return new WorldSDKConfigExtension(bundleConfig.GetComponent<SDKConfigWrapper<WorldConfig>>());
+                case CategoryType.BuildingItems: return new BuildingItemSDKConfigExtension(bundleConfig.GetComponent<SDKConfigWrapper<BuildingItemConfig>>());
             }
 
             return null;

@@ -84,13 +84,13 @@ namespace RaldaVio.SDK.Editor.Validation
         {
             switch (bundleType)
             {
-                case CategoryType.Avatar:
+                case CategoryType.Avatars:
                     return ValidationRulesTypeHelper.GetRuleValueType(GetRulesType<Bundles.Validation.AvatarValidationRulesType>());
-                case CategoryType.World:
+                case CategoryType.Worlds:
                     return ValidationRulesTypeHelper.GetRuleValueType(GetRulesType<Bundles.Validation.WorldValidationRulesType>());
-                case CategoryType.Building:
+                case CategoryType.BuildingItems:
                     return ValidationRulesTypeHelper.GetRuleValueType(GetRulesType<Bundles.Validation.BuildingItemValidationRulesType>());
-                case CategoryType.Wearable:
+                case CategoryType.Wearables:
                     return ValidationRulesTypeHelper.GetRuleValueType(GetRulesType<Bundles.Validation.WearableValidationRulesType>());
                 case CategoryType.Script:
                 case CategoryType.Unknown:
@@ -103,13 +103,13 @@ namespace RaldaVio.SDK.Editor.Validation
         {
             switch (bundleType)
             {
-                case CategoryType.Avatar:
+                case CategoryType.Avatars:
                     return ValidationRulesTypeHelper.ToAlias(GetRulesType<Bundles.Validation.AvatarValidationRulesType>());
-                case CategoryType.World:
+                case CategoryType.Worlds:
                     return ValidationRulesTypeHelper.ToAlias(GetRulesType<Bundles.Validation.WorldValidationRulesType>());
-                case CategoryType.Building:
+                case CategoryType.BuildingItems:
                     return ValidationRulesTypeHelper.ToAlias(GetRulesType<Bundles.Validation.BuildingItemValidationRulesType>());
-                case CategoryType.Wearable:
+                case CategoryType.Wearables:
                     return ValidationRulesTypeHelper.ToAlias(GetRulesType<Bundles.Validation.WearableValidationRulesType>());
                 case CategoryType.Script:
                 case CategoryType.Unknown:
