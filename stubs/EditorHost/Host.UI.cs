@@ -23,6 +23,9 @@ namespace EditorHost
             AssetDatabase.Importers[".uxml"] = (file, type) => type.IsAssignableFrom(typeof(VisualTreeAsset)) ? VisualTreeAsset.Load(file) : null;
             AssetDatabase.Importers[".uss"] = (file, type) => type.IsAssignableFrom(typeof(StyleSheet)) ? ScriptableObject.CreateInstance<StyleSheet>() : null;
             Resources.ObjectSources.Add(() => Inspectors.ToArray());
+            // The parts' folders (next to build/) hold the SDK's views and images as they stand in a project.
+            var root = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(Host).Assembly.Location), "..", ".."));
+            AssetDatabase.SDKFolders.AddRange(Directory.GetDirectories(root, "0*_*"));
             EditorApplication.update += UIFrame;
         }
 
@@ -194,25 +197,23 @@ namespace EditorHost
             return sb.ToString();
         }
 
-        /// <summary>One line per element that has a name, a text or a value (type, name, text, value); hidden
-        /// elements are marked and their children left out.</summary>
+        /// <summary>One line per shown element that has a text or a value, is a control, or is listened to (a
+        /// button or checkbox built from plain elements): type, name, text, value; hidden elements are left out.</summary>
         public static void Describe(StringBuilder sb, VisualElement e, int depth)
         {
+            if (e.style.display == DisplayStyle.None) return;
             var text = TextOf(e);
             var value = ValueProperty(e)?.GetValue(e);
-            var hidden = e.style.display == DisplayStyle.None;
-            var line = e.name != "" || !string.IsNullOrEmpty(text) || value != null || e.GetType() != typeof(VisualElement);
+            var line = !string.IsNullOrEmpty(text) || value != null || e.GetType() != typeof(VisualElement) || e.HasCallbacks;
             if (line)
             {
                 sb.Append(' ', depth * 2).Append(e.GetType().Name);
                 if (e.name != "") sb.Append(" #").Append(e.name);
                 if (!string.IsNullOrEmpty(text)) sb.Append(" \"").Append(text.Replace("\n", "\\n")).Append('"');
                 if (value != null) sb.Append(" = ").Append(GUIRecorder.Show(value));
-                if (hidden) sb.Append(" (hidden)");
-                else if (!e.enabledSelf) sb.Append(" (disabled)");
+                if (!e.enabledInHierarchy) sb.Append(" (disabled)");
                 sb.AppendLine();
             }
-            if (hidden) return;
             foreach (var c in e.Children()) Describe(sb, c, line ? depth + 1 : depth);
         }
     }

@@ -26,7 +26,7 @@ namespace UnityEditor
         public static UnityEngine.Object LoadAssetAtPath(string assetPath, Type type)
         {
             if (string.IsNullOrEmpty(assetPath)) return null;
-            var full = ToFullPath(assetPath);
+            var full = ProjectOrSDKFile(assetPath);
             var key = full + "|" + type.FullName;
             if (loaded.TryGetValue(key, out var cached) && cached) return cached;
             if (!File.Exists(full) || !Importers.TryGetValue(Path.GetExtension(full), out var import)) return null;

@@ -88,6 +88,9 @@ namespace UnityEngine.UIElements
         public void UnregisterCallback<TEventType>(EventCallback<TEventType> callback, TrickleDown useTrickleDown = TrickleDown.NoTrickleDown) where TEventType : EventBase<TEventType>, new()
             => callbacks.RemoveAll(c => c.type == typeof(TEventType) && Equals(c.callback, callback));
 
+        /// <summary>Whether anything listens to this element's events (it is interactive).</summary>
+        public bool HasCallbacks => callbacks.Count > 0;
+
         /// <summary>Sends the event to this element, then up through its ancestors until one stops it.</summary>
         public void SendEvent(EventBase e)
         {

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.UIElements.VisualTreeAsset: a .uxml file read as plain XML (tag = element type,
-// attributes name, text, label, value, class, tooltip); styles are ignored. Each clone builds new elements.
+// attributes name, text, label, value, class, tooltip); styles are ignored but an inline "display: none" (an
+// element hidden at first). Each clone builds new elements.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -49,6 +50,7 @@ namespace UnityEngine.UIElements
             string A(string n) => x.Attribute(n)?.Value;
             e.name = A("name") ?? "";
             if (A("tooltip") != null) e.tooltip = A("tooltip");
+            if ((A("style") ?? "").Replace(" ", "").Contains("display:none")) e.style.display = DisplayStyle.None;
             foreach (var c in (A("class") ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)) e.AddToClassList(c);
             var text = A("text");
             if (text != null)
