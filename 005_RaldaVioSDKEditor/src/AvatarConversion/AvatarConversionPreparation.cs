@@ -221,7 +221,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
 
         public void Execute(ImportContext context)
         {
-            var allowedComponentTypes = AssetValidation.GetAllowedComponentListByCategoryType(CategoryType.Avatar);
+            var allowedComponentTypes = AssetValidation.GetAllowedComponentListByCategoryType(CategoryType.Avatars);
             var textures = new List<Texture>();
 
             foreach (var renderer in context.Root.GetComponentsInChildren<Renderer>(true))

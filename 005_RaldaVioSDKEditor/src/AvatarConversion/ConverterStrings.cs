@@ -178,6 +178,12 @@ namespace RaldaVio.SDK.Editor.Localization
 
 namespace RaldaVio.SDK.Editor.AvatarConversion
 {
+    /// <summary>The visemes of a viseme lip sync, in the order of LipSyncConfig.VisemeIds.</summary>
+    internal static class Viseme
+    {
+        public static readonly string[] VISEMES = { "sil", "pp", "ff", "th", "dd", "kk", "ch", "ss", "nn", "rr", "aa", "e", "ih", "oh", "ou" };
+    }
+
     /// <summary>The file names of an export folder the source page reads.</summary>
     internal static class ExportFolderContract
     {

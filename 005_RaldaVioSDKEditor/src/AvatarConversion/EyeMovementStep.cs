@@ -58,7 +58,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
                            + GetAngle(eyeLook.EyesLookingStraight, eyeLook.EyesLookingRight);
                 var f2 = GetAngle(eyeLook.EyesLookingStraight, eyeLook.EyesLookingUp)
                            + GetAngle(eyeLook.EyesLookingStraight, eyeLook.EyesLookingDown);
-                eyeMovementConfig.EyeMovType = EyeMovementType.PowerfulType;
+                eyeMovementConfig.EyeMovType = EyeMovementType.Bones;
                 eyeMovementConfig.EyeBoneLeft = transform;
                 eyeMovementConfig.EyeBoneRight = transform2;
                 eyeMovementConfig.GazeAngleX = ToGazeAngle(f);
@@ -96,7 +96,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             var transform2 = detector.FindEyeBone(false);
             if (transform != null && transform2 != null)
             {
-                eyeMovementConfig.EyeMovType = EyeMovementType.PowerfulType;
+                eyeMovementConfig.EyeMovType = EyeMovementType.Bones;
                 eyeMovementConfig.EyeBoneLeft = transform;
                 eyeMovementConfig.EyeBoneRight = transform2;
                 report.AddLine(aa.ý.生下() + transform.name + aa.ý.生に() + transform2.name + aa.ý.生м());
@@ -114,7 +114,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
         {
             if (detector.TryFindBlink(out var skinMesh, out var arg, out var arg2))
             {
-                eyeMovementConfig.BlinkType = BlinkingType.BlendShape;
+                eyeMovementConfig.BlinkType = BlinkingType.BlendShapes;
                 eyeMovementConfig.BlinkSkinMesh = skinMesh;
                 eyeMovementConfig.EyeCloseLeft = arg;
                 eyeMovementConfig.EyeCloseRight = arg2;
@@ -165,7 +165,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
                 }
                 else
                 {
-                    eyeMovementConfig.BlinkType = BlinkingType.BlendShape;
+                    eyeMovementConfig.BlinkType = BlinkingType.BlendShapes;
                     eyeMovementConfig.BlinkSkinMesh = skinnedMesh;
                     eyeMovementConfig.EyeCloseLeft = eyeLook.BlinkBlendShapeName;
                     eyeMovementConfig.EyeCloseRight = eyeLook.BlinkBlendShapeName;

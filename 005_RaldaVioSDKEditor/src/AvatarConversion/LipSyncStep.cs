@@ -89,7 +89,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
                 axis = -axis;
             }
 
-            lipSyncConfig.Type = LipSyncType.JawFlapBone;
+            lipSyncConfig.Type = LipSyncType.JawBone;
             lipSyncConfig.JawBone = jawBone;
             lipSyncConfig.StartRotation = closedRotation.eulerAngles;
             lipSyncConfig.RotateAxisJaw = GetMainAxis(axis);
