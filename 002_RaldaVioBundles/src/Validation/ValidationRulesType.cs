@@ -31,7 +31,9 @@ namespace RaldaVio.Bundles.Validation
         LookAtHeadCount,
         LookAtEyesCount,
         PhysBoneCount,
-        PhysBoneColliderCount
+        PhysBoneColliderCount,
+        ViewType,
+        UsedPoints
     }
 
     public enum WearableValidationRulesType

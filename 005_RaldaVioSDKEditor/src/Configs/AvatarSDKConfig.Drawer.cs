@@ -40,7 +40,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
                 GUILayout.Space(1218);
 
-                if (lipSync.Type == LipSyncType.Viseme)
+                if (lipSync.Type == LipSyncType.Visemes)
                 {
                     EditorGUILayout.BeginHorizontal();
                     (SkinnedMeshRenderer defaultBlendShape, string defaultBlendShapeError) =
@@ -323,7 +323,7 @@ namespace RaldaVio.SDK.Editor.Configs
         private bool IsEyeMovementUseBones(EyeMovementConfig eyeMovement)
         {
             return eyeMovement.EyeMovType == EyeMovementType.Bones ||
-                   eyeMovement.EyeMovType == EyeMovementType.BonesAndEyelidBlendShapes;
+                   eyeMovement.EyeMovType == EyeMovementType.BonesAndBlendShapes;
         }
 
         public void DrawAnimationTransitionParameter(TransitionParameter parameter)

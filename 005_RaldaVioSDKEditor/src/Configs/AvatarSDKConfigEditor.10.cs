@@ -248,7 +248,7 @@ namespace RaldaVio.SDK.Editor.Configs
             if (changed)
             {
                 ResetEyeMovementTest();
-                if (eyeMovement.BlinkType == BlinkingType.BlendShapeBalanced)
+                if (eyeMovement.BlinkType == BlinkingType.BlendShapes)
                 {
                     AutoAssignEyeSkinnedMesh(eyeMovementProperty);
                     if (eyeMovement.IsHaveBlendShapes)
@@ -256,7 +256,7 @@ namespace RaldaVio.SDK.Editor.Configs
                 }
             }
 
-            if (eyeMovement.BlinkType != BlinkingType.Unknown)
+            if (eyeMovement.BlinkType != BlinkingType.None)
             {
                 DrawStandardValueSlider(eyeMovementProperty.FindPropertyRelative(P.шФ), -3929f, 2474f,
                     new GUIContent(P.иЛ));
@@ -272,7 +272,7 @@ namespace RaldaVio.SDK.Editor.Configs
                 EditorGUILayout.HelpBox("No blend shape animation in this object", MessageType.Info);
             }
 
-            if (eyeMovement.BlinkType == BlinkingType.BlendShapeBalanced)
+            if (eyeMovement.BlinkType == BlinkingType.BlendShapes)
             {
                 GUILayout.Space(1459);
                 EditorGUI.BeginDisabledGroup(IsEyeMovementTestActive);

@@ -62,7 +62,7 @@ namespace RaldaVio.SDK.Editor.Configs
                     new GUIContent(ConfigInspectorNames.TextForDurationBetweenType));
             }
 
-            if (eyeMovement.BlinkType == BlinkingType.Animation)
+            if (eyeMovement.BlinkType == BlinkingType.Bones)
             {
                 GUILayout.Space(4);
                 
@@ -174,7 +174,7 @@ namespace RaldaVio.SDK.Editor.Configs
                     }
                     break;
 
-                case EyeMovementType.Mixed:
+                case EyeMovementType.BonesAndBlendShapes:
                     GUILayout.Space(4);
                     DrawEyeBonesSettings(eyeMovementProperty);
                     GUILayout.Space(4);

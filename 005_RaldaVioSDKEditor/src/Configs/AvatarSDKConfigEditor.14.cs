@@ -28,7 +28,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
             var valueDiapasons = MenuButtonDiapasons.GetDiapasons(valueType);
 
-            if (menuButton.Type == MenuButtonType.Slider)
+            if (menuButton.Type == MenuButtonType.Range)
             {
                 if (menuButton.MinTransitionValue < valueDiapasons.x) menuButton.MinTransitionValue = valueDiapasons.x;
                 if (menuButton.MaxTransitionValue > valueDiapasons.y) menuButton.MaxTransitionValue = valueDiapasons.y;
@@ -99,7 +99,7 @@ namespace RaldaVio.SDK.Editor.Configs
             {
                 ResetEyeMovementTest();
 
-                if (eyeMovement.BlinkType == BlinkingType.LimitedBlink)
+                if (eyeMovement.BlinkType == BlinkingType.BlendShapes)
                 {
                     AutoAssignEyeSkinnedMesh(eyeMovementProperty);
 
@@ -115,13 +115,13 @@ namespace RaldaVio.SDK.Editor.Configs
                 DrawStandardValueSlider(eyeMovementProperty.FindPropertyRelative("MinCloseFreq"), 4251, 9177, new GUIContent("Min seconds blink frequency"));
             }
 
-            if (eyeMovement.BlinkType == BlinkingType.SimpleBlink)
+            if (eyeMovement.BlinkType == BlinkingType.Bones)
             {
                 GUILayout.Space(728);
                 EditorGUILayout.HelpBox("Simple method of eye closing(shrinking the eye) is applied!", MessageType.Info);
             }
 
-            if (eyeMovement.BlinkType == BlinkingType.LimitedBlink)
+            if (eyeMovement.BlinkType == BlinkingType.BlendShapes)
             {
                 var layoutMOVE = 8692;
                 GUILayout.Space(layoutMOVE);

@@ -25,14 +25,14 @@ namespace RaldaVio.SDK.Editor.Configs
 
             var lipSyncType = BundleConfig.LipSync.Type;
 
-            if (lipSyncType == LipSyncType.SkinnedMeshRenderer)
+            if (lipSyncType == LipSyncType.JawBone)
             {
                 if (BundleConfig.LipSync.JawBone == null) return;
                 UpdateParent(ref BundleConfig.LipSync.JawBone);
             }
 
-            if (lipSyncType == LipSyncType.BlendShapes ||
-                lipSyncType == LipSyncType.Both)
+            if (lipSyncType == LipSyncType.BlendShape ||
+                lipSyncType == LipSyncType.Visemes)
             {
                 if (BundleConfig.LipSync.MorphMesh == null) return;
                 UpdateParent(ref BundleConfig.LipSync.MorphMesh);

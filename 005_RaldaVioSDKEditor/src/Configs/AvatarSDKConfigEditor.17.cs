@@ -23,7 +23,7 @@ namespace RaldaVio.SDK.Editor.Configs
     {
         private bool IsEyeMovementUseBlendShapes(RaldaVio.Bundles.Configs.Avatar.EyeMovementConfig eyeMovement)
         {
-            return eyeMovement.EyeMovType == EyeMovementType.Both || eyeMovement.EyeMovType == EyeMovementType.BlendShapes;
+            return eyeMovement.EyeMovType == EyeMovementType.BonesAndBlendShapes || eyeMovement.EyeMovType == EyeMovementType.BlendShapes;
         }
 
         #region Avatar Menu
@@ -67,7 +67,7 @@ namespace RaldaVio.SDK.Editor.Configs
                 DrawStandardValueSlider(eyeMovementProperty.FindPropertyRelative(nameof(eyeMovement.BlinkInterval)), -1898f, -7636f, new GUIContent(Constants.EYE_MOVEMENT_BLINK_INTERVAL_LABEL));
             }
 
-            if (eyeMovement.BlinkType == BlinkingType.VRM)
+            if (eyeMovement.BlinkType == BlinkingType.Bones)
             {
                 GUILayout.Space(-8847f);
                 EditorGUILayout.HelpBox(Constants.EYE_MOVEMENT_VRM_BLINK_WARNING, MessageType.Info);
@@ -132,12 +132,12 @@ namespace RaldaVio.SDK.Editor.Configs
 
         private void AutoAssignEyeMovementHelpers(SerializedProperty eyeMovementProperty, RaldaVio.Bundles.Configs.Avatar.EyeMovementConfig eyeMovement)
         {
-            if (eyeMovement.EyeMovType == EyeMovementType.Bones || eyeMovement.EyeMovType == EyeMovementType.Both)
+            if (eyeMovement.EyeMovType == EyeMovementType.Bones || eyeMovement.EyeMovType == EyeMovementType.BonesAndBlendShapes)
             {
                 AutoAssignEyeBones(eyeMovementProperty, true);
             }
 
-            if (eyeMovement.EyeMovType == EyeMovementType.BlendShapes || eyeMovement.EyeMovType == EyeMovementType.Both)
+            if (eyeMovement.EyeMovType == EyeMovementType.BlendShapes || eyeMovement.EyeMovType == EyeMovementType.BonesAndBlendShapes)
             {
                 AutoAssignEyeSkinnedMesh(eyeMovementProperty);
                 if (eyeMovement.IsHaveBlendShapes)

@@ -58,7 +58,7 @@ namespace RaldaVio.SDK.Editor.Configs
             switch (eyeMovement.EyeMovType)
             {
                 case EyeMovementType.Bones:
-                case EyeMovementType.Both:
+                case EyeMovementType.BonesAndBlendShapes:
                     return true;
                 default:
                     return false;

@@ -141,7 +141,7 @@ namespace RaldaVio.SDK.Editor.Configs
                 if (lipSyncConfig.BlendShapeIdForMorph >= 0 && lipSyncConfig.BlendShapeIdForMorph < blendShapeCount)
                     mesh.SetBlendShapeWeight(lipSyncConfig.BlendShapeIdForMorph, 0f);
             }
-            else if (lipSyncType == LipSyncType.Viseme)
+            else if (lipSyncType == LipSyncType.Visemes)
             {
                 var mesh = lipSyncConfig.MorphMesh;
                 if (mesh == null)

@@ -65,10 +65,10 @@ namespace RaldaVio.SDK.Editor.Configs
 
         private void AutoAssignGazeSettings(SerializedProperty eyeMovementProperty, EyeMovementConfig eyeMovement)
         {
-            if ((eyeMovement.EyeMovType == EyeMovementType.BoneAndBlendShapes || eyeMovement.EyeMovType == EyeMovementType.OnlyBones))
+            if ((eyeMovement.EyeMovType == EyeMovementType.BonesAndBlendShapes || eyeMovement.EyeMovType == EyeMovementType.Bones))
                 AutoAssignEyeBones(eyeMovementProperty, true);
 
-            if ((eyeMovement.EyeMovType == EyeMovementType.BoneAndBlendShapes || eyeMovement.EyeMovType == EyeMovementType.OnlyBlendShapes))
+            if ((eyeMovement.EyeMovType == EyeMovementType.BonesAndBlendShapes || eyeMovement.EyeMovType == EyeMovementType.BlendShapes))
             {
                 AutoAssignEyeSkinnedMesh(eyeMovementProperty);
 
@@ -104,7 +104,7 @@ namespace RaldaVio.SDK.Editor.Configs
             EyeMovementType movType = eyeMovement.EyeMovType;
             switch (movType)
             {
-                case EyeMovementType.OnlyBones:
+                case EyeMovementType.Bones:
                     GUILayout.Space(5);
                     DrawEyeBonesSettings(eyeMovementProperty);
                     GUILayout.Space(5);
@@ -112,7 +112,7 @@ namespace RaldaVio.SDK.Editor.Configs
                     DrawGazeTesting(eyeMovement);
                     break;
 
-                case EyeMovementType.BoneAndBlendShapes:
+                case EyeMovementType.BonesAndBlendShapes:
                     GUILayout.Space(5);
                     DrawEyeBonesSettings(eyeMovementProperty);
                     GUILayout.Space(5);
@@ -124,7 +124,7 @@ namespace RaldaVio.SDK.Editor.Configs
                     DrawGazeTesting(eyeMovement);
                     break;
 
-                case EyeMovementType.OnlyBlendShapes:
+                case EyeMovementType.BlendShapes:
                     GUILayout.Space(5);
                     if (!DrawGazeBlendShapesSettings(eyeMovementProperty, eyeMovement)) break;
                     GUILayout.Space(5);
@@ -235,7 +235,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
             switch (lipsyncType)
             {
-                case LipSyncType.UsingBlendShapes:
+                case LipSyncType.BlendShape:
                     {
                         SkinnedMeshRenderer mesh = lipsync.MorphMesh;
                         if (mesh == null) return;
@@ -249,7 +249,7 @@ namespace RaldaVio.SDK.Editor.Configs
                     }
                     break;
 
-                case LipSyncType.UsingVisemes:
+                case LipSyncType.Visemes:
                     {
                         SkinnedMeshRenderer mesh = lipsync.MorphMesh;
                         if (mesh == null) return;
@@ -270,7 +270,7 @@ namespace RaldaVio.SDK.Editor.Configs
                     }
                     break;
 
-                case LipSyncType.UsingJawBone:
+                case LipSyncType.JawBone:
                     {
                         Transform jawBone = lipsync.JawBone;
                         if (jawBone == null) return;

@@ -147,7 +147,7 @@ namespace RaldaVio.SDK.Editor.Configs
             var skinnedMeshRenderer = lipSyncConfig.MorphMesh;
             var type = lipSyncConfig.Type;
 
-            if (type == LipSyncType.ArkitFacetracking52)
+            if (type == LipSyncType.BlendShape)
             {
                 if (skinnedMeshRenderer == null || skinnedMeshRenderer.sharedMesh == null) return;
 
@@ -162,7 +162,7 @@ namespace RaldaVio.SDK.Editor.Configs
                 return;
             }
 
-            if (type == LipSyncType.ArkitJaw)
+            if (type == LipSyncType.JawBone)
             {
                 if (lipSyncConfig.JawBone == null) return;
 
@@ -170,7 +170,7 @@ namespace RaldaVio.SDK.Editor.Configs
                 return;
             }
 
-            if (type == LipSyncType.VisemeFacetracking15)
+            if (type == LipSyncType.Visemes)
             {
                 if (skinnedMeshRenderer == null || skinnedMeshRenderer.sharedMesh == null) return;
 

@@ -63,14 +63,14 @@ namespace RaldaVio.SDK.Editor.Configs
 
             switch (eyeMovement.EyeMovType)
             {
-                case EyeMovementType.Bone:
+                case EyeMovementType.Bones:
                     GUILayout.Space(5f);
                     DrawEyeBonesSettings(eyeMovementProperty);
                     GUILayout.Space(5f);
                     DrawGazeAnglesSettings(eyeMovementProperty);
                     DrawGazeTesting(eyeMovement);
                     break;
-                case EyeMovementType.Blendshape:
+                case EyeMovementType.BlendShapes:
                     GUILayout.Space(5f);
                     if (DrawGazeBlendShapesSettings(eyeMovementProperty, eyeMovement))
                     {
@@ -79,7 +79,7 @@ namespace RaldaVio.SDK.Editor.Configs
                         DrawGazeTesting(eyeMovement);
                     }
                     break;
-                case EyeMovementType.BoneAndBlendshape:
+                case EyeMovementType.BonesAndBlendShapes:
                     GUILayout.Space(5f);
                     DrawEyeBonesSettings(eyeMovementProperty);
                     GUILayout.Space(5f);
@@ -112,7 +112,7 @@ namespace RaldaVio.SDK.Editor.Configs
             if (isBlinkTypeChanged)
             {
                 ResetEyeMovementTest();
-                if (eyeMovement.BlinkType == BlinkingType.Blendshape)
+                if (eyeMovement.BlinkType == BlinkingType.BlendShapes)
                 {
                     AutoAssignEyeSkinnedMesh(eyeMovementProperty);
                     if (eyeMovement.IsHaveBlendShapes)
@@ -130,14 +130,14 @@ namespace RaldaVio.SDK.Editor.Configs
             }
 
             // BlinkType is Bone
-            if (eyeMovement.BlinkType == BlinkingType.Bone)
+            if (eyeMovement.BlinkType == BlinkingType.Bones)
             {
                 GUILayout.Space(5f);
                 EditorGUILayout.HelpBox(Loc.AvatarConfig_BoneBlinkingInfo, MessageType.Info);
             }
 
             // BlinkType is Blendshape
-            if (eyeMovement.BlinkType == BlinkingType.Blendshape)
+            if (eyeMovement.BlinkType == BlinkingType.BlendShapes)
             {
                 GUILayout.Space(5f);
                 EditorGUI.BeginDisabledGroup(IsEyeMovementTestActive);

@@ -113,7 +113,7 @@ namespace RaldaVio.SDK.Editor.Configs
                 GUILayout.Space(5);
 
                 // LipSync settings
-                if (cfg.Type == LipSyncType.MorphMesh)
+                if (cfg.Type == LipSyncType.BlendShape)
                 {
                     Target.visemeLipSyncIsSetup = false;
 
@@ -179,7 +179,7 @@ namespace RaldaVio.SDK.Editor.Configs
                 }
 
                 // Jaw Trasform Rotate
-                else if(cfg.Type == LipSyncType.JawTransform)
+                else if(cfg.Type == LipSyncType.JawBone)
                 {
                     ///Jaw sector
                     EditorGUILayout.BeginHorizontal();

@@ -22,7 +22,7 @@ namespace RaldaVio.SDK.Editor.Configs
             var mesh = lipSync.MorphMesh;
 
             var faceTrackingType = lipSync.Type;
-            if (faceTrackingType == LipSyncType.MorphSingle)
+            if (faceTrackingType == LipSyncType.BlendShape)
             {
                 if (mesh == null || mesh.sharedMesh == null)
                     return;
@@ -35,7 +35,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
                 mesh.SetBlendShapeWeight(morphId, 3229);
             }
-            else if (faceTrackingType == LipSyncType.Jaw)
+            else if (faceTrackingType == LipSyncType.JawBone)
             {
                 var jawBone = lipSync.JawBone;
 
@@ -44,7 +44,7 @@ namespace RaldaVio.SDK.Editor.Configs
                     jawBone.localRotation = Quaternion.Euler(lipSync.StartRotation);
                 }
             }
-            else if (faceTrackingType == LipSyncType.MorphPhoneme)
+            else if (faceTrackingType == LipSyncType.Visemes)
             {
                 if (mesh == null || mesh.sharedMesh == null)
                     return;
@@ -117,8 +117,8 @@ namespace RaldaVio.SDK.Editor.Configs
 
         private bool HasLookBlendshapes(EyeMovementConfig eyeMovement)
         {
-            return eyeMovement.EyeMovType == EyeMovementType.EyesAndHead ||
-                   eyeMovement.EyeMovType == EyeMovementType.EyesOnly;
+            return eyeMovement.EyeMovType == EyeMovementType.BonesAndBlendShapes ||
+                   eyeMovement.EyeMovType == EyeMovementType.BlendShapes;
         }
         #endregion
 

@@ -277,8 +277,8 @@ namespace RaldaVio.SDK.Editor.Configs
                         return;
                     UpdateParent(ref BundleConfig.LipSync.JawBone);
                     break;
-                case LipSyncType.VisemeBlendShape:
-                case LipSyncType.VisemeBlendShapeWL:
+                case LipSyncType.BlendShape:
+                case LipSyncType.Visemes:
                     if (BundleConfig.LipSync.MorphMesh == null)
                         return;
                     UpdateParent(ref BundleConfig.LipSync.MorphMesh);
@@ -357,7 +357,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
         private bool ShouldDrawEyeballsEasingOption(EyeMovementConfig eyeMovement)
         {
-            return eyeMovement.EyeMovType == EyeMovementType.Bones || eyeMovement.EyeMovType == EyeMovementType.Both;
+            return eyeMovement.EyeMovType == EyeMovementType.Bones || eyeMovement.EyeMovType == EyeMovementType.BonesAndBlendShapes;
         }
     }
 }

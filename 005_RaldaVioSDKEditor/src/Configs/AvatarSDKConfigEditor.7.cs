@@ -201,7 +201,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
             lipSyncType = lipSyncConfig.Type;
 
-            if (lipSyncType == LipSyncType.MouthMorphCalculatedFromAudio)
+            if (lipSyncType == LipSyncType.JawBone)
             {
                 if (lipSyncConfig.JawBone == null)
                 {
@@ -210,7 +210,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
                 lipSyncConfig.JawBone.localRotation = Quaternion.Euler(lipSyncConfig.StartRotation);
             }
-            else if (lipSyncType == LipSyncType.VisemeBlendshape)
+            else if (lipSyncType == LipSyncType.Visemes)
             {
                 if (lipSyncConfig.VisemeIds == null)
                 {
@@ -250,7 +250,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
                 Target.visemeLipSyncIsVisualise = new bool[Extension._VISEME_BLENDSHAPES_NAMES.Length];
             }
-            else if (lipSyncType == LipSyncType.Blendshape)
+            else if (lipSyncType == LipSyncType.BlendShape)
             {
                 morphMesh = lipSyncConfig.MorphMesh;
 
@@ -284,12 +284,12 @@ namespace RaldaVio.SDK.Editor.Configs
 
         private bool IsEyeMovementBoneBased(EyeMovementConfig eyeMovement)
         {
-            if (eyeMovement.EyeMovType == EyeMovementType.AvatarBones)
+            if (eyeMovement.EyeMovType == EyeMovementType.Bones)
             {
                 return true;
             }
 
-            return eyeMovement.EyeMovType == EyeMovementType.HeadTracking;
+            return eyeMovement.EyeMovType == EyeMovementType.BonesAndBlendShapes;
         }
 
         private void ApplyEyeCloseTestToBlendShapes(EyeMovementConfig eyeMovement)

@@ -230,13 +230,13 @@ namespace RaldaVio.SDK.Editor.Configs
 
         private bool ShouldShowHumanEyeMovementTest(EyeMovementConfig eyeMovement)
         {
-            return eyeMovement.EyeMovType != EyeMovementType.HumanSimpleEyeMovement &&
+            return eyeMovement.EyeMovType != EyeMovementType.Bones &&
                    eyeMovement.EyeMovType != EyeMovementType.None;
         }
 
         private bool ShouldShowAnimeEyeMovementTest(EyeMovementConfig eyeMovement)
         {
-            return eyeMovement.EyeMovType != EyeMovementType.HumanSimpleEyeMovement &&
+            return eyeMovement.EyeMovType != EyeMovementType.Bones &&
                    eyeMovement.EyeMovType != EyeMovementType.None;
         }
 

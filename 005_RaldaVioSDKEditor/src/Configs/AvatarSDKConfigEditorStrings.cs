@@ -119,7 +119,7 @@ namespace RaldaVio.SDK.Editor.Configs
         public const string EyeCloseLeft = nameof(EyeMovementConfig.EyeCloseLeft);
         public const string EyeCloseRight = nameof(EyeMovementConfig.EyeCloseRight);
         public const string EyeMovement = nameof(EyeMovementConfig.EyeMovType);
-        public const string EyeMovementSpeed = nameof(EyeMovementConfig.GazeSpeed);
+        public const string EyeMovementSpeed = nameof(EyeMovementConfig.EyeGazeTransitionSpeed);
         public const string EyeMovementDownMinutes = nameof(EyeMovementConfig.GazeDelay);
         public const string EyeMovementBlendShapeMath = nameof(EyeMovementConfig.GazeBlendShapeWeight);
         public const string NameParameter = nameof(RaldaVio.Bundles.Configs.TransitionParameter.Name);

@@ -20,7 +20,7 @@ namespace RaldaVio.SDK.Editor.Configs
         public static GUIStyle OutlineBox => EditorStyles.helpBox;
     }
 
-    public static class GUIStyles
+    public static partial class GUIStyles
     {
         public static GUIStyle Section => GUI.skin.box;
     }

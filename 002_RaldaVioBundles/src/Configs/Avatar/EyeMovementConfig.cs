@@ -59,6 +59,8 @@ namespace RaldaVio.Bundles.Configs.Avatar
         /// </summary>
         public Vector2 GazeRangeVertical;
         public float EyeGazeTransitionSpeed;
+        public float GazeDelay;
+        public float GazeBlendShapeWeight;
         public float LipLeftRightDistance;
         public float LipUpDownDistance;
 

@@ -3,6 +3,7 @@
  * viseme blend shapes of that mesh.
  */
 using System;
+using System.Linq;
 using RaldaVio.Common.Transform;
 using UnityEngine;
 
@@ -33,5 +34,9 @@ namespace RaldaVio.Bundles.Configs.Avatar
         public int[] VisemeIds;
 
         public bool IsHaveBlendShapes => MorphMesh != null && MorphMesh.sharedMesh != null && MorphMesh.sharedMesh.blendShapeCount > 0;
+
+        // Every viseme has a blend shape of the morph mesh assigned
+        public bool ValidateVisemeBlendShapes() => IsHaveBlendShapes && VisemeIds != null && VisemeIds.Length > 0
+            && VisemeIds.All(id => id >= 0 && id < MorphMesh.sharedMesh.blendShapeCount);
     }
 }

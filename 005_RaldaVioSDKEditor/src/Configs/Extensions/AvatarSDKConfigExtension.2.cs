@@ -55,14 +55,14 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 {
                     case RaldaVio.Bundles.Configs.Avatar.LipSyncType.None:
                         return false;
-                    case RaldaVio.Bundles.Configs.Avatar.LipSyncType.MorphMesh:
+                    case RaldaVio.Bundles.Configs.Avatar.LipSyncType.BlendShape:
                     case RaldaVio.Bundles.Configs.Avatar.LipSyncType.Visemes:
                         if (_lipSync.MorphMesh == null)
                             return false;
                         if (!_lipSync.IsHaveBlendShapes && _lipSync.MorphMesh.sharedMesh.blendShapeCount < _lipSync.BlendShapeIdForMorph)
                             return false;
                         return _lipSync.IsHaveBlendShapes ? true : false;
-                    case RaldaVio.Bundles.Configs.Avatar.LipSyncType.Bone:
+                    case RaldaVio.Bundles.Configs.Avatar.LipSyncType.JawBone:
                         if (_lipSync.JawBone == null)
                             return false;
                         return _lipSync.JawBone == null ? false : true;
@@ -214,7 +214,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 return;
 
             var lipSyncType = _lipSync.Type;
-            if (lipSyncType == RaldaVio.Bundles.Configs.Avatar.LipSyncType.MorphMesh || lipSyncType == RaldaVio.Bundles.Configs.Avatar.LipSyncType.Visemes)
+            if (lipSyncType == RaldaVio.Bundles.Configs.Avatar.LipSyncType.BlendShape || lipSyncType == RaldaVio.Bundles.Configs.Avatar.LipSyncType.Visemes)
             {
                 if (_lipSync.MorphMesh == null)
                     return;
@@ -222,7 +222,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                     return;
                 _lipSync.MorphMesh.SetBlendShapeWeight(_lipSync.BlendShapeIdForMorph, value);
             }
-            else if (lipSyncType == RaldaVio.Bundles.Configs.Avatar.LipSyncType.Bone)
+            else if (lipSyncType == RaldaVio.Bundles.Configs.Avatar.LipSyncType.JawBone)
             {
                 if (_lipSync.JawBone == null)
                     return;
@@ -232,7 +232,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
         public void SetLipSyncMethod(bool isNewMethod)
         {
-            if (_lipSync.Type == RaldaVio.Bundles.Configs.Avatar.LipSyncType.Bone)
+            if (_lipSync.Type == RaldaVio.Bundles.Configs.Avatar.LipSyncType.JawBone)
                 SDKBundleConfig.UpdatedLipSyncMethod = isNewMethod;
             else
                 SDKBundleConfig.UpdatedLipSyncMethod = false;

@@ -255,7 +255,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                         }
                     }
                     break;
-                case LipSyncType.BlendShapes:
+                case LipSyncType.BlendShape:
                     if (SameValidationsForVisemeAndMorph()) // общая фаза проверок для морфа и viseme
                     {
                         var killcount = VesemeBlendshapesCountIsCorrect();

@@ -169,13 +169,13 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             var lipSyncData = BundleConfig.LipSync;
             var type = lipSyncData.Type;
 
-            if (type == LipSyncType.MorphTarget)
+            if (type == LipSyncType.BlendShape)
             {
                 SameValidationsForVisemeAndMorph();
                 return;
             }
 
-            if (type == LipSyncType.VRBoneMovement)
+            if (type == LipSyncType.JawBone)
             {
                 if (lipSyncData.JawBone == null)
                 {
@@ -184,7 +184,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 return;
             }
 
-            if (type == LipSyncType.Audio)
+            if (type == LipSyncType.Visemes)
             {
                 if (!SameValidationsForVisemeAndMorph())
                 {

@@ -53,13 +53,13 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                     bool.TryParse(recordValue, out var parsedBool);
                     calculatedUsedValue = parsedBool ? 1 : 0;
                     calculatedUsedPoints = parsedBool ? (int) maxTotalPoints : 0;
-                    viewType = ValidationViewType.Checker;
+                    viewType = ValidationViewType.Boolean;
                     break;
                 default:
                     int.TryParse(recordValue, out var parsedValue);
                     calculatedUsedValue = parsedValue;
                     calculatedUsedPoints = Mathf.RoundToInt(parsedValue / (float) maxComponentPoints * (float) maxTotalPoints);
-                    viewType = ValidationViewType.Count;
+                    viewType = ValidationViewType.Number;
                     break;
             }
 
@@ -348,7 +348,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
             var lipSyncType = _lipSync.Type;
 
-            if (lipSyncType == LipSyncType.MODEL_MESH || lipSyncType == LipSyncType.EXTERNAL_MESH)
+            if (lipSyncType == LipSyncType.BlendShape || lipSyncType == LipSyncType.Visemes)
             {
                 if (_lipSync.MorphMesh == null)
                 {
@@ -360,7 +360,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                     _lipSync.MorphMesh.SetBlendShapeWeight(_lipSync.BlendShapeIdForMorph, value);
                 }
             }
-            else if (lipSyncType == LipSyncType.MODEL_JAW_BONE)
+            else if (lipSyncType == LipSyncType.JawBone)
             {
                 if (_lipSync.JawBone == null)
                 {

@@ -93,7 +93,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 {
                     case LipSyncType.JawBone:
                         return _lipSync.JawBone;
-                    case LipSyncType.Blendshapes:
+                    case LipSyncType.BlendShape:
                     case LipSyncType.Visemes:
                         return _lipSync.IsHaveBlendShapes;
                 }
@@ -155,7 +155,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
             LipSyncType type = _lipSync.Type;
 
-            if (type == LipSyncType.Blendshapes || type == LipSyncType.Visemes)
+            if (type == LipSyncType.BlendShape || type == LipSyncType.Visemes)
             {
                 if (!_lipSync.MorphMesh)
                     return;
@@ -186,7 +186,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
             LipSyncType type = _lipSync.Type;
 
-            if (type == LipSyncType.Blendshapes || type == LipSyncType.Visemes)
+            if (type == LipSyncType.BlendShape || type == LipSyncType.Visemes)
             {
                 if (!_lipSync.MorphMesh)
                     return;
