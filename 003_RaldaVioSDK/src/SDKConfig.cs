@@ -9,7 +9,9 @@ namespace RaldaVio.SDK
     public enum WorldTestingStateType
     {
         Menu,
-        Main
+        Main,
+        JoinTest,
+        Subtest
     }
 
     /// <summary>

@@ -55,22 +55,22 @@ namespace RaldaVio.SDK
             // which DTO type comes back.
             switch (DataController.UploadBundleType)
             {
-                case CategoryType.AVATAR:
+                case CategoryType.Avatars:
                     dataDTO = DataController.GetUploadBundleDTO<Bundles.Avatars.AvatarDTO>();
                     break;
-                case CategoryType.WEARABLE:
+                case CategoryType.Wearables:
                     dataDTO = DataController.GetUploadBundleDTO<Bundles.Wearables.WearableDTO>();
                     break;
                 // Worlds are the only category with extra fields: WorldSizeMB and
                 // WorldBlockchainType are written onto the WorldDTO before the common fields are
                 // set.
-                case CategoryType.WORLD:
+                case CategoryType.Worlds:
                     var world = DataController.GetUploadBundleDTO<WorldDTO>();
                     world.WorldSize = WorldSizeMB;
                     world.BlockchainType = WorldBlockchainType;
                     dataDTO = world;
                     break;
-                case CategoryType.BUILDING_ITEM:
+                case CategoryType.BuildingItems:
                     dataDTO = DataController.GetUploadBundleDTO<Bundles.BuildingItems.BuildingItemDTO>();
                     break;
             }
@@ -96,19 +96,19 @@ namespace RaldaVio.SDK
 
             switch (DataController.UploadBundleType)
             {
-                case CategoryType.AVATAR:
+                case CategoryType.Avatars:
                     dataDTO = DataController.GetUploadBundleDTO<Bundles.Avatars.AvatarDTO>();
                     break;
-                case CategoryType.WEARABLE:
+                case CategoryType.Wearables:
                     dataDTO = DataController.GetUploadBundleDTO<Bundles.Wearables.WearableDTO>();
                     break;
-                case CategoryType.WORLD:
+                case CategoryType.Worlds:
                     var world = DataController.GetUploadBundleDTO<WorldDTO>();
                     world.WorldSize = WorldSizeMB;
                     world.BlockchainType = WorldBlockchainType;
                     dataDTO = world;
                     break;
-                case CategoryType.BUILDING_ITEM:
+                case CategoryType.BuildingItems:
                     dataDTO = DataController.GetUploadBundleDTO<Bundles.BuildingItems.BuildingItemDTO>();
                     break;
             }
@@ -131,19 +131,19 @@ namespace RaldaVio.SDK
 
             switch (DataController.UploadBundleType)
             {
-                case CategoryType.AVATAR:
+                case CategoryType.Avatars:
                     dataDTO = DataController.GetUploadBundleDTO<Bundles.Avatars.AvatarDTO>();
                     break;
-                case CategoryType.WEARABLE:
+                case CategoryType.Wearables:
                     dataDTO = DataController.GetUploadBundleDTO<Bundles.Wearables.WearableDTO>();
                     break;
-                case CategoryType.WORLD:
+                case CategoryType.Worlds:
                     var world = DataController.GetUploadBundleDTO<WorldDTO>();
                     world.WorldSize = WorldSizeMB;
                     world.BlockchainType = WorldBlockchainType;
                     dataDTO = world;
                     break;
-                case CategoryType.BUILDING_ITEM:
+                case CategoryType.BuildingItems:
                     dataDTO = DataController.GetUploadBundleDTO<Bundles.BuildingItems.BuildingItemDTO>();
                     break;
             }
@@ -166,19 +166,19 @@ namespace RaldaVio.SDK
 
             switch (DataController.UploadBundleType)
             {
-                case CategoryType.AVATAR:
+                case CategoryType.Avatars:
                     dataDTO = DataController.GetUploadBundleDTO<Bundles.Avatars.AvatarDTO>();
                     break;
-                case CategoryType.WEARABLE:
+                case CategoryType.Wearables:
                     dataDTO = DataController.GetUploadBundleDTO<Bundles.Wearables.WearableDTO>();
                     break;
-                case CategoryType.WORLD:
+                case CategoryType.Worlds:
                     var world = DataController.GetUploadBundleDTO<WorldDTO>();
                     world.WorldSize = WorldSizeMB;
                     world.BlockchainType = WorldBlockchainType;
                     dataDTO = world;
                     break;
-                case CategoryType.BUILDING_ITEM:
+                case CategoryType.BuildingItems:
                     dataDTO = DataController.GetUploadBundleDTO<Bundles.BuildingItems.BuildingItemDTO>();
                     break;
             }
@@ -201,19 +201,19 @@ namespace RaldaVio.SDK
 
             switch (DataController.UploadBundleType)
             {
-                case CategoryType.AVATAR:
+                case CategoryType.Avatars:
                     dataDTO = DataController.GetUploadBundleDTO<Bundles.Avatars.AvatarDTO>();
                     break;
-                case CategoryType.WEARABLE:
+                case CategoryType.Wearables:
                     dataDTO = DataController.GetUploadBundleDTO<Bundles.Wearables.WearableDTO>();
                     break;
-                case CategoryType.WORLD:
+                case CategoryType.Worlds:
                     var world = DataController.GetUploadBundleDTO<WorldDTO>();
                     world.WorldSize = WorldSizeMB;
                     world.BlockchainType = WorldBlockchainType;
                     dataDTO = world;
                     break;
-                case CategoryType.BUILDING_ITEM:
+                case CategoryType.BuildingItems:
                     dataDTO = DataController.GetUploadBundleDTO<Bundles.BuildingItems.BuildingItemDTO>();
                     break;
             }

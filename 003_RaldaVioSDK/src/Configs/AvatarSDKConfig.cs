@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using RaldaVio.Bundles;
 using RaldaVio.Bundles.Avatars;
 using RaldaVio.Bundles.Configs;
-using RaldaVio.SDK.Avatars.Providers.SimplifiedCreation;
 using RaldaVio.SDK.Validation;
 using UnityEditor;
 using UnityEngine;

@@ -221,10 +221,10 @@ namespace RaldaVio.SDK.Configs
             get
             {
                 // Guards the index; for example, with two sizes and SelectedIndexForSize 2, the
-                // result is Empty and no exception is thrown.
+                // result is NONE and no exception is thrown.
                 if (OwnedWorldSizes == null || OwnedWorldSizes.Count == 0 || OwnedWorldSizes.Count <= SelectedIndexForSize)
                 {
-                    return BaseWorldType.Empty;
+                    return BaseWorldType.NONE;
                 }
                 return OwnedWorldSizes[SelectedIndexForSize];
             }
@@ -234,7 +234,7 @@ namespace RaldaVio.SDK.Configs
         {
             switch ((ResponseStatus)response)
             {
-                case ResponseStatus.Success:
+                case ResponseStatus.SUCCESS:
                     // Boolean.TryParse accepts only "true" or "false", ignoring case; any other
                     // body counts as a failure.
                     if (!Boolean.TryParse(response.Data, out bool available))
@@ -252,7 +252,7 @@ namespace RaldaVio.SDK.Configs
                     WorldScriptingHelper.LoadScriptingReferencesInfo();
                     break;
 
-                case ResponseStatus.Error:
+                case ResponseStatus.ERROR:
                     Debug.LogError("Unable to get scripting assembly info, because : " + response.Error);
                     AssemblyAvailabilityCorrect = false;
                     CheckedScriptingAssembly = string.Empty;
@@ -263,7 +263,7 @@ namespace RaldaVio.SDK.Configs
         public void CalculateWorldSizeMB()
         {
             // Reads SelectedWorldType, so an index outside the owned sizes converts
-            // BaseWorldType.Empty.
+            // BaseWorldType.NONE.
             WorldSizeMB = WorldSizeTypeHelper.ConvertToSize(blockchainType, SelectedWorldType);
         }
 

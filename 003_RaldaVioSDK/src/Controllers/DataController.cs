@@ -142,15 +142,15 @@ namespace RaldaVio.SDK.Controllers {
                     SDKVersion = CurrentVersionSDK,
                     UnityVersion = UnityEngine.Application.unityVersion,
                     PakagesInfo = new System.Collections.Generic.List<SDKPackageInfo>() {
-                        GetPackageInfo(PackagesType.RenderPipeline),
-                        GetPackageInfo(PackagesType.OpenXR)
+                        GetPackageInfo(PackagesType.RENDER_PIPELINE),
+                        GetPackageInfo(PackagesType.XR)
                     }
                 };
             }
         }
 
         /// <summary>
-        /// The package is identified by its enum's integer value, such as (int)PackagesType.OpenXR,
+        /// The package is identified by its enum's integer value, such as (int)PackagesType.XR,
         /// paired with its stored version string.
         /// </summary>
         private static SDKPackageInfo GetPackageInfo(PackagesType packageType) {
@@ -169,13 +169,13 @@ namespace RaldaVio.SDK.Controllers {
         /// below.
         /// </summary>
         public static string VersionOfRenderPipeline {
-            get => LoadAs<string>(PackagesType.RenderPipeline);
-            private set => SaveAs(PackagesType.RenderPipeline, value);
+            get => LoadAs<string>(PackagesType.RENDER_PIPELINE);
+            private set => SaveAs(PackagesType.RENDER_PIPELINE, value);
         }
 
         public static string VersionOfOpenXR {
-            get => LoadAs<string>(PackagesType.OpenXR);
-            private set => SaveAs(PackagesType.OpenXR, value);
+            get => LoadAs<string>(PackagesType.XR);
+            private set => SaveAs(PackagesType.XR, value);
         }
 
         /// <summary>
@@ -183,51 +183,51 @@ namespace RaldaVio.SDK.Controllers {
         /// error. The Apply, Store, Update and Write variants behave the same way.
         /// </summary>
         public static void SetPackageVersion(PackagesType packageType, string version) {
-            if (packageType == PackagesType.RenderPipeline) {
+            if (packageType == PackagesType.RENDER_PIPELINE) {
                 VersionOfRenderPipeline = version;
             }
 
-            if (packageType == PackagesType.OpenXR) {
+            if (packageType == PackagesType.XR) {
                 VersionOfOpenXR = version;
             }
         }
 
         public static void ApplyPackageVersion(PackagesType packageType, string version) {
-            if (packageType == PackagesType.RenderPipeline) {
+            if (packageType == PackagesType.RENDER_PIPELINE) {
                 VersionOfRenderPipeline = version;
             }
 
-            if (packageType == PackagesType.OpenXR) {
+            if (packageType == PackagesType.XR) {
                 VersionOfOpenXR = version;
             }
         }
 
         public static void StorePackageVersion(PackagesType packageType, string version) {
-            if (packageType == PackagesType.RenderPipeline) {
+            if (packageType == PackagesType.RENDER_PIPELINE) {
                 VersionOfRenderPipeline = version;
             }
 
-            if (packageType == PackagesType.OpenXR) {
+            if (packageType == PackagesType.XR) {
                 VersionOfOpenXR = version;
             }
         }
 
         public static void UpdatePackageVersion(PackagesType packageType, string version) {
-            if (packageType == PackagesType.RenderPipeline) {
+            if (packageType == PackagesType.RENDER_PIPELINE) {
                 VersionOfRenderPipeline = version;
             }
 
-            if (packageType == PackagesType.OpenXR) {
+            if (packageType == PackagesType.XR) {
                 VersionOfOpenXR = version;
             }
         }
 
         public static void WritePackageVersion(PackagesType packageType, string version) {
-            if (packageType == PackagesType.RenderPipeline) {
+            if (packageType == PackagesType.RENDER_PIPELINE) {
                 VersionOfRenderPipeline = version;
             }
 
-            if (packageType == PackagesType.OpenXR) {
+            if (packageType == PackagesType.XR) {
                 VersionOfOpenXR = version;
             }
         }
@@ -237,11 +237,11 @@ namespace RaldaVio.SDK.Controllers {
         /// and Read variants behave the same way.
         /// </summary>
         public static string GetPackageVersion(PackagesType packageType) {
-            if (packageType == PackagesType.RenderPipeline) {
+            if (packageType == PackagesType.RENDER_PIPELINE) {
                 return VersionOfRenderPipeline;
             }
 
-            if (packageType == PackagesType.OpenXR) {
+            if (packageType == PackagesType.XR) {
                 return VersionOfOpenXR;
             }
 
@@ -249,11 +249,11 @@ namespace RaldaVio.SDK.Controllers {
         }
 
         public static string LoadPackageVersion(PackagesType packageType) {
-            if (packageType == PackagesType.RenderPipeline) {
+            if (packageType == PackagesType.RENDER_PIPELINE) {
                 return VersionOfRenderPipeline;
             }
 
-            if (packageType == PackagesType.OpenXR) {
+            if (packageType == PackagesType.XR) {
                 return VersionOfOpenXR;
             }
 
@@ -261,11 +261,11 @@ namespace RaldaVio.SDK.Controllers {
         }
 
         public static string FetchPackageVersion(PackagesType packageType) {
-            if (packageType == PackagesType.RenderPipeline) {
+            if (packageType == PackagesType.RENDER_PIPELINE) {
                 return VersionOfRenderPipeline;
             }
 
-            if (packageType == PackagesType.OpenXR) {
+            if (packageType == PackagesType.XR) {
                 return VersionOfOpenXR;
             }
 
@@ -273,11 +273,11 @@ namespace RaldaVio.SDK.Controllers {
         }
 
         public static string ReadPackageVersion(PackagesType packageType) {
-            if (packageType == PackagesType.RenderPipeline) {
+            if (packageType == PackagesType.RENDER_PIPELINE) {
                 return VersionOfRenderPipeline;
             }
 
-            if (packageType == PackagesType.OpenXR) {
+            if (packageType == PackagesType.XR) {
                 return VersionOfOpenXR;
             }
 

@@ -47,14 +47,14 @@ namespace RaldaVio.SDK.Controllers {
         private static void LoadPatchNotesCompleted(ResponseObject response, System.Action<string> patchNoteLoadedCallback) {
             var responseStatus = (ResponseStatus)response;
             switch (responseStatus) {
-                case ResponseStatus.Success: {
+                case ResponseStatus.SUCCESS: {
                     // If Data is empty, the cache stays empty and the next load call requests the
                     // notes again.
                     _patchNotesInfo = response.Data;
                     patchNoteLoadedCallback?.Invoke(_patchNotesInfo);
                     break;
                 }
-                case ResponseStatus.FailedUnknown:
+                case ResponseStatus.ERROR:
                     // On failure the cache is not set, so a later call tries again; the callback
                     // gets the same message that is logged.
                     Debug.LogError("Failed to load patch notes: " + response?.Error?.GetMessage());
@@ -107,12 +107,12 @@ namespace RaldaVio.SDK.Controllers {
         private static void HandlePatchNotesResponse(ResponseObject response, System.Action<string> patchNoteLoadedCallback) {
             var responseStatus = (ResponseStatus)response;
             switch (responseStatus) {
-                case ResponseStatus.Success: {
+                case ResponseStatus.SUCCESS: {
                     _patchNotesInfo = response.Data;
                     patchNoteLoadedCallback?.Invoke(_patchNotesInfo);
                     break;
                 }
-                case ResponseStatus.FailedUnknown:
+                case ResponseStatus.ERROR:
                     Debug.LogError("Failed to load patch notes: " + response?.Error?.GetMessage());
                     patchNoteLoadedCallback?.Invoke("Failed to load patch notes: " + response?.Error?.GetMessage());
                     break;
@@ -126,12 +126,12 @@ namespace RaldaVio.SDK.Controllers {
         private static void ProcessPatchNotesResponse(ResponseObject response, System.Action<string> patchNoteLoadedCallback) {
             var responseStatus = (ResponseStatus)response;
             switch (responseStatus) {
-                case ResponseStatus.Success: {
+                case ResponseStatus.SUCCESS: {
                     _patchNotesInfo = response.Data;
                     patchNoteLoadedCallback?.Invoke(_patchNotesInfo);
                     break;
                 }
-                case ResponseStatus.FailedUnknown:
+                case ResponseStatus.ERROR:
                     Debug.LogError("Failed to load patch notes: " + response?.Error?.GetMessage());
                     patchNoteLoadedCallback?.Invoke("Failed to load patch notes: " + response?.Error?.GetMessage());
                     break;
@@ -145,12 +145,12 @@ namespace RaldaVio.SDK.Controllers {
         private static void OnPatchNotesResponse(ResponseObject response, System.Action<string> patchNoteLoadedCallback) {
             var responseStatus = (ResponseStatus)response;
             switch (responseStatus) {
-                case ResponseStatus.Success: {
+                case ResponseStatus.SUCCESS: {
                     _patchNotesInfo = response.Data;
                     patchNoteLoadedCallback?.Invoke(_patchNotesInfo);
                     break;
                 }
-                case ResponseStatus.FailedUnknown:
+                case ResponseStatus.ERROR:
                     Debug.LogError("Failed to load patch notes: " + response?.Error?.GetMessage());
                     patchNoteLoadedCallback?.Invoke("Failed to load patch notes: " + response?.Error?.GetMessage());
                     break;

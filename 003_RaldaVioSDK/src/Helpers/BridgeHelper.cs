@@ -6,6 +6,7 @@ using RaldaVio.Common;
 using RaldaVio.Helpers;
 using RaldaVio.SDK.Managers;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 namespace RaldaVio.SDK.Helpers
 {

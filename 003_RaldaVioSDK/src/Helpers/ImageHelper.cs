@@ -4,7 +4,6 @@
  */
 using System;
 using UnityEngine;
-using UnityEngine.Experimental.Rendering;
 
 namespace RaldaVio.SDK.Helpers
 {

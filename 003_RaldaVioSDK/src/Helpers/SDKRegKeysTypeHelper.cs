@@ -28,7 +28,7 @@ namespace RaldaVio.SDK.Helpers
                 case SDKRegKeysType.ASSET_BUNDLE_HASH:
                     return "AssetBundleHashKey";
                 case SDKRegKeysType.PACKAGE_VERSION:
-                    return "PackageVersionKey";
+                    return "PackageVersionKey{0}";
                 case SDKRegKeysType.USER_INFO:
                     return "UserInfo";
                 case SDKRegKeysType.SHOW_AT_STARTUP_WELCOME_VIEW:

@@ -100,9 +100,9 @@ namespace RaldaVio.SDK.Helpers
         
         public static string GetAssemblyProjectPath(string assemblyName)
         {
-            var assemblyFileName = $"{assemblyName}.asmdef";
-            // The .asmdef is looked for directly in the project root, e.g. the name Game gives
-            // /proj/Game.asmdef.
+            var assemblyFileName = $"{assemblyName}.csproj";
+            // Unity writes each assembly's C# project to the project root, e.g. the name Game gives
+            // /proj/Game.csproj.
             return Path.Combine(GetProjectPath(), assemblyFileName);
         }
 
@@ -146,11 +146,11 @@ namespace RaldaVio.SDK.Helpers
 
             // A status that is neither Success nor Error leaves the cache untouched and logs
             // nothing.
-            if (response == ResponseStatus.Success)
+            if (response == ResponseStatus.SUCCESS)
             {
                 _scriptingReferences = SerializeHelper.DeserializeObject<ScriptingReferences>(response.Data, ignoreReferenceLoops: true);
             }
-            else if (response == ResponseStatus.Error)
+            else if (response == ResponseStatus.ERROR)
             {
                 Debug.LogError($"Could not load scripting references. Reason: {response?.Error?.GetMessage()}");
             }

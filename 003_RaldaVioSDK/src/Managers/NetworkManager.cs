@@ -64,16 +64,15 @@ namespace RaldaVio.SDK.Managers
         }
 
         /// <summary>
-        /// The ids go in a serialized JSON body, while the header list carries only the
-        /// authorization and content type.
+        /// The ids go in a serialized JSON body, which CreateDeleteRequest sends as
+        /// application/json; the header list carries only the authorization.
         /// </summary>
         public static void TryDeleteBundleByRange(string url, List<int> range, Action<ResponseObject> requestCompleted)
         {
             CreateDeleteRequest(url, requestCompleted, SerializeHelper.SerializeObject(range),
                 new List<KeyValuePair<string, string>>
                 {
-                    new KeyValuePair<string, string>(AUTHORIZATION_KEYWORD, DataController.Token),
-                    new KeyValuePair<string, string>("Content-Type", "application/json")
+                    new KeyValuePair<string, string>(AUTHORIZATION_KEYWORD, DataController.Token)
                 });
         }
 

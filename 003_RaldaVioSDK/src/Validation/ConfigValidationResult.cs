@@ -4,8 +4,6 @@
  * PaidLimitations as a list of entries. GetWorldSizeInfo then looks up a size by blockchain and
  * position, falling back to WorldSizeInfo.Default when none is found.
  */
-using RaldaVio.Common.DB;
-using RaldaVio.Common.DB.Model;
 using UnityEngine;
 
 namespace RaldaVio.SDK.Validation

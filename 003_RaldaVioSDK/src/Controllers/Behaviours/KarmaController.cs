@@ -45,10 +45,10 @@ namespace RaldaVio.SDK.Controllers.Behaviours
             // Statuses other than OK and Fail are ignored and leave the cache unset.
             switch ((ResponseStatus)response)
             {
-                case ResponseStatus.OK:
+                case ResponseStatus.SUCCESS:
                     _karmaDTO = response.LoadAs<User.UserKarma>();
                     break;
-                case ResponseStatus.Fail:
+                case ResponseStatus.ERROR:
                     Debug.LogError("Karma loading failed: " + response?.Error?.GetMessage());
                     break;
             }

@@ -12,14 +12,12 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using RaldaVio.Bundles;
-using RaldaVio.Common.Http.Request;
 using RaldaVio.Common.Response;
 using RaldaVio.Helpers;
 using RaldaVio.SDK.Helpers;
 using RaldaVio.SDK.Managers;
 using UnityEngine;
 using UnityEngine.Networking;
-using UnityEngine.Serialization;
 
 namespace RaldaVio.SDK.Controllers.Behaviours
 {

@@ -61,14 +61,14 @@ namespace RaldaVio.SDK.Controllers.Behaviours.TokenSize
             // caught and leaves Token1 as the selection.
             try
             {
-                var token = _options[id].text.ToUpper().Replace("", "TOKEN");
+                var token = "TOKEN" + _options[id].text.ToUpper();
                 if (string.IsNullOrEmpty(token))
                 {
                     SelectedTokenSize = BaseWorldType.Token1;
                 }
                 else
                 {
-                    SelectedTokenSize = (BaseWorldType)Enum.Parse(typeof(BaseWorldType), token);
+                    SelectedTokenSize = (BaseWorldType)Enum.Parse(typeof(BaseWorldType), token, true);
                 }
             }
             catch (Exception e)
@@ -87,14 +87,14 @@ namespace RaldaVio.SDK.Controllers.Behaviours.TokenSize
         {
             try
             {
-                var token = _options[id].text.ToUpper().Replace("", "TOKEN");
+                var token = "TOKEN" + _options[id].text.ToUpper();
                 if (string.IsNullOrEmpty(token))
                 {
                     SelectedTokenSize = BaseWorldType.Token1;
                 }
                 else
                 {
-                    SelectedTokenSize = (BaseWorldType)Enum.Parse(typeof(BaseWorldType), token);
+                    SelectedTokenSize = (BaseWorldType)Enum.Parse(typeof(BaseWorldType), token, true);
                 }
             }
             catch (Exception e)
@@ -128,14 +128,14 @@ namespace RaldaVio.SDK.Controllers.Behaviours.TokenSize
         {
             try
             {
-                var token = _options[id].text.ToUpper().Replace("", "TOKEN");
+                var token = "TOKEN" + _options[id].text.ToUpper();
                 if (string.IsNullOrEmpty(token))
                 {
                     SelectedTokenSize = BaseWorldType.Token1;
                 }
                 else
                 {
-                    SelectedTokenSize = (BaseWorldType)Enum.Parse(typeof(BaseWorldType), token);
+                    SelectedTokenSize = (BaseWorldType)Enum.Parse(typeof(BaseWorldType), token, true);
                 }
             }
             catch (Exception e)
