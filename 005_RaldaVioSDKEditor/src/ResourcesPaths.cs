@@ -52,13 +52,13 @@ namespace RaldaVio.SDK.Editor
         {
             switch (type)
             {
-                case CategoryType.Avatar:
+                case CategoryType.Avatars:
                     return "Avatar";
-                case CategoryType.Wearable:
+                case CategoryType.Wearables:
                     return "Wearable";
                 case CategoryType.AvatarAction:
                     return "Avatar Actions";
-                case CategoryType.World:
+                case CategoryType.Worlds:
                     return "World";
                 default:
                     return String.Empty;
@@ -68,10 +68,10 @@ namespace RaldaVio.SDK.Editor
         public static string GetHeaderPath(CategoryType type) => type switch
         {
 
-            CategoryType.World => Warning2x_Path,
-            CategoryType.Avatar => HoverViewBG_Path,
+            CategoryType.Worlds => Warning2x_Path,
+            CategoryType.Avatars => HoverViewBG_Path,
             CategoryType.AvatarAction => Show_icon_Path,
-            CategoryType.Wearable or CategoryType.Accessory => String.Empty,
+            CategoryType.Wearables => String.Empty,
             _ => String.Empty
         };
 
@@ -80,13 +80,13 @@ namespace RaldaVio.SDK.Editor
         {
             switch (type)
             {
-                case CategoryType.Avatar:
+                case CategoryType.Avatars:
                     return "AvatarFoldout";
-                case CategoryType.Wearable:
+                case CategoryType.Wearables:
                     return "AccessoryFoldout";
                 case CategoryType.AvatarAction:
                     return "AvatarActionFoldout";
-                case CategoryType.World:
+                case CategoryType.Worlds:
                     return "WorldFoldout";
                 default:
                     return String.Empty;
@@ -98,13 +98,13 @@ namespace RaldaVio.SDK.Editor
         {
             switch (type)
             {
-                case CategoryType.Avatar:
+                case CategoryType.Avatars:
                     return "Avatar/";
-                case CategoryType.Wearable:
+                case CategoryType.Wearables:
                     return "Wearable/";
                 case CategoryType.AvatarAction:
                     return "Animation/";
-                case CategoryType.World:
+                case CategoryType.Worlds:
                     return "World/";
                 default:
                     return String.Empty;

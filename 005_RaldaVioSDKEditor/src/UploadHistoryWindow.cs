@@ -266,13 +266,13 @@ namespace RaldaVio.SDK.Editor
         private static string GetCategoryDisplayName(CategoryType category)
         {
             return category switch {
-                CategoryType.World => "World",
+                CategoryType.Worlds => "World",
                 CategoryType.AI => "AI",
                 CategoryType.Gimmick => "Gimmick",
                 CategoryType.MiniGame => "Mini Game",
                 CategoryType.FreeIndie => "Free Indie",
-                CategoryType.Wear => "Wear",
-                CategoryType.Avatar => "Avatar",
+                CategoryType.Wearables => "Wear",
+                CategoryType.Avatars => "Avatar",
                 _ => category.ToString()
             };
         }

@@ -17,6 +17,8 @@ namespace RaldaVio.Bundles.Worlds
         XL,
         XL_FE,
         MORE_MAX,
-        EightKm
+        EightKm,
+        Beta,
+        Beta_ADA
     }
 }

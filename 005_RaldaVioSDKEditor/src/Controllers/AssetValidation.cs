@@ -261,11 +261,11 @@ namespace RaldaVio.SDK.Editor.Controllers
         {
             switch (bundleType)
             {
-                case CategoryType.Avatar:
+                case CategoryType.Avatars:
                     return AssetValidation.AllowedComponentsListForAvatar;
-                case CategoryType.WearableItem:
+                case CategoryType.Wearables:
                     return AssetValidation.AllowedComponentsListForWearableItem;
-                case CategoryType.BuildingMesh:
+                case CategoryType.BuildingItems:
                     return AssetValidation.AllowedComponentsListForBuildingItem;
                 case CategoryType.AddOnCamera:
                     return null;

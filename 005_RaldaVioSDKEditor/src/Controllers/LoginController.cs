@@ -2,7 +2,6 @@
 
 using System;
 using Newtonsoft.Json;
-using RaldaVio.Common.Helpers;
 using RaldaVio.Common.Response;
 using RaldaVio.SDK.Controllers;
 using RaldaVio.SDK.Editor.Helpers;

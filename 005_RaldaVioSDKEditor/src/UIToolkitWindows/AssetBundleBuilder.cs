@@ -254,7 +254,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
 
         private IEnumerable<Renderer> GetBuiltRenderers()
         {
-            if (BundleType == CategoryType.World)
+            if (BundleType == CategoryType.Worlds)
             {
                 var scene = SceneManager.GetActiveScene();
                 return scene.GetRootGameObjects().SelectMany(root => root.GetComponentsInChildren<Renderer>(true));
@@ -293,7 +293,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
 
             switch (bundleType)
             {
-                case CategoryType.Avatar:
+                case CategoryType.Avatars:
                 {
                     AvatarSDKConfigEditor.ResetActiveEyeMovementTest();
                     var copyInstance = CreateCopyInstanceForItem();
@@ -346,8 +346,8 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
                     builds[0].assetNames = new[] { prefabPath };
                     break;
                 }
-                case CategoryType.Wearable:
-                case CategoryType.BuildingItem:
+                case CategoryType.Wearables:
+                case CategoryType.BuildingItems:
                 {
                     var instancePrefab = CreateCopyInstanceForItem();
                     if (instancePrefab == null)
@@ -362,7 +362,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
                     builds[0].assetNames = new[] { path };
                     break;
                 }
-                case CategoryType.World:
+                case CategoryType.Worlds:
                 {
                     var scene = SceneManager.GetActiveScene();
                     if (!scene.IsValid() || string.IsNullOrEmpty(scene.path))
@@ -468,7 +468,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
 
             var bundleCategory = DataController.UploadBundleType;
 
-            if (bundleCategory == CategoryType.World)
+            if (bundleCategory == CategoryType.Worlds)
             {
                 var currentScene = SceneManager.GetActiveScene();
                 var roots = currentScene.GetRootGameObjects();
@@ -504,7 +504,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
 
             switch (bundleCategory)
             {
-                case CategoryType.Avatar:
+                case CategoryType.Avatars:
                 {
                     var asset = SelectedObject.GetComponent<AvatarSDKConfig>();
                     assetName = asset.AssetName;
@@ -513,7 +513,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
                     asset.LastBuildSizeBytes = originalBundleFileSize;
                     break;
                 }
-                case CategoryType.Wearable:
+                case CategoryType.Wearables:
                 {
                     var asset = SelectedObject.GetComponent<WearableSDKConfig>();
                     assetName = asset.AssetName;
@@ -522,7 +522,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
                     asset.LastBuildSizeBytes = originalBundleFileSize;
                     break;
                 }
-                case CategoryType.BuildingItem:
+                case CategoryType.BuildingItems:
                 {
                     var asset = SelectedObject.GetComponent<BuildingItemSDKConfig>();
                     assetName = asset.AssetName;
@@ -531,7 +531,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
                     asset.LastBuildSizeBytes = originalBundleFileSize;
                     break;
                 }
-                case CategoryType.World:
+                case CategoryType.Worlds:
                 {
                     var world = SelectedObject.GetComponent<WorldSDKConfig>();
                     if (world.Preview360Texture == null)
@@ -587,7 +587,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
 
             byte[] previewPictureData =
                 File.ReadAllBytes(EditorBundleHelper.GetObjectAssetAbsolutePath(previewImageTexAsset));
-            if (bundleCategory == CategoryType.World &&
+            if (bundleCategory == CategoryType.Worlds &&
                 (Preview360ImageData == null || Preview360ImageData.Length == 0))
             {
                 WindowPopUpInfo.ShowError("Upload", "The 360 image data is empty.");
@@ -625,7 +625,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
                 {
                     try
                     {
-                        if (bundleCategory == CategoryType.World && uploadingInfo.WorldScriptsData != null)
+                        if (bundleCategory == CategoryType.Worlds && uploadingInfo.WorldScriptsData != null)
                         {
                             WorldScriptingHelper.ClearScriptingData();
                         }
@@ -820,7 +820,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
                         switch ((ResponseStatus)responseConfirm)
                         {
                             case ResponseStatus.SUCCESS:
-                                if (bundleCategory == CategoryType.Avatar &&
+                                if (bundleCategory == CategoryType.Avatars &&
                                     !string.IsNullOrEmpty(_previewModelFilePath))
                                 {
                                     uploadingPreviewModel = true;
@@ -954,7 +954,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
             {
                 if (BundleConfig == null)
                 {
-                    return CategoryType.Avatar;
+                    return CategoryType.Avatars;
                 }
 
                 return BundleConfig.Category;
@@ -1012,7 +1012,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
             try
             {
                 BuildAndUploadHelper.CleanupWorkspace();
-                if (DataController.UploadBundleType == CategoryType.World &&
+                if (DataController.UploadBundleType == CategoryType.Worlds &&
                     Directory.Exists(WorldScriptingHelper.GetScriptingDataFolderPath))
                 {
                     WorldScriptingHelper.ClearScriptingData();

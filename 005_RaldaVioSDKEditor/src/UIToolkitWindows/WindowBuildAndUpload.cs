@@ -49,9 +49,11 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
 
 		private readonly Dictionary<CategoryType, string> CategoryTypeText = new Dictionary<CategoryType, string>
 			{
-				{ CategoryType.Avatar, "Avatar" },
-				{ CategoryType.Item, "Gimmick" },
-				{ CategoryType.World, "World" },
+				{ CategoryType.Avatars, "Avatar" },
+				{ CategoryType.Wearables, "Wearable" },
+				{ CategoryType.BuildingItems, "Building Item" },
+				{ CategoryType.Gimmick, "Gimmick" },
+				{ CategoryType.Worlds, "World" },
 				{ CategoryType.Toolset, "Tool Set" }
 			};
 
@@ -131,7 +133,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
 				PerformanceRankTextHolder = SectionRight.Q(nameof(PerformanceRankTextHolder));
 				PerformanceRankText = SectionRight.Q<Label>(nameof(PerformanceRankText));
 
-				if (BundleType == CategoryType.Avatar)
+				if (BundleType == CategoryType.Avatars)
 				{
 					IsPublicHolder = SectionRight.Q(nameof(IsPublicHolder));
 					IsPublicCheckBox = new CUIToolkitCheckbox(Root, nameof(IsPublicCheckBox), false, SetIsPublicState);
@@ -216,7 +218,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
 					PerformanceRankText.text = Consts.PERFORMANCE_RANK_TEXT_PREFIX + performanceRank.ToString();
 				}
 
-				if (BundleType == CategoryType.Avatar)
+				if (BundleType == CategoryType.Avatars)
 					UIToolkitHelper.SetActive(IsPublicHolder, canBeBuild);
 			}
 

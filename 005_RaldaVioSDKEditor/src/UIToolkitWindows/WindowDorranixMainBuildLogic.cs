@@ -11,7 +11,6 @@ using RaldaVio.Common.Response;
 using RaldaVio.SDK.Controllers;
 using RaldaVio.User;
 using RaldaVio.User.Authentication;
-using RaldaVio.User.Localization;
 using UnityEditor;
 using UnityEngine;
 using UnityEngine.UIElements;

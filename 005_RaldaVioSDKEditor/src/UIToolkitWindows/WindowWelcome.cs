@@ -229,17 +229,17 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
 
         private void CreateScenesForWearableItems()
         {
-            SetupScene(CategoryType.Wearbles);
+            SetupScene(CategoryType.Wearables);
         }
 
         private void CreateScenesForBuildingItems()
         {
-            SetupScene(CategoryType.Buildings);
+            SetupScene(CategoryType.BuildingItems);
         }
 
         private void CreateScenesForWorld()
         {
-            SetupScene(CategoryType.World);
+            SetupScene(CategoryType.Worlds);
         }
 
         private void SetupScene(CategoryType categoryType)
@@ -252,17 +252,17 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
                     sourceScenePath = Path.Combine(SOURCE_ITEMS_SCENES_PATH, AVATARS_SCENE_NAME).Replace("\\", "/");
                     break;
                 }
-                case CategoryType.Buildings:
+                case CategoryType.BuildingItems:
                 {
                     sourceScenePath = Path.Combine(SOURCE_ITEMS_SCENES_PATH, BUILDING_ITEMS_SCENE_NAME).Replace("\\", "/");
                     break;
                 }
-                case CategoryType.Wearbles:
+                case CategoryType.Wearables:
                 {
                     sourceScenePath = Path.Combine(SOURCE_ITEMS_SCENES_PATH, WEARABLES_SCENE_NAME).Replace("\\", "/");
                     break;
                 }
-                case CategoryType.World:
+                case CategoryType.Worlds:
                 {
                     sourceScenePath = Path.Combine(SOURCE_WORLD_SCENE_PATH, WORLD_SCENE_NAME).Replace("\\", "/");
                     break;
@@ -283,17 +283,17 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
                     targetScenePath = Path.Combine(targetScenePath, AVATARS_SCENE_NAME).Replace("\\", "/");
                     break;
                 }
-                case CategoryType.Buildings:
+                case CategoryType.BuildingItems:
                 {
                     targetScenePath = Path.Combine(targetScenePath, BUILDING_ITEMS_SCENE_NAME).Replace("\\", "/");
                     break;
                 }
-                case CategoryType.Wearbles:
+                case CategoryType.Wearables:
                 {
                     targetScenePath = Path.Combine(targetScenePath, WEARABLES_SCENE_NAME).Replace("\\", "/");
                     break;
                 }
-                case CategoryType.World:
+                case CategoryType.Worlds:
                 {
                     targetScenePath = Path.Combine(targetScenePath, WORLD_SCENE_NAME).Replace("\\", "/");
                     break;
@@ -312,13 +312,13 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
                 switch (categoryType)
                 {
                     case CategoryType.Avatars:
-                    case CategoryType.Wearbles:
-                    case CategoryType.Buildings:
+                    case CategoryType.Wearables:
+                    case CategoryType.BuildingItems:
                     {
                         WindowPopUpInfo.ShowWarning("Warning", string.Format(MISSING_TEMPLATE_ERROR, sourceScenePath, "Avatars And Wearable Starter Assets"));
                         return;
                     }
-                    case CategoryType.World:
+                    case CategoryType.Worlds:
                     {
                         WindowPopUpInfo.ShowWarning("Warning", string.Format(MISSING_TEMPLATE_ERROR, sourceScenePath, "Basic World Starter Assets"));
                         return;

@@ -9,7 +9,7 @@ namespace RaldaVio.SDK.Editor.UploadedContent
 {
 	public class UploadedContentAvatarTab : UploadedContentTab<AvatarDTO>
     {
-        public UploadedContentAvatarTab() : base(CategoryType.Avatar)
+        public UploadedContentAvatarTab() : base(CategoryType.Avatars)
         {
         }
 

@@ -68,9 +68,9 @@ namespace RaldaVio.SDK.Editor.Windows
             var importViewBg = (Texture2D)EditorGUIUtility.Load(Css.Default.IMPORT_VIEW_BG_PATH);
             var importViewHoverBg = (Texture2D)EditorGUIUtility.Load(Css.Default.IMPORT_VIEW_HOVER_BG_PATH);
 
-            _avatarImportView = new ImportView(CategoryType.Avatar, importViewBg, importViewHoverBg);
-            _buildingItemImportView = new ImportView(CategoryType.BuildingItem, importViewBg, importViewHoverBg);
-            _dorranixWorldImportView = new ImportView(CategoryType.DorranixWorld, importViewBg, importViewHoverBg);
+            _avatarImportView = new ImportView(CategoryType.Avatars, importViewBg, importViewHoverBg);
+            _buildingItemImportView = new ImportView(CategoryType.BuildingItems, importViewBg, importViewHoverBg);
+            _dorranixWorldImportView = new ImportView(CategoryType.Worlds, importViewBg, importViewHoverBg);
 
             _avatarImportView.OnDroppedFiles += DroppedFiles;
             _buildingItemImportView.OnDroppedFiles += DroppedFiles;

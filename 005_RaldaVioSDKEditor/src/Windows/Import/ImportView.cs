@@ -21,15 +21,15 @@ namespace RaldaVio.SDK.Editor.Windows.Import
         {
             string txt = string.Empty;
             var bundleType = _bundleType;
-            if (bundleType == CategoryType.Avatar)
+            if (bundleType == CategoryType.Avatars)
             {
                 txt = "Avatar";
             }
-            else if (bundleType == CategoryType.World)
+            else if (bundleType == CategoryType.Worlds)
             {
                 txt = "World";
             }
-            else if (bundleType == CategoryType.Item)
+            else if (bundleType == CategoryType.BuildingItems)
             {
                 txt = "Item";
             }

@@ -1,0 +1,53 @@
+// Stand-in for UnityEditor.BuildPipeline.BuildAssetBundles and its types: each bundle is written as one file that
+// lists its assets (the engine's bundle format is not rebuilt); a missing asset fails the build (null manifest).
+// UnityEditor.Modules.ModuleManager answers that the Windows build support is installed.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+namespace UnityEditor
+{
+    [Flags]
+    public enum BuildAssetBundleOptions { None = 0, UncompressedAssetBundle = 1, ForceRebuildAssetBundle = 32, ChunkBasedCompression = 256, RecurseDependencies = 1 << 20 }
+
+    public struct AssetBundleBuild
+    {
+        public string assetBundleName;
+        public string assetBundleVariant;
+        public string[] assetNames;
+        public string[] addressableNames;
+    }
+
+    public class AssetBundleManifest : UnityEngine.Object
+    {
+        readonly string[] bundles;
+        public AssetBundleManifest(string[] bundles) { this.bundles = bundles; }
+        public string[] GetAllAssetBundles() => bundles;
+    }
+
+    public static class BuildPipeline
+    {
+        public static AssetBundleManifest BuildAssetBundles(string outputPath, AssetBundleBuild[] builds, BuildAssetBundleOptions options, BuildTarget target)
+        {
+            foreach (var missing in builds.SelectMany(b => b.assetNames ?? new string[0]).Where(a => !File.Exists(AssetDatabase.ToFullPath(a))))
+            {
+                Debug.LogError("Building AssetBundles: asset " + missing + " does not exist");
+                return null;
+            }
+            Directory.CreateDirectory(outputPath);
+            foreach (var b in builds)
+                File.WriteAllLines(Path.Combine(outputPath, b.assetBundleName), new[] { "AssetBundle " + b.assetBundleName + " for " + target }.Concat(b.assetNames ?? new string[0]));
+            return new AssetBundleManifest(builds.Select(b => b.assetBundleName).ToArray());
+        }
+    }
+}
+
+namespace UnityEditor.Modules
+{
+    internal static class ModuleManager
+    {
+        static string GetBuildPlayerAppExtension(BuildTarget target) => target.ToString();
+        static bool IsBuildPlayerExtensionInstalled(string module) => module == nameof(BuildTarget.StandaloneWindows64);
+    }
+}
