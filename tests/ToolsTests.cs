@@ -144,5 +144,45 @@ namespace RaldaVio.Tests
             Assert.True(MeshBoundsHelper.IsBoundsFit(MeshBoundsHelper.GetCombinedMeshBounds(avatar).size, maxSize));
             UnityEngine.Object.DestroyImmediate(avatar);
         }
+
+        [Fact]
+        public void CustomFallbackValidationPassesValidAndNamesMissingBone()
+        {
+            NewProject();
+            var avatar = Humanoid("Wearer");
+            GameObject Fallback(string path, params string[] bonePaths)
+            {
+                var root = new GameObject("Fallback");
+                foreach (var bonePath in bonePaths)
+                {
+                    var parent = root.transform;
+                    foreach (var part in bonePath.Split('/'))
+                        parent = parent.Find(part) ?? new GameObject(part) { transform = { parent = parent } }.transform;
+                }
+                var body = new GameObject("Body");
+                body.transform.SetParent(root.transform, false);
+                var smr = body.AddComponent<SkinnedMeshRenderer>();
+                var mesh = new Mesh();
+                mesh.vertices = new[] { new Vector3(0, 1, 0), new Vector3(0.2f, 1, 0), new Vector3(0, 1.5f, 0) };
+                mesh.triangles = new[] { 0, 1, 2 };
+                mesh.boneWeights = Enumerable.Repeat(new BoneWeight { weight0 = 1 }, 3).ToArray();
+                smr.sharedMesh = mesh;
+                smr.bones = bonePaths.Select(p => root.transform.Find(p)).ToArray();
+                smr.sharedMaterial = new Material(Shader.Find("Universal Render Pipeline/Unlit"));
+                var asset = PrefabUtility.SaveAsPrefabAsset(root, path);
+                UnityEngine.Object.DestroyImmediate(root);
+                return asset;
+            }
+            var valid = Fallback("Assets/Valid.prefab", "Hips", "Hips/Spine", "Hips/Spine/Head");
+            var tailed = Fallback("Assets/Tailed.prefab", "Hips", "Hips/Spine", "Hips/Tail");
+
+            var passed = AvatarFallbackValidationHelper.ValidateCustomFallbackAvatar(avatar, valid);
+            var missing = AvatarFallbackValidationHelper.ValidateCustomFallbackAvatar(avatar, tailed, strictBones: true);
+
+            Assert.True(passed.result, passed.message);
+            Assert.False(missing.result);
+            Assert.Equal("Fallback bone missing from avatar: Hips/Tail.", missing.message);
+            UnityEngine.Object.DestroyImmediate(avatar);
+        }
     }
 }

@@ -40,7 +40,7 @@ namespace UnityEditor.Compilation
         public string rootNamespace { get; internal set; }
     }
 
-    public static class CompilationPipeline
+    public static partial class CompilationPipeline
     {
         public static Assembly[] GetAssemblies() =>
             Directory.Exists(Application.dataPath)

@@ -9,6 +9,8 @@ namespace RaldaVio.SDK.Validation.Message
     [Flags]
     public enum ValidationMessageType
     {
+        Invalid = 0,
+        DefaultValidation = 1,
         ERROR = 2,
         EXCEPTION = 4,
         INFO = 8,
