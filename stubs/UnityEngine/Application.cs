@@ -9,7 +9,7 @@ namespace UnityEngine
 {
     public enum RuntimePlatform { WindowsEditor = 7, WindowsPlayer = 2, LinuxEditor = 16, LinuxPlayer = 13, OSXEditor = 0 }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum SystemLanguage { English = 10, Unknown = 42 }
+    public enum SystemLanguage { English = 10, Unknown = 42, Russian, Ukrainian, Belarusian }
 
     public static partial class Application
     {

@@ -6,16 +6,13 @@ using RaldaVio.Bundles.Configs;
 using RaldaVio.Bundles.Configs.Avatar;
 using RaldaVio.Common;
 using RaldaVio.Common.Transform;
-using RaldaVio.SDK.Assets.RaldaVio_SDK.Editor;
 using RaldaVio.SDK.Configs;
 using RaldaVio.SDK.Editor.Configs.Extensions;
 using RaldaVio.SDK.Editor.CustomGUI;
 using RaldaVio.SDK.Editor.Helpers;
-using RaldaVio.SDK.Editor.Tools;
 using RaldaVio.SDK.Tools;
 using UnityEditor;
 using UnityEngine;
-using static RaldaVio.Bundles.Configs.BundleConfig;
 
 namespace RaldaVio.SDK.Editor.Configs
 {

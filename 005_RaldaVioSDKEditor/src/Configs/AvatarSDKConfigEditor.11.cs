@@ -5,7 +5,6 @@ using RaldaVio.Bundles.Configs;
 using RaldaVio.Bundles.Configs.Avatar;
 using RaldaVio.SDK.Configs;
 using RaldaVio.SDK.Editor.Configs.Extensions;
-using RaldaVio.SDK.Editor.ConvertTools;
 using RaldaVio.SDK.Editor.Helpers;
 using RaldaVio.Bundles.Avatars;
 using RaldaVio.SDK.Tools;

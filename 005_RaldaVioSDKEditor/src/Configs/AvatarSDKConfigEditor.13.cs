@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using RaldaVio.Bundles.Configs;
 using RaldaVio.Bundles.Configs.Avatar;
 using RaldaVio.SDK.Configs;
-using RaldaVio.SDK.Configs.Extensions.Avatar;
 using RaldaVio.SDK.Editor.Configs.Extensions;
 using RaldaVio.SDK.Editor.Helpers;
 using System.Collections.Generic;
@@ -12,7 +11,6 @@ using UnityEditor;
 using UnityEditor.SceneManagement;
 using UnityEditorInternal;
 using UnityEngine;
-using static RaldaVio.Bundles.Configs.BundleObjectConfigHelper;
 using Debug = UnityEngine.Debug;
 using Object = UnityEngine.Object;
 

@@ -1,8 +1,6 @@
 #if UNITY_EDITOR
 using RaldaVio.Bundles.Configs;
-using RaldaVio.Bundles.Configs.Animation;
 using RaldaVio.Bundles.Configs.Avatar;
-using RaldaVio.Common.Animation;
 using RaldaVio.Common.Transform;
 using RaldaVio.SDK.Configs;
 using RaldaVio.SDK.Editor.Configs.Extensions;

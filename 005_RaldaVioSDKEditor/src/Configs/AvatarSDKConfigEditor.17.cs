@@ -3,7 +3,6 @@ using RaldaVio.SDK.Configs;
 using RaldaVio.SDK.Editor.Configs.Extensions;
 using UnityEditor;
 using CustomEditor = UnityEditor.CustomEditor;
-using ValueType = RaldaVio.Bundles.Configs.ValueType;
 
 using RaldaVio.Bundles.Configs.Avatar;
 using System.Linq;
@@ -12,10 +11,7 @@ using System.Collections.Generic;
 using RaldaVio.Bundles.Configs;
 using EyeMovementType = RaldaVio.Bundles.Configs.Avatar.EyeMovementType;
 using UnityEngine.SceneManagement;
-using RaldaVio.Bundles.Configs.Extensions;
-using static RaldaVio.SDK.Editor.Utils.Debug;
 using UnityEditorInternal;
-using static RaldaVio.SDK.Editor.Utils.TestingUtilities;
 
 namespace RaldaVio.SDK.Editor.Configs
 {

@@ -7,15 +7,9 @@ using RaldaVio.Bundles.Configs.Avatar;
 using RaldaVio.SDK.Configs;
 using RaldaVio.SDK.Editor.Configs.Extensions;
 using RaldaVio.SDK.Editor.Helpers;
-using RaldaVio.SDK.Editor.Tools;
-using RaldaVio.SDK.Editor.Validators;
-using RaldaVio.SDK.Editor.Windows.SDKLayouts;
-using RaldaVio.SDK.Frontend;
 using UnityEditor;
 using UnityEditorInternal;
 using UnityEngine;
-using UnityEngine.Animations;
-using UnityEngine.Playables;
 using static RaldaVio.SDK.Editor.Configs.Extensions.AvatarSDKConfigExtension;
 
 namespace RaldaVio.SDK.Editor.Configs

@@ -1,7 +1,6 @@
 using RaldaVio.Bundles.Avatars;
 using RaldaVio.Bundles.Configs;
 using RaldaVio.Bundles.Configs.Avatar;
-using RaldaVio.Common.RaldaVioDebug;
 using RaldaVio.SDK.Configs;
 using RaldaVio.SDK.Editor.Configs.Extensions;
 using System;

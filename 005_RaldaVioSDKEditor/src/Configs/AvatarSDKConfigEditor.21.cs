@@ -1,10 +1,8 @@
 using RaldaVio.Bundles.Configs;
 using RaldaVio.Bundles.Configs.Avatar;
 using RaldaVio.Internal;
-using RaldaVio.Raycast;
 using RaldaVio.SDK.Configs;
 using RaldaVio.SDK.Editor.Helpers;
-using RaldaVio.SDK.Editor.Supporters;
 using RaldaVio.SDK.Editor.Windows;
 using RaldaVio.User;
 using System;

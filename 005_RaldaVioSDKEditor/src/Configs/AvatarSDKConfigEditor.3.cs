@@ -8,11 +8,7 @@ using UnityGLTF;
 using RaldaVio.SDK.Configs;
 using RaldaVio.Bundles.Configs;
 using RaldaVio.Bundles.Configs.Avatar;
-using RaldaVio.SDK.Configs.Extensions;
 using RaldaVio.SDK.Editor.Configs.Extensions;
-using RaldaVio.SDK.Editor.Tools;
-using RaldaVio.Common.Enums;
-using RaldaVio.Common.Models;
 
 namespace RaldaVio.SDK.Editor.Configs
 {

@@ -1,6 +1,5 @@
 using System;
 using RaldaVio.Bundles.Configs;
-using RaldaVio.Common.Enums;
 using RaldaVio.SDK.Configs;
 using RaldaVio.SDK.Editor.Configs.Extensions;
 using RaldaVio.SDK.Editor.CustomGUI;

@@ -25,6 +25,15 @@ namespace RaldaVio.SDK.Editor.Configs
 
         private static GUIContent GetButtonContent(GUIButton button) => new GUIContent(button.ToString());
 
+        // A face tracking parameter sharing its blendshape with others, named by the parameter's blendshape
+        private class DuplicateNameMessageData
+        {
+            public int originalBlendshapeIndex;
+            public string[] facetrackingBlendshapes;
+
+            public string GetSharingParameterName(int parameterId) => facetrackingBlendshapes[parameterId];
+        }
+
         public static void ResetActiveEyeMovementTest()
         {
             if (_eyeMovementTestEditor != null)

@@ -10,7 +10,6 @@ using RaldaVio.SDK.Editor.Helpers;
 using RaldaVio.SDK.Configs;
 using Newtonsoft.Json;
 using UnityEditor.PackageManager;
-using RaldaVio.SDK.Tools.Avatar;
 using Object = UnityEngine.Object;
 
 namespace RaldaVio.SDK.Editor.Configs.Extensions

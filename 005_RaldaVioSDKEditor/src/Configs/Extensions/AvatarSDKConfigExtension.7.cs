@@ -6,20 +6,16 @@ using RaldaVio.Bundles.Configs;
 using RaldaVio.Bundles.Configs.Avatar;
 using RaldaVio.Bundles.Validation;
 using RaldaVio.Common.Transform;
-using RaldaVio.DataType;
 using RaldaVio.Helpers;
 using RaldaVio.SDK.Configs;
-using RaldaVio.SDK.Data;
 using RaldaVio.SDK.Editor.Controllers;
 using RaldaVio.SDK.Editor.Helpers;
-using RaldaVio.SDK.Editor.Tools;
 using RaldaVio.SDK.Helpers;
 using UnityEditor;
 using UnityEngine;
 using Avatar = UnityEngine.Avatar;
 using Debug = UnityEngine.Debug;
 using LipSyncConfig = RaldaVio.Bundles.Configs.Avatar.LipSyncConfig;
-using SDKEnums = RaldaVio.SDK.Enums;
 using Object = UnityEngine.Object;
 
 namespace RaldaVio.SDK.Editor.Configs.Extensions
@@ -360,7 +356,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 					case AvatarValidationRulesType.LookAtIKCount:
 						try
 						{
-							value = BundleHelper.GetComponentsInChildren(BundleConfig, "LookAtIK", true).Length;
+							value = RaldaVio.SDK.Helpers.BundleHelper.GetComponentsInChildren(BundleConfig, "LookAtIK", true).Length;
 						}
 						catch (Exception)
 						{
@@ -370,7 +366,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 					case AvatarValidationRulesType.LookAtBodyCount:
 						try
 						{
-							value = BundleHelper.GetComponentsInChildren(BundleConfig, "LookAtBody", true).Length;
+							value = RaldaVio.SDK.Helpers.BundleHelper.GetComponentsInChildren(BundleConfig, "LookAtBody", true).Length;
 						}
 						catch (Exception)
 						{
@@ -380,7 +376,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 					case AvatarValidationRulesType.LookAtHeadCount:
 						try
 						{
-							value = BundleHelper.GetComponentsInChildren(BundleConfig, "LookAtHead", true).Length;
+							value = RaldaVio.SDK.Helpers.BundleHelper.GetComponentsInChildren(BundleConfig, "LookAtHead", true).Length;
 						}
 						catch (Exception)
 						{
@@ -390,7 +386,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 					case AvatarValidationRulesType.LookAtEyesCount:
 						try
 						{
-							value = BundleHelper.GetComponentsInChildren(BundleConfig, "LookAtEyes", true).Length;
+							value = RaldaVio.SDK.Helpers.BundleHelper.GetComponentsInChildren(BundleConfig, "LookAtEyes", true).Length;
 						}
 						catch (Exception)
 						{

@@ -10,13 +10,11 @@ using RaldaVio.Bundles.Validation;
 using RaldaVio.SDK.Configs;
 using RaldaVio.SDK.Editor.Controllers;
 using RaldaVio.SDK.Editor.Helpers;
-using RaldaVio.SDK.Editor.Tools.Editor;
 using RaldaVio.SDK.Editor.Validation;
 using RaldaVio.SDK.Validation.Message;
 using UnityEditor;
 using UnityEngine;
 using Vector3 = UnityEngine.Vector3;
-using RaldaVio.SDK.Editor.Builder;
 
 namespace RaldaVio.SDK.Editor.Configs.Extensions
 {

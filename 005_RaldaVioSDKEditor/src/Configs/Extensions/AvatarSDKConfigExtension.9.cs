@@ -2,18 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
-using RaldaVio.Bundles.Animations;
 using RaldaVio.Bundles.Configs;
 using RaldaVio.Bundles.Configs.Avatar;
-using RaldaVio.Bundles.Gestures.Gesture.Data;
-using RaldaVio.Core.Serialization.Json;
 using RaldaVio.SDK.Configs;
-using RaldaVio.SDK.Env.Configs.Attributes;
-using RaldaVio.SDK.Env.Configs.Entity;
 using RaldaVio.SDK.Editor.Helpers;
-using RaldaVio.SDK.Editor.Setup.Helpers;
 using UnityEngine;
-using Validation=RaldaVio.SDK.Editor.Configs.Validation;
 using Object = UnityEngine.Object;
 using Transform = UnityEngine.Transform;
 

@@ -5,7 +5,6 @@ using UnityEditor;
 using UnityEngine;
 using Newtonsoft.Json;
 using RaldaVio.Helpers;
-using RaldaVio.Common.Parameters;
 using RaldaVio.Common;
 using RaldaVio.SDK.Configs;
 using RaldaVio.SDK.Editor.Controllers;
@@ -17,7 +16,6 @@ using RaldaVio.Bundles.Configs;
 using RaldaVio.Bundles.Configs.Avatar;
 using RaldaVio.SDK.Helpers;
 using Animator = UnityEngine.Animator;
-using RaldaVio.SDK.Editor.Constants;
 
 namespace RaldaVio.SDK.Editor.Configs.Extensions
 {
