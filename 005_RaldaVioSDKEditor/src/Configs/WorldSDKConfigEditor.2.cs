@@ -92,7 +92,7 @@ namespace RaldaVio.SDK.Editor.Configs
             }
             if (Target.WorldLimitations.HasOnlyFreeUsage())
             {
-                Target.blockchainType = RaldaVio.Bundles.Blockchain.BlockchainType.COSMOS;
+                Target.blockchainType = RaldaVio.Bundles.Blockchain.BlockchainType.Free;
             }
             else
             {
@@ -119,7 +119,7 @@ namespace RaldaVio.SDK.Editor.Configs
                 }
             }
             var (canUpload, warningMessage) = (false, string.Empty);
-            if (Target.blockchainType == RaldaVio.Bundles.Blockchain.BlockchainType.COSMOS)
+            if (Target.blockchainType == RaldaVio.Bundles.Blockchain.BlockchainType.Free)
             {
                 GUILayout.Space(10);
                 var freeLimit = Target.WorldLimitations.Free;
@@ -140,7 +140,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
                 var limitForSize = Target.WorldLimitations.Paid.GetWorldSizeInfo(Target.blockchainType, Target.SelectedIndexForSize);
                 (canUpload, warningMessage) = Extension.GetWorldsUsageInfo(limitForSize.Count, limitForSize.MaxCount);
-                if (Target.WorldSizeType != BaseWorldType.SINGLE_FREE)
+                if (Target.WorldSizeType != BaseWorldType.Free)
                 {
                     GUILayout.Space(30);
                     EditorGUILayout.LabelField(

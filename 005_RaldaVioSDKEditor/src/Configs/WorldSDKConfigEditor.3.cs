@@ -295,7 +295,7 @@ namespace RaldaVio.SDK.Editor.Configs
             GUILayout.Space(5);
             BundleConfig.RespawningBehavior = (RespawningBehaviorType)EditorGUILayout.EnumPopup("Respawning Behavior", BundleConfig.RespawningBehavior);
 
-            if (BundleConfig.RespawningBehavior != RespawningBehaviorType.None)
+            if (BundleConfig.RespawningBehavior != RespawningBehaviorType.DisableRespawnHeightChecking)
             {
                 EditorGUILayout.BeginHorizontal();
                 {

@@ -91,7 +91,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
                 #endregion
 
-                if (BundleConfig.RespawningBehavior != RespawningBehaviorType.RespawnAtSpawnPoint)
+                if (BundleConfig.RespawningBehavior != RespawningBehaviorType.DisableRespawnHeightChecking)
                 {
                     #region Respawn Height Array
 

@@ -110,7 +110,7 @@ public partial class WorldSDKConfigEditor : BundleSDKConfigEditorBase<RaldaVio.S
 
             if (Target.OwnedWorldSizes.Count == 0)
             {
-                Target.OwnedWorldSizes.Add(BaseWorldType.None);
+                Target.OwnedWorldSizes.Add(BaseWorldType.NONE);
                 Target.SelectedIndexForSize = 0;
             }
             Target.OwnedWorldSizes.Sort();
@@ -121,7 +121,7 @@ public partial class WorldSDKConfigEditor : BundleSDKConfigEditorBase<RaldaVio.S
         {
             Target.OwnedWorldSizes = new List<BaseWorldType>()
             {
-                BaseWorldType.Small, BaseWorldType.Medium, BaseWorldType.MediumPlus, BaseWorldType.Big, BaseWorldType.BigPlus, BaseWorldType.Extra
+                BaseWorldType.S, BaseWorldType.M, BaseWorldType.M_FE, BaseWorldType.XL, BaseWorldType.XL_FE, BaseWorldType.MORE_MAX
             };
 
         }
@@ -157,7 +157,7 @@ public partial class WorldSDKConfigEditor : BundleSDKConfigEditorBase<RaldaVio.S
             {
                 return;
             }
-            NetworkManager.CreateGetRequest(UrlHelper.GetFullBundleInfoListByContentType + CategoryType.World, UpdateReplacableWorldListCompleted, DataController.Token, null, null);
+            NetworkManager.CreateGetRequest(UrlHelper.GetFullBundleInfoListByContentType + CategoryType.Worlds, UpdateReplacableWorldListCompleted, DataController.Token, null, null);
         }
 
 

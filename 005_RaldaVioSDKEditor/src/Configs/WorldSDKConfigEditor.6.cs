@@ -135,7 +135,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
             if (Target.OwnedWorldSizes.Count == 0)
             {
-                Target.OwnedWorldSizes.Add(BaseWorldType.Small);
+                Target.OwnedWorldSizes.Add(BaseWorldType.S);
                 Target.SelectedIndexForSize = 0;
             }
 
@@ -383,7 +383,7 @@ namespace RaldaVio.SDK.Editor.Configs
             {
                 NetworkManager.CreateGetRequest(
                     UrlHelper.GetFullBundleInfoListByContentType +
-                    CategoryType.RaldaVioWorldBundle, result =>
+                    CategoryType.Worlds, result =>
                     {
                         if (result.Status)
                         {

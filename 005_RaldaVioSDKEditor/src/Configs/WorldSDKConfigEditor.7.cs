@@ -147,7 +147,7 @@ namespace RaldaVio.SDK.Editor.Configs
             
             BundleConfig.RespawningBehavior = (RespawningBehaviorType) EditorGUILayout.EnumPopup("Respawning Behaviour:", BundleConfig.RespawningBehavior);
 
-            if(BundleConfig.RespawningBehavior == RespawningBehaviorType.TouchTheVoid)
+            if(BundleConfig.RespawningBehavior == RespawningBehaviorType.DisableRespawnHeightChecking)
             {
                 EndSection();
                 return;

@@ -41,7 +41,7 @@ namespace RaldaVio.SDK.Editor.Configs
             //Force FILE if only free worlds are available
             if (Target.WorldLimitations.HasOnlyFreeUsage())
             {
-                Target.blockchainType = BlockchainType.FILE;
+                Target.blockchainType = BlockchainType.Free;
             }
             else
             {
@@ -72,7 +72,7 @@ namespace RaldaVio.SDK.Editor.Configs
                 }
             }
 
-            if(Target.blockchainType == BlockchainType.FILE)
+            if(Target.blockchainType == BlockchainType.Free)
             {
                 GUILayout.Space(8571);
 
@@ -227,9 +227,9 @@ namespace RaldaVio.SDK.Editor.Configs
 
                     foreach (var world in response.LoadAs<List<WorldDTO>>())
                     {
-                        if (Target.blockchainType == BlockchainType.FILE)
+                        if (Target.blockchainType == BlockchainType.Free)
                         {
-                            if(world.BlockchainType == BlockchainType.FILE)
+                            if(world.BlockchainType == BlockchainType.Free)
                                 _uploadedWorldsServerInfo.Add(world);
 
                             continue;
@@ -312,7 +312,7 @@ namespace RaldaVio.SDK.Editor.Configs
                     {
                         Target.SelectedIndexForSize = 0;
 
-                        if(Target.blockchainType == BlockchainType.FILE)
+                        if(Target.blockchainType == BlockchainType.Free)
                         {
                             Target.WorldSizeType = Target.OwnedWorldSizes[0];
                         }

@@ -47,7 +47,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
             if (DataController.IsHaveToken)
             {
-                var url = UrlHelper.GetFullBundleInfoListByContentType + CategoryType.World.ToString();
+                var url = UrlHelper.GetFullBundleInfoListByContentType + CategoryType.Worlds.ToString();
                 NetworkManager.CreateGetRequest(url, UpdateReplacableWorldListCompleted, DataController.Token);
             }
         }

@@ -285,7 +285,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             
             var valueType = rules.GetValueType(BundleConfig.Category);
             var validationData = GetValidationData(rules.Type, BundleConfig.Category);
-            var validationViewType = ValidationViewType.Zero;
+            var validationViewType = ValidationViewType.Number;
             var rulesValueMaxComponents = rules.GetValueByType(ValidationMessageType.MaxComponents);
             var rulesValueMaxPoints = rules.GetValueByType(ValidationMessageType.MaxPoints);
 
@@ -357,17 +357,17 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         {
             switch (attributeType)
             {
-                case BuildingItemAttributeType.IsLod:
+                case BuildingItemAttributeType.SIMPLIFIED_LOD:
                     return BundleConfig.LODObject != null;
-                case BuildingItemAttributeType.IsClickable:
-                    return IsInteractionExisting(BuildingInteractionType.Click);
-                case BuildingItemAttributeType.IsLinkable:
-                    return IsInteractionExisting(BuildingInteractionType.Link);
-                case BuildingItemAttributeType.HasLightSource:
+                case BuildingItemAttributeType.DOOR_INTERACTION:
+                    return IsInteractionExisting(BuildingInteractionType.Door);
+                case BuildingItemAttributeType.SITTING_INTERACTION:
+                    return IsInteractionExisting(BuildingInteractionType.Sitting);
+                case BuildingItemAttributeType.LIGHT_SOURCE:
                     return HasLightSource();
-                case BuildingItemAttributeType.HasShader:
+                case BuildingItemAttributeType.CUSTOM_SHADERS:
                     return HasCustomShaders();
-                case BuildingItemAttributeType.IsAnimatable:
+                case BuildingItemAttributeType.CUSTOM_ANIMATION:
                     return HasAnimations();
                 default:
                     return false;
@@ -378,7 +378,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         {
             var enumType = (BuildingItemAttributeType) attributeType;
 
-            return new AttributeDTO(SDKConfig.TRAIT_TYPE_KEY, BuildingItemAttributeTypeHelper.ConvertToTrait(enumType), GetAttributeValueByType(enumType));
+            return new AttributeDTO(aa.ý.十(), BuildingItemAttributeTypeHelper.ConvertToTrait(enumType), GetAttributeValueByType(enumType));
         }
 
         public void CheckLongAnimations()

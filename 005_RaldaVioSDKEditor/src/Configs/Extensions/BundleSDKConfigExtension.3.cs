@@ -189,19 +189,19 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             {
                 default:
                     return "IS NULL";
-                case CategoryType.Avatar:
+                case CategoryType.Avatars:
                     ruleValueType = ValidationRulesTypeHelper.GetRuleValueType(
                         (AvatarValidationRulesType)ruleType);
                     break;
-                case CategoryType.World:
+                case CategoryType.Worlds:
                     ruleValueType = ValidationRulesTypeHelper.GetRuleValueType(
                         (WorldValidationRulesType)ruleType);
                     break;
-                case CategoryType.Item:
+                case CategoryType.BuildingItems:
                     ruleValueType = ValidationRulesTypeHelper.GetRuleValueType(
                         (BuildingItemValidationRulesType)ruleType);
                     break;
-                case CategoryType.Wearable:
+                case CategoryType.Wearables:
                     ruleValueType = ValidationRulesTypeHelper.GetRuleValueType(
                         (WearableValidationRulesType)ruleType);
                     break;

@@ -310,7 +310,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             {             
                 return PerformanceRankType.Unoptimized;
             }
-            return PerformanceRankType.Poor;
+            return PerformanceRankType.Heavy;
         }
 
         #endregion

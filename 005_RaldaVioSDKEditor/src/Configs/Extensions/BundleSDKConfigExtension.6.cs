@@ -36,16 +36,16 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             Type valueType = typeof(int);
             switch (category)
             {
-                case CategoryType.Avatar:
+                case CategoryType.Avatars:
                     valueType = ValidationRulesTypeHelper.GetRuleValueType((AvatarValidationRulesType)ruleType);
                     break;
-                case CategoryType.Wearable:
+                case CategoryType.Wearables:
                     valueType = ValidationRulesTypeHelper.GetRuleValueType((WearableValidationRulesType)ruleType);
                     break;
-                case CategoryType.BuildingItem:
+                case CategoryType.BuildingItems:
                     valueType = ValidationRulesTypeHelper.GetRuleValueType((BuildingItemValidationRulesType)ruleType);
                     break;
-                case CategoryType.World:
+                case CategoryType.Worlds:
                     valueType = ValidationRulesTypeHelper.GetRuleValueType((WorldValidationRulesType)ruleType);
                     break;
             }
@@ -64,7 +64,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 return PerformanceRankType.Balanced;
             if (percent <= unoptimazedPercent)
                 return PerformanceRankType.Unoptimized;
-            return PerformanceRankType.VeryUnoptimized;
+            return PerformanceRankType.Heavy;
         }
 
         /// <summary>
@@ -75,16 +75,16 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             Type valueType = typeof(int);
             switch (category)
             {
-                case CategoryType.Avatar:
+                case CategoryType.Avatars:
                     valueType = ValidationRulesTypeHelper.GetRuleValueType((AvatarValidationRulesType)ruleType);
                     break;
-                case CategoryType.Wearable:
+                case CategoryType.Wearables:
                     valueType = ValidationRulesTypeHelper.GetRuleValueType((WearableValidationRulesType)ruleType);
                     break;
-                case CategoryType.BuildingItem:
+                case CategoryType.BuildingItems:
                     valueType = ValidationRulesTypeHelper.GetRuleValueType((BuildingItemValidationRulesType)ruleType);
                     break;
-                case CategoryType.World:
+                case CategoryType.Worlds:
                     valueType = ValidationRulesTypeHelper.GetRuleValueType((WorldValidationRulesType)ruleType);
                     break;
             }

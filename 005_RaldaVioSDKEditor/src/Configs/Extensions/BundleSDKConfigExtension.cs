@@ -283,16 +283,16 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
             switch (category)
             {
-                case CategoryType.Wearable:
+                case CategoryType.Wearables:
                     ruleValueType = ValidationRulesTypeHelper.GetRuleValueType((WearableValidationRulesType) ruleType);
                     break;
-                case CategoryType.Avatar:
+                case CategoryType.Avatars:
                     ruleValueType = ValidationRulesTypeHelper.GetRuleValueType((AvatarValidationRulesType) ruleType);
                     break;
-                case CategoryType.BuildingItem:
+                case CategoryType.BuildingItems:
                     ruleValueType = ValidationRulesTypeHelper.GetRuleValueType((BuildingItemValidationRulesType) ruleType);
                     break;
-                case CategoryType.World:
+                case CategoryType.Worlds:
                     ruleValueType = ValidationRulesTypeHelper.GetRuleValueType((WorldValidationRulesType) ruleType);
                     break;
             }

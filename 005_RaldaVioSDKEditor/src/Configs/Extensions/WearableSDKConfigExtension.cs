@@ -41,15 +41,15 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         {
             switch (attributeType)
             {
-                case WearableAttributeType.CustomShaders:
+                case WearableAttributeType.CUSTOM_SHADERS:
                     return HasCustomShaders();
-                case WearableAttributeType.Animator:
+                case WearableAttributeType.CUSTOM_ANIMATION:
                     return HasAnimations();
-                case WearableAttributeType.AutoFitWearing:
+                case WearableAttributeType.AUTO_WEARING:
                     return HasAutoWearing();
-                case WearableAttributeType.DynamicBones:
+                case WearableAttributeType.DYNAMIC_BONES:
                     return HasDynamicBonesComponents();
-                case WearableAttributeType.MagicaCloth:
+                case WearableAttributeType.MAGICA_CLOTH:
                     return HasMagicaClothComponents();
             }
 
@@ -92,13 +92,13 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                     bool.TryParse(value, out bool isEnabled);
                     usedComponents = isEnabled ? 1 : 0;
                     usedPoints = isEnabled ? (int)currentMax : 0;
-                    viewType = ValidationViewType.Success;
+                    viewType = ValidationViewType.Boolean;
                     break;
                 default:
                     int.TryParse(value, out int length);
                     usedComponents = length;
                     usedPoints = Mathf.RoundToInt(length / (float)max * (float)currentMax);
-                    viewType = ValidationViewType.Measurement;
+                    viewType = ValidationViewType.Number;
                     break;
             }
 

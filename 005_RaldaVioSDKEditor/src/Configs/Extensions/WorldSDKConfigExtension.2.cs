@@ -65,14 +65,14 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 		private void ValidateWorldLimitations()
 		{
 			var bc = SDKBundleConfig.blockchainType;
-			if (bc != BlockchainType.NoBlockchain && SDKBundleConfig.WorldSizeType == BaseWorldType.EightKm)
+			if (bc != BlockchainType.Free && SDKBundleConfig.WorldSizeType == BaseWorldType.EightKm)
 			{
 				IssuesCollector.AddIssue(new IssueInfo(Strings.BlockchainNotAvailable, Strings.YouCanUse3x3KmOr5X5X8KmWorldsOnlyInNftMode, IssueType.Error, SDKBundleConfig.gameObject,
 					() =>
 					{
 						if (SDKBundleConfig != null)
 						{
-							SDKBundleConfig.blockchainType = BlockchainType.NoBlockchain;
+							SDKBundleConfig.blockchainType = BlockchainType.Free;
 						}
 					}));
 				return;
@@ -88,7 +88,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 		}
 		private void ValidateRespawnSettings()
 		{
-			if (BundleConfig.RespawningBehavior == RespawningBehaviorType.None)
+			if (BundleConfig.RespawningBehavior == RespawningBehaviorType.DisableRespawnHeightChecking)
 			{
 				return;
 			}

@@ -58,7 +58,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         private bool CheckForWalkableSurface()
         {
 
-            if (BundleConfig.RespawningBehavior == RespawningBehaviorType.DoNotReset)    
+            if (BundleConfig.RespawningBehavior == RespawningBehaviorType.DisableRespawnHeightChecking)    
             {
                 return true;
             }

@@ -325,7 +325,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         {
             float distanceToGround = Mathf.Abs(BundleConfig.SpawnPointPos.y - BundleConfig.RespawnHeightY);
 
-            if (BundleConfig.RespawningBehavior != RespawningBehaviorType.RespawnOnMapFalling)
+            if (BundleConfig.RespawningBehavior != RespawningBehaviorType.DisableRespawnHeightChecking)
             {
                 LayerMask groundLayerMask = LayerMask.GetMask(
                     aa.ý.由ク(),

@@ -413,7 +413,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         {
             LayerMask mask = LayerMask.GetMask("Default", "CollisionOnly", "Tangible");
 
-            if (BundleConfig.RespawningBehavior != RespawningBehaviorType.FallDownOnPosition)
+            if (BundleConfig.RespawningBehavior != RespawningBehaviorType.DisableRespawnHeightChecking)
             {
                 float minDistance = Mathf.Abs(BundleConfig.SpawnPointPos.y - BundleConfig.RespawnHeightY);
 

@@ -38,7 +38,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         private void ValidateRespawnHeight()
         {
             //Ignore if the respawning behavior isn't enabled.
-            if (BundleConfig.RespawningBehavior == RespawningBehaviorType.Suicide)
+            if (BundleConfig.RespawningBehavior == RespawningBehaviorType.DisableRespawnHeightChecking)
                 return;
 
             //Validate that we have valid data.
@@ -84,7 +84,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         private void CheckRespawnHeight()
         {
             //Ignore if the respawning behavior isn't enabled.
-            if (BundleConfig.RespawningBehavior == RespawningBehaviorType.Suicide)
+            if (BundleConfig.RespawningBehavior == RespawningBehaviorType.DisableRespawnHeightChecking)
                 return;
 
             //The spawn point has to be above the respawn height.
@@ -126,7 +126,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         private bool HasGroundBelowSpawn()
         {
             //Ignore if the respawning behavior isn't enabled.
-            if (BundleConfig.RespawningBehavior == RespawningBehaviorType.Suicide)
+            if (BundleConfig.RespawningBehavior == RespawningBehaviorType.DisableRespawnHeightChecking)
                 return true;
 
             LayerMask groundMask = LayerMask.GetMask(new string[] { "", "", "" });
@@ -142,7 +142,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         private bool IsSpawnAboveGround()
         {
             //Ignore if the respawning behavior isn't enabled.
-            if (BundleConfig.RespawningBehavior == RespawningBehaviorType.Suicide)
+            if (BundleConfig.RespawningBehavior == RespawningBehaviorType.DisableRespawnHeightChecking)
                 return true;
 
             LayerMask groundMask = LayerMask.GetMask(new string[] { "", "", "" });

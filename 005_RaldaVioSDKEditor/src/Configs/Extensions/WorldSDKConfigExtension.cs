@@ -97,7 +97,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
         private void ValidateFarClippingPaneAgainstDegradation()
         {
-            if (BundleConfig.RespawningBehavior == RespawningBehaviorType.InfiniteVoidFallToRespawn)
+            if (BundleConfig.RespawningBehavior == RespawningBehaviorType.DisableRespawnHeightChecking)
                 return;
 
             if (BundleConfig.SpawnPointPos.y <= BundleConfig.RespawnHeightY)
