@@ -238,7 +238,12 @@ namespace UnityEditor
             foreach (var pair in entries.ToList())
                 if (IsJson(pair.Key) && !(pair.Value.main is GameObject) && pair.Value.main && File.Exists(pair.Key)) WriteEntry(pair.Key, pair.Value);
         }
-        public static void SaveAssetIfDirty(Object asset) => SaveAssets();
+        /// <summary>Writes the JSON asset file that holds the object.</summary>
+        public static void SaveAssetIfDirty(Object asset)
+        {
+            var path = GetAssetPath(asset);
+            if (path != "" && IsJson(path) && entries.TryGetValue(ToFullPath(path), out var e) && !(e.main is GameObject)) WriteEntry(ToFullPath(path), e);
+        }
 
         public static void ImportAsset(string path) => ImportAsset(path, ImportAssetOptions.Default);
         /// <summary>Reads the file again (a JSON asset held in memory stays as it is) and runs the postprocessors.</summary>
@@ -247,6 +252,7 @@ namespace UnityEditor
             var full = ToFullPath(path);
             if (!IsJson(path)) Forget(full);
             AssetPathToGUID(path);
+            if (ImageExtensions.Contains(Ext(path))) PreprocessTexture(path);
             if (File.Exists(full)) scanned[full] = File.GetLastWriteTimeUtc(full);
             Postprocess(new[] { path }, new string[0], new string[0], new string[0]);
         }
@@ -278,13 +284,22 @@ namespace UnityEditor
         }
 
         /// <summary>Calls OnPostprocessAllAssets of every AssetPostprocessor subclass.</summary>
+        static MethodInfo[] postprocessors;
+        static int postprocessorAssemblies;
+
         static void Postprocess(string[] imported, string[] deleted, string[] moved, string[] movedFrom)
         {
-            foreach (var type in AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
-                         .Where(t => t.IsSubclassOf(typeof(AssetPostprocessor))))
+            var assemblies = AppDomain.CurrentDomain.GetAssemblies();
+            if (postprocessors == null || postprocessorAssemblies != assemblies.Length)
             {
-                var m = type.GetMethod("OnPostprocessAllAssets", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
-                if (m == null) continue;
+                postprocessorAssemblies = assemblies.Length;
+                postprocessors = assemblies.SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
+                    .Where(t => t.IsSubclassOf(typeof(AssetPostprocessor)))
+                    .Select(t => t.GetMethod("OnPostprocessAllAssets", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                    .Where(m => m != null).ToArray();
+            }
+            foreach (var m in postprocessors)
+            {
                 var args = m.GetParameters().Length == 5 ? new object[] { imported, deleted, moved, movedFrom, false } : new object[] { imported, deleted, moved, movedFrom };
                 try { m.Invoke(null, args); }
                 catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
