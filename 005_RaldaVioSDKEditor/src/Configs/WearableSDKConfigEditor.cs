@@ -12,7 +12,6 @@ using RaldaVio.Bundles.Configs;
 using RaldaVio.SDK.Configs;
 
 using GUIHelper = RaldaVio.SDK.Editor.Helpers.GUIHelper;
-using UnityEditor.Rendering;
 
 namespace RaldaVio.SDK.Editor.Configs
 {

@@ -8,8 +8,6 @@ using RaldaVio.Helpers;
 using RaldaVio.SDK.Configs;
 using RaldaVio.SDK.Editor.Configs.Extensions;
 using UnityEditor;
-using UnityEditor.Rendering;
-using UnityEditor.UIElements;
 using UnityEditorInternal;
 using UnityEngine;
 using UnityEngine.Rendering;

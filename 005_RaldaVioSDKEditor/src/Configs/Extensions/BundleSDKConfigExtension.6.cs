@@ -15,7 +15,6 @@ using RaldaVio.SDK.Helpers;
 using UnityEditor;
 using UnityEditor.Build.Reporting;
 using UnityEngine;
-using UnityEngine.Audio;
 using Material = UnityEngine.Material;
 
 namespace RaldaVio.SDK.Editor.Configs.Extensions

@@ -16,14 +16,12 @@ using RaldaVio.Common.Response;
 using RaldaVio.Helpers;
 using RaldaVio.SDK.Controllers;
 using RaldaVio.SDK.Configs;
-using RaldaVio.SDK.Editor.Bundles;
 using RaldaVio.SDK.Editor.Controllers;
 using RaldaVio.SDK.Editor.Helpers;
 using RaldaVio.SDK.Managers;
 using Unity.EditorCoroutines.Editor;
 using UnityEditor;
 using UnityEditor.Compilation;
-using UnityEditor.Rendering;
 using UnityEditor.SceneManagement;
 using Object = UnityEngine.Object;
 

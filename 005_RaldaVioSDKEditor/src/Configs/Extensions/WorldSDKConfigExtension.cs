@@ -14,7 +14,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
     using System.Linq;
     using System.Text.RegularExpressions;
     using UnityEngine;
-    using Random = UnityEngine.Random;
 
     /// <summary>
     /// All the SDK Bundle Config special rules

@@ -3,7 +3,7 @@
  */
 using RaldaVio.SDK.Configs;
 
-namespace RaldaVio.SDK.Editor.Bundles
+namespace RaldaVio.SDK.Editor.Configs.Extensions
 {
     public enum ModelType
     {
