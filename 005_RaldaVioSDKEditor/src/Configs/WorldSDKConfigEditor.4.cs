@@ -8,8 +8,6 @@ using RaldaVio.Helpers;
 using RaldaVio.SDK.Configs;
 using RaldaVio.SDK.Editor.Configs.Extensions;
 using UnityEditor;
-using UnityEditor.Rendering;
-using UnityEditor.UIElements;
 using UnityEditorInternal;
 using UnityEngine;
 using UnityEngine.Rendering;
@@ -91,7 +89,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
                 #endregion
 
-                if (BundleConfig.RespawningBehavior != RespawningBehaviorType.RespawnAtSpawnPoint)
+                if (BundleConfig.RespawningBehavior != RespawningBehaviorType.DisableRespawnHeightChecking)
                 {
                     #region Respawn Height Array
 
