@@ -14,7 +14,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
     using System.Linq;
     using System.Text.RegularExpressions;
     using UnityEngine;
-    using Random = UnityEngine.Random;
 
     /// <summary>
     /// All the SDK Bundle Config special rules
@@ -97,7 +96,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
         private void ValidateFarClippingPaneAgainstDegradation()
         {
-            if (BundleConfig.RespawningBehavior == RespawningBehaviorType.InfiniteVoidFallToRespawn)
+            if (BundleConfig.RespawningBehavior == RespawningBehaviorType.DisableRespawnHeightChecking)
                 return;
 
             if (BundleConfig.SpawnPointPos.y <= BundleConfig.RespawnHeightY)
