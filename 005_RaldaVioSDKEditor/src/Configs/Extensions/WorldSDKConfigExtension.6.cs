@@ -16,14 +16,12 @@ using RaldaVio.Common.Response;
 using RaldaVio.Helpers;
 using RaldaVio.SDK.Controllers;
 using RaldaVio.SDK.Configs;
-using RaldaVio.SDK.Editor.Bundles;
 using RaldaVio.SDK.Editor.Controllers;
 using RaldaVio.SDK.Editor.Helpers;
 using RaldaVio.SDK.Managers;
 using Unity.EditorCoroutines.Editor;
 using UnityEditor;
 using UnityEditor.Compilation;
-using UnityEditor.Rendering;
 using UnityEditor.SceneManagement;
 using Object = UnityEngine.Object;
 
@@ -38,7 +36,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         private void ValidateRespawnHeight()
         {
             //Ignore if the respawning behavior isn't enabled.
-            if (BundleConfig.RespawningBehavior == RespawningBehaviorType.Suicide)
+            if (BundleConfig.RespawningBehavior == RespawningBehaviorType.DisableRespawnHeightChecking)
                 return;
 
             //Validate that we have valid data.
@@ -84,7 +82,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         private void CheckRespawnHeight()
         {
             //Ignore if the respawning behavior isn't enabled.
-            if (BundleConfig.RespawningBehavior == RespawningBehaviorType.Suicide)
+            if (BundleConfig.RespawningBehavior == RespawningBehaviorType.DisableRespawnHeightChecking)
                 return;
 
             //The spawn point has to be above the respawn height.
@@ -126,7 +124,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         private bool HasGroundBelowSpawn()
         {
             //Ignore if the respawning behavior isn't enabled.
-            if (BundleConfig.RespawningBehavior == RespawningBehaviorType.Suicide)
+            if (BundleConfig.RespawningBehavior == RespawningBehaviorType.DisableRespawnHeightChecking)
                 return true;
 
             LayerMask groundMask = LayerMask.GetMask(new string[] { "", "", "" });
@@ -142,7 +140,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         private bool IsSpawnAboveGround()
         {
             //Ignore if the respawning behavior isn't enabled.
-            if (BundleConfig.RespawningBehavior == RespawningBehaviorType.Suicide)
+            if (BundleConfig.RespawningBehavior == RespawningBehaviorType.DisableRespawnHeightChecking)
                 return true;
 
             LayerMask groundMask = LayerMask.GetMask(new string[] { "", "", "" });
