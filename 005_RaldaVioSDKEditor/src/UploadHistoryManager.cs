@@ -84,7 +84,7 @@ namespace RaldaVio.SDK.Editor
             }
 
             NetworkManager.CreateGetRequest(
-                UrlHelper.BaseAssetSecurity + UrlHelper.GetInfoRecords,
+                UrlHelper.GetInfoRecords,
                 RequestCompleted,
                 DataController.Token,
                 new List<KeyValuePair<string, string>>

@@ -277,7 +277,7 @@ namespace RaldaVio.SDK.Editor.Controllers
 
         private void LoadRules(System.Action<bool> onRulesLoadedCallback)
         {
-            NetworkManager.CreateGetRequest(UrlHelper.BaseImportAddress + UrlHelper.GetRules,
+            NetworkManager.CreateGetRequest(UrlHelper.GetRules,
                 response => OnLoadValidationRulesCompleted(response, onRulesLoadedCallback),
                 null, null, null
             );

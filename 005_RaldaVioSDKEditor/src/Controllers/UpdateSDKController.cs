@@ -48,7 +48,7 @@ namespace RaldaVio.SDK.Editor.Controllers
 
 		public void CheckUpdateSDK()
 		{
-			NetworkManager.CreateGetRequest(UrlHelper.BaseImportAddress + UrlHelper.ActualVersionSDK, LoadVersionOfSDKCompleted, DataController.Token);
+			NetworkManager.CreateGetRequest(UrlHelper.ActualVersionSDK, LoadVersionOfSDKCompleted, DataController.Token);
 		}
 		
 		private void LoadVersionOfSDKCompleted(ResponseObject response)

@@ -20,12 +20,12 @@ namespace RaldaVio.SDK.Editor.Helpers
         public static string GetFullBundleInfoListByContentType => BaseImportAddress + "/api/bundles/Authors";
         public static string RemoveBundleById => BaseImportAddress + "/api/bundles"; 
         public static string RemoveBundleByRange => BaseImportAddress + "/api/bundles/Range"; 
-        public static string UpdatePrivacyAvatar => BaseImportAddress + "/api/bundles/IsPrivate";
+        public static string UpdatePrivacyAvatar => BaseImportAddress + "/api/bundles/IsPrivate?id={0}&isPublic={1}";
         public static string CheckUploadPermission => BaseImportAddress + "/api/bundles/CheckUploadPermission";
         public static string GetAvailableWorldTokens => BaseImportAddress + "/api/bundles/GetAvailableWorldTokens";
         public static string GetWorldLimitations => BaseImportAddress + "/api/bundles/GetWorldLimitations";
         public static string GetRules => BaseImportAddress + "/api/bundles/GetRules";
-        public static string BundlesPreviewLink => Local(!SwitchServersManager.TestServersUsed ? "https://apps.raldavio.com/worlds/worlds/preview" :"https://test-apps.raldavio.com/Worlds/Worlds/Preview");
+        public static string BundlesPreviewLink => Local(!SwitchServersManager.TestServersUsed ? "https://apps.raldavio.com/worlds/worlds/preview?id={0}" :"https://test-apps.raldavio.com/Worlds/Worlds/Preview?id={0}");
         public static string SDKUpdateLink => Local("https://github.com/RaldaVio/RaldaVioSdkForUnity/releases/");
         public static string TipJarValidation => Local("https://apps.raldavio.com/SDK/api/TempJarId/IsValid");
         public static string TipJarUsage => Local("https://apps.raldavio.com/Worlds/api/tokenUsages/saveTipJarTokenUsage");

@@ -87,7 +87,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
         }
         public static void RequestAssetBundleRangeDeletion(List<int> range, Action<bool> onDeleteComplete)
         {
-            NetworkManager.TryDeleteBundleByRange(UrlHelper.BaseImportAddress + UrlHelper.RemoveBundleByRange, range, (response) =>
+            NetworkManager.TryDeleteBundleByRange(UrlHelper.RemoveBundleByRange, range, (response) =>
             {
                 switch ((ResponseStatus)response)
                 {
@@ -107,7 +107,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
         }
         public static void RequestAssetBundleDeletion(int assetId, Action<bool> onDeleteComplete)
         {
-            NetworkManager.TryDeleteBundle(UrlHelper.BaseImportAddress + UrlHelper.RemoveBundleById, assetId, (response) =>
+            NetworkManager.TryDeleteBundle(UrlHelper.RemoveBundleById, assetId, (response) =>
             {
                 switch ((ResponseStatus)response)
                 {
@@ -150,7 +150,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
         }
         public static void RequestSwitchPrivacy(int id, bool isPublic, Action<bool> onSwitchComplete)
         {
-            NetworkManager.TrySwitchPrivacy(UrlHelper.BaseImportAddress + string.Format(UrlHelper.UpdatePrivacyAvatar, id, isPublic), (responseObject) =>
+            NetworkManager.TrySwitchPrivacy(string.Format(UrlHelper.UpdatePrivacyAvatar, id, isPublic), (responseObject) =>
             {
                 switch ((ResponseStatus)responseObject)
                 {
@@ -175,7 +175,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
         private static string GetBundlesLink(CategoryType type)
         {
             var generalUrlAdress = type == CategoryType.Worlds ? UrlHelper.GetFullBundleInfoListByContentType : UrlHelper.GetBundleInfoListByContentType;
-            return UrlHelper.BaseImportAddress + generalUrlAdress + type.ToString();
+            return generalUrlAdress + type.ToString();
         }
     }
 }

@@ -15,8 +15,7 @@ namespace RaldaVio.SDK.Editor.UploadedContent
 
         private void OnSwitchPrivacy(int id, bool isPublic)
         {
-            NetworkManager.TrySwitchPrivacy(UrlHelper.BaseImportAddress 
-                + string.Format(UrlHelper.UpdatePrivacyAvatar, id, isPublic), SwitchPrivacySuccessCompleted);
+            NetworkManager.TrySwitchPrivacy(string.Format(UrlHelper.UpdatePrivacyAvatar, id, isPublic), SwitchPrivacySuccessCompleted);
         }
 
         private void SwitchPrivacySuccessCompleted(ResponseObject response)
@@ -59,7 +58,7 @@ namespace RaldaVio.SDK.Editor.UploadedContent
 
         protected override string GetTabContentUrl()
         {
-            return UrlHelper.BaseImportAddress + UrlHelper.GetFullBundleInfoListByContentType + _tabType;
+            return UrlHelper.GetFullBundleInfoListByContentType + _tabType;
         }
     }
 }

@@ -288,7 +288,7 @@ namespace RaldaVio.SDK.Editor.UploadedContent
         //отримання контенту
         protected virtual string GetTabContentUrl()
         {
-            return UrlHelper.BaseImportAddress + UrlHelper.GetBundleInfoListByContentType + _tabType.ToString();
+            return UrlHelper.GetBundleInfoListByContentType + _tabType.ToString();
         }
 
         /// <summary>

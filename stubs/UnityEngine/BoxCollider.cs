@@ -1,0 +1,5 @@
+// Stand-in for UnityEngine.BoxCollider (only its type is named).
+namespace UnityEngine
+{
+    public class BoxCollider : Collider { }
+}
