@@ -353,7 +353,7 @@ namespace UnityEditor
             File.Copy(from, to);
             if (File.Exists(from + ".meta"))
             {
-                var meta = JObject.Parse(File.ReadAllText(from + ".meta"));
+                var meta = ReadMeta(from);
                 meta["guid"] = Guid.NewGuid().ToString("N");
                 File.WriteAllText(to + ".meta", meta.ToString());
             }
@@ -374,7 +374,15 @@ namespace UnityEditor
             return AssetPathToGUID(path);
         }
 
-        static JObject ReadMeta(string full) => File.Exists(full + ".meta") ? JObject.Parse(File.ReadAllText(full + ".meta")) : null;
+        /// <summary>The .meta file as JSON; a Unity-written one ("guid: ..." lines) gives its GUID.</summary>
+        static JObject ReadMeta(string full)
+        {
+            if (!File.Exists(full + ".meta")) return null;
+            var text = File.ReadAllText(full + ".meta");
+            if (text.TrimStart().StartsWith("{")) return JObject.Parse(text);
+            var guid = text.Split('\n').Select(l => l.Trim()).FirstOrDefault(l => l.StartsWith("guid:"));
+            return new JObject { ["guid"] = guid?.Substring(5).Trim() ?? "" };
+        }
 
         /// <summary>The GUID in the asset's .meta file (one is written for an existing asset that has none).</summary>
         public static string AssetPathToGUID(string path)
@@ -394,7 +402,7 @@ namespace UnityEditor
             if (string.IsNullOrEmpty(guid)) return "";
             foreach (var root in new[] { "Assets", "Packages" }.Select(ToFullPath).Where(Directory.Exists))
                 foreach (var meta in Directory.GetFiles(root, "*.meta", SearchOption.AllDirectories))
-                    if (File.ReadAllText(meta).Contains(guid) && (string)JObject.Parse(File.ReadAllText(meta))["guid"] == guid)
+                    if (File.ReadAllText(meta).Contains(guid) && (string)ReadMeta(meta.Substring(0, meta.Length - 5))["guid"] == guid)
                         return ToAssetPath(meta.Substring(0, meta.Length - 5));
             return "";
         }
