@@ -101,7 +101,8 @@ namespace UnityEditor
                     value = list[index];
                     continue;
                 }
-                var f = value == null || i > 0 && IsLeaf(type) || IsList(type) ? null : FieldOf(value.GetType(), tokens[i]);
+                // Structs such as Vector2 or Color have their fields (x, y, r...) as child properties
+                var f = value == null || i > 0 && IsLeaf(type) && !(type.IsValueType && !type.IsPrimitive && !type.IsEnum) || IsList(type) ? null : FieldOf(value.GetType(), tokens[i]);
                 if (f == null) return (null, null);
                 type = f.FieldType;
                 var child = f.GetValue(value);

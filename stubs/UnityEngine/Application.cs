@@ -24,7 +24,7 @@ namespace UnityEngine
         public static bool isPlaying { get; set; }
         public static bool isFocused => true;
         public static bool isBatchMode => false;
-        public static string unityVersion => "2022.3.22f1";
+        public static string unityVersion => "6000.3.28f1";
         public static string version => "1.0";
         public static string productName => Path.GetFileName(Path.GetDirectoryName(dataPath_));
         public static string companyName => "DefaultCompany";

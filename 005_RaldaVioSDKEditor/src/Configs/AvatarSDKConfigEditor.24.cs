@@ -9,6 +9,7 @@ using RaldaVio.SDK.Configs;
 using RaldaVio.SDK.Editor.Configs.Extensions;
 using RaldaVio.SDK.Editor.CustomGUI;
 using RaldaVio.SDK.Editor.Helpers;
+using RaldaVio.SDK.Editor.Helpers.Other;
 using UnityEditor;
 using UnityEngine;
 

@@ -48,38 +48,6 @@ namespace RaldaVio.SDK.Editor.Configs
         public static string Save => nameof(Save);
     }
 
-    public static class Strings
-    {
-        public static string LIPSYNCH_TITLE => nameof(LIPSYNCH_TITLE);
-        public static string AUTO_ASSIGN => nameof(AUTO_ASSIGN);
-        public static string SHOW_LIPSYNCH => nameof(SHOW_LIPSYNCH);
-        public static string LIPSYNCH_TYPE => nameof(LIPSYNCH_TYPE);
-        public static string TRACK_MESH => nameof(TRACK_MESH);
-        public static string LIPSYNCH_AUTO_ASSIGN => nameof(LIPSYNCH_AUTO_ASSIGN);
-        public static string BLENDSHAPE => nameof(BLENDSHAPE);
-        public static string SHOW_LIPSYNCH_VISUALIZATION => nameof(SHOW_LIPSYNCH_VISUALIZATION);
-        public static string LIPSYNCH_VISUALIZE_VALUE => nameof(LIPSYNCH_VISUALIZE_VALUE);
-        public static string BONE_REFERENCE => nameof(BONE_REFERENCE);
-        public static string JAW_BONE_REF => nameof(JAW_BONE_REF);
-        public static string JAW_BONE_ERROR => nameof(JAW_BONE_ERROR);
-        public static string JAW_BONE_MISSING_INFO => nameof(JAW_BONE_MISSING_INFO);
-        public static string ROTATE_AXIS => nameof(ROTATE_AXIS);
-        public static string JAW_TRANSFORM => nameof(JAW_TRANSFORM);
-        public static string IS_INVERSE => nameof(IS_INVERSE);
-        public static string SHOW_LIPSYNCH_HELPBOX_SHOW => nameof(SHOW_LIPSYNCH_HELPBOX_SHOW);
-        public static string VISEMES_ASSIGNMENTS => nameof(VISEMES_ASSIGNMENTS);
-        public static string AUTO_ASSIGN_VISEMES => nameof(AUTO_ASSIGN_VISEMES);
-        public static string LIPSYNCH_SETTINGS => nameof(LIPSYNCH_SETTINGS);
-        public static string ANIMATIONS_TITLE => nameof(ANIMATIONS_TITLE);
-        public static string LIPSYNCH_NO_ASSIGN => nameof(LIPSYNCH_NO_ASSIGN);
-        public const string X_AXIS_PROPERTY = nameof(EyeMovementConfig.GazeAngleX);
-        public const string Y_AXIS_PROPERTY = nameof(EyeMovementConfig.GazeAngleY);
-        public static string AXIS_X => nameof(AXIS_X);
-        public static string AXIS_Y => nameof(AXIS_Y);
-        public static string UP__DOWN_MOVEMENT => nameof(UP__DOWN_MOVEMENT);
-        public static string LEFT__RIGHT_MOVEMENT => nameof(LEFT__RIGHT_MOVEMENT);
-    }
-
     public static class Loc
     {
         public static string AvatarConfig_EyeMovementSettings => nameof(AvatarConfig_EyeMovementSettings);
@@ -207,5 +175,41 @@ namespace RaldaVio.Bundles.Configs.Avatar
         public static string VALUE => nameof(VALUE);
         public static string TRANSITIONS_NULL => nameof(TRANSITIONS_NULL);
         public static string ANIMATOR_NULL => nameof(ANIMATOR_NULL);
+    }
+}
+
+namespace RaldaVio.SDK.Editor.Helpers.Other
+{
+    // The lip sync texts of the avatar inspector (AvatarSDKConfigEditor.24.cs), with the world checks' texts
+    public static partial class Strings
+    {
+        public static string LIPSYNCH_TITLE => nameof(LIPSYNCH_TITLE);
+        public static string AUTO_ASSIGN => nameof(AUTO_ASSIGN);
+        public static string SHOW_LIPSYNCH => nameof(SHOW_LIPSYNCH);
+        public static string LIPSYNCH_TYPE => nameof(LIPSYNCH_TYPE);
+        public static string TRACK_MESH => nameof(TRACK_MESH);
+        public static string LIPSYNCH_AUTO_ASSIGN => nameof(LIPSYNCH_AUTO_ASSIGN);
+        public static string BLENDSHAPE => nameof(BLENDSHAPE);
+        public static string SHOW_LIPSYNCH_VISUALIZATION => nameof(SHOW_LIPSYNCH_VISUALIZATION);
+        public static string LIPSYNCH_VISUALIZE_VALUE => nameof(LIPSYNCH_VISUALIZE_VALUE);
+        public static string BONE_REFERENCE => nameof(BONE_REFERENCE);
+        public static string JAW_BONE_REF => nameof(JAW_BONE_REF);
+        public static string JAW_BONE_ERROR => nameof(JAW_BONE_ERROR);
+        public static string JAW_BONE_MISSING_INFO => nameof(JAW_BONE_MISSING_INFO);
+        public static string ROTATE_AXIS => nameof(ROTATE_AXIS);
+        public static string JAW_TRANSFORM => nameof(JAW_TRANSFORM);
+        public static string IS_INVERSE => nameof(IS_INVERSE);
+        public static string SHOW_LIPSYNCH_HELPBOX_SHOW => nameof(SHOW_LIPSYNCH_HELPBOX_SHOW);
+        public static string VISEMES_ASSIGNMENTS => nameof(VISEMES_ASSIGNMENTS);
+        public static string AUTO_ASSIGN_VISEMES => nameof(AUTO_ASSIGN_VISEMES);
+        public static string LIPSYNCH_SETTINGS => nameof(LIPSYNCH_SETTINGS);
+        public static string ANIMATIONS_TITLE => nameof(ANIMATIONS_TITLE);
+        public static string LIPSYNCH_NO_ASSIGN => nameof(LIPSYNCH_NO_ASSIGN);
+        public const string X_AXIS_PROPERTY = nameof(EyeMovementConfig.GazeAngleX);
+        public const string Y_AXIS_PROPERTY = nameof(EyeMovementConfig.GazeAngleY);
+        public static string AXIS_X => nameof(AXIS_X);
+        public static string AXIS_Y => nameof(AXIS_Y);
+        public static string UP__DOWN_MOVEMENT => nameof(UP__DOWN_MOVEMENT);
+        public static string LEFT__RIGHT_MOVEMENT => nameof(LEFT__RIGHT_MOVEMENT);
     }
 }

@@ -168,7 +168,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             {
                 for (int j = 0; j < skinnedMesh.sharedMesh.blendShapeCount; j++)
                 {
-                    string[] words = skinnedMesh.sharedMesh.GetBlendShapeName(j).ToLower().Split(new char[] { '_', '-' }, System.StringSplitOptions.RemoveEmptyEntries);
+                    string[] words = skinnedMesh.sharedMesh.GetBlendShapeName(j).ToLower().Split(new char[] { '.', '-' }, System.StringSplitOptions.RemoveEmptyEntries);
                     if (words.Any(word => word == _VISEME_BLENDSHAPES_NAMES[i]))
                     {
                         count++;

@@ -3,7 +3,7 @@
  */
 namespace RaldaVio.SDK.Editor.Helpers.Other
 {
-    public static class Strings
+    public static partial class Strings
     {
         public static string MakeSureThatTheObjectHasTheTerrainLayerToOtherwiseTheSpawnPointWillBeConsideredIncorrect => nameof(MakeSureThatTheObjectHasTheTerrainLayerToOtherwiseTheSpawnPointWillBeConsideredIncorrect);
         public static string AllowableNameChars => nameof(AllowableNameChars);
