@@ -9,7 +9,25 @@ namespace RaldaVio.SDK.Editor.Utilities
     {
         private static readonly Queue<Action> _executionQueue = new Queue<Action>();
         
-        public static UnityMainThreadDispatcher Instance { get; set; } 
+        private static UnityMainThreadDispatcher _instance;
+
+        /// <summary>
+        /// Set up by WindowGenerator's static constructor; made here on first use (and run on the editor's update)
+        /// when that constructor has not run.
+        /// </summary>
+        public static UnityMainThreadDispatcher Instance
+        {
+            get
+            {
+                if (_instance == null)
+                {
+                    _instance = new UnityMainThreadDispatcher();
+                    UnityEditor.EditorApplication.update += _instance.Update;
+                }
+                return _instance;
+            }
+            set => _instance = value;
+        }
         
         private bool _lock = false;
 
