@@ -2,7 +2,7 @@
 // an opaque token. Nothing is decoded.
 namespace aa
 {
-    internal static class ý
+    internal static partial class ý
     {
         public static string C() => "C";
         public static string D() => "D";

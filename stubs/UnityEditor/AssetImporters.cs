@@ -58,6 +58,7 @@ namespace UnityEditor
         public int maxTextureSize;
         public TextureImporterFormat format;
         public TextureImporterCompression textureCompression;
+        public bool crunchedCompression;
     }
 
     public enum TextureImporterFormat { Automatic = -1, RGBA32 = 4, DXT1 = 10, DXT5 = 12, BC7 = 25 }

@@ -14,5 +14,7 @@ namespace RaldaVio.SDK.Validation.Message
         ERROR = 2,
         EXCEPTION = 4,
         INFO = 8,
+        MaxComponents = 16,
+        MaxPoints = 32,
     }
 }

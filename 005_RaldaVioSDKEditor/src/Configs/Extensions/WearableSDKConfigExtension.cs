@@ -70,8 +70,8 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             var validRule = rules.GetRulesType<WearableValidationRulesType>();
             var type = rules.GetValueType(BundleConfig.Category);
             var value = GetValidationData(rules.Type, BundleConfig.Category);
-            var currentMax = rules.GetValueByType(ValidationMessageType.CurrentMax);
-            var max = rules.GetValueByType(ValidationMessageType.Critical);
+            var currentMax = rules.GetValueByType(ValidationMessageType.MaxPoints);
+            var max = rules.GetValueByType(ValidationMessageType.MaxComponents);
             if (type != typeof(int))
             {
                 return record;
