@@ -1,5 +1,6 @@
 // The start: `mono build/EditorHost/EditorHost.exe [--project DIR] [--scene PATH] [--menu PATH] [--inspect PATH] [--frames N]
-// [--click TEXT] [--set NAME=VALUE] [--answer yes|no]...` (input is applied in order after the first frames).
+// [--click TEXT] [--set NAME=VALUE] [--answer yes|no]... [--play] [--input STEP]...` (input is applied in order after
+// the first frames; --play then enters play mode and each --input step, see Host.PlayInput, is followed by N frames).
 using System;
 using System.Linq;
 using System.Threading;
@@ -14,6 +15,8 @@ namespace EditorHost
             var frames = 10;
             string project = null, menu = null, inspect = null, scene = null;
             var input = new System.Collections.Generic.List<(string, string)>();
+            var play = false;
+            var playInput = new System.Collections.Generic.List<string>();
             for (var i = 0; i < args.Length; i++)
             {
                 var value = i + 1 < args.Length ? args[i + 1] : null;
@@ -25,6 +28,8 @@ namespace EditorHost
                     case "--scene": scene = value; i++; break;
                     case "--inspect": inspect = value; i++; break;
                     case "--click": case "--set": case "--answer": input.Add((args[i], value)); i++; break;
+                    case "--play": play = true; break;
+                    case "--input": playInput.Add(value); i++; break;
                     default: Console.Error.WriteLine("Unknown argument " + args[i]); return 2;
                 }
             }
@@ -48,7 +53,18 @@ namespace EditorHost
                 Thread.Sleep(10);
             }
             Host.RunInput(input, frames);
+            if (play)
+            {
+                Host.EnterPlayMode();
+                Host.Frames(frames);
+                foreach (var step in playInput)
+                {
+                    Host.PlayInput(step);
+                    Host.Frames(frames);
+                }
+            }
             Console.Write(Host.DescribeUI());
+            if (play) Console.Write(Host.DescribePlay());
             Console.WriteLine("Log:");
             lock (Debug.Entries)
                 foreach (var (type, message) in Debug.Entries.Skip(printed)) Console.WriteLine($"  [{type}] {message}");

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Ray, RaycastHit, Physics.Raycast(Ray, out RaycastHit, float), Physics.CheckSphere,
 // Rigidbody.isKinematic and CharacterController: queries test the world bounds of the scene's enabled, non-trigger
-// colliders; a character controller moves its transform by the given motion (no collision response).
+// colliders; a character controller moves its transform by the given motion and stops at other colliders' bounds.
 using System;
 using System.Linq;
 
@@ -27,10 +27,30 @@ namespace UnityEngine
 
     public partial class CharacterController : Collider
     {
+        /// <summary>Moves one axis at a time; a step that would go into another solid collider's bounds stops at its face.</summary>
         public CollisionFlags Move(Vector3 motion)
         {
-            transform.position += motion;
-            return CollisionFlags.None;
+            var flags = CollisionFlags.None;
+            for (var i = 0; i < 3; i++)
+            {
+                if (motion[i] == 0) continue;
+                var p = transform.position;
+                p[i] += motion[i];
+                transform.position = p;
+                foreach (var c in Physics.Solid(~0))
+                {
+                    var b = bounds;
+                    var o = c.bounds;
+                    if (c.transform.IsChildOf(transform) || !b.Intersects(o)) continue;
+                    var back = motion[i] > 0 ? o.min[i] - b.max[i] : o.max[i] - b.min[i];
+                    // A collider already overlapped before this step does not block it.
+                    if (Math.Abs(back) > Math.Abs(motion[i]) + 1e-4f) continue;
+                    p[i] += back;
+                    transform.position = p;
+                    flags |= i != 1 ? CollisionFlags.Sides : motion[i] < 0 ? CollisionFlags.Below : CollisionFlags.Above;
+                }
+            }
+            return flags;
         }
     }
 
@@ -41,7 +61,7 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
 
-        static Collider[] Solid(int layerMask) => Object.FindObjectsOfType<Collider>()
+        internal static Collider[] Solid(int layerMask) => Object.FindObjectsOfType<Collider>()
             .Where(c => c.enabled && !c.isTrigger && (layerMask & (1 << c.gameObject.layer)) != 0).ToArray();
 
         /// <summary>The nearest collider whose world bounds the ray enters within maxDistance.</summary>

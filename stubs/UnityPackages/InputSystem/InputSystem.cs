@@ -1,17 +1,18 @@
 // Stand-in for the Input System package: PlayerInput with its action asset, actions found by name, their
-// performed/canceled callbacks. No input device is connected here, so a control reads its default value.
+// performed/canceled callbacks. Actions read the controls they are bound to (InputSystem.Controls.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine.InputSystem
 {
-    public class PlayerInput : MonoBehaviour
+    public partial class PlayerInput : MonoBehaviour
     {
-        public InputActionAsset actions { get; set; }
+        [SerializeField] InputActionAsset m_Actions;
+        public InputActionAsset actions { get => m_Actions; set => m_Actions = value; }
     }
 
-    public class InputActionAsset : ScriptableObject
+    public partial class InputActionAsset : ScriptableObject
     {
         public List<InputAction> Actions = new List<InputAction>();
 
@@ -23,15 +24,14 @@ namespace UnityEngine.InputSystem
         }
     }
 
-    public class InputAction
+    public partial class InputAction
     {
-        public string name { get; }
+        [SerializeField] string m_Name;
+        public string name => m_Name;
         public event Action<CallbackContext> performed;
         public event Action<CallbackContext> canceled;
 
-        public InputAction(string name) { this.name = name; }
-
-        public TValue ReadValue<TValue>() where TValue : struct => default;
+        public InputAction(string name) { m_Name = name; }
 
         public struct CallbackContext
         {

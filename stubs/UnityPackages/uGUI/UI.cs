@@ -1,4 +1,4 @@
-// Stand-in for the uGUI package (UnityEngine.UI): Dropdown options and value, Slider value, GraphicRaycaster.
+// Stand-in for the uGUI package (UnityEngine.UI): Dropdown options and value, GraphicRaycaster (Button and Slider: UI.Selectables.cs).
 using System.Collections.Generic;
 using UnityEngine.Events;
 
@@ -25,11 +25,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Slider : MonoBehaviour
-    {
-        public float value { get; set; }
-        public void SetValueWithoutNotify(float input) => value = input;
-    }
+    public partial class Slider : MonoBehaviour { }
 
     public class GraphicRaycaster : Behaviour { }
 }
