@@ -9,14 +9,13 @@ namespace RaldaVio.SDK.Editor.UploadedContent
 {
 	public class UploadedContentAvatarTab : UploadedContentTab<AvatarDTO>
     {
-        public UploadedContentAvatarTab() : base(CategoryType.Avatar)
+        public UploadedContentAvatarTab() : base(CategoryType.Avatars)
         {
         }
 
         private void OnSwitchPrivacy(int id, bool isPublic)
         {
-            NetworkManager.TrySwitchPrivacy(UrlHelper.BaseImportAddress 
-                + string.Format(UrlHelper.UpdatePrivacyAvatar, id, isPublic), SwitchPrivacySuccessCompleted);
+            NetworkManager.TrySwitchPrivacy(string.Format(UrlHelper.UpdatePrivacyAvatar, id, isPublic), SwitchPrivacySuccessCompleted);
         }
 
         private void SwitchPrivacySuccessCompleted(ResponseObject response)
@@ -59,7 +58,7 @@ namespace RaldaVio.SDK.Editor.UploadedContent
 
         protected override string GetTabContentUrl()
         {
-            return UrlHelper.BaseImportAddress + UrlHelper.GetFullBundleInfoListByContentType + _tabType;
+            return UrlHelper.GetFullBundleInfoListByContentType + _tabType;
         }
     }
 }
