@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.BoxCollider (only its type is named).
+// Stand-in for UnityEngine.BoxCollider (its center and size: Physics.Shapes.cs).
 namespace UnityEngine
 {
-    public class BoxCollider : Collider { }
+    public partial class BoxCollider : Collider { }
 }
