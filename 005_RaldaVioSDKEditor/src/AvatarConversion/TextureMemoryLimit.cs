@@ -44,7 +44,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             var rulesValue = response.LoadAs<RulesObject>()?.GetRulesValue(
                 CategoryType.UserTab,
                 (int)UploadCommunication.box_texture_memory_size,
-                ValidationMessageType.Error);
+                ValidationMessageType.ERROR);
             var megabytes = rulesValue == null ? 0 : (int)rulesValue;
             if (megabytes <= 0 || megabytes == Megabytes)
                 return;
