@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using EditorHost;
 using RaldaVio.Bundles.Worlds;
 using RaldaVio.SDK.Configs;
@@ -51,20 +50,39 @@ namespace RaldaVio.Tests
             }
         }
 
-        [Fact]
-        public void SampleWorldSpawnsThePlayerAtTheSpawnPoint()
+        static void SampleWorld()
         {
             var sample = Path.Combine(Path.GetDirectoryName(typeof(Host).Assembly.Location), "..", "..", "samples", "World", "Assets", "Scenes");
             Directory.CreateDirectory(Path.Combine(Application.dataPath, "Scenes"));
             File.Copy(Path.Combine(sample, "SampleWorld.unity"), Path.Combine(Application.dataPath, "Scenes", "SampleWorld.unity"));
             EditorSceneManager.OpenScene("Assets/Scenes/SampleWorld.unity");
+        }
 
+        [Fact]
+        public void SampleWorldSpawnsThePlayerAtTheSpawnPoint()
+        {
+            SampleWorld();
             Play();
 
             Assert.True(EditorApplication.isPlaying);
             Assert.Single(UnityEngine.Object.FindObjectsOfType<WorldTestingManager>());
             Assert.True(Vector3.Distance(new Vector3(2, 0, 3), Player().position) < 1e-3f);
             Assert.Equal(1.8f, Player().Find("Camera").localPosition.y, 3);
+        }
+
+        [Fact]
+        public void GrabCarriesTheLookedAtCrateUntilReleased()
+        {
+            SampleWorld();
+            var crate = GameObject.Find("Crate");
+            Play("menu", "grab=1", "look=-3,0");
+            Assert.True(crate.transform.IsChildOf(Player()));
+            Assert.True(crate.GetComponent<Rigidbody>().isKinematic);
+
+            Play("grab=0");
+            Assert.Null(crate.transform.parent);
+            Assert.False(crate.GetComponent<Rigidbody>().isKinematic);
+            Assert.True(crate.transform.position.z < 3);
         }
 
         [Fact]
@@ -129,10 +147,13 @@ namespace RaldaVio.Tests
         }
 
         [Fact]
-        public void NothingSpawnsWithAutolaunchOffOrTwoConfigs()
+        public void NothingSpawnsWithAutolaunchTurnedOffInTheWindowOrTwoConfigs()
         {
             World(Vector3.zero);
-            WorldTestingInitializationManager.Autolaunch = false;
+            RaldaVio.SDK.Editor.UIToolkitWindows.WindowWorldTesting.ShowWindow();
+            Host.RunInput(new[] { ("--click", "Autolaunch") }, 1);
+            Host.CloseAll();
+            Assert.False(WorldTestingInitializationManager.Autolaunch);
             Play();
             Assert.Null(Player());
             Host.ExitPlayMode();

@@ -27,7 +27,7 @@ namespace UnityEngine
 
     public partial class CharacterController : Collider
     {
-        /// <summary>Moves one axis at a time; a step that would go into another solid collider's bounds stops at its face.</summary>
+        /// <summary>Moves one axis at a time; a step that would go into or through another solid collider's bounds stops at its face.</summary>
         public CollisionFlags Move(Vector3 motion)
         {
             var flags = CollisionFlags.None;
@@ -35,13 +35,15 @@ namespace UnityEngine
             {
                 if (motion[i] == 0) continue;
                 var p = transform.position;
+                var swept = bounds;
                 p[i] += motion[i];
                 transform.position = p;
+                swept.Encapsulate(bounds);
                 foreach (var c in Physics.Solid(~0))
                 {
                     var b = bounds;
                     var o = c.bounds;
-                    if (c.transform.IsChildOf(transform) || !b.Intersects(o)) continue;
+                    if (c.transform.IsChildOf(transform) || !swept.Intersects(o)) continue;
                     var back = motion[i] > 0 ? o.min[i] - b.max[i] : o.max[i] - b.min[i];
                     // A collider already overlapped before this step does not block it.
                     if (Math.Abs(back) > Math.Abs(motion[i]) + 1e-4f) continue;
