@@ -57,7 +57,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             SkinnedMeshRenderer visemeMesh = detector.FindVisemeMesh();
             if (visemeMesh == null)
             {
-                report.AddLine("The avatar already had detected visemes.");
+                report.AddLine("The avatar had no detected visemes.");
                 return;
             }
 
