@@ -136,12 +136,12 @@ namespace RaldaVio.SDK.Editor.Helpers
                 Texture2D emissionSrc = null;
                 if (mat.HasProperty("_EmissionMap")) emissionSrc = mat.GetTexture("_EmissionMap") as Texture2D;
                 if (emissionColor.r <= 0.01f && emissionColor.g <= 0.01f && emissionColor.b <= 0.01f && emissionSrc == null) continue;
-                int texPX = Mathf.RoundToInt(uvRects[i].x * albedoResolution);
-                int texPY = Mathf.RoundToInt(uvRects[i].y * albedoResolution);
-                int subW = Mathf.Max(1, Mathf.RoundToInt(uvRects[i].width  * albedoResolution));
-                int subH = Mathf.Max(1, Mathf.RoundToInt(uvRects[i].height * albedoResolution));
-                subW = Mathf.Min(subW, albedoResolution - texPX);
-                subH = Mathf.Min(subH, albedoResolution - texPY);
+                int texPX = Mathf.RoundToInt(uvRects[i].x * atlas.width);
+                int texPY = Mathf.RoundToInt(uvRects[i].y * atlas.height);
+                int subW = Mathf.Max(1, Mathf.RoundToInt(uvRects[i].width  * atlas.width));
+                int subH = Mathf.Max(1, Mathf.RoundToInt(uvRects[i].height * atlas.height));
+                subW = Mathf.Min(subW, atlas.width - texPX);
+                subH = Mathf.Min(subH, atlas.height - texPY);
                 var atlasPixels = atlas.GetPixels(texPX, texPY, subW, subH);
                 if (emissionSrc != null) {
                     var emPixels = ScaleTexture(MakeReadable(emissionSrc), subW, subH).GetPixels();
