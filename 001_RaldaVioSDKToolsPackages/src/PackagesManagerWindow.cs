@@ -638,7 +638,7 @@ namespace RaldaVio.SDK.Tools.Packages
                         EditorApplication.delayCall += (() =>
                         {
                             if (_installingLabel != null)
-                                _installingLabel.text = $"Downloading... {(int)(progress * 100)} %%";
+                                _installingLabel.text = $"Downloading... {(int)(progress * 100)} %";
                         });
                     },
                     (success, error) =>
@@ -824,7 +824,7 @@ namespace RaldaVio.SDK.Tools.Packages
 
             protected static Color ColorHex(string hexa)
             {
-                ColorUtility.TryParseHtmlString("#" + hexa, out var color);
+                ColorUtility.TryParseHtmlString(hexa, out var color);
                 return color;
             }
 
