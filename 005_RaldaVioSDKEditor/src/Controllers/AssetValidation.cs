@@ -261,11 +261,11 @@ namespace RaldaVio.SDK.Editor.Controllers
         {
             switch (bundleType)
             {
-                case CategoryType.Avatar:
+                case CategoryType.Avatars:
                     return AssetValidation.AllowedComponentsListForAvatar;
-                case CategoryType.WearableItem:
+                case CategoryType.Wearables:
                     return AssetValidation.AllowedComponentsListForWearableItem;
-                case CategoryType.BuildingMesh:
+                case CategoryType.BuildingItems:
                     return AssetValidation.AllowedComponentsListForBuildingItem;
                 case CategoryType.AddOnCamera:
                     return null;
@@ -277,7 +277,7 @@ namespace RaldaVio.SDK.Editor.Controllers
 
         private void LoadRules(System.Action<bool> onRulesLoadedCallback)
         {
-            NetworkManager.CreateGetRequest(UrlHelper.BaseImportAddress + UrlHelper.GetRules,
+            NetworkManager.CreateGetRequest(UrlHelper.GetRules,
                 response => OnLoadValidationRulesCompleted(response, onRulesLoadedCallback),
                 null, null, null
             );
