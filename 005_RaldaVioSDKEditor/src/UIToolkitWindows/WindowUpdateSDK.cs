@@ -48,7 +48,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
         {
             EditorApplication.delayCall += () =>
             {
-                Resources.FindObjectsOfTypeAll<WindowBuildAndUpload>().ToList().ForEach(window => window.Close());
+                Resources.FindObjectsOfTypeAll<WindowUpdateSDK>().ToList().ForEach(window => window.Close());
             };
         }
 
