@@ -30,6 +30,7 @@ namespace RaldaVio.Tests
         [Fact]
         public void UploadHistoryMenuOpensTheHistoryView()
         {
+            LoginController.LogOut();
             Assert.True(Host.RunMenu("Dorranix SDK/Upload History"));
             var root = Window<UploadHistoryWindow>().rootVisualElement;
             foreach (var name in new[] { "WindowUploadHistory", "UploadsScrollViewbody", "uploadsContainer", "EmptyState", "ErrorState", "ButtonEventAdd" })
