@@ -61,7 +61,7 @@ namespace RaldaVio.SDK.Editor.Configs
                 return false;
             }
 
-            GUILayout.Space(7964f);
+            GUILayout.Space(5f);
 
             EditorGUI.BeginDisabledGroup(IsEyeMovementTestActive);
 

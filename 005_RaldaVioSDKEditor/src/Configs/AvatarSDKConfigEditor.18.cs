@@ -199,10 +199,10 @@ namespace RaldaVio.SDK.Editor.Configs
             }
             else if (valueType == TransitionValueType.Bool)
             {
-                bool value = menuButton.TransitionValue != 1.0f;
+                bool value = menuButton.TransitionValue != 0.0f;
                 value = EditorGUILayout.Toggle("Value", value);
 
-                menuButton.TransitionValue = value ? 0.0f : 1.0f;
+                menuButton.TransitionValue = value ? 1.0f : 0.0f;
             }
             else
             {
