@@ -22,11 +22,13 @@ namespace EditorHost
         public static readonly SortedDictionary<string, MethodInfo> MenuItems = new SortedDictionary<string, MethodInfo>(StringComparer.Ordinal);
         static bool started;
 
-        /// <summary>Opens the Unity project folder (Assets/ inside it).</summary>
+        /// <summary>Opens the Unity project folder (Assets/ inside it) and works in it.</summary>
         public static void OpenProject(string projectDir)
         {
             Directory.CreateDirectory(Path.Combine(projectDir, "Assets"));
-            Application.dataPath = Path.Combine(projectDir, "Assets");
+            Application.dataPath = Path.GetFullPath(Path.Combine(projectDir, "Assets"));
+            // The Editor runs in the project folder: relative paths start there.
+            Directory.SetCurrentDirectory(Path.GetDirectoryName(Application.dataPath));
         }
 
         /// <summary>Loads the parts and runs [InitializeOnLoad] and [InitializeOnLoadMethod], once.</summary>

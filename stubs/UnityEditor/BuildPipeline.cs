@@ -1,5 +1,6 @@
 // Stand-in for UnityEditor.BuildPipeline.BuildAssetBundles and its types: each bundle is written as one file that
 // lists its assets (the engine's bundle format is not rebuilt); a missing asset fails the build (null manifest).
+// As the engine, it keeps the report of the last build in Library/LastBuild.buildreport (one packed entry per bundle).
 // UnityEditor.Modules.ModuleManager answers that the Windows build support is installed.
 using System;
 using System.IO;
@@ -36,8 +37,15 @@ namespace UnityEditor
                 return null;
             }
             Directory.CreateDirectory(outputPath);
-            foreach (var b in builds)
-                File.WriteAllLines(Path.Combine(outputPath, b.assetBundleName), new[] { "AssetBundle " + b.assetBundleName + " for " + target }.Concat(b.assetNames ?? new string[0]));
+            var report = new Build.Reporting.BuildReport();
+            report.packedAssets = builds.Select(b =>
+            {
+                var file = Path.Combine(outputPath, b.assetBundleName);
+                File.WriteAllLines(file, new[] { "AssetBundle " + b.assetBundleName + " for " + target }.Concat(b.assetNames ?? new string[0]));
+                return new Build.Reporting.PackedAssets { name = b.assetBundleName, overhead = (ulong)new FileInfo(file).Length };
+            }).ToArray();
+            Directory.CreateDirectory(AssetDatabase.ToFullPath("Library"));
+            File.WriteAllText(AssetDatabase.ToFullPath("Library/LastBuild.buildreport"), AssetJson.WriteAsset(report, new UnityEngine.Object[0]).ToString());
             return new AssetBundleManifest(builds.Select(b => b.assetBundleName).ToArray());
         }
     }

@@ -113,9 +113,11 @@ namespace UnityGLTF
             this.context = context;
         }
 
-        /// <summary>The path of the file a save would write: the name in the folder, with the extension.</summary>
+        /// <summary>The path of the file a save would write: the name in the folder, with the extension. An extension
+        /// given as a hidden-string token can't be read, so for a name already saved it is that saved file.</summary>
         public static string GetFileName(string directory, string fileNameThatMayHaveExtension, string requiredExtension)
         {
+            if (saved.TryGetValue(Path.Combine(directory, fileNameThatMayHaveExtension), out var file) && !requiredExtension.Contains(".")) return file;
             var ext = requiredExtension.StartsWith(".") ? requiredExtension : "." + requiredExtension;
             var path = Path.Combine(directory, fileNameThatMayHaveExtension);
             return Path.GetExtension(path).Equals(ext, StringComparison.OrdinalIgnoreCase) ? path : path + ext;
@@ -124,10 +126,12 @@ namespace UnityGLTF
         /// <summary>The glTF node index of an exported transform, -1 when it was not exported.</summary>
         public int GetTransformIndex(Transform transform) => transform != null && nodes.TryGetValue(transform, out var n) ? n.LogicalIndex : -1;
 
+        static readonly Dictionary<string, string> saved = new Dictionary<string, string>();
+
         public void SaveGLB(string path, string fileName)
         {
             Directory.CreateDirectory(path);
-            Build().SaveGLB(GetFileName(path, fileName, ".glb"));
+            Build().SaveGLB(saved[Path.Combine(path, fileName)] = GetFileName(path, fileName, ".glb"));
         }
 
         ModelRoot Build()

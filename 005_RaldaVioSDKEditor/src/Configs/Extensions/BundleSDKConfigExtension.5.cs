@@ -179,7 +179,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         private long GetBundleUncompressedSize()
         {
             var size = 0L;
-            const string CONTENT_FILE_NAME = "StreamingAssets/2aa/BuildReport.content-build.json";
+            const string CONTENT_FILE_NAME = "Library/LastBuild.buildreport";
             var path = "Assets/BuildReport.asset";
 
             File.Copy(CONTENT_FILE_NAME, path, true);

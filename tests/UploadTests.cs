@@ -1,0 +1,149 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using ApiServer;
+using EditorHost;
+using Newtonsoft.Json.Linq;
+using RaldaVio.Bundles.Configs;
+using RaldaVio.SDK.Configs;
+using RaldaVio.SDK.Editor.Controllers;
+using RaldaVio.SDK.Editor.UIToolkitWindows;
+using RaldaVio.User;
+using RaldaVio.User.Authentication;
+using UnityEngine.UIElements;
+using UnityEditor;
+using UnityEngine;
+using Xunit;
+
+namespace RaldaVio.Tests
+{
+    // Build & Upload from the inspectors against the back end's stand-in, signed in as the login window does.
+    public class UploadTests : IDisposable
+    {
+        readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+        readonly Server server;
+
+        public UploadTests()
+        {
+            var users = Path.Combine(dir, "users.json");
+            File.WriteAllText(users, "[{ \"Name\": \"maker\", \"Password\": \"right\", \"Tier\": \"Unrestricted\", \"Developer\": true, \"MaxBundles\": 5 }]");
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            var port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            server = new Server(port, users, Path.Combine(dir, "store"));
+            server.Start();
+            Environment.SetEnvironmentVariable("RALDAVIO_SERVER", "http://127.0.0.1:" + port);
+            Host.Start();
+            Host.OpenProject(Path.Combine(dir, "project"));
+            Host.Frames(1);
+            var signedIn = false;
+            LoginController.Login(new LoginModel("maker", "right"), user => signedIn = true, null);
+            Until(() => signedIn);
+        }
+
+        public void Dispose()
+        {
+            Host.CloseAll();
+            LoginController.LogOut();
+            Environment.SetEnvironmentVariable("RALDAVIO_SERVER", null);
+            server.Stop();
+        }
+
+        static void Until(Func<bool> done, int seconds = 60)
+        {
+            for (var until = DateTime.Now.AddSeconds(seconds); !done() && DateTime.Now < until;) Host.Frames(1);
+            if (!done()) { Console.WriteLine(Host.DescribeUI()); foreach (var e in Debug.Entries) Console.WriteLine(e); }
+            Assert.True(done());
+        }
+
+        static T Window<T>() where T : EditorWindow => EditorWindow.OpenWindows.OfType<T>().FirstOrDefault(w => w);
+
+        /// <summary>A plain humanoid with one skinned mesh and material, its SDK config filled in as a creator would.</summary>
+        static GameObject Avatar()
+        {
+            var root = new GameObject("Avatar");
+            var bones = new Dictionary<string, Transform>();
+            void Bone(string bone, string parent, Vector3 position)
+            {
+                var t = new GameObject(bone).transform;
+                t.SetParent(parent == null ? root.transform : bones[parent], false);
+                t.position = position;
+                bones[bone] = t;
+            }
+            Bone("Hips", null, new Vector3(0, 1f, 0));
+            Bone("Spine", "Hips", new Vector3(0, 1.2f, 0));
+            Bone("Head", "Spine", new Vector3(0, 1.6f, 0));
+            foreach (var (side, x) in new[] { ("Left", -1f), ("Right", 1f) })
+            {
+                Bone(side + "UpperLeg", "Hips", new Vector3(0.1f * x, 0.95f, 0));
+                Bone(side + "LowerLeg", side + "UpperLeg", new Vector3(0.1f * x, 0.5f, 0));
+                Bone(side + "Foot", side + "LowerLeg", new Vector3(0.1f * x, 0.08f, 0));
+                Bone(side + "UpperArm", "Spine", new Vector3(0.2f * x, 1.45f, 0));
+                Bone(side + "LowerArm", side + "UpperArm", new Vector3(0.45f * x, 1.45f, 0));
+                Bone(side + "Hand", side + "LowerArm", new Vector3(0.7f * x, 1.45f, 0));
+            }
+            root.AddComponent<Animator>().avatar = AvatarBuilder.BuildHumanAvatar(root,
+                new HumanDescription { human = bones.Keys.Select(b => new HumanBone { boneName = b, humanName = b }).ToArray() });
+            var skin = new GameObject("Body");
+            skin.transform.SetParent(root.transform, false);
+            var leaves = new[] { "Head", "LeftHand", "RightHand", "LeftFoot", "RightFoot" }.Select(l => bones[l]).ToArray();
+            var vertices = leaves.SelectMany(b => new[] { b.position, b.position + new Vector3(0.05f, 0, 0), b.position + new Vector3(0, 0.05f, 0) }).ToList();
+            var mesh = new Mesh { name = "Body" };
+            mesh.SetVertices(vertices);
+            mesh.triangles = Enumerable.Range(0, vertices.Count).ToArray();
+            mesh.RecalculateNormals();
+            mesh.boneWeights = Enumerable.Range(0, vertices.Count).Select(i => new BoneWeight { boneIndex0 = i / 3, weight0 = 1 }).ToArray();
+            mesh.bindposes = leaves.Select(b => b.worldToLocalMatrix * skin.transform.localToWorldMatrix).ToArray();
+            var smr = skin.AddComponent<SkinnedMeshRenderer>();
+            smr.sharedMesh = mesh;
+            smr.bones = leaves;
+            smr.rootBone = bones["Hips"];
+            smr.sharedMaterial = new Material(Shader.Find("Universal Render Pipeline/Lit")) { name = "Skin" };
+
+            var config = root.AddComponent<AvatarSDKConfig>();
+            config.Config = root.GetComponent<AvatarConfig>();
+            config.Config.Tags = 2;
+            config.AssetName = "Test Avatar";
+            config.AssetDescription = "A plain humanoid with one skinned mesh and one material.";
+            config.PreviewTexture = Preview();
+            return root;
+        }
+
+        /// <summary>A preview picture of the size uploads take, as an asset of the project.</summary>
+        static Texture2D Preview()
+        {
+            var texture = new Texture2D(630, 410);
+            File.WriteAllBytes(Path.Combine(Application.dataPath, "Preview.png"), texture.EncodeToPNG());
+            AssetDatabase.Refresh();
+            return AssetDatabase.LoadAssetAtPath<Texture2D>("Assets/Preview.png");
+        }
+
+        [Fact]
+        public void AvatarPassesValidationAndUploadsBundleDataAndPreviewModel()
+        {
+            Avatar();
+            Host.Inspect("Avatar");
+            Host.RunInput(new[] { ("--click", "Confirm"), ("--click", "BuildAndUploadToDorranix") }, 1);
+            // Only warnings (no toe bones, straight legs): Continue opens the build window.
+            Until(() => Window<WindowIssuesInfo>() != null);
+            Host.Click(Host.FindElement("Continue", false));
+            Until(() => Window<WindowBuildAndUpload>()?.rootVisualElement.Q("LoadingLogo")?.style.display == DisplayStyle.None);
+            Host.Click(Host.FindElement("BuildButton", false));
+            Until(() => Window<WindowPopUpInfo>()?.rootVisualElement.Q<Label>("Title")?.text == "Upload Complete", 120);
+
+            var upload = Path.Combine(dir, "store", "uploads", "1");
+            var record = JObject.Parse(File.ReadAllText(Path.Combine(upload, "record.json")));
+            Assert.Equal("Test Avatar", (string)record["Dto"]["Name"]);
+            Assert.Equal(1, (int)record["Status"]);
+            Assert.Equal(1, (int)record["PreviewStatus"]);
+            Assert.True(File.Exists(Path.Combine(upload, "image")));
+            // The bundle and the preview model arrive encrypted: neither reads as what was built.
+            Assert.DoesNotContain("AssetBundle", System.Text.Encoding.UTF8.GetString(File.ReadAllBytes(Path.Combine(upload, "bundle"))));
+            Assert.NotEqual("glTF", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(Path.Combine(upload, "preview.glb")), 0, 4));
+        }
+    }
+}
