@@ -15,7 +15,6 @@ using RaldaVio.Common.SizeConvert;
 using RaldaVio.Bundles.Worlds;
 using RaldaVio.SDK.Configs;
 using RaldaVio.Helpers;
-using RaldaVio.SDK.Tools;
 
 namespace RaldaVio.SDK.Editor.Configs
 {
@@ -125,7 +124,7 @@ namespace RaldaVio.SDK.Editor.Configs
                 var freeLimit = Target.WorldLimitations.Free;
                 (canUpload, warningMessage) = Extension.GetWorldsUsageInfo(freeLimit.Count, freeLimit.MaxCount);
                 EditorGUILayout.LabelField($"Worlds available / total worlds: {freeLimit.Count}/{freeLimit.MaxCount}");
-                EditorGUILayout.LabelField($"Size available {freeLimit.AvailableSize.FormatSize()}");
+                EditorGUILayout.LabelField($"Size available {SizeConverter.FormatSize(freeLimit.AvailableSize)}");
             }
             else
             {

@@ -8,6 +8,7 @@ using RaldaVio.Bundles;
 using RaldaVio.Bundles.Configs;
 using RaldaVio.Bundles.Worlds;
 using RaldaVio.Common;
+using RaldaVio.Common.Response;
 using RaldaVio.SDK.Configs;
 using RaldaVio.SDK.Controllers;
 using RaldaVio.SDK.Editor.Configs.Extensions;
@@ -385,9 +386,9 @@ namespace RaldaVio.SDK.Editor.Configs
                     UrlHelper.GetFullBundleInfoListByContentType +
                     CategoryType.Worlds, result =>
                     {
-                        if (result.Status)
+                        if (result.Status == ResponseStatus.SUCCESS)
                         {
-                            if (result.Method == "GET")
+                            if (result.Url != null)
                             {
                                 if (result.Error == null && result.Data != null)
                                 {
@@ -403,7 +404,7 @@ namespace RaldaVio.SDK.Editor.Configs
                                     }
 
                                     _uploadedWorldsDisplay = Target.UploadedWorlds.Select(w => w.Name).ToArray();
-                                    Target.UploadedWorldNames =
+                                    _uploadedWorldsDisplay =
                                         Target.UploadedWorlds.Select(w => w.Name).ToArray();
                                 }
                             }

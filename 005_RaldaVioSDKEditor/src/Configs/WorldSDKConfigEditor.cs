@@ -172,7 +172,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
         private void CapturePreview360Picture(Camera camera, ref Cubemap previewTexture)
         {
-            string targetSceneFilePath = GetPreviewPictureRelativeFilePath(Target.PreviewImageFileName);
+            string targetSceneFilePath = GetPreviewPictureRelativeFilePath("Preview360Capture");
             string fullPath = System.IO.Path.Combine(System.IO.Directory.GetParent(Application.dataPath).FullName, targetSceneFilePath);
             CreateDirectoryIfDoNotExist(fullPath);
             if (!System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(fullPath)))
