@@ -42,7 +42,7 @@ namespace UnityEngine
             return mine;
         }
 
-        public static string Text(object label) => label is GUIContent c ? c.text ?? c.tooltip ?? "" : label as string ?? (label as Texture)?.name ?? "";
+        public static string Text(object label) => label is GUIContent c ? (string.IsNullOrEmpty(c.text) ? c.tooltip ?? "" : c.text) : label as string ?? (label as Texture)?.name ?? "";
 
         static bool Take(bool click, string label, string name, out string value)
         {
