@@ -8,7 +8,9 @@ using System.Security.Cryptography;
 using System.Text;
 using Newtonsoft.Json;
 using RaldaVio.AvatarTransfer.Contract;
+using RaldaVio.SDK.Configs;
 using RaldaVio.SDK.Editor.AvatarConversion;
+using UnityEditor;
 using UnityEngine;
 using Xunit;
 
@@ -32,7 +34,55 @@ namespace RaldaVio.Tests
             var error = Assert.Throws<ImportException>(() => new ExportFolderReader().Read(folder));
             Assert.Contains("Rig.json", error.Message);
         }
+
         static readonly string[] Bones = { "Hips", "Spine", "Chest", "Neck", "Head", "LeftUpperLeg", "LeftLowerLeg", "LeftFoot", "RightUpperLeg", "RightLowerLeg", "RightFoot", "LeftUpperArm", "LeftLowerArm", "LeftHand", "RightUpperArm", "RightLowerArm", "RightHand" };
+
+        [Fact]
+        public void ConverterMenuTurnsTheExportIntoAPrefab()
+        {
+            var project = NewFolder();
+            EditorHost.Host.OpenProject(project);
+            var folder = MakeExport(Path.Combine(project, "Exports", "Sample"));
+            // The texture-memory rules request goes to a closed loopback port, not the real back end: the limit stays 160 MB.
+            Environment.SetEnvironmentVariable("RALDAVIO_SERVER", "http://127.0.0.1:9");
+            try
+            {
+                Assert.True(EditorHost.Host.RunMenu("Dorranix SDK/Avatar Converter"));
+                EditorHost.Host.Frames(1);
+                EditorHost.Host.RunInput(new[] { ("--answer", folder), ("--click", "source-browse-button"), ("--click", "convert-button") }, 1);
+            }
+            finally
+            {
+                EditorHost.Host.CloseAll();
+                Environment.SetEnvironmentVariable("RALDAVIO_SERVER", null);
+            }
+
+            var prefabFile = Directory.GetFiles(Path.Combine(project, "Assets"), "*.prefab", SearchOption.AllDirectories).Single();
+            var prefab = AssetDatabase.LoadAssetAtPath<GameObject>(AssetDatabase.ToAssetPath(prefabFile));
+            Assert.Equal("Sample Avatar", prefab.GetComponent<AvatarSDKConfig>().AssetName);
+            Assert.True(prefab.GetComponent<Animator>().avatar.isHuman);
+            var body = prefab.GetComponentInChildren<SkinnedMeshRenderer>();
+            Assert.Equal(3, body.sharedMesh.vertexCount);
+            Assert.Equal("skin", body.sharedMaterials.Single().name);
+            Assert.Equal(2, body.bones.Length);
+        }
+
+        [Fact]
+        public void AFailingStepRollsTheImportBack()
+        {
+            var project = NewFolder();
+            EditorHost.Host.OpenProject(project);
+            var package = new ExportFolderReader().Read(MakeExport(Path.Combine(project, "Exports", "Broken"), "missing"));
+            var catalog = new ShaderTargetCatalog();
+            var targets = new MaterialTargetSelection(catalog.Fallback, catalog.Fallback, catalog.EffectTarget, package.GetEffectOnlyMaterialIds());
+
+            int Roots() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects().Count(root => root.name == "Sample Avatar");
+            var roots = Roots();
+            var error = Assert.Throws<ImportException>(() => new AvatarConversionImporter().Import(package, new AvatarImportOptions(targets, new TextureSizeLimits(0), 160)));
+            Assert.Contains("missing", error.Message);
+            Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(project, "Assets", "MarketAvatarConvert", "Assets", "Imported")));
+            Assert.Equal(roots, Roots());
+        }
 
         /// <summary>Writes an export folder; the renderer uses the mesh id given.</summary>
         internal static string MakeExport(string folder, string rendererMeshId = "body")
