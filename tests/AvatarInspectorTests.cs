@@ -56,7 +56,7 @@ namespace RaldaVio.Tests
             Assert.Equal("RightEye", config.EyeMovement.EyeBoneRight.name);
             Assert.Equal(Enumerable.Range(0, Visemes.Length), config.LipSync.VisemeIds);
             lock (Debug.Entries)
-                Assert.DoesNotContain(Debug.Entries.Skip(logged), e => e.Item1 == LogType.Error || e.Item1 == LogType.Exception);
+                Assert.DoesNotContain(Debug.Entries.Skip(logged), e => (e.Item1 == LogType.Error || e.Item1 == LogType.Exception) && !e.Item2.Contains("Packages Manager")); // the packages check at start-up logs its own errors whenever its notes arrive
             Host.CloseAll();
         }
 
