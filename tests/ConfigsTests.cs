@@ -24,7 +24,7 @@ namespace RaldaVio.Tests
             DataController.ClearUser();
             var root = new GameObject(name);
             var sdk = root.AddComponent<TSDK>();
-            sdk.Config = root.AddComponent<TConfig>();
+            sdk.Config = root.GetComponent<TConfig>();
             return sdk;
         }
 
