@@ -179,12 +179,12 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         private long GetBundleUncompressedSize()
         {
             var size = 0L;
-            const string CONTENT_FILE_NAME = "StreamingAssets/2aa/BuildReport.content-build.json";
-            var path = "Assets/BuildReport.asset";
+            const string CONTENT_FILE_NAME = LAST_BUNDLE_REPORT;
+            var path = DESTINATION_BUNDLE_REPORT;
 
             File.Copy(CONTENT_FILE_NAME, path, true);
             AssetDatabase.ImportAsset(path);
-            size = AssetDatabase.LoadAssetAtPath<BuildReport>(path).packedAssets.Sum(item => (long)item.overhead);
+            size = GetComponentFootprint(AssetDatabase.LoadAssetAtPath<BuildReport>(path).packedAssets);
             AssetDatabase.DeleteAsset(path);
 
             return size;
