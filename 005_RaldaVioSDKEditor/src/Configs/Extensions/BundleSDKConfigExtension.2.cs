@@ -192,7 +192,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 List<SDKConfig> relatedComponents = BundleConfig.GetComponentsInChildren<SDKConfig>(true).ToList();
                 IssuesCollector.AddIssue(new IssueInfo(LM.Get(LocalizationSDK.AvatarBundleConfig_DetectBundleObjectConfigComponents_ErrorTitle), LM.Get(LocalizationSDK.AvatarBundleConfig_DetectBundleObjectConfigComponents_ErrorMessage), IssueType.Error, () =>
                 {
-                    relatedComponents.RemoveAll(related => related == bundleObjectConfig[0]);
+                    relatedComponents.RemoveAll(related => related.gameObject == bundleObjectConfig[0].gameObject);
                     foreach (var toDestroy in relatedComponents)
                     {
                         if (toDestroy != null)
