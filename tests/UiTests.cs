@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using EditorHost;
 using RaldaVio.SDK.Editor;
 using RaldaVio.SDK.Editor.Controllers;
@@ -14,29 +16,92 @@ namespace RaldaVio.Tests
     // The editor windows as the host shows them: opened by their menu item or their caller, driven by clicks.
     public class UiTests : IDisposable
     {
+        readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+        ApiServer.Server server;
+
         public UiTests()
         {
             Host.Start();
-            Host.OpenProject(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName);
+            Host.OpenProject(dir);
             Host.Frames(1);
+            LoginController.LogOut();
         }
 
-        public void Dispose() => Host.CloseAll();
+        public void Dispose()
+        {
+            Host.CloseAll();
+            LoginController.LogOut();
+            server?.Stop();
+            Environment.SetEnvironmentVariable("RALDAVIO_SERVER", null);
+        }
+
+        // The back end's stand-in on a free port, with one user; the parts' addresses point at it.
+        void StartServer()
+        {
+            var users = Path.Combine(dir, "users.json");
+            File.WriteAllText(users, "[{ \"Name\": \"maker\", \"Password\": \"right\" }]");
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            var port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            server = new ApiServer.Server(port, users, Path.Combine(dir, "store"));
+            server.Start();
+            Environment.SetEnvironmentVariable("RALDAVIO_SERVER", "http://127.0.0.1:" + port);
+        }
 
         static T Window<T>() where T : EditorWindow => EditorWindow.OpenWindows.OfType<T>().SingleOrDefault();
 
         static string[] Texts(VisualElement root, string name) => root.Query<Label>(name).ToList().Select(l => l.text).ToArray();
 
-        [Fact]
-        public void UploadHistoryMenuOpensTheHistoryView()
+        // Frames until the condition holds (web replies arrive on frames).
+        static void FramesUntil(Func<bool> done)
         {
-            LoginController.LogOut();
-            Assert.True(Host.RunMenu("Dorranix SDK/Upload History"));
-            var root = Window<UploadHistoryWindow>().rootVisualElement;
-            foreach (var name in new[] { "WindowUploadHistory", "UploadsScrollViewbody", "uploadsContainer", "EmptyState", "ErrorState", "ButtonEventAdd" })
-                Assert.NotNull(root.Q(name));
-            // Without a token the window asks to sign in.
-            Assert.Equal("ERROR Loading Upload History", root.Q<Label>("LabelRecordsCount").text);
+            for (var until = DateTime.Now.AddSeconds(20); !done() && DateTime.Now < until;) Host.Frames(1);
+        }
+
+        [Theory]
+        [InlineData("Welcome Window", typeof(WindowWelcome), "ButtonsHolder", "Avatars", "World", "Building Items", "Wearable Items", "Show at startup", "Popup")]
+        [InlineData("Dorranix Window", typeof(WindowDorranixMain), "login_page", "Username", "Password", "Log in", "main_page", "feedback_page", "patch_note_page", "text_dorranix_sdk_version")]
+        [InlineData("Check Update Window", typeof(WindowUpdateSDK), "Title", "Text", "UpdateText1", "LoadingBar", "Button")]
+        [InlineData("World Testing Window", typeof(WindowWorldTesting), "windowWorldTestingButtonsContainer", "Documentation", "Autolaunch")]
+        [InlineData("Upload History", typeof(UploadHistoryWindow), "WindowUploadHistory", "UploadsScrollViewbody", "uploadsContainer", "EmptyState", "ErrorState", "ButtonEventAdd")]
+        public void MenuItemOpensItsWindow(string item, Type window, params string[] names)
+        {
+            Assert.True(Host.RunMenu("Dorranix SDK/" + item));
+            Host.Frames(2);
+            var root = EditorWindow.OpenWindows.Single(window.IsInstanceOfType).rootVisualElement;
+            foreach (var name in names) Assert.NotNull(root.Q(name));
+        }
+
+        [Fact]
+        public void UploadHistoryAsksToSignInWithoutAToken()
+        {
+            Host.RunMenu("Dorranix SDK/Upload History");
+            Assert.Equal("Sign in to synchronize the latest upload history from the server.", Window<UploadHistoryWindow>().rootVisualElement.Q<Label>("LabelErrorMessage").text);
+        }
+
+        [Fact]
+        public void UpdateWindowFindsNoUpdateWhenTheServerHasThisVersion()
+        {
+            StartServer();
+            Host.RunMenu("Dorranix SDK/Check Update Window");
+            var title = Window<WindowUpdateSDK>().rootVisualElement.Q<Label>("Text");
+            FramesUntil(() => title.text == "No update has been found.");
+            Assert.Equal("No update has been found.", title.text);
+        }
+
+        [Fact]
+        public void DorranixWindowSignsInAndShowsTheUserAndTheirAvatars()
+        {
+            StartServer();
+            Host.RunMenu("Dorranix SDK/Dorranix Window");
+            var root = Window<WindowDorranixMain>().rootVisualElement;
+            Host.SetValue(Host.FindElement("Username", true), "maker");
+            Host.SetValue(Host.FindElement("Password", true), "right");
+            Host.Click(Host.FindElement("Log in", false));
+            FramesUntil(() => root.Q("main_page").style.display != DisplayStyle.None && root.Q("Avatars").Q<Label>("quantity").text == "0");
+            Assert.Equal("maker", root.Q<Label>("username").text);
+            Assert.Equal(DisplayStyle.None, root.Q("login_page").style.display.value);
         }
 
         [Fact]

@@ -41,6 +41,7 @@ namespace EditorHost
             Console.WriteLine("Menu items:");
             foreach (var item in Host.MenuItems.Keys) Console.WriteLine("  " + item);
             if (scene != null) UnityEditor.SceneManagement.EditorSceneManager.OpenScene(scene);
+            Host.Frames(1); // the editor's first frame: what the load hooks put off (delayCall) runs before any user input
             if (menu != null)
             {
                 Console.WriteLine("Menu: " + menu);

@@ -21,7 +21,9 @@ namespace UnityEditor
         bool guiCreated;
 
         public VisualElement rootVisualElement => root ?? (root = new VisualElement { name = "rootVisualContainer" });
-        public GUIContent titleContent { get; set; } = new GUIContent("");
+        public GUIContent titleContent { get; set; }
+
+        public EditorWindow() { titleContent = new GUIContent(GetType().Name); }
         public Rect position { get; set; } = new Rect(0, 0, 640, 480);
         public Vector2 minSize { get; set; } = new Vector2(100, 100);
         public Vector2 maxSize { get; set; } = new Vector2(4000, 4000);
