@@ -90,7 +90,7 @@ namespace RaldaVio.SDK.Editor.PreviewModel
 
                 GLTFSceneExporter sceneExporter = new GLTFSceneExporter(new[] { exportCopy.transform }, context);
                 sceneExporter.SaveGLB(outputFolder, fileName);
-                exportedFilePath = GLTFSceneExporter.GetFileName(outputFolder, fileName, aa.ý.ÛС());
+                exportedFilePath = GLTFSceneExporter.GetFileName(outputFolder, fileName, GLB_EXTENSION);
 
                 return true;
             }
