@@ -65,6 +65,7 @@ namespace EditorHost
             }
             Console.Write(Host.DescribeUI());
             if (play) Console.Write(Host.DescribePlay());
+            UnityEditor.EditorApplication.Exit(0); // the Editor closes: its quitting hooks run
             Console.WriteLine("Log:");
             lock (Debug.Entries)
                 foreach (var (type, message) in Debug.Entries.Skip(printed)) Console.WriteLine($"  [{type}] {message}");

@@ -75,7 +75,7 @@ namespace UnityEditor
             else if (ext == ".unity") e.main = new SceneAsset();
             else if (IsJson(full))
             {
-                var objects = AssetJson.ReadAsset(JObject.Parse(File.ReadAllText(full)));
+                var objects = AssetJson.ReadAsset(JObject.Parse(File.ReadAllText(full)), path);
                 if (objects.Count == 0) return null;
                 e.main = objects[0];
                 e.subs.AddRange(objects.Skip(1));

@@ -177,6 +177,9 @@ namespace UnityEditor
         {
             public readonly Dictionary<string, GameObject> byPath = new Dictionary<string, GameObject>();
             readonly Dictionary<int, Object> inlined = new Dictionary<int, Object>();
+            // the file being read: references into it are its own objects (reading it again would never end)
+            public string ownPath;
+            public List<Object> own = new List<Object>();
 
             public Object NewObject(JObject json)
             {
@@ -244,6 +247,7 @@ namespace UnityEditor
                 {
                     var at = FindType((string)r["$type"]) ?? t;
                     var name = (string)r["$name"];
+                    if ((string)assetPath == ownPath) return own.FirstOrDefault(o => at.IsInstanceOfType(o) && o.name == name);
                     return AssetDatabase.LoadAllAssetsAtPath((string)assetPath).FirstOrDefault(o => at.IsInstanceOfType(o) && o.name == name)
                         ?? AssetDatabase.LoadAssetAtPath((string)assetPath, at);
                 }
@@ -302,10 +306,11 @@ namespace UnityEditor
         }
 
         /// <summary>Makes the objects of an asset form: the main object first, then the sub-assets.</summary>
-        public static List<Object> ReadAsset(JObject json)
+        public static List<Object> ReadAsset(JObject json, string path = null)
         {
-            var r = new Reader();
+            var r = new Reader { ownPath = path };
             var made = ((JArray)json["objects"]).Cast<JObject>().Select(o => (o, obj: r.NewObject(o))).Where(x => x.obj != null).ToList();
+            r.own.AddRange(made.Select(x => x.obj));
             foreach (var (o, obj) in made)
             {
                 r.Fill(obj, (JObject)o["fields"]);
