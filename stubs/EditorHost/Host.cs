@@ -25,8 +25,10 @@ namespace EditorHost
         /// <summary>Opens the Unity project folder (Assets/ inside it).</summary>
         public static void OpenProject(string projectDir)
         {
+            projectDir = Path.GetFullPath(projectDir);
             Directory.CreateDirectory(Path.Combine(projectDir, "Assets"));
             Application.dataPath = Path.Combine(projectDir, "Assets");
+            Directory.SetCurrentDirectory(projectDir); // the Editor runs in its project folder: "Assets/..." paths resolve there
         }
 
         /// <summary>Loads the parts and runs [InitializeOnLoad] and [InitializeOnLoadMethod], once.</summary>

@@ -1,0 +1,117 @@
+using System;
+using System.IO;
+using System.Linq;
+using EditorHost;
+using RaldaVio.SDK.Controllers;
+using RaldaVio.SDK.Editor.UIToolkitWindows;
+using UnityEditor;
+using UnityEditor.SceneManagement;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UIElements;
+using Xunit;
+
+namespace RaldaVio.Tests
+{
+    // The jobs the Editor starts by itself (load hooks, quitting), Check And Fix Settings and the Welcome window's scenes.
+    public class StartupTests : IDisposable
+    {
+        readonly string project;
+        readonly bool showWelcome = DataController.ShowAtStartUpWelcomeView;
+
+        public StartupTests()
+        {
+            Host.Start();
+            project = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            Host.OpenProject(project);
+            Host.Frames(1);
+        }
+
+        public void Dispose()
+        {
+            Host.CloseAll();
+            DataController.ShowAtStartUpWelcomeView = showWelcome;
+        }
+
+        static WindowWelcome Welcome() => EditorWindow.OpenWindows.OfType<WindowWelcome>().SingleOrDefault();
+
+        static string[] Logged(int from) => Debug.Entries.Skip(from).Select(e => e.message).ToArray();
+
+        [Fact]
+        public void StartOpensTheWelcomeWindowOnlyWhenShowAtStartupIsOn()
+        {
+            DataController.ShowAtStartUpWelcomeView = true;
+            Host.Reload();
+            Host.Frames(1);
+            Assert.NotNull(Welcome());
+
+            DataController.ShowAtStartUpWelcomeView = false;
+            Host.Reload();
+            Host.Frames(1);
+            Assert.Null(Welcome());
+        }
+
+        [Fact]
+        public void CheckAndFixSettingsRepairsAWrongSettingThenSaysConfigured()
+        {
+            Assert.True(Host.RunMenu("Dorranix SDK/Check And Fix Settings"));
+            PlayerSettings.colorSpace = ColorSpace.Gamma;
+            var logged = Debug.Entries.Count;
+
+            Assert.True(Host.RunMenu("Dorranix SDK/Check And Fix Settings"));
+            Assert.Equal(ColorSpace.Linear, PlayerSettings.colorSpace);
+            Assert.Contains(Logged(logged), m => m.StartsWith("[Dialog] RaldaVio Essentials: Project settings compliance repaired 1 setting"));
+
+            logged = Debug.Entries.Count;
+            Assert.True(Host.RunMenu("Dorranix SDK/Check And Fix Settings"));
+            Assert.Contains(Logged(logged), m => m.StartsWith("[Dialog] Unity Editor Settings: The settings are now configured"));
+        }
+
+        [Fact]
+        public void WelcomeCopiesTheTemplateSceneOpensItAndOffersTheExistingCopy()
+        {
+            var template = "Assets/RaldaVioTemplates/ItemsTemplate/Scenes/AvatarsScene.unity";
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(project, template)));
+            EditorSceneManager.NewScene(NewSceneSetup.EmptyScene);
+            new GameObject("Stage");
+            EditorSceneManager.SaveScene(SceneManager.GetActiveScene(), template);
+            Assert.True(Host.RunMenu("Dorranix SDK/Welcome Window"));
+
+            Host.Click(Host.FindElement("Avatars", false));
+            Assert.Equal("Assets/#User/SceneTemplates/AvatarsScene.unity", SceneManager.GetActiveScene().path);
+            Assert.Contains(SceneManager.GetActiveScene().GetRootGameObjects(), go => go.name == "Stage");
+
+            Host.Click(Host.FindElement("Avatars", false));
+            Assert.Equal(DisplayStyle.Flex, Welcome().rootVisualElement.Q("Popup").style.display.value);
+            Assert.NotNull(Host.FindElement("Open Existed", false));
+        }
+
+        [Fact]
+        public void WelcomeWarnsWhenTheTemplateIsMissing()
+        {
+            Assert.True(Host.RunMenu("Dorranix SDK/Welcome Window"));
+            Host.Click(Host.FindElement("World", false));
+            var popup = EditorWindow.OpenWindows.OfType<WindowPopUpInfo>().Single();
+            Assert.StartsWith("Cannot find source scene path: \"Assets/RaldaVioTemplates/SimpleWorldTemplate/SimpleWorldScene.unity\"", popup.rootVisualElement.Q<Label>("Text").text);
+            Assert.False(File.Exists(Path.Combine(project, "Assets/#User/SceneTemplates/SimpleWorldScene.unity")));
+        }
+
+        [Fact]
+        public void QuittingSignsOutUnlessRemembered()
+        {
+            var remember = DataController.RememberMe;
+            try
+            {
+                DataController.RememberMe = true;
+                DataController.Token = "token";
+                EditorApplication.Exit(0);
+                Assert.Equal("token", DataController.Token);
+
+                DataController.RememberMe = false;
+                EditorApplication.Exit(0);
+                Assert.False(DataController.IsHaveToken);
+            }
+            finally { DataController.ClearUser(); DataController.RememberMe = remember; }
+        }
+    }
+}
