@@ -17,7 +17,7 @@ namespace RaldaVio.Tests
     public class StartupTests : IDisposable
     {
         readonly string project;
-        readonly bool showWelcome = DataController.ShowAtStartUpWelcomeView;
+        readonly bool showWelcome = DataController.ShowAtStartUpWelcomeView, showMain = DataController.ShowAtStartUpLoginView;
 
         public StartupTests()
         {
@@ -31,6 +31,7 @@ namespace RaldaVio.Tests
         {
             Host.CloseAll();
             DataController.ShowAtStartUpWelcomeView = showWelcome;
+            DataController.ShowAtStartUpLoginView = showMain;
         }
 
         static WindowWelcome Welcome() => EditorWindow.OpenWindows.OfType<WindowWelcome>().SingleOrDefault();
@@ -40,6 +41,8 @@ namespace RaldaVio.Tests
         [Fact]
         public void StartOpensTheWelcomeWindowOnlyWhenShowAtStartupIsOn()
         {
+            DataController.ClearUser(); // no token: the reload's sign-in stays off the network (the stored token is shared)
+            DataController.ShowAtStartUpLoginView = false;
             DataController.ShowAtStartUpWelcomeView = true;
             Host.Reload();
             Host.Frames(1);
