@@ -4,6 +4,7 @@
 using System;
 using System.Linq;
 using System.Threading;
+using UnityEditor;
 using UnityEngine;
 
 namespace EditorHost
@@ -68,6 +69,7 @@ namespace EditorHost
             Console.WriteLine("Log:");
             lock (Debug.Entries)
                 foreach (var (type, message) in Debug.Entries.Skip(printed)) Console.WriteLine($"  [{type}] {message}");
+            EditorApplication.Exit(0);
             return 0;
         }
     }
