@@ -38,6 +38,7 @@ namespace EditorHost
             if (project != null) Host.OpenProject(project);
             Console.WriteLine("Project: " + System.IO.Path.GetDirectoryName(Application.dataPath));
             Host.Start();
+            Host.Pump(1); // the editor finishes loading (the load hooks' delayed calls) before anything is run
             Console.WriteLine("Parts loaded: " + string.Join(", ", Host.Parts.Select(a => a.GetName().Name)));
             Console.WriteLine("Menu items:");
             foreach (var item in Host.MenuItems.Keys) Console.WriteLine("  " + item);
