@@ -3,4 +3,5 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build RaldaVio.sln -nologo -v quiet
-mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" build/Tests/RaldaVio.Tests.dll -noshadow
+# The tests keep their stored settings (the registry under $HOME/.mono) apart from other runs on this machine.
+HOME="$(mktemp -d)" mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" build/Tests/RaldaVio.Tests.dll -noshadow
