@@ -100,6 +100,39 @@ namespace RaldaVio.Tests
         }
 
         [Fact]
+        public void StartStoresTheInstalledPipelineVersionAndEmptyForAMissingPackage()
+        {
+            var (pipeline, xr) = (DataController.VersionOfRenderPipeline, DataController.VersionOfOpenXR);
+            try
+            {
+                DataController.ClearUser();
+                Directory.CreateDirectory(Path.Combine(project, "Packages"));
+                File.WriteAllText(Path.Combine(project, "Packages", "manifest.json"), "{\"dependencies\":{\"com.unity.render-pipelines.universal\":\"14.0.11\"}}");
+                DataController.SetPackageVersion(RaldaVio.Common.SDK.PackagesType.XR, "1.0");
+                Host.Reload();
+                Host.Frames(2);
+                Assert.Equal("14.0.11", DataController.VersionOfRenderPipeline);
+                Assert.Equal("", DataController.VersionOfOpenXR);
+            }
+            finally
+            {
+                DataController.SetPackageVersion(RaldaVio.Common.SDK.PackagesType.RENDER_PIPELINE, pipeline ?? "");
+                DataController.SetPackageVersion(RaldaVio.Common.SDK.PackagesType.XR, xr ?? "");
+            }
+        }
+
+        [Fact]
+        public void ImportTurnsAudioPreloadBackOn()
+        {
+            File.WriteAllBytes(Path.Combine(project, "Assets", "click.wav"), new byte[44]);
+            AssetDatabase.Refresh();
+            var importer = (AudioImporter)AssetImporter.GetAtPath("Assets/click.wav");
+            importer.defaultSampleSettings = new AudioImporterSampleSettings { preloadAudioData = false };
+            importer.SaveAndReimport();
+            Assert.True(((AudioImporter)AssetImporter.GetAtPath("Assets/click.wav")).defaultSampleSettings.preloadAudioData);
+        }
+
+        [Fact]
         public void QuittingSignsOutUnlessRemembered()
         {
             var remember = DataController.RememberMe;

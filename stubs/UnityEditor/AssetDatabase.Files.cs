@@ -272,6 +272,7 @@ namespace UnityEditor
                 scanned[f] = stamp;
                 if (entries.TryGetValue(f, out var e) && e.stamp != stamp) Forget(f);
                 AssetPathToGUID(ToAssetPath(f));
+                if (ImageExtensions.Contains(Ext(f))) PreprocessTexture(ToAssetPath(f));
                 imported.Add(ToAssetPath(f));
             }
             foreach (var f in scanned.Keys.Where(f => f.StartsWith(root, StringComparison.Ordinal) && !File.Exists(f)).ToList())
