@@ -4,6 +4,7 @@
 using System;
 using System.Linq;
 using System.Threading;
+using UnityEditor;
 using UnityEngine;
 
 namespace EditorHost
@@ -37,10 +38,12 @@ namespace EditorHost
             if (project != null) Host.OpenProject(project);
             Console.WriteLine("Project: " + System.IO.Path.GetDirectoryName(Application.dataPath));
             Host.Start();
+            Host.Pump(1); // the editor finishes loading (the load hooks' delayed calls) before anything is run
             Console.WriteLine("Parts loaded: " + string.Join(", ", Host.Parts.Select(a => a.GetName().Name)));
             Console.WriteLine("Menu items:");
             foreach (var item in Host.MenuItems.Keys) Console.WriteLine("  " + item);
             if (scene != null) UnityEditor.SceneManagement.EditorSceneManager.OpenScene(scene);
+            Host.Frames(1); // the editor's first frame: what the load hooks put off (delayCall) runs before any user input
             if (menu != null)
             {
                 Console.WriteLine("Menu: " + menu);
@@ -65,9 +68,11 @@ namespace EditorHost
             }
             Console.Write(Host.DescribeUI());
             if (play) Console.Write(Host.DescribePlay());
+            UnityEditor.EditorApplication.Exit(0); // the Editor closes: its quitting hooks run
             Console.WriteLine("Log:");
             lock (Debug.Entries)
                 foreach (var (type, message) in Debug.Entries.Skip(printed)) Console.WriteLine($"  [{type}] {message}");
+            EditorApplication.Exit(0);
             return 0;
         }
     }

@@ -75,7 +75,7 @@ namespace UnityEditor
             else if (ext == ".unity") e.main = new SceneAsset();
             else if (IsJson(full))
             {
-                var objects = AssetJson.ReadAsset(JObject.Parse(File.ReadAllText(full)));
+                var objects = AssetJson.ReadAsset(JObject.Parse(File.ReadAllText(full)), path);
                 if (objects.Count == 0) return null;
                 e.main = objects[0];
                 e.subs.AddRange(objects.Skip(1));
@@ -272,6 +272,7 @@ namespace UnityEditor
                 scanned[f] = stamp;
                 if (entries.TryGetValue(f, out var e) && e.stamp != stamp) Forget(f);
                 AssetPathToGUID(ToAssetPath(f));
+                if (ImageExtensions.Contains(Ext(f))) PreprocessTexture(ToAssetPath(f));
                 imported.Add(ToAssetPath(f));
             }
             foreach (var f in scanned.Keys.Where(f => f.StartsWith(root, StringComparison.Ordinal) && !File.Exists(f)).ToList())
