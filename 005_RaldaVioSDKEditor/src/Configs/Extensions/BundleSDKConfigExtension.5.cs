@@ -179,13 +179,8 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         private long GetBundleUncompressedSize()
         {
             var size = 0L;
-<<<<<<< HEAD
-            const string CONTENT_FILE_NAME = "Library/LastBuild.buildreport";
-            var path = "Assets/BuildReport.asset";
-=======
             const string CONTENT_FILE_NAME = LAST_BUNDLE_REPORT;
             var path = DESTINATION_BUNDLE_REPORT;
->>>>>>> main
 
             File.Copy(CONTENT_FILE_NAME, path, true);
             AssetDatabase.ImportAsset(path);
