@@ -36,7 +36,7 @@ namespace UnityEditor
             public int GetHashCode(Object o) => RuntimeHelpers.GetHashCode(o);
         }
 
-        static readonly string[] JsonExtensions = { ".prefab", ".asset", ".mat", ".controller", ".anim", ".overrideController", ".mask", ".physicMaterial", ".lighting" };
+        static readonly string[] JsonExtensions = { ".prefab", ".asset", ".mat", ".controller", ".anim", ".overrideController", ".mask", ".physicMaterial", ".lighting", ".buildreport" };
         static readonly string[] ImageExtensions = { ".png", ".jpg", ".jpeg", ".tga" };
         static readonly string[] ModelExtensions = { ".glb", ".gltf" };
         static readonly Dictionary<string, Entry> entries = new Dictionary<string, Entry>(StringComparer.Ordinal);
