@@ -40,6 +40,8 @@ namespace RaldaVio.Tests
             Host.Start();
             Host.OpenProject(Path.Combine(dir, "project"));
             Host.Frames(1);
+            // Other tests may leave a failed version check behind; the SDK checks it again on the first upload.
+            UpdateSDKController.VersionCheckStatus = UpdateSDKController.VersionCheck.VERSION_NOT_CHECKED;
             var signedIn = false;
             LoginController.Login(new LoginModel("maker", "right"), user => signedIn = true, null);
             Until(() => signedIn);
