@@ -126,7 +126,16 @@ namespace EditorHost
             e.Blur();
         }
 
-        /// <summary>Applies scripted input in order: "--click TEXT", "--set NAME=VALUE", "--answer yes|no".
+        /// <summary>Puts the pointer over a UI Toolkit element (enter events; it stays there).</summary>
+        public static void Hover(VisualElement e)
+        {
+            e.SendEvent(new MouseEnterEvent());
+            e.SendEvent(new PointerEnterEvent());
+        }
+
+        const string HoverStep = "\0hover";
+
+        /// <summary>Applies scripted input in order: "--click TEXT", "--hover TEXT", "--set NAME=VALUE", "--answer yes|no".
         /// Each step goes to a UI Toolkit element when one is shown, else to the IMGUI controls of the next
         /// frames; frames are pumped after each step.</summary>
         public static void RunInput(IList<(string kind, string value)> steps, int framesPerStep)
@@ -135,15 +144,15 @@ namespace EditorHost
             foreach (var (kind, value) in steps.Where(s => s.kind == "--answer")) EditorUtility.Answers.Enqueue(value);
             var pending = steps.Where(s => s.kind != "--answer").Select(s => s.kind == "--set"
                 ? new KeyValuePair<string, string>(s.value.Split('=')[0], s.value.Substring(s.value.IndexOf('=') + 1))
-                : new KeyValuePair<string, string>(s.value, null)).ToList();
+                : new KeyValuePair<string, string>(s.value, s.kind == "--hover" ? HoverStep : null)).ToList();
             while (pending.Count > 0)
             {
                 var step = pending[0];
-                var element = FindElement(step.Key, step.Value != null);
+                var element = FindElement(step.Key, step.Value != null && step.Value != HoverStep);
                 if (element != null)
                 {
                     pending.RemoveAt(0);
-                    Guard(() => { if (step.Value == null) Click(element); else SetValue(element, step.Value); }, "input " + step.Key);
+                    Guard(() => { if (step.Value == null) Click(element); else if (step.Value == HoverStep) Hover(element); else SetValue(element, step.Value); }, "input " + step.Key);
                     Frames(framesPerStep);
                     continue;
                 }
