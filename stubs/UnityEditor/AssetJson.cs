@@ -247,7 +247,7 @@ namespace UnityEditor
                 {
                     var at = FindType((string)r["$type"]) ?? t;
                     var name = (string)r["$name"];
-                    if ((string)assetPath == ownPath) return own.FirstOrDefault(o => at.IsInstanceOfType(o) && o.name == name);
+                    if ((string)assetPath == ownPath) return own.FirstOrDefault(o => at.IsInstanceOfType(o) && o.name == name) ?? own.FirstOrDefault(at.IsInstanceOfType);
                     return AssetDatabase.LoadAllAssetsAtPath((string)assetPath).FirstOrDefault(o => at.IsInstanceOfType(o) && o.name == name)
                         ?? AssetDatabase.LoadAssetAtPath((string)assetPath, at);
                 }
