@@ -7,6 +7,7 @@ using System.Text;
 using ApiServer;
 using EditorHost;
 using Newtonsoft.Json.Linq;
+using RaldaVio.SDK.Editor;
 using RaldaVio.SDK.Editor.Controllers;
 using RaldaVio.SDK.Editor.UIToolkitWindows;
 using RaldaVio.SDK.Helpers;
@@ -129,6 +130,20 @@ namespace RaldaVio.Tests
             Assert.Equal("1+", Dorranix.Q<Label>("amount_to_remove").text);
             Host.Click(Dorranix.Q("delete_asset_confirm").Q("Remove"));
             Until(() => Items.Length == 0 && Dorranix.Q("Avatars").Q<Label>("quantity").text == "0");
+        }
+
+        [Fact]
+        public void UploadHistoryListsTheRecordsAndWritesTheUploadLog()
+        {
+            Assert.True(Host.RunMenu("Dorranix SDK/Dorranix Window"));
+            Input("Username=creator", "Password=right", "Log in");
+            Until(() => UserShown == "creator");
+            Assert.True(Host.RunMenu("Dorranix SDK/Upload History"));
+            var root = Window<UploadHistoryWindow>().rootVisualElement;
+            Until(() => root.Q<Label>("LabelRecordsCount").text == "4 uploads");
+            Assert.Equal(new[] { "Failed", "Uploaded", "Uploaded", "Uploaded" }, root.Query<Label>("labelStatus").ToList().Select(l => l.text).OrderBy(s => s));
+            Input("View Upload LOG");
+            Assert.StartsWith("08:00:02 bundle data stored", File.ReadAllText(Path.Combine(dir, "project", "Assets", "Tools", "Logs", "4.log")));
         }
 
         [Fact]
