@@ -29,7 +29,7 @@ namespace RaldaVio.Tests
         public UploadTests()
         {
             var users = Path.Combine(dir, "users.json");
-            File.WriteAllText(users, "[{ \"Name\": \"maker\", \"Password\": \"right\", \"Tier\": \"Unrestricted\", \"Developer\": true, \"MaxBundles\": 5 }]");
+            File.WriteAllText(users, "[{ \"Name\": \"maker\", \"Password\": \"right\", \"Tier\": \"Unrestricted\", \"Developer\": true, \"MaxBundles\": 5, \"FreeWorlds\": { \"MaxCount\": 1, \"AvailableSize\": 104857600 } }]");
             var free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
             var port = ((IPEndPoint)free.LocalEndpoint).Port;
@@ -50,6 +50,7 @@ namespace RaldaVio.Tests
         public void Dispose()
         {
             Host.CloseAll();
+            foreach (var go in UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects()) UnityEngine.Object.DestroyImmediate(go);
             LoginController.LogOut();
             Environment.SetEnvironmentVariable("RALDAVIO_SERVER", null);
             server.Stop();
@@ -124,18 +125,31 @@ namespace RaldaVio.Tests
             return AssetDatabase.LoadAssetAtPath<Texture2D>("Assets/Preview.png");
         }
 
+        /// <summary>Build &amp; Upload from the inspector of the object as a creator goes: issues window, build window, upload.</summary>
+        static void PressBuildAndUpload(string path, params (string, string)[] input)
+        {
+            Host.Inspect(path);
+            Host.RunInput(input.Concat(new[] { ("--click", "BuildAndUploadToDorranix") }).ToList(), 1);
+            Until(() => Window<WindowIssuesInfo>() != null || BuildWindowReady());
+        }
+
+        static bool BuildWindowReady() => Window<WindowBuildAndUpload>()?.rootVisualElement.Q("LoadingLogo")?.style.display == DisplayStyle.None;
+
+        static void ContinueAndBuild()
+        {
+            if (Window<WindowIssuesInfo>() != null) Host.Click(Host.FindElement("Continue", false));
+            Until(BuildWindowReady);
+            Host.Click(Host.FindElement("BuildButton", false));
+            Until(() => Window<WindowPopUpInfo>()?.rootVisualElement.Q<Label>("Title")?.text == "Upload Complete", 120);
+        }
+
         [Fact]
         public void AvatarPassesValidationAndUploadsBundleDataAndPreviewModel()
         {
             Avatar();
-            Host.Inspect("Avatar");
-            Host.RunInput(new[] { ("--click", "Confirm"), ("--click", "BuildAndUploadToDorranix") }, 1);
-            // Only warnings (no toe bones, straight legs): Continue opens the build window.
-            Until(() => Window<WindowIssuesInfo>() != null);
-            Host.Click(Host.FindElement("Continue", false));
-            Until(() => Window<WindowBuildAndUpload>()?.rootVisualElement.Q("LoadingLogo")?.style.display == DisplayStyle.None);
-            Host.Click(Host.FindElement("BuildButton", false));
-            Until(() => Window<WindowPopUpInfo>()?.rootVisualElement.Q<Label>("Title")?.text == "Upload Complete", 120);
+            // Only warnings (no toe bones, straight legs) once the camera position is confirmed.
+            PressBuildAndUpload("Avatar", ("--click", "Confirm"));
+            ContinueAndBuild();
 
             var upload = Path.Combine(dir, "store", "uploads", "1");
             var record = JObject.Parse(File.ReadAllText(Path.Combine(upload, "record.json")));
@@ -146,6 +160,28 @@ namespace RaldaVio.Tests
             // The bundle and the preview model arrive encrypted: neither reads as what was built.
             Assert.DoesNotContain("AssetBundle", System.Text.Encoding.UTF8.GetString(File.ReadAllBytes(Path.Combine(upload, "bundle"))));
             Assert.NotEqual("glTF", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(Path.Combine(upload, "preview.glb")), 0, 4));
+        }
+    
+        [Fact]
+        public void BuildingItemUploads()
+        {
+            var item = new GameObject("Crate");
+            var mesh = new Mesh { name = "Crate" };
+            mesh.SetVertices(new List<Vector3> { Vector3.zero, Vector3.up, Vector3.right });
+            mesh.triangles = new[] { 0, 1, 2 };
+            item.AddComponent<MeshFilter>().sharedMesh = mesh;
+            item.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Universal Render Pipeline/Lit"));
+            item.AddComponent<BoxCollider>();
+            var config = item.AddComponent<BuildingItemSDKConfig>();
+            config.AssetName = "Crate";
+            config.AssetDescription = "A plain wooden crate to stand in a room of a building.";
+            config.PreviewTexture = Preview();
+            PressBuildAndUpload("Crate");
+            ContinueAndBuild();
+
+            var record = JObject.Parse(File.ReadAllText(Path.Combine(dir, "store", "uploads", "1", "record.json")));
+            Assert.Equal("Crate", (string)record["Dto"]["Name"]);
+            Assert.Equal(1, (int)record["Status"]);
         }
     }
 }
