@@ -29,7 +29,8 @@ namespace RaldaVio.Tests
         public UploadTests()
         {
             var users = Path.Combine(dir, "users.json");
-            File.WriteAllText(users, "[{ \"Name\": \"maker\", \"Password\": \"right\", \"Tier\": \"Unrestricted\", \"Developer\": true, \"MaxBundles\": 5, \"FreeWorlds\": { \"MaxCount\": 1, \"AvailableSize\": 104857600 } }]");
+            File.WriteAllText(users, "[{ \"Name\": \"maker\", \"Password\": \"right\", \"Tier\": \"Unrestricted\", \"Developer\": true, \"MaxBundles\": 5, \"FreeWorlds\": { \"MaxCount\": 1, \"AvailableSize\": 104857600 }, " +
+                "\"WorldTokens\": { \"Ethereum\": [ { \"SizeInt\": 100, \"Size\": \"S\", \"MaxCount\": 2 } ] } }]");
             var free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
             var port = ((IPEndPoint)free.LocalEndpoint).Port;
@@ -129,6 +130,8 @@ namespace RaldaVio.Tests
         static void PressBuildAndUpload(string path, params (string, string)[] input)
         {
             Host.Inspect(path);
+            // The world inspector draws its button once the account's world limitations came in.
+            Until(() => Host.Inspectors.Any(e => e.LastControls.Any(c => c.ToString().Contains("BuildAndUploadToDorranix"))));
             Host.RunInput(input.Concat(new[] { ("--click", "BuildAndUploadToDorranix") }).ToList(), 1);
             Until(() => Window<WindowIssuesInfo>() != null || BuildWindowReady());
         }
@@ -182,6 +185,23 @@ namespace RaldaVio.Tests
             var record = JObject.Parse(File.ReadAllText(Path.Combine(dir, "store", "uploads", "1", "record.json")));
             Assert.Equal("Crate", (string)record["Dto"]["Name"]);
             Assert.Equal(1, (int)record["Status"]);
+        }
+
+        [Fact]
+        public void WorldWithTwoDirectionalLightsStopsAtTheIssuesWindow()
+        {
+            var world = new GameObject("World");
+            var config = world.AddComponent<WorldSDKConfig>();
+            config.AssetName = "Harbour";
+            config.AssetDescription = "A small harbour with two suns over it and nothing else.";
+            config.PreviewTexture = Preview();
+            foreach (var name in new[] { "Sun", "Second Sun" })
+                new GameObject(name).AddComponent<Light>().type = LightType.Directional;
+            PressBuildAndUpload("World");
+
+            var root = Window<WindowIssuesInfo>().rootVisualElement;
+            Assert.Contains("SDKDirectionalLightAmount_Description", root.Query<Label>("Description").ToList().Select(l => l.text));
+            Assert.Null(Window<WindowBuildAndUpload>());
         }
     }
 }
