@@ -105,7 +105,7 @@ namespace UnityEngine
         /// <summary>The transform the avatar maps the bone to, searched by name under this object.</summary>
         public Transform GetBoneTransform(HumanBodyBones bone)
         {
-            if (avatar == null || !avatar.isHuman || !avatar.humanBones.TryGetValue(bone, out var boneName)) return null;
+            if (avatar == null || !avatar.isHuman || !avatar.Restored().humanBones.TryGetValue(bone, out var boneName)) return null;
             return GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.name == boneName);
         }
     }
