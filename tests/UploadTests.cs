@@ -157,6 +157,8 @@ namespace RaldaVio.Tests
             var upload = Path.Combine(dir, "store", "uploads", "1");
             var record = JObject.Parse(File.ReadAllText(Path.Combine(upload, "record.json")));
             Assert.Equal("Test Avatar", (string)record["Dto"]["Name"]);
+            // Checked against the stand-in's rules (data/rules.json: triangles of an avatar).
+            Assert.Single(record["Dto"]["ValidationRecords"]);
             Assert.Equal(1, (int)record["Status"]);
             Assert.Equal(1, (int)record["PreviewStatus"]);
             Assert.True(File.Exists(Path.Combine(upload, "image")));
