@@ -64,13 +64,14 @@ namespace UnityEditor
         {
             ProjectSettingsLoader.LoadHook = Load;
             ProjectSettingsLoader.SaveHook = AssetDatabase.SaveAssetIfDirty;
+            LayerMask.NamesHook = () => ((TagManager)Load("ProjectSettings/TagManager.asset", typeof(TagManager))).layers;
         }
     }
 
     public sealed partial class TagManager : Object
     {
         [SerializeField] List<string> tags = new List<string>();
-        [SerializeField] string[] layers = new[] { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" }.Concat(Enumerable.Repeat("", 26)).ToArray();
+        [SerializeField] internal string[] layers = new[] { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" }.Concat(Enumerable.Repeat("", 26)).ToArray();
     }
 
     public sealed partial class PlayerSettings : Object

@@ -67,8 +67,10 @@ namespace UnityEngine
         public static implicit operator int(LayerMask mask) => mask.m_Mask;
         public static implicit operator LayerMask(int v) => new LayerMask { m_Mask = v };
         static readonly string[] builtin = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
-        /// <summary>Layer names of the project (index = layer); the editor's tag manager fills the user layers.</summary>
-        public static readonly string[] Names = Enumerable.Range(0, 32).Select(i => i < builtin.Length ? builtin[i] : "").ToArray();
+        /// <summary>Set by the editor stand-in: the layers of the project's tag manager.</summary>
+        public static Func<string[]> NamesHook;
+        /// <summary>Layer names of the project (index = layer), from its tag manager.</summary>
+        public static string[] Names => NamesHook?.Invoke() ?? Enumerable.Range(0, 32).Select(i => i < builtin.Length ? builtin[i] : "").ToArray();
         public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? Names[layer] : "";
         public static int NameToLayer(string name) => string.IsNullOrEmpty(name) ? -1 : Array.IndexOf(Names, name);
         public static int GetMask(params string[] names) => names.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (m, l) => m | (1 << l));
