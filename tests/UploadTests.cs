@@ -190,6 +190,30 @@ namespace RaldaVio.Tests
         }
 
         [Fact]
+        public void SampleWorldUploads()
+        {
+            // samples/UploadWorld: surfaces on the user layers its TagManager names as the SDK settings do.
+            var sample = Path.Combine(Path.GetDirectoryName(typeof(Host).Assembly.Location), "..", "..", "samples", "UploadWorld");
+            var project = Path.Combine(dir, "world");
+            foreach (var file in Directory.GetFiles(sample, "*", SearchOption.AllDirectories))
+            {
+                var to = Path.Combine(project, file.Substring(sample.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(to));
+                File.Copy(file, to);
+            }
+            Host.OpenProject(project);
+            UnityEditor.SceneManagement.EditorSceneManager.OpenScene("Assets/Scenes/World.unity");
+            PressBuildAndUpload("World", ("--click", "Capture"));
+            ContinueAndBuild();
+
+            var upload = Path.Combine(dir, "store", "uploads", "1");
+            var record = JObject.Parse(File.ReadAllText(Path.Combine(upload, "record.json")));
+            Assert.Equal("Seaside Quay", (string)record["Dto"]["Name"]);
+            Assert.Equal(1, (int)record["Status"]);
+            Assert.True(File.Exists(Path.Combine(upload, "preview360")));
+        }
+
+        [Fact]
         public void WorldWithTwoDirectionalLightsStopsAtTheIssuesWindow()
         {
             var world = new GameObject("World");
