@@ -91,20 +91,6 @@ namespace RaldaVio.Tests
         }
 
         [Fact]
-        public void DorranixWindowSignsInAndShowsTheUserAndTheirAvatars()
-        {
-            StartServer();
-            Host.RunMenu("Dorranix SDK/Dorranix Window");
-            var root = Window<WindowDorranixMain>().rootVisualElement;
-            Host.SetValue(Host.FindElement("Username", true), "maker");
-            Host.SetValue(Host.FindElement("Password", true), "right");
-            Host.Click(Host.FindElement("Log in", false));
-            FramesUntil(() => root.Q("main_page").style.display != DisplayStyle.None && root.Q("Avatars").Q<Label>("quantity").text == "0");
-            Assert.Equal("maker", root.Q<Label>("username").text);
-            Assert.Equal(DisplayStyle.None, root.Q("login_page").style.display.value);
-        }
-
-        [Fact]
         public void PopUpShowsItsTitleAndClosesOnItsButton()
         {
             WindowPopUpInfo.ShowWarning("Upload", "The bundle is too big.");

@@ -41,7 +41,7 @@ namespace RaldaVio.SDK.Controllers {
 
 
         /// <summary>
-        /// The response is converted to a status by a cast. Only Success and FailedUnknown are
+        /// The response is converted to a status by a cast. Only SUCCESS and ERROR are
         /// handled; any other status leaves the cache empty and never calls the callback.
         /// </summary>
         private static void LoadPatchNotesCompleted(ResponseObject response, System.Action<string> patchNoteLoadedCallback) {
@@ -101,7 +101,7 @@ namespace RaldaVio.SDK.Controllers {
 
         /// <summary>
         /// Handles a response the same way as LoadPatchNotesCompleted: success fills the cache and
-        /// passes the text on, FailedUnknown logs and passes the error text, and other statuses do
+        /// passes the text on, ERROR logs and passes the error text, and other statuses do
         /// nothing.
         /// </summary>
         private static void HandlePatchNotesResponse(ResponseObject response, System.Action<string> patchNoteLoadedCallback) {
@@ -121,7 +121,7 @@ namespace RaldaVio.SDK.Controllers {
 
         /// <summary>
         /// Same handling as LoadPatchNotesCompleted, including leaving the cache empty on any
-        /// status other than Success.
+        /// status other than SUCCESS.
         /// </summary>
         private static void ProcessPatchNotesResponse(ResponseObject response, System.Action<string> patchNoteLoadedCallback) {
             var responseStatus = (ResponseStatus)response;
@@ -139,8 +139,8 @@ namespace RaldaVio.SDK.Controllers {
         }
 
         /// <summary>
-        /// Same handling as LoadPatchNotesCompleted; the callback runs only for Success or
-        /// FailedUnknown.
+        /// Same handling as LoadPatchNotesCompleted; the callback runs only for SUCCESS or
+        /// ERROR.
         /// </summary>
         private static void OnPatchNotesResponse(ResponseObject response, System.Action<string> patchNoteLoadedCallback) {
             var responseStatus = (ResponseStatus)response;

@@ -144,7 +144,7 @@ namespace RaldaVio.SDK.Helpers
             // retries.
             _isLoadingReferences = false;
 
-            // A status that is neither Success nor Error leaves the cache untouched and logs
+            // A status that is neither SUCCESS nor ERROR leaves the cache untouched and logs
             // nothing.
             if (response == ResponseStatus.SUCCESS)
             {

@@ -42,7 +42,7 @@ namespace RaldaVio.SDK.Controllers.Behaviours
 
         private static void LoadKarmaCompleted(ResponseObject response)
         {
-            // Statuses other than OK and Fail are ignored and leave the cache unset.
+            // Statuses other than SUCCESS and ERROR are ignored and leave the cache unset.
             switch ((ResponseStatus)response)
             {
                 case ResponseStatus.SUCCESS:

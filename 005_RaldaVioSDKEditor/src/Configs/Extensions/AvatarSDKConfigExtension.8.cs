@@ -169,7 +169,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         /// </summary>
         /// <param name="comparedName">Blendshape name to check</param>
         /// <param name="comparedStandardName">Standard blendshape name to match against</param>
-        /// <param name="matchType">How to match: Full=exact, End=endsWith, any other=substring</param>
+        /// <param name="matchType">How to match: Exact=exact, End=endsWith, any other=substring</param>
         /// <returns>True if name matches according to specified rule, false otherwise</returns>
         private bool IsBlendshpeNameMatch(string comparedName, string comparedStandardName, BlendshapeNameMatchType matchType)
         {
