@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using ApiServer;
 using Newtonsoft.Json.Linq;
@@ -32,12 +30,7 @@ namespace RaldaVio.Tests
             var users = Path.Combine(dir, "users.json");
             File.WriteAllText(users, "[{ \"Name\": \"maker\", \"Password\": \"right\", \"Tier\": \"Unrestricted\", \"Developer\": true }," +
                 "{ \"Name\": \"guarded\", \"Password\": \"right\", \"TwoFactor\": \"SMS\", \"Code\": \"428913\", \"Phone\": \"+15550104477\" }]");
-            var free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            var port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            server = new Server(port, users, Path.Combine(dir, "store"));
-            server.Start();
+            server = Fixtures.StartServer(users, Path.Combine(dir, "store"), out var port);
             address = "http://127.0.0.1:" + port;
         }
 

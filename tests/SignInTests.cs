@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using ApiServer;
 using EditorHost;
@@ -38,12 +36,7 @@ namespace RaldaVio.Tests
                 Directory.CreateDirectory(Path.GetDirectoryName(to));
                 File.Copy(file, to);
             }
-            var free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            var port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            server = new Server(port, users, store);
-            server.Start();
+            server = Fixtures.StartServer(users, store, out var port);
             Environment.SetEnvironmentVariable("RALDAVIO_SERVER", "http://127.0.0.1:" + port);
             Host.Start();
             Host.OpenProject(Path.Combine(dir, "project"));

@@ -30,28 +30,7 @@ namespace RaldaVio.Tests
         static GameObject Humanoid(string name)
         {
             var root = new GameObject(name);
-            var bones = new Dictionary<string, Transform>();
-            Transform Bone(string bone, string parent, Vector3 position)
-            {
-                var t = new GameObject(bone).transform;
-                t.SetParent(parent == null ? root.transform : bones[parent], false);
-                t.position = position;
-                return bones[bone] = t;
-            }
-            Bone("Hips", null, new Vector3(0, 1f, 0));
-            Bone("Spine", "Hips", new Vector3(0, 1.2f, 0));
-            Bone("Head", "Spine", new Vector3(0, 1.6f, 0));
-            foreach (var (side, x) in new[] { ("Left", -1f), ("Right", 1f) })
-            {
-                Bone(side + "UpperLeg", "Hips", new Vector3(0.1f * x, 0.95f, 0));
-                Bone(side + "LowerLeg", side + "UpperLeg", new Vector3(0.1f * x, 0.5f, 0));
-                Bone(side + "Foot", side + "LowerLeg", new Vector3(0.1f * x, 0.08f, 0));
-                Bone(side + "UpperArm", "Spine", new Vector3(0.2f * x, 1.45f, 0));
-                Bone(side + "LowerArm", side + "UpperArm", new Vector3(0.45f * x, 1.45f, 0));
-                Bone(side + "Hand", side + "LowerArm", new Vector3(0.7f * x, 1.45f, 0));
-            }
-            var animator = root.AddComponent<Animator>();
-            animator.avatar = AvatarBuilder.BuildHumanAvatar(root, new HumanDescription { human = bones.Keys.Select(b => new HumanBone { boneName = b, humanName = b }).ToArray() });
+            var bones = Fixtures.HumanoidBones(root);
 
             var leaves = new[] { "Head", "LeftHand", "RightHand", "LeftFoot", "RightFoot" };
             var skin = new GameObject("Body");

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using EditorHost;
 using RaldaVio.SDK.Editor;
 using RaldaVio.SDK.Editor.Controllers;
@@ -40,12 +38,7 @@ namespace RaldaVio.Tests
         {
             var users = Path.Combine(dir, "users.json");
             File.WriteAllText(users, "[{ \"Name\": \"maker\", \"Password\": \"right\" }]");
-            var free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            var port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            server = new ApiServer.Server(port, users, Path.Combine(dir, "store"));
-            server.Start();
+            server = Fixtures.StartServer(users, Path.Combine(dir, "store"), out var port);
             Environment.SetEnvironmentVariable("RALDAVIO_SERVER", "http://127.0.0.1:" + port);
         }
 

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using ApiServer;
 using EditorHost;
 using Newtonsoft.Json.Linq;
@@ -31,12 +29,7 @@ namespace RaldaVio.Tests
             var users = Path.Combine(dir, "users.json");
             File.WriteAllText(users, "[{ \"Name\": \"maker\", \"Password\": \"right\", \"Tier\": \"Unrestricted\", \"Developer\": true, \"MaxBundles\": 5, \"FreeWorlds\": { \"MaxCount\": 1, \"AvailableSize\": 104857600 }, " +
                 "\"WorldTokens\": { \"Ethereum\": [ { \"SizeInt\": 100, \"Size\": \"S\", \"MaxCount\": 2 } ] } }]");
-            var free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            var port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            server = new Server(port, users, Path.Combine(dir, "store"));
-            server.Start();
+            server = Fixtures.StartServer(users, Path.Combine(dir, "store"), out var port);
             Environment.SetEnvironmentVariable("RALDAVIO_SERVER", "http://127.0.0.1:" + port);
             Host.Start();
             Host.OpenProject(Path.Combine(dir, "project"));
@@ -70,28 +63,7 @@ namespace RaldaVio.Tests
         static GameObject Avatar()
         {
             var root = new GameObject("Avatar");
-            var bones = new Dictionary<string, Transform>();
-            void Bone(string bone, string parent, Vector3 position)
-            {
-                var t = new GameObject(bone).transform;
-                t.SetParent(parent == null ? root.transform : bones[parent], false);
-                t.position = position;
-                bones[bone] = t;
-            }
-            Bone("Hips", null, new Vector3(0, 1f, 0));
-            Bone("Spine", "Hips", new Vector3(0, 1.2f, 0));
-            Bone("Head", "Spine", new Vector3(0, 1.6f, 0));
-            foreach (var (side, x) in new[] { ("Left", -1f), ("Right", 1f) })
-            {
-                Bone(side + "UpperLeg", "Hips", new Vector3(0.1f * x, 0.95f, 0));
-                Bone(side + "LowerLeg", side + "UpperLeg", new Vector3(0.1f * x, 0.5f, 0));
-                Bone(side + "Foot", side + "LowerLeg", new Vector3(0.1f * x, 0.08f, 0));
-                Bone(side + "UpperArm", "Spine", new Vector3(0.2f * x, 1.45f, 0));
-                Bone(side + "LowerArm", side + "UpperArm", new Vector3(0.45f * x, 1.45f, 0));
-                Bone(side + "Hand", side + "LowerArm", new Vector3(0.7f * x, 1.45f, 0));
-            }
-            root.AddComponent<Animator>().avatar = AvatarBuilder.BuildHumanAvatar(root,
-                new HumanDescription { human = bones.Keys.Select(b => new HumanBone { boneName = b, humanName = b }).ToArray() });
+            var bones = Fixtures.HumanoidBones(root);
             var skin = new GameObject("Body");
             skin.transform.SetParent(root.transform, false);
             var leaves = new[] { "Head", "LeftHand", "RightHand", "LeftFoot", "RightFoot" }.Select(l => bones[l]).ToArray();
