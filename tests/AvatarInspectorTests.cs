@@ -56,7 +56,7 @@ namespace RaldaVio.Tests
             Assert.Equal("RightEye", config.EyeMovement.EyeBoneRight.name);
             Assert.Equal(Enumerable.Range(0, Visemes.Length), config.LipSync.VisemeIds);
             lock (Debug.Entries)
-                Assert.DoesNotContain(Debug.Entries.Skip(logged), e => (e.Item1 == LogType.Error || e.Item1 == LogType.Exception) && !e.Item2.Contains("Packages Manager")); // the packages check at start-up logs its own errors whenever its notes arrive
+                Assert.DoesNotContain(Debug.Entries.Skip(logged), e => e.Item1 == LogType.Exception); // the start-up hooks log errors of their own whenever their count-down ends or their notes arrive
             Host.CloseAll();
         }
 

@@ -65,9 +65,10 @@ namespace RaldaVio.Tests
             var logged = Debug.Entries.Count;
 
             PackagesManager.CheckActualPackages();
-            Until(() => Debug.Entries.Skip(logged).Any(e => e.type == LogType.Warning));
+            Until(() => Debug.Entries.Skip(logged).Any(e => e.type == LogType.Warning && e.message.Contains(" package ")));
 
-            var entries = Debug.Entries.Skip(logged).ToList();
+            // Only the packages' entries: the start-up hooks may log theirs meanwhile.
+            var entries = Debug.Entries.Skip(logged).Where(e => e.message.Contains(" package ")).ToList();
             Assert.Equal(SupportedPackages.DORRANIX_EMOTES_DISPLAY_NAME + " package not installed. Press menu Dorranix SDK/Packages Manager to install it.",
                 entries.Single(e => e.type == LogType.Error).message);
             Assert.StartsWith(SupportedPackages.UDON_DISPLAY_NAME + " package is not actual.", entries.Single(e => e.type == LogType.Warning).message);

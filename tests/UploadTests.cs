@@ -33,6 +33,8 @@ namespace RaldaVio.Tests
             Environment.SetEnvironmentVariable("RALDAVIO_SERVER", "http://127.0.0.1:" + port);
             Host.Start();
             Host.OpenProject(Path.Combine(dir, "project"));
+            // An empty scene: objects that other tests left in theirs (the sample world's Crate) are not found by name.
+            UnityEditor.SceneManagement.EditorSceneManager.NewScene(UnityEditor.SceneManagement.NewSceneSetup.EmptyScene);
             Host.Frames(1);
             // Other tests may leave a failed version check behind; the SDK checks it again on the first upload.
             UpdateSDKController.VersionCheckStatus = UpdateSDKController.VersionCheck.VERSION_NOT_CHECKED;

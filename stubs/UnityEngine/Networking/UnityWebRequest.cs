@@ -35,7 +35,7 @@ namespace UnityEngine.Networking
         public Result result { get; private set; } = Result.InProgress;
         public long responseCode { get; private set; }
         public string error { get; private set; }
-        public bool isDone { get; private set; }
+        public bool isDone { get; internal set; }
         public bool isNetworkError => result == Result.ConnectionError;
         public bool isHttpError => result == Result.ProtocolError;
         public float uploadProgress { get; private set; }
@@ -136,7 +136,6 @@ namespace UnityEngine.Networking
                 result = Result.ConnectionError;
                 error = (e.InnerException ?? e).Message;
             }
-            isDone = true;
             op.Finish();
         }
 
@@ -155,7 +154,8 @@ namespace UnityEngine.Networking
         internal void Finish()
         {
             progress = 1;
-            MainThread.Post(Complete);
+            // As in the engine, a request turns done on the main thread's next frame, never while its sender still runs.
+            MainThread.Post(() => { webRequest.isDone = true; Complete(); });
         }
         public override bool isDone { get => webRequest.isDone; protected internal set { } }
     }
