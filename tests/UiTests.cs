@@ -1,10 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using EditorHost;
 using RaldaVio.SDK.Editor;
 using RaldaVio.SDK.Editor.Controllers;
 using RaldaVio.SDK.Editor.UIToolkitWindows;
+using RaldaVio.SDK.Editor.Windows;
 using UnityEditor;
 using UnityEngine.UIElements;
 using Xunit;
@@ -111,6 +113,38 @@ namespace RaldaVio.Tests
             Assert.True(fixedIssue);
             Assert.Equal(new[] { "Large texture" }, Texts(root, "Title"));
             Assert.Equal("Issues: 0", root.Q<Label>("IssuesCounter").text);
+        }
+
+        // Files dragged over the editor from outside the project open the Import window (WindowGenerator's update);
+        // dropped on its Avatar view they are listed, and Import copies them (a dragged folder's file under that
+        // folder's name) into the folder picked under Assets; a folder picked outside Assets gets nothing. Entering
+        // play mode closes an open SDK window.
+        [Fact]
+        public void DraggedFilesAreImportedIntoThePickedAssetsFolder()
+        {
+            var outside = Directory.CreateDirectory(Path.Combine(dir, "outside", "Textures")).Parent.FullName;
+            var files = new[] { "a.txt", "b.txt", "Textures/c.png" };
+            foreach (var f in files) File.WriteAllText(Path.Combine(outside, f), f);
+            var target = Directory.CreateDirectory(Path.Combine(dir, "Assets", "Imported")).FullName;
+            var from = UnityEngine.Debug.Entries.Count;
+
+            Host.RunInput(new[] { ("--drag", Path.Combine(outside, "a.txt")), ("--drag", Path.Combine(outside, "b.txt")), ("--drag", Path.Combine(outside, "Textures")) }, 1);
+            Assert.NotNull(Window<ImportWindow>());
+            Host.RunInput(new[] { ("--drop", "Avatar"), ("--answer", outside), ("--click", "Import") }, 1);
+            Assert.Subset(new HashSet<string>(Window<ImportWindow>().LastControls.Select(c => c.Label)), new HashSet<string> { "a.txt", "b.txt", "c.png" });
+            Assert.Contains(UnityEngine.Debug.Entries.Skip(from), e => e.message == RaldaVio.SDK.Editor.Css.ValidationMessage.SELECT_PATH_WARNING_MESSAGE);
+            Assert.Equal(3, Directory.GetFiles(outside, "*", SearchOption.AllDirectories).Length);
+
+            Host.RunInput(new[] { ("--answer", target), ("--click", "Import") }, 1);
+            Assert.Equal(files, files.Select(f => File.ReadAllText(Path.Combine(target, f))));
+            Assert.Null(Window<ImportWindow>());
+
+            Host.RunInput(new[] { ("--drag", Path.Combine(outside, "a.txt")) }, 1);
+            Assert.NotNull(Window<ImportWindow>());
+            Host.EnterPlayMode();
+            var closed = Window<ImportWindow>() == null;
+            Host.ExitPlayMode();
+            Assert.True(closed);
         }
     }
 }

@@ -1,6 +1,6 @@
 // The host's UI part: runs the open windows and inspectors each frame, applies scripted input (clicks, field
-// values, dialog answers) one step after the other, selects an object to inspect, and prints what each window
-// and inspector shows (UI Toolkit tree; IMGUI controls recorded in the last frame).
+// values, dialog answers, a drag and drop) one step after the other, selects an object to inspect, and prints
+// what each window and inspector shows (UI Toolkit tree; IMGUI controls recorded in the last frame).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -74,6 +74,7 @@ namespace EditorHost
             Inspectors.Clear();
             GUIRecorder.Input.Clear();
             EditorUtility.Answers.Clear();
+            DragAndDrop.paths = new string[0];
         }
 
         // ---- scripted input ----
@@ -133,21 +134,41 @@ namespace EditorHost
             e.SendEvent(new PointerEnterEvent());
         }
 
-        const string HoverStep = "\0hover";
+        const string HoverStep = "\0hover", DragStep = "\0drag", DropStep = "\0drop";
 
-        /// <summary>Applies scripted input in order: "--click TEXT", "--hover TEXT", "--set NAME=VALUE", "--answer yes|no".
-        /// Each step goes to a UI Toolkit element when one is shown, else to the IMGUI controls of the next
-        /// frames; frames are pumped after each step.</summary>
+        /// <summary>Lets go of the held drag over the IMGUI control drawn with this text in the focused window (a
+        /// repaint with the pointer at its rect, then a DragExited event there); the drag is over then.</summary>
+        static void Drop(string text)
+        {
+            var window = EditorWindow.focusedWindow;
+            var control = window ? window.LastControls.FirstOrDefault(c => c.Label == text) : null;
+            if (control == null) Debug.LogWarning("[Host] Nothing shown to drop on: " + text);
+            else foreach (var type in new[] { EventType.Repaint, EventType.DragExited }) // the pointer goes there, then lets go
+                GUIRecorder.Run(() => MonoBehaviour.Invoke(window, "OnGUI"), new Event { type = type, mousePosition = control.Rect.center });
+            DragAndDrop.paths = new string[0];
+        }
+
+        /// <summary>Applies scripted input in order: "--click TEXT", "--hover TEXT", "--set NAME=VALUE", "--answer yes|no",
+        /// "--drag PATH" (adds a file or folder to the drag held over the editor), "--drop TEXT". Each step goes to a
+        /// UI Toolkit element when one is shown, else to the IMGUI controls of the next frames; frames are pumped
+        /// after each step.</summary>
         public static void RunInput(IList<(string kind, string value)> steps, int framesPerStep)
         {
             Start();
             foreach (var (kind, value) in steps.Where(s => s.kind == "--answer")) EditorUtility.Answers.Enqueue(value);
             var pending = steps.Where(s => s.kind != "--answer").Select(s => s.kind == "--set"
                 ? new KeyValuePair<string, string>(s.value.Split('=')[0], s.value.Substring(s.value.IndexOf('=') + 1))
-                : new KeyValuePair<string, string>(s.value, s.kind == "--hover" ? HoverStep : null)).ToList();
+                : new KeyValuePair<string, string>(s.value, s.kind == "--hover" ? HoverStep : s.kind == "--drag" ? DragStep : s.kind == "--drop" ? DropStep : null)).ToList();
             while (pending.Count > 0)
             {
                 var step = pending[0];
+                if (step.Value == DragStep || step.Value == DropStep)
+                {
+                    pending.RemoveAt(0);
+                    Guard(() => { if (step.Value == DropStep) Drop(step.Key); else DragAndDrop.paths = DragAndDrop.paths.Append(step.Key).ToArray(); }, "input " + step.Key);
+                    Frames(framesPerStep);
+                    continue;
+                }
                 var element = FindElement(step.Key, step.Value != null && step.Value != HoverStep);
                 if (element != null)
                 {

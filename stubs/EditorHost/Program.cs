@@ -1,6 +1,7 @@
 // The start: `mono build/EditorHost/EditorHost.exe [--project DIR] [--scene PATH] [--menu PATH] [--inspect PATH] [--frames N]
-// [--click TEXT] [--hover TEXT] [--set NAME=VALUE] [--answer yes|no]... [--play] [--input STEP]...` (input is applied in order after
-// the first frames; --play then enters play mode and each --input step, see Host.PlayInput, is followed by N frames).
+// [--click TEXT] [--hover TEXT] [--set NAME=VALUE] [--answer yes|no] [--drag PATH] [--drop TEXT]... [--play] [--input STEP]...`
+// (input is applied in order after the first frames; --play then enters play mode and each --input step, see
+// Host.PlayInput, is followed by N frames).
 using System;
 using System.Linq;
 using System.Threading;
@@ -28,7 +29,7 @@ namespace EditorHost
                     case "--frames": frames = int.Parse(value); i++; break;
                     case "--scene": scene = value; i++; break;
                     case "--inspect": inspect = value; i++; break;
-                    case "--click": case "--hover": case "--set": case "--answer": input.Add((args[i], value)); i++; break;
+                    case "--click": case "--hover": case "--set": case "--answer": case "--drag": case "--drop": input.Add((args[i], value)); i++; break;
                     case "--play": play = true; break;
                     case "--input": playInput.Add(value); i++; break;
                     default: Console.Error.WriteLine("Unknown argument " + args[i]); return 2;

@@ -1,6 +1,6 @@
 // Stand-in for UnityEditor's immediate-mode editor GUI (EditorGUILayout, EditorGUI, EditorStyles,
 // EditorGUIUtility, MessageType): each control is recorded by GUIRecorder and returns the host's scripted
-// value for it, else the value passed in. Nothing is drawn; rects are nominal.
+// value for it, else the value passed in. Nothing is drawn; rects are nominal, the layout groups' GUIRecorder's.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -147,12 +147,12 @@ namespace UnityEditor
         public static void Space(float width, bool expand) { }
         public static void Separator() { }
 
-        public static Rect BeginHorizontal(params GUILayoutOption[] options) => R;
-        public static Rect BeginHorizontal(GUIStyle style, params GUILayoutOption[] options) => R;
-        public static void EndHorizontal() { }
-        public static Rect BeginVertical(params GUILayoutOption[] options) => R;
-        public static Rect BeginVertical(GUIStyle style, params GUILayoutOption[] options) => R;
-        public static void EndVertical() { }
+        public static Rect BeginHorizontal(params GUILayoutOption[] options) => GUIRecorder.BeginGroup(options);
+        public static Rect BeginHorizontal(GUIStyle style, params GUILayoutOption[] options) => GUIRecorder.BeginGroup(options);
+        public static void EndHorizontal() => GUIRecorder.EndGroup();
+        public static Rect BeginVertical(params GUILayoutOption[] options) => GUIRecorder.BeginGroup(options);
+        public static Rect BeginVertical(GUIStyle style, params GUILayoutOption[] options) => GUIRecorder.BeginGroup(options);
+        public static void EndVertical() => GUIRecorder.EndGroup();
         public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) => scrollPosition;
         public static Vector2 BeginScrollView(Vector2 scrollPosition, GUIStyle style, params GUILayoutOption[] options) => scrollPosition;
         public static Vector2 BeginScrollView(Vector2 scrollPosition, bool alwaysShowHorizontal, bool alwaysShowVertical, params GUILayoutOption[] options) => scrollPosition;

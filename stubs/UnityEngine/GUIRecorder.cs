@@ -1,6 +1,7 @@
 // Stand-in for the IMGUI event loop's input and output: each control drawn in the current frame is recorded
 // (kind, label, value) and returns the value the host scripted for it (by label or control name), else the
-// value passed in; a button returns true once when the host clicked it by its text.
+// value passed in; a button returns true once when the host clicked it by its text. Controls are laid out in one
+// column 400 wide, a line each; EditorGUILayout's groups get rects there, which code tests the pointer against.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -14,6 +15,7 @@ namespace UnityEngine
         {
             public string Kind, Label, Value;
             public bool Disabled;
+            public Rect Rect;
             public override string ToString() => $"{Kind} \"{Label}\"{(Value == null ? "" : " = " + Value)}{(Disabled ? " (disabled)" : "")}";
         }
 
@@ -28,18 +30,40 @@ namespace UnityEngine
         /// <summary>The name the next control is known by (GUI.SetNextControlName, or a property's name).</summary>
         public static string nextControlName;
 
-        /// <summary>Runs one OnGUI pass (a repaint) and returns the controls it drew.</summary>
-        public static List<Control> Run(Action onGUI)
+        static float y;
+        static Stack<float> groups = new Stack<float>();
+
+        /// <summary>Runs one OnGUI pass (a repaint, else the event given) and returns the controls it drew.</summary>
+        public static List<Control> Run(Action onGUI, Event e = null)
         {
-            var outer = Controls;
+            var (outer, outerY, outerGroups) = (Controls, y, groups);
             var mine = Controls = new List<Control>();
+            (y, groups) = (0, new Stack<float>());
             lastLabel = "";
             GUI.changed = false;
             GUI.enabled = true;
-            Event.current = new Event { type = EventType.Repaint };
+            Event.current = e ?? new Event { type = EventType.Repaint };
             try { onGUI(); }
-            finally { Controls = outer; GUI.enabled = true; }
+            finally { (Controls, y, groups) = (outer, outerY, outerGroups); GUI.enabled = true; }
             return mine;
+        }
+
+        /// <summary>A layout group's rect: it starts on the next line and, without a height option, reaches to the
+        /// bottom of the view; after one with a height, the next control goes below it.</summary>
+        public static Rect BeginGroup(GUILayoutOption[] options)
+        {
+            var height = GUILayoutUtility.Nominal(options, 400, 0).height;
+            groups.Push(y + height);
+            return new Rect(0, y, 400, height > 0 ? height : 10000);
+        }
+
+        public static void EndGroup() => y = Math.Max(y, groups.Count > 0 ? groups.Pop() : 0);
+
+        static void Add(Control c)
+        {
+            c.Rect = new Rect(0, y, 400, 18);
+            y += 18;
+            Controls.Add(c);
         }
 
         public static string Text(object label) => label is GUIContent c ? (string.IsNullOrEmpty(c.text) ? c.tooltip ?? "" : c.text) : label as string ?? (label as Texture)?.name ?? "";
@@ -58,7 +82,7 @@ namespace UnityEngine
         {
             var s = Text(text);
             if (s != "") lastLabel = s;
-            Controls.Add(new Control { Kind = kind, Label = s, Disabled = !GUI.enabled });
+            Add(new Control { Kind = kind, Label = s, Disabled = !GUI.enabled });
             nextControlName = null;
         }
 
@@ -68,7 +92,7 @@ namespace UnityEngine
             var name = nextControlName;
             nextControlName = null;
             var clicked = Take(true, s, name, out _);
-            Controls.Add(new Control { Kind = kind, Label = s, Disabled = !GUI.enabled });
+            Add(new Control { Kind = kind, Label = s, Disabled = !GUI.enabled });
             if (clicked) GUI.changed = true;
             return clicked;
         }
@@ -86,7 +110,7 @@ namespace UnityEngine
                 if (!Equals(parsed, value)) GUI.changed = true;
                 value = parsed;
             }
-            Controls.Add(new Control { Kind = kind, Label = s, Value = show != null ? show(value) : Show(value), Disabled = !GUI.enabled });
+            Add(new Control { Kind = kind, Label = s, Value = show != null ? show(value) : Show(value), Disabled = !GUI.enabled });
             return value;
         }
 

@@ -40,8 +40,8 @@ namespace RaldaVio.SDK.Editor.Css
     {
         public const string CAN_DROP_MSG = "Drop the files to import them.";
         public const string CATEGORY_SELECT_TO_BUILD = "Select the folder to import into";
-        public const string PROJECT_SELECT_PATH_WARNING_MESSAGE = "Select a folder inside the project's Assets folder.";
-        public const string SELECT_PATH_WARNING_MESSAGE = "No folder selected.";
+        public const string PROJECT_SELECT_PATH_WARNING_MESSAGE = "No folder selected.";
+        public const string SELECT_PATH_WARNING_MESSAGE = "Select a folder inside the project's Assets folder.";
         public const string IMPORT_EXIST = "A file of that name is already in the list.";
     }
 }

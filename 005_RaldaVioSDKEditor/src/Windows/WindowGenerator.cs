@@ -22,6 +22,12 @@ namespace RaldaVio.SDK.Editor.Windows
         static WindowGenerator()
         {
             EditorApplication.update += LocalUpdate;
+            EditorApplication.update += EditorUpdate;
+            EditorApplication.playModeStateChanged += state =>
+            {
+                OnSwitchPlayMode?.Invoke(state);
+                if (state == PlayModeStateChange.EnteredPlayMode || state == PlayModeStateChange.ExitingPlayMode) ChangeStateGameWindow(state == PlayModeStateChange.EnteredPlayMode);
+            };
             EditorApplication.quitting += EditorApplication_quitting;
             
             var dispatcher = new UnityMainThreadDispatcher();
