@@ -82,6 +82,11 @@ namespace RaldaVio.Tests
 
             Assert.True(Host.RunMenu("Dorranix SDK/Packages Manager"));
             Until(() => Host.FindElement("Install", false) != null);
+            // An up-to-date package stays listed, and its ▼ only shows its details.
+            Assert.NotNull(Host.FindElement(SupportedPackages.VRC_SDK_BASE_DISPLAY_NAME + " - " + SupportedPackages.VRC_SDK_BASE_REQUIRED_VERSION, false));
+            var before = File.ReadAllText(manifest);
+            Host.RunInput(new[] { ("--click", "▼") }, 2);
+            Assert.Equal(before, File.ReadAllText(manifest));
             Host.RunInput(new[] { ("--click", "Install") }, 2);
 
             Until(() => Dependencies(manifest)[SupportedPackages.DORRANIX_SHARED] != null);

@@ -117,9 +117,11 @@ namespace RaldaVio.Tests
             Until(() => Items.SequenceEqual(new[] { "Knight" }));
             Assert.True((bool)JObject.Parse(File.ReadAllText(Path.Combine(store, "uploads", "1", "record.json")))["Deleted"]);
 
-            // ... the rest ticked and removed together.
+            // ... the rest ticked (by the tick box, not by the card's own buttons) and removed together.
             Dorranix.Q("uploaded_items").Query<Label>("name").First().parent.SendEvent(new PointerEnterEvent());
-            Host.Click(Dorranix.Q("interactions_holder"));
+            Input("Make public");
+            Assert.Equal(DisplayStyle.None, Dorranix.Q("delete_asset_confirm").style.display);
+            Host.Click(Dorranix.Q("interactions_holder").Q(""));
             Assert.Equal("1+", Dorranix.Q<Label>("amount_to_remove").text);
             Host.Click(Dorranix.Q("delete_asset_confirm").Q("Remove"));
             Until(() => Items.Length == 0 && Dorranix.Q("Avatars").Q<Label>("quantity").text == "0");

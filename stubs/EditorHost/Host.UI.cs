@@ -104,7 +104,7 @@ namespace EditorHost
         {
             if (!e.enabledInHierarchy)
             {
-                Debug.LogWarning("[Host] " + (e.name != "" ? e.name : TextOf(e)) + " is disabled");
+                Debug.LogWarning("[Host] " + (!string.IsNullOrEmpty(e.name) ? e.name : TextOf(e)) + " is disabled");
                 return;
             }
             e.SendEvent(new MouseEnterEvent());
@@ -228,17 +228,19 @@ namespace EditorHost
         }
 
         /// <summary>One line per shown element that has a text or a value, is a control, or is listened to (a
-        /// button or checkbox built from plain elements): type, name, text, value; hidden elements are left out.</summary>
+        /// button or checkbox built from plain elements): type, name, text, value (a password field's masked);
+        /// hidden elements are left out.</summary>
         public static void Describe(StringBuilder sb, VisualElement e, int depth)
         {
             if (e.style.display == DisplayStyle.None) return;
             var text = TextOf(e);
             var value = ValueProperty(e)?.GetValue(e);
+            if (e is TextField { isPasswordField: true } password) value = new string(password.maskChar, password.value.Length);
             var line = !string.IsNullOrEmpty(text) || value != null || e.GetType() != typeof(VisualElement) || e.HasCallbacks;
             if (line)
             {
                 sb.Append(' ', depth * 2).Append(e.GetType().Name);
-                if (e.name != "") sb.Append(" #").Append(e.name);
+                if (!string.IsNullOrEmpty(e.name)) sb.Append(" #").Append(e.name);
                 if (!string.IsNullOrEmpty(text)) sb.Append(" \"").Append(text.Replace("\n", "\\n")).Append('"');
                 if (value != null) sb.Append(" = ").Append(GUIRecorder.Show(value));
                 if (!e.enabledInHierarchy) sb.Append(" (disabled)");

@@ -349,9 +349,9 @@ namespace UnityEditor
         public static bool CopyAsset(string path, string newPath)
         {
             string from = ToFullPath(path), to = ToFullPath(newPath);
-            if (!File.Exists(from) || File.Exists(to)) return false;
+            if (!File.Exists(from)) return false;
             Directory.CreateDirectory(Path.GetDirectoryName(to));
-            File.Copy(from, to);
+            File.Copy(from, to, true);
             if (File.Exists(from + ".meta"))
             {
                 var meta = ReadMeta(from);

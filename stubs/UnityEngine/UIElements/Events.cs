@@ -89,7 +89,7 @@ namespace UnityEngine.UIElements
     {
         static IEnumerable<T> Match<T>(VisualElement e, string name, string[] classes) where T : VisualElement =>
             e == null ? Enumerable.Empty<T>() :
-            e.SelfAndDescendants().OfType<T>().Where(x => (string.IsNullOrEmpty(name) || x.name == name) && classes.All(c => c == null || x.ClassListContains(c)));
+            e.SelfAndDescendants().OfType<T>().Where(x => (name == null || x.name == name) && classes.All(c => c == null || x.ClassListContains(c)));
 
         public static T Q<T>(this VisualElement e, string name = null, params string[] classes) where T : VisualElement => Match<T>(e, name, classes).FirstOrDefault();
         public static T Q<T>(this VisualElement e, string name = null, string className = null) where T : VisualElement => Match<T>(e, name, new[] { className }).FirstOrDefault();

@@ -17,7 +17,7 @@ namespace UnityEngine.UIElements
         readonly List<(Type type, Delegate callback)> callbacks = new List<(Type, Delegate)>();
         bool enabledSelf_ = true;
 
-        public string name { get; set; } = "";
+        public string name { get; set; }
         public string tooltip { get; set; } = "";
         public object userData { get; set; }
         public VisualElement parent { get; private set; }

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.UIElements.VisualTreeAsset: a .uxml file read as plain XML (tag = element type,
-// attributes name, text, label, value, class, tooltip); styles are ignored but an inline "display: none" (an
-// element hidden at first). Each clone builds new elements.
+// attributes name, text, label, value, password, class, tooltip); styles are ignored but an inline "display:
+// none" (an element hidden at first). Each clone builds new elements.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -48,7 +48,7 @@ namespace UnityEngine.UIElements
             if (type == null) Debug.LogWarning($"UXML: unknown element <{x.Name.LocalName}>, read as VisualElement");
             var e = (VisualElement)Activator.CreateInstance(type ?? typeof(VisualElement));
             string A(string n) => x.Attribute(n)?.Value;
-            e.name = A("name") ?? "";
+            e.name = A("name");
             if (A("tooltip") != null) e.tooltip = A("tooltip");
             if ((A("style") ?? "").Replace(" ", "").Contains("display:none")) e.style.display = DisplayStyle.None;
             foreach (var c in (A("class") ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)) e.AddToClassList(c);
@@ -59,6 +59,7 @@ namespace UnityEngine.UIElements
                 if (p != null && p.CanWrite && p.PropertyType == typeof(string)) p.SetValue(e, text);
             }
             if (A("label") != null) type?.GetProperty("label")?.SetValue(e, A("label"));
+            if (e is TextField field) field.isPasswordField = A("password") == "true";
             if (A("value") != null)
             {
                 var m = type?.GetMethod("SetValueWithoutNotify");
