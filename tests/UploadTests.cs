@@ -84,7 +84,6 @@ namespace RaldaVio.Tests
 
             var config = root.AddComponent<AvatarSDKConfig>();
             config.Config = root.GetComponent<AvatarConfig>();
-            config.Config.Tags = 2;
             config.AssetName = "Test Avatar";
             config.AssetDescription = "A plain humanoid with one skinned mesh and one material.";
             config.PreviewTexture = Preview();
@@ -124,13 +123,14 @@ namespace RaldaVio.Tests
         public void AvatarPassesValidationAndUploadsBundleDataAndPreviewModel()
         {
             Avatar();
-            // Only warnings (no toe bones, straight legs) once the camera position is confirmed.
-            PressBuildAndUpload("Avatar", ("--click", "Confirm"));
+            // Only warnings (no toe bones, straight legs) once a tag is picked and the camera position is confirmed.
+            PressBuildAndUpload("Avatar", ("--click", "Add tags..."), ("--click", "Human"), ("--click", "Confirm"));
             ContinueAndBuild();
 
             var upload = Path.Combine(dir, "store", "uploads", "1");
             var record = JObject.Parse(File.ReadAllText(Path.Combine(upload, "record.json")));
             Assert.Equal("Test Avatar", (string)record["Dto"]["Name"]);
+            Assert.Equal(2, (int)record["Dto"]["Tags"]);
             // Checked against the stand-in's rules (data/rules.json: triangles of an avatar).
             Assert.Single(record["Dto"]["ValidationRecords"]);
             Assert.Equal(1, (int)record["Status"]);
@@ -161,6 +161,17 @@ namespace RaldaVio.Tests
             var record = JObject.Parse(File.ReadAllText(Path.Combine(dir, "store", "uploads", "1", "record.json")));
             Assert.Equal("Crate", (string)record["Dto"]["Name"]);
             Assert.Equal(1, (int)record["Status"]);
+
+            // Then the wearable sample (samples/Upload), checked against the stand-in's wearable rules.
+            Host.CloseAll();
+            var scene = Path.Combine(Path.GetDirectoryName(typeof(Host).Assembly.Location), "..", "..", "samples", "Upload", "Assets", "Scenes", "Wearable.unity");
+            File.Copy(scene, Path.Combine(Application.dataPath, "Wearable.unity"));
+            UnityEditor.SceneManagement.EditorSceneManager.OpenScene("Assets/Wearable.unity");
+            PressBuildAndUpload("Hat");
+            ContinueAndBuild();
+            record = JObject.Parse(File.ReadAllText(Path.Combine(dir, "store", "uploads", "2", "record.json")));
+            Assert.Equal("Helmet", (string)record["Dto"]["Name"]);
+            Assert.Single(record["Dto"]["ValidationRecords"]);
         }
 
         [Fact]

@@ -21,6 +21,7 @@ namespace RaldaVio.Common
         public string Name;
         public string Build;
 
+        [Newtonsoft.Json.JsonConstructor]
         public VersionObject(string name, string build)
         {
             Name = name?.Trim() ?? string.Empty;

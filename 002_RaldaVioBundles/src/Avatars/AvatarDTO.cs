@@ -1,5 +1,6 @@
 /*
  * Avatar bundle record that adds the avatar's gender, with the avatar gender and tag enums.
+ * The first commit held no tags; these are plain stand-in tags, one bit each from bit 1 up (the tag count skips bit 0).
  */
 using System;
 
@@ -20,6 +21,10 @@ namespace RaldaVio.Bundles.Avatars
     [Flags]
     public enum AvatarTagType : ulong
     {
-        None = 0
+        None = 0,
+        Human = 1 << 1,
+        Animal = 1 << 2,
+        Robot = 1 << 3,
+        Fantasy = 1 << 4
     }
 }

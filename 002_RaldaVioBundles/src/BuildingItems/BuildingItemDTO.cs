@@ -1,5 +1,6 @@
 /*
  * Building item bundle record that adds a subcategory.
+ * The first commit held no subcategories; these are plain stand-in members.
  */
 using System;
 
@@ -13,5 +14,9 @@ namespace RaldaVio.Bundles.BuildingItems
 
     public enum BuildingItemsSubcategoryType
     {
+        Furniture,
+        Decoration,
+        Lighting,
+        Structure
     }
 }

@@ -1,5 +1,6 @@
 /*
  * Wearable subcategory and tag bits (read from AssetBundleDTO.Tags).
+ * The first commit held no subcategories; these are plain stand-in members.
  */
 using System;
 
@@ -7,6 +8,11 @@ namespace RaldaVio.Bundles.Wearables
 {
     public enum WearablesSubcategoryType
     {
+        Hat,
+        Glasses,
+        Top,
+        Bottom,
+        Shoes
     }
 
     [Flags]
