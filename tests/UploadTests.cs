@@ -188,7 +188,8 @@ namespace RaldaVio.Tests
             }
             Host.OpenProject(project);
             UnityEditor.SceneManagement.EditorSceneManager.OpenScene("Assets/Scenes/World.unity");
-            PressBuildAndUpload("World", ("--click", "Capture"));
+            // A respawn height set in the inspector marks the scene dirty, so the build saves the scene first.
+            PressBuildAndUpload("World", ("--set", "Respawn Height Y=-7.5"), ("--click", "Capture"));
             ContinueAndBuild();
 
             var upload = Path.Combine(dir, "store", "uploads", "1");
@@ -196,6 +197,14 @@ namespace RaldaVio.Tests
             Assert.Equal("Seaside Quay", (string)record["Dto"]["Name"]);
             Assert.Equal(1, (int)record["Status"]);
             Assert.True(File.Exists(Path.Combine(upload, "preview360")));
+            byte[] bundle = null;
+            using (var done = new System.Threading.ManualResetEventSlim())
+            {
+                new RaldaVio.Helpers.Cryptography.AESHelper().DecryptFile(Path.Combine(upload, "bundle"), new RaldaVio.Helpers.Cryptography.AESCryptoTransform(RaldaVio.Helpers.HashHelper.GetHashString(RaldaVio.SDK.Controllers.DataController.Token)),
+                    bytes => { bundle = bytes; done.Set(); }, e => done.Set());
+                Assert.True(done.Wait(10000));
+            }
+            Assert.Contains("\"RespawnHeightY\": -7.5", System.Text.Encoding.UTF8.GetString(bundle));
         }
 
         [Fact]

@@ -1,7 +1,7 @@
 // Stand-in for UnityEditor.AssetDatabase's file work: creating, saving, importing, moving, copying, deleting and
 // finding assets in the project folder; GUIDs kept in .meta files beside the assets (JSON, with the import
 // settings); scenes, prefabs and other assets stored in the stand-in's JSON form (AssetJson); images read
-// through Texture2D.LoadImage (a cube-shaped import also gives its Cubemap); models read from .glb/.gltf (GltfModelReader).
+// through Texture2D.LoadImage, scaled down to the importer's max size (a cube-shaped import also gives its Cubemap); models read from .glb/.gltf (GltfModelReader).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -85,6 +85,15 @@ namespace UnityEditor
                 var importer = AssetImporter.GetAtPath(path) as TextureImporter;
                 var tex = new Texture2D(2, 2, TextureFormat.RGBA32, importer?.mipmapEnabled ?? true, !(importer?.sRGBTexture ?? true));
                 if (!tex.LoadImage(File.ReadAllBytes(full))) return null;
+                // As the engine imports it: scaled down (aspect kept) until its longer side is within the max size.
+                int w0 = tex.width, h0 = tex.height, max = importer?.maxTextureSize ?? 2048;
+                if (w0 > max || h0 > max)
+                {
+                    var source = tex.GetPixels();
+                    int w = Math.Max(1, w0 * max / Math.Max(w0, h0)), h = Math.Max(1, h0 * max / Math.Max(w0, h0));
+                    tex.Reinitialize(w, h);
+                    tex.SetPixels(Enumerable.Range(0, w * h).Select(i => source[i / w * h0 / h * w0 + i % w * w0 / w]).ToArray());
+                }
                 tex.isReadable = importer?.isReadable ?? false;
                 tex.alphaIsTransparency = importer?.alphaIsTransparency ?? false;
                 e.main = tex;
@@ -449,6 +458,7 @@ namespace UnityEditor
             if (typeName.Equals("Prefab", StringComparison.OrdinalIgnoreCase)) return Ext(path) == ".prefab";
             if (typeName.Equals("Model", StringComparison.OrdinalIgnoreCase)) return ModelExtensions.Contains(Ext(path));
             if (typeName.Equals("Scene", StringComparison.OrdinalIgnoreCase)) return Ext(path) == ".unity";
+            if (typeName.Equals("asmdef", StringComparison.OrdinalIgnoreCase)) return Ext(path) == ".asmdef";
             Type type;
             try { type = GetMainAssetTypeAtPath(path); }
             catch (Exception) { return false; }
@@ -482,7 +492,12 @@ namespace UnityEditor
 
     public static partial class EditorUtility
     {
-        public static void SetDirty(Object target) { }
+        /// <summary>As the engine: out of play mode, a changed object of an open scene marks that scene dirty.</summary>
+        public static void SetDirty(Object target)
+        {
+            var go = target as GameObject ?? (target as Component)?.gameObject;
+            if (go != null && !Application.isPlaying && go.scene.IsValid()) SceneManagement.EditorSceneManager.MarkSceneDirty(go.scene);
+        }
         public static bool IsPersistent(Object target) => AssetDatabase.Contains(target);
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for UnityEditor.BuildPipeline.BuildAssetBundles and its types: each bundle is written as one file that
-// lists its assets (the engine's bundle format is not rebuilt); a missing asset fails the build (null manifest).
+// lists its assets, each followed by its file as saved (the engine packs the saved asset, not the open scene; its
+// bundle format is not rebuilt); a missing asset fails the build (null manifest).
 // As the engine, it keeps the report of the last build in Library/LastBuild.buildreport (one packed entry per bundle).
 // UnityEditor.Modules.ModuleManager answers that the Windows build support is installed.
 using System;
@@ -41,7 +42,7 @@ namespace UnityEditor
             report.packedAssets = builds.Select(b =>
             {
                 var file = Path.Combine(outputPath, b.assetBundleName);
-                File.WriteAllLines(file, new[] { "AssetBundle " + b.assetBundleName + " for " + target }.Concat(b.assetNames ?? new string[0]));
+                File.WriteAllLines(file, new[] { "AssetBundle " + b.assetBundleName + " for " + target }.Concat((b.assetNames ?? new string[0]).SelectMany(a => new[] { a, File.ReadAllText(AssetDatabase.ToFullPath(a)) })));
                 return new Build.Reporting.PackedAssets { name = b.assetBundleName, overhead = (ulong)new FileInfo(file).Length };
             }).ToArray();
             Directory.CreateDirectory(AssetDatabase.ToFullPath("Library"));

@@ -46,6 +46,7 @@ namespace UnityEditor
         public bool DrawDefaultInspector()
         {
             GUI.changed = false;
+            serializedObject.UpdateIfRequiredOrScript();
             var it = serializedObject.GetIterator();
             for (var enter = true; it.NextVisible(enter); enter = false) EditorGUILayout.PropertyField(it, true);
             serializedObject.ApplyModifiedProperties();

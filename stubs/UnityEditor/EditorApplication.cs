@@ -25,7 +25,7 @@ namespace UnityEditor
         public static string applicationPath => "/opt/Unity/Editor/Unity";
         public static string applicationContentsPath => "/opt/Unity/Editor/Data";
 
-        /// <summary>Runs one editor frame: queued main-thread work, delayCall (once), then update.</summary>
+        /// <summary>Runs one editor frame: queued main-thread work, delayCall (once), update, then the recorded undo.</summary>
         public static void Step()
         {
             UnityEngine.MainThread.RunPending();
@@ -33,6 +33,7 @@ namespace UnityEditor
             delayCall = null;
             calls?.Invoke();
             update?.Invoke();
+            Undo.FlushRecords();
         }
 
         public static void RaisePlayModeStateChanged(PlayModeStateChange change) => playModeStateChanged?.Invoke(change);

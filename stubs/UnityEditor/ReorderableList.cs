@@ -1,5 +1,6 @@
 // Stand-in for UnityEditorInternal.ReorderableList: draws its header and element callbacks (recorded IMGUI)
-// and "+"/"-" buttons that add or remove an element through the callbacks or the serialized array.
+// and "+"/"-" buttons that add or remove an element through the callbacks or the serialized array; a click on
+// "+" gives the list the keyboard control (one list holds it at a time).
 using System;
 using System.Collections;
 using System.Linq;
@@ -56,7 +57,8 @@ namespace UnityEditorInternal
         public void ClearSelection() => index = -1;
         public bool IsSelected(int index) => this.index == index;
 
-        public bool HasKeyboardControl() => false;
+        static ReorderableList keyboardControl;
+        public bool HasKeyboardControl() => keyboardControl == this;
         public float GetHeight() => headerHeight + footerHeight + Enumerable.Range(0, count).Sum(i => elementHeightCallback?.Invoke(i) ?? elementHeight);
 
         public void DoLayoutList() => DoList(new Rect(0, 0, EditorGUIUtility.currentViewWidth, headerHeight));
@@ -73,6 +75,7 @@ namespace UnityEditorInternal
             drawFooterCallback?.Invoke(rect);
             if (displayAdd && GUIRecorder.Button("ListAdd", "+") && (onCanAddCallback?.Invoke(this) ?? true))
             {
+                keyboardControl = this;
                 if (onAddCallback != null) onAddCallback(this);
                 else if (serializedProperty != null) { serializedProperty.arraySize++; index = count - 1; }
                 onChangedCallback?.Invoke(this);

@@ -1,6 +1,7 @@
 // Stand-in for UnityEditor.SerializedObject and SerializedProperty: properties are the target's serialized
 // fields (public or [SerializeField], not [NonSerialized]) reached by reflection through Unity's property
-// paths ("a.b", "list.Array.size", "list.Array.data[2]"). Writes go straight to the targets.
+// paths ("a.b", "list.Array.size", "list.Array.data[2]"). As the engine's, it holds its own copy of the targets'
+// serialized fields: Update reads the copy from the targets, ApplyModifiedProperties writes it into them.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -28,18 +29,28 @@ namespace UnityEditor
         public bool isEditingMultipleObjects => targetObjects.Length > 1;
 
         public SerializedObject(Object obj) : this(new[] { obj }) { }
-        public SerializedObject(Object[] objs) { targetObjects = objs; }
+        public SerializedObject(Object[] objs) { targetObjects = objs; Update(); }
+        internal object[] copies;
 
         public SerializedProperty FindProperty(string propertyPath) => SerializedProperty.Exists(this, propertyPath) ? new SerializedProperty(this, propertyPath) : null;
         public SerializedProperty GetIterator() => new SerializedProperty(this, "");
-        public void Update() { }
-        public bool UpdateIfRequiredOrScript() => true;
+        public void Update()
+        {
+            copies = targetObjects.Select(t => t == null ? null : SerializedProperty.Transfer(t, System.Runtime.Serialization.FormatterServices.GetUninitializedObject(t.GetType()), 0)).ToArray();
+            hasModifiedProperties = false;
+        }
+        public bool UpdateIfRequiredOrScript() { Update(); return true; }
         public void SetIsDifferentCacheDirty() { }
         public bool ApplyModifiedProperties()
         {
             var modified = hasModifiedProperties;
             hasModifiedProperties = false;
-            if (modified) foreach (var t in targetObjects) EditorUtility.SetDirty(t);
+            if (modified)
+                for (var i = 0; i < targetObjects.Length; i++)
+                {
+                    SerializedProperty.Transfer(copies[i], targetObjects[i], 0);
+                    EditorUtility.SetDirty(targetObjects[i]);
+                }
             return modified;
         }
         public bool ApplyModifiedPropertiesWithoutUndo() => ApplyModifiedProperties();
@@ -79,6 +90,24 @@ namespace UnityEditor
 
         static object New(Type t) => typeof(Object).IsAssignableFrom(t) ? null : t == typeof(string) ? "" : t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : t.IsValueType || t.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(t, true) : System.Runtime.Serialization.FormatterServices.GetUninitializedObject(t);
 
+        /// <summary>Writes the serialized fields of from into to, keeping to's lists and nested objects (as the engine
+        /// reads serialized data into an object) and copying the rest; hands back what to holds.</summary>
+        internal static object Transfer(object from, object to, int depth)
+        {
+            if (from == null || depth > 10 || depth > 0 && (IsLeaf(from.GetType()) || from.GetType().IsValueType || !(from is IList) && !from.GetType().IsSerializable)) return from;
+            if (from is IList list)
+            {
+                var elementType = ElementType(from.GetType());
+                var into = to is IList l && to.GetType() == from.GetType() && (!(to is Array a) || a.Length == list.Count) ? l : (IList)(from is Array ? Array.CreateInstance(elementType, list.Count) : Activator.CreateInstance(from.GetType()));
+                if (!(into is Array)) { while (into.Count > list.Count) into.RemoveAt(into.Count - 1); while (into.Count < list.Count) into.Add(elementType != null && elementType.IsValueType ? list[into.Count] : null); }
+                for (var i = 0; i < list.Count; i++) into[i] = Transfer(list[i], into[i], depth + 1);
+                return into;
+            }
+            if (to == null || to.GetType() != from.GetType()) to = New(from.GetType());
+            foreach (var f in Fields(from.GetType())) f.SetValue(to, Transfer(f.GetValue(from), f.GetValue(to), depth + 1));
+            return to;
+        }
+
         /// <summary>(value, declared type) at a path of one target; null type when the path leads nowhere.</summary>
         static (object value, Type type) Resolve(object root, string path)
         {
@@ -116,7 +145,7 @@ namespace UnityEditor
             return (value, type);
         }
 
-        internal static bool Exists(SerializedObject so, string path) => so.targetObject != null && Resolve(so.targetObject, path).type != null;
+        internal static bool Exists(SerializedObject so, string path) => so.targetObject != null && Resolve(so.copies[0], path).type != null;
 
         /// <summary>Writes value at the path under container and hands the (possibly copied) container back.</summary>
         static object Assign(object container, string[] tokens, int i, object value)
@@ -158,13 +187,13 @@ namespace UnityEditor
             return list;
         }
 
-        object Get() => Resolve(serializedObject.targetObject, propertyPath).value;
-        internal Type DeclaredType => Resolve(serializedObject.targetObject, propertyPath).type;
+        object Get() => Resolve(serializedObject.copies[0], propertyPath).value;
+        internal Type DeclaredType => Resolve(serializedObject.copies[0], propertyPath).type;
 
         void Set(object value)
         {
             var tokens = propertyPath.Split('.');
-            foreach (var t in serializedObject.targetObjects) Assign(t, tokens, 0, value);
+            foreach (var t in serializedObject.copies) Assign(t, tokens, 0, value);
             serializedObject.hasModifiedProperties = true;
         }
 
@@ -175,7 +204,7 @@ namespace UnityEditor
         public string tooltip => "";
         public int depth => propertyPath == "" ? -1 : propertyPath.Replace(".Array.data[", "[").Count(c => c == '.');
         public bool editable => true;
-        public bool hasMultipleDifferentValues => serializedObject.targetObjects.Select(t => Resolve(t, propertyPath).value).Distinct().Count() > 1;
+        public bool hasMultipleDifferentValues => serializedObject.copies.Select(t => Resolve(t, propertyPath).value).Distinct().Count() > 1;
         public bool isExpanded
         {
             get => expanded.TryGetValue(serializedObject.targetObject.GetInstanceID() + propertyPath, out var e) && e;
@@ -318,7 +347,7 @@ namespace UnityEditor
                     Walk(f.GetValue(value), f.FieldType, prefix + f.Name + ".", h, depth + 1);
                 }
             }
-            Walk(serializedObject.targetObject, serializedObject.targetObject.GetType(), "", false, 0);
+            Walk(serializedObject.copies[0], serializedObject.targetObject.GetType(), "", false, 0);
             return result;
         }
 
