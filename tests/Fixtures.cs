@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -7,7 +8,8 @@ using UnityEngine;
 
 namespace RaldaVio.Tests
 {
-    // What several test classes build the same way: the back end's stand-in on a free port, a T-posed humanoid.
+    // What several test classes build the same way: the back end's stand-in on a free port, a T-posed humanoid, a
+    // copy of a sample folder.
     static class Fixtures
     {
         public static Server StartServer(string users, string store, out int port)
@@ -19,6 +21,22 @@ namespace RaldaVio.Tests
             var server = new Server(port, users, store);
             server.Start();
             return server;
+        }
+
+        /// <summary>The path of a file or folder under samples/.</summary>
+        public static string Sample(params string[] path) =>
+            Path.Combine(new[] { Path.GetDirectoryName(typeof(EditorHost.Host).Assembly.Location), "..", "..", "samples" }.Concat(path).ToArray());
+
+        /// <summary>Copies the sample folder's files into a folder of their own.</summary>
+        public static void CopySample(string sample, string to)
+        {
+            var from = Sample(sample);
+            foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+            {
+                var target = Path.Combine(to, file.Substring(from.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
         }
 
         /// <summary>Bones named as the humanoid bones they are, under root, with an Animator holding their human avatar.</summary>

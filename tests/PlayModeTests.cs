@@ -52,7 +52,7 @@ namespace RaldaVio.Tests
 
         static void SampleWorld()
         {
-            var sample = Path.Combine(Path.GetDirectoryName(typeof(Host).Assembly.Location), "..", "..", "samples", "World", "Assets", "Scenes");
+            var sample = Fixtures.Sample("World", "Assets", "Scenes");
             Directory.CreateDirectory(Path.Combine(Application.dataPath, "Scenes"));
             File.Copy(Path.Combine(sample, "SampleWorld.unity"), Path.Combine(Application.dataPath, "Scenes", "SampleWorld.unity"));
             EditorSceneManager.OpenScene("Assets/Scenes/SampleWorld.unity");

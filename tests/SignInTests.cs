@@ -29,13 +29,7 @@ namespace RaldaVio.Tests
             File.WriteAllText(users, "[{ \"Name\": \"creator\", \"Password\": \"right\", \"Developer\": true }," +
                 "{ \"Name\": \"guarded\", \"Password\": \"right\", \"TwoFactor\": \"SMS\", \"Code\": \"428913\", \"BackupCodes\": [\"KQ7X2M9DP4WZ8LR\"], \"Phone\": \"+15550104477\" }]");
             store = Path.Combine(dir, "store");
-            var sample = Path.Combine(Path.GetDirectoryName(typeof(Host).Assembly.Location), "..", "..", "samples", "ApiStore");
-            foreach (var file in Directory.GetFiles(sample, "*", SearchOption.AllDirectories))
-            {
-                var to = Path.Combine(store, file.Substring(sample.Length + 1));
-                Directory.CreateDirectory(Path.GetDirectoryName(to));
-                File.Copy(file, to);
-            }
+            Fixtures.CopySample("ApiStore", store);
             server = Fixtures.StartServer(users, store, out var port);
             Environment.SetEnvironmentVariable("RALDAVIO_SERVER", "http://127.0.0.1:" + port);
             Host.Start();

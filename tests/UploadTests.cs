@@ -164,8 +164,7 @@ namespace RaldaVio.Tests
 
             // Then the wearable sample (samples/Upload), checked against the stand-in's wearable rules.
             Host.CloseAll();
-            var scene = Path.Combine(Path.GetDirectoryName(typeof(Host).Assembly.Location), "..", "..", "samples", "Upload", "Assets", "Scenes", "Wearable.unity");
-            File.Copy(scene, Path.Combine(Application.dataPath, "Wearable.unity"));
+            File.Copy(Fixtures.Sample("Upload", "Assets", "Scenes", "Wearable.unity"), Path.Combine(Application.dataPath, "Wearable.unity"));
             UnityEditor.SceneManagement.EditorSceneManager.OpenScene("Assets/Wearable.unity");
             PressBuildAndUpload("Hat");
             ContinueAndBuild();
@@ -178,14 +177,8 @@ namespace RaldaVio.Tests
         public void SampleWorldUploads()
         {
             // samples/UploadWorld: surfaces on the user layers its TagManager names as the SDK settings do.
-            var sample = Path.Combine(Path.GetDirectoryName(typeof(Host).Assembly.Location), "..", "..", "samples", "UploadWorld");
             var project = Path.Combine(dir, "world");
-            foreach (var file in Directory.GetFiles(sample, "*", SearchOption.AllDirectories))
-            {
-                var to = Path.Combine(project, file.Substring(sample.Length + 1));
-                Directory.CreateDirectory(Path.GetDirectoryName(to));
-                File.Copy(file, to);
-            }
+            Fixtures.CopySample("UploadWorld", project);
             Host.OpenProject(project);
             UnityEditor.SceneManagement.EditorSceneManager.OpenScene("Assets/Scenes/World.unity");
             // A respawn height set in the inspector marks the scene dirty, so the build saves the scene first.
