@@ -26,7 +26,6 @@ namespace RaldaVio.Tests
             var root = new GameObject(name);
             var sdk = root.AddComponent<AvatarSDKConfig>();
             sdk.Config = root.GetComponent<AvatarConfig>();
-            sdk.Config.GesturesConfig = new GesturesConfig(); // as the engine fills a new component's serializable fields
             var head = new GameObject("Head").transform;
             head.SetParent(root.transform, false);
             head.localPosition = new Vector3(0, 1.6f, 0);
@@ -51,16 +50,17 @@ namespace RaldaVio.Tests
 
             Host.RunInput(new[] { ("--click", "▶   EyeMovement"), ("--set", "AvatarSdk_Gaze_Type=Bones") }, 1);
             Host.RunInput(new[] { ("--click", "▶   SHOW_LIPSYNCH"), ("--set", "LIPSYNCH_TYPE=Visemes"), ("--click", "LIPSYNCH_AUTO_ASSIGN"), ("--click", "AUTO_ASSIGN_VISEMES") }, 1);
-            // The Gestures "+" adds one gesture to the hand shown (the right one at first), which then draws.
-            Host.RunInput(new[] { ("--click", "▶   Gestures"), ("--click", "+") }, 1);
+            // The Gestures "+" adds one gesture to the hand shown (the right one at first), which then draws; the
+            // second "+" drawn adds an animator action to that gesture.
+            Host.RunInput(new[] { ("--click", "▶   Gestures"), ("--click", "+"), ("--click", "+") }, 1);
 
             var config = sdk.Config;
             Assert.Equal("LeftEye", config.EyeMovement.EyeBoneLeft.name);
             Assert.Equal("RightEye", config.EyeMovement.EyeBoneRight.name);
             Assert.Equal(Enumerable.Range(0, Visemes.Length), config.LipSync.VisemeIds);
-            Assert.Single(config.GesturesConfig.RightHandGestures);
+            Assert.Single(Assert.Single(config.GesturesConfig.RightHandGestures).AnimatorActions);
             Assert.Empty(config.GesturesConfig.LeftHandGestures);
-            Assert.Contains(Host.Inspectors.OfType<AvatarSDKConfigEditor>().Single().LastControls, c => c.Label == "Gesture type");
+            Assert.Contains(Host.Inspectors.OfType<AvatarSDKConfigEditor>().Single().LastControls, c => c.Label == "Action on animator");
             lock (Debug.Entries)
                 Assert.DoesNotContain(Debug.Entries.Skip(logged), e => e.Item1 == LogType.Exception); // the start-up hooks log errors of their own whenever their count-down ends or their notes arrive
             Host.CloseAll();

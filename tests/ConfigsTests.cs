@@ -55,6 +55,28 @@ namespace RaldaVio.Tests
         }
 
         [Fact]
+        public void CreateWorldInfoAddsTheWorldSdkConfigWhoseInspectorDrawsSignedIn()
+        {
+            Host.OpenProject(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName);
+            Host.Start();
+            var root = new GameObject("WorldRoot");
+            root.AddComponent<WorldConfig>();
+            DataController.Token = "token"; // signed in: the world limits are asked for and don't come
+            try
+            {
+                var logged = Debug.Entries.Count;
+                Assert.True(Host.Inspect("WorldRoot"));
+                Host.RunInput(new[] { ("--click", "Create World Info") }, 2);
+
+                Assert.NotNull(root.GetComponent<WorldSDKConfig>());
+                Assert.Contains(Host.Inspectors.OfType<WorldSDKConfigEditor>().Single().LastControls, c => c.Label == "Refresh Owned Tokens");
+                lock (Debug.Entries) // the token and the back end's missing answers log exceptions of their own
+                    Assert.DoesNotContain(Debug.Entries.Skip(logged), e => e.Item2.Contains("OnInspectorGUI failed"));
+            }
+            finally { DataController.ClearUser(); Host.CloseAll(); }
+        }
+
+        [Fact]
         public void WorldValidationReportsTwoDirectionalLightsAndPassesOne()
         {
             var extension = new WorldSDKConfigExtension(Bundle<WorldConfig, WorldSDKConfig>("ValidatedWorld"));

@@ -35,6 +35,9 @@ namespace EditorHost
             Guard(IVisualElementScheduledItem.Tick, "scheduled UI work");
             foreach (var window in EditorWindow.OpenWindows.ToArray())
                 if (window) Guard(window.RunFrame, window.GetType().Name);
+            // As the engine's inspector, rebuilt when the inspected object's components change.
+            if (inspected != null && inspected.Item1 && !inspected.Item1.GetComponents<Component>().SequenceEqual(inspected.Item2))
+                ShowInspectors(inspected.Item1);
             foreach (var editor in Inspectors.ToArray())
                 if (editor && editor.InspectorElement == null)
                     Guard(() => editor.LastControls = GUIRecorder.Run(editor.OnInspectorGUI), editor.GetType().Name + ".OnInspectorGUI");
@@ -44,8 +47,6 @@ namespace EditorHost
         public static bool Inspect(string path)
         {
             Start();
-            foreach (var old in Inspectors) Object.DestroyImmediate(old);
-            Inspectors.Clear();
             var go = GameObject.Find(path);
             if (go == null)
             {
@@ -53,6 +54,18 @@ namespace EditorHost
                 return false;
             }
             Selection.activeGameObject = go;
+            ShowInspectors(go);
+            return true;
+        }
+
+        /// <summary>The inspected object and the components its inspectors were made for.</summary>
+        static Tuple<GameObject, Component[]> inspected;
+
+        static void ShowInspectors(GameObject go)
+        {
+            foreach (var old in Inspectors) Object.DestroyImmediate(old);
+            Inspectors.Clear();
+            inspected = Tuple.Create(go, go.GetComponents<Component>());
             foreach (var c in go.GetComponents<Component>())
             {
                 if (Editor.EditorTypeFor(c.GetType()) == null) continue;
@@ -63,7 +76,6 @@ namespace EditorHost
                     editor.InspectorElement = editor.CreateInspectorGUI();
                 }, "inspector of " + c.GetType().Name);
             }
-            return true;
         }
 
         /// <summary>Closes every window and inspector (tests start clean).</summary>
@@ -72,6 +84,7 @@ namespace EditorHost
             foreach (var w in EditorWindow.OpenWindows.ToArray()) Guard(w.Close, "closing " + w.GetType().Name);
             foreach (var e in Inspectors) Object.DestroyImmediate(e);
             Inspectors.Clear();
+            inspected = null;
             GUIRecorder.Input.Clear();
             EditorUtility.Answers.Clear();
             DragAndDrop.paths = new string[0];

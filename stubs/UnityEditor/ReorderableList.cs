@@ -58,7 +58,8 @@ namespace UnityEditorInternal
         public bool IsSelected(int index) => this.index == index;
 
         static ReorderableList keyboardControl;
-        public bool HasKeyboardControl() => keyboardControl == this;
+        public bool HasKeyboardControl() => keyboardControl == this || serializedProperty != null
+            && keyboardControl?.serializedProperty?.propertyPath.StartsWith(serializedProperty.propertyPath + ".Array.data[") == true;
         public float GetHeight() => headerHeight + footerHeight + Enumerable.Range(0, count).Sum(i => elementHeightCallback?.Invoke(i) ?? elementHeight);
 
         public void DoLayoutList() => DoList(new Rect(0, 0, EditorGUIUtility.currentViewWidth, headerHeight));
