@@ -36,8 +36,8 @@ namespace EditorHost
             foreach (var window in EditorWindow.OpenWindows.ToArray())
                 if (window) Guard(window.RunFrame, window.GetType().Name);
             // As the engine's inspector, rebuilt when the inspected object's components change.
-            if (inspected != null && inspected.Item1 && !inspected.Item1.GetComponents<Component>().SequenceEqual(inspected.Item2))
-                ShowInspectors(inspected.Item1);
+            if (inspected.go && !inspected.go.GetComponents<Component>().SequenceEqual(inspected.components))
+                ShowInspectors(inspected.go);
             foreach (var editor in Inspectors.ToArray())
                 if (editor && editor.InspectorElement == null)
                     Guard(() => editor.LastControls = GUIRecorder.Run(editor.OnInspectorGUI), editor.GetType().Name + ".OnInspectorGUI");
@@ -59,14 +59,14 @@ namespace EditorHost
         }
 
         /// <summary>The inspected object and the components its inspectors were made for.</summary>
-        static Tuple<GameObject, Component[]> inspected;
+        static (GameObject go, Component[] components) inspected;
 
         static void ShowInspectors(GameObject go)
         {
             foreach (var old in Inspectors) Object.DestroyImmediate(old);
             Inspectors.Clear();
-            inspected = Tuple.Create(go, go.GetComponents<Component>());
-            foreach (var c in go.GetComponents<Component>())
+            inspected = (go, go.GetComponents<Component>());
+            foreach (var c in inspected.components)
             {
                 if (Editor.EditorTypeFor(c.GetType()) == null) continue;
                 Guard(() =>
@@ -84,7 +84,7 @@ namespace EditorHost
             foreach (var w in EditorWindow.OpenWindows.ToArray()) Guard(w.Close, "closing " + w.GetType().Name);
             foreach (var e in Inspectors) Object.DestroyImmediate(e);
             Inspectors.Clear();
-            inspected = null;
+            inspected = default;
             GUIRecorder.Input.Clear();
             EditorUtility.Answers.Clear();
             DragAndDrop.paths = new string[0];

@@ -1,6 +1,7 @@
 // Stand-in for UnityEditorInternal.ReorderableList: draws its header and element callbacks (recorded IMGUI)
 // and "+"/"-" buttons that add or remove an element through the callbacks or the serialized array; a click on
-// "+" gives the list the keyboard control (one list holds it at a time).
+// "+" gives the list the keyboard control (one list holds it at a time), and a list holds it too while the list
+// of one of its elements does (that list is part of the element).
 using System;
 using System.Collections;
 using System.Linq;
