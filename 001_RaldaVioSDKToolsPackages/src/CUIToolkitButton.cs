@@ -35,6 +35,11 @@ namespace RaldaVio.SDK.Tools.Packages
 		private VisualElement ActualNormalElement;
 
 		/// <summary>
+		/// Resting element in use before the button was disabled, restored when it is re-enabled.
+		/// </summary>
+		private VisualElement EnabledNormalElement;
+
+		/// <summary>
 		/// Updated even while disabled, so the right look can be picked once the button is
 		/// re-enabled.
 		/// </summary>
@@ -247,7 +252,7 @@ namespace RaldaVio.SDK.Tools.Packages
 
 		/// <summary>
 		/// Hides hover and press through the current resting element before swapping in Disable or
-		/// Normal, and later events leave the look untouched while disabled.
+		/// the previous resting look, and later events leave the look untouched while disabled.
 		/// </summary>
 		public void SetDisable(bool value)
 		{
@@ -255,15 +260,33 @@ namespace RaldaVio.SDK.Tools.Packages
 			_isDisabled = value;
 			if (value)
 			{
+				if (ActualNormalElement != DisableElement)
+				{
+					EnabledNormalElement = ActualNormalElement;
+				}
+				ActualNormalElement.style.display = DisplayStyle.None;
 				DisableElement.style.display = DisplayStyle.Flex;
-				NormalElement.style.display = DisplayStyle.None;
 				ActualNormalElement = DisableElement;
 			}
 			else
 			{
 				DisableElement.style.display = DisplayStyle.None;
-				NormalElement.style.display = DisplayStyle.Flex;
-				ActualNormalElement = NormalElement;
+				if (ActualNormalElement == DisableElement)
+				{
+					ActualNormalElement = EnabledNormalElement;
+				}
+				if (_isPressing)
+				{
+					SetStatePress();
+				}
+				else if (_isHovering)
+				{
+					SetStateHover();
+				}
+				else
+				{
+					SetStateNormal();
+				}
 			}
 		}
 
