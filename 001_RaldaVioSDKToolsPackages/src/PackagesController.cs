@@ -37,6 +37,11 @@ namespace RaldaVio.SDK.Tools.Packages
         /// </summary>
         private static Action<AddRequest> _addRequestCallback;
 
+        /// <summary>
+        /// Adds requested while another add is still unreported, started in order once it is reported.
+        /// </summary>
+        private static readonly Queue<Action> _pendingAdds = new Queue<Action>();
+
         #endregion
 
         public static void RemovePackage(string packageName)
@@ -67,6 +72,11 @@ namespace RaldaVio.SDK.Tools.Packages
 
         public static void AddPackage(string packageName, string packageVersion, Action<AddRequest> callback = null)
         {
+            if (_addRequest != null)
+            {
+                _pendingAdds.Enqueue(() => AddPackage(packageName, packageVersion, callback));
+                return;
+            }
             Debug.Log("[DorranixSDK] AddingPackage: "+ packageName + "@" + packageVersion);
             _addRequestCallback = callback;
             _addRequest = Client.Add(packageName + "@" + packageVersion);
@@ -90,6 +100,11 @@ namespace RaldaVio.SDK.Tools.Packages
                 // reading Result.
                 _addRequestCallback?.Invoke(_addRequest);
                 EditorApplication.update -= OnAddPackage;
+                _addRequest = null;
+                if (_pendingAdds.Count > 0)
+                {
+                    _pendingAdds.Dequeue()();
+                }
             }
         }
 
