@@ -360,8 +360,8 @@ namespace RaldaVio.SDK.Tools.Packages
         /// </summary>
         private static RequiredPackageStateType GetPackageState(string installedVersion, string requiredVersion)
         {
-            string[] splittedInstalledVersion = installedVersion.Split('.');
-            string[] splittedRequiredVersion = requiredVersion.Split('.');
+            string[] splittedInstalledVersion = installedVersion.Split(new[] { '-', '+' })[0].Split('.');
+            string[] splittedRequiredVersion = requiredVersion.Split(new[] { '-', '+' })[0].Split('.');
 
             // Walks only as many parts as the shorter version has, so length differences are
             // settled after the loop.
