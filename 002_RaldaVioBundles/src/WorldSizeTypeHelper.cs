@@ -107,7 +107,7 @@ namespace RaldaVio.Bundles
                 return returnValue;
             }
 
-            if (!Enum.TryParse(type, out returnValue))
+            if (!Enum.TryParse(type, out returnValue) || !Enum.IsDefined(typeof(BaseWorldType), type))
             {
                 return BaseWorldType.NONE;
             }
