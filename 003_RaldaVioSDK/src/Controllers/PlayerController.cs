@@ -50,7 +50,7 @@ namespace RaldaVio.SDK.Controllers
         private float _spawningDirection;
         private WorldTestingStateType _worldTestingStateType;
         /// <summary>
-        /// Only the y component is ever changed, by Jump and Gravity, so this holds the vertical
+        /// Only the y component is ever changed, by Jump, Gravity and Respawn, so this holds the vertical
         /// speed carried between steps.
         /// </summary>
         private Vector3 _velocity;
@@ -152,6 +152,9 @@ namespace RaldaVio.SDK.Controllers
             if (_cameraTransform == null)
                 return;
 
+            if (_isGrounded && _velocity.y < 0)
+                _velocity.y = 0f;
+
             _velocity.y += _gravity * Time.fixedDeltaTime;
             // This is a second Move in the same step, separate from the horizontal one in
             // Movement.
@@ -191,6 +194,7 @@ namespace RaldaVio.SDK.Controllers
 
         public void Respawn()
         {
+            _velocity.y = 0f;
             ApplySpawningPoint();
         }
 
