@@ -100,6 +100,12 @@ namespace RaldaVio.SDK.Helpers
             {
                 // ignored
             }
+            if (!success || error != null)
+            {
+                BridgeInstalling = false;
+                _onBridgeInstallationFinished?.Invoke(false, UtilS.bridgeInstallationError + " " + error?.Message);
+                return;
+            }
             var unpackResult = UnpackInstallationArchive();
             BridgeInstalling = false;
             _onBridgeInstallationFinished?.Invoke(unpackResult.Item1, unpackResult.Item2);
