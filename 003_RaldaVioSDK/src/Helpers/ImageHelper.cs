@@ -29,7 +29,7 @@ namespace RaldaVio.SDK.Helpers
                 // Each colour is weighted by its alpha and the sum is divided by the result alpha.
                 // For example, half-transparent red over opaque blue gives alpha 1 and colour
                 // (0.5, 0, 0.5).
-                Color col = (T * T.a + B * aB * ia) / alpha;
+                Color col = alpha > 0f ? (T * T.a + B * aB * ia) / alpha : Color.clear;
                 col.a = alpha;
                 res[i] = col;
             }
