@@ -4,7 +4,7 @@
  * compare an assembly definition's references against that cache. LoadScriptingReferencesInfo must
  * finish its request before ValidateAsmdefReferences can report anything, because validation reads
  * the shared static cache and returns an empty list while it is null. GUID-style references are
- * resolved by scanning the project's .asmdef files. The log file is written and opened at a fixed
+ * resolved by scanning the project's .asmdef.meta files. The log file is written and opened at a fixed
  * path under the scripting folder.
  */
 using System;
@@ -240,22 +240,22 @@ namespace RaldaVio.SDK.Helpers
                 return reference;
 
             var guid = reference.Substring("GUID:".Length);
-            // Every .asmdef under the project root is read on each call, so the cost is repeated
+            // Every .asmdef.meta under the project root is read on each call, so the cost is repeated
             // for every GUID reference in a file.
-            var allAsmdefPaths = Directory.GetFiles(GetProjectPath(), "*.asmdef", SearchOption.AllDirectories);
+            var allAsmdefPaths = Directory.GetFiles(GetProjectPath(), "*.asmdef.meta", SearchOption.AllDirectories);
             
             foreach (var path in allAsmdefPaths)
             {
                 var text = File.ReadAllText(path);
 
-                // This is a plain substring search that needs the exact spacing "guid": " followed
-                // by the GUID, not a JSON parse.
-                if (text.IndexOf($"\"guid\": \"{guid}", StringComparison.OrdinalIgnoreCase) < 0)
+                // This is a plain substring search that needs the exact spacing guid: followed
+                // by the GUID, not a YAML parse.
+                if (text.IndexOf($"guid: {guid}", StringComparison.OrdinalIgnoreCase) < 0)
                     continue;
 
-                // Removing the .asmdef extension gives the sibling path that is parsed for the
+                // Removing the .meta extension gives the sibling .asmdef path that is parsed for the
                 // name; if no file exists there, nothing is parsed.
-                var metaPath = path.Substring(0, path.Length - ".asmdef".Length);
+                var metaPath = path.Substring(0, path.Length - ".meta".Length);
 
                 if (File.Exists(metaPath))
                 {
