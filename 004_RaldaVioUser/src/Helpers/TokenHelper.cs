@@ -84,7 +84,7 @@ namespace RaldaVio.User.Helpers
         public static TokenObject GetDecodedToken(this DorranixUserDTO userDTO,
                                     Dictionary<string, string> replacedChar = null)
         {
-            return GetDecodedToken(userDTO?.Token);
+            return GetDecodedToken(userDTO?.Token, replacedChar);
         }
     }
 }
