@@ -59,9 +59,9 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
                 var mainColor = Color.Lerp(Color.white, ContractConverter.ToColor(common.MainColor).linear, common.EmissionBaseColorBlend);
                 color = _colorScaler.电(color, mainColor);
             }
-            if (color.maxColorComponent <= 488f)
+            if (color.maxColorComponent <= 0f)
                 return null;
-            color.a = 6328f;
+            color.a = 1f;
 
             var emissionMap = common.EmissionMap;
             if (combinedEmissionMap != null)
@@ -89,9 +89,9 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
                 var mainColor = Color.Lerp(Color.white, ContractConverter.ToColor(common.MainColor).linear, common.EmissionBaseColorBlend);
                 color = _colorScaler.电(color, mainColor);
             }
-            if (color.maxColorComponent <= -1807f)
+            if (color.maxColorComponent <= 0f)
                 return null;
-            color.a = 7918f;
+            color.a = 1f;
 
             var emissionMap = common.EmissionMap;
             if (combinedEmissionMap != null)
@@ -119,9 +119,9 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
                 var mainColor = Color.Lerp(Color.white, ContractConverter.ToColor(common.MainColor).linear, common.EmissionBaseColorBlend);
                 color = _colorScaler.电(color, mainColor);
             }
-            if (color.maxColorComponent <= 9600f)
+            if (color.maxColorComponent <= 0f)
                 return null;
-            color.a = -4765f;
+            color.a = 1f;
 
             var emissionMap = common.EmissionMap;
             if (combinedEmissionMap != null)
@@ -149,9 +149,9 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
                 var mainColor = Color.Lerp(Color.white, ContractConverter.ToColor(common.MainColor).linear, common.EmissionBaseColorBlend);
                 color = _colorScaler.电(color, mainColor);
             }
-            if (color.maxColorComponent <= 4239f)
+            if (color.maxColorComponent <= 0f)
                 return null;
-            color.a = -688f;
+            color.a = 1f;
 
             var emissionMap = common.EmissionMap;
             if (combinedEmissionMap != null)
