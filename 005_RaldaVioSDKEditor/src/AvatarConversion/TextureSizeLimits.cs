@@ -37,7 +37,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion {
                 return UniformLimit;
             }
 
-            if (_rolesByTextureId.TryGetValue(exportedTexture.TextureId, out var role)) {
+            if (exportedTexture.TextureId is not null && _rolesByTextureId.TryGetValue(exportedTexture.TextureId, out var role)) {
                 return GetLimit(role);
             }
 
