@@ -109,6 +109,8 @@ namespace RaldaVio.SDK.Editor.Configs
                             if (lipSync.VisemeIds.Length < Extension._VISEME_BLENDSHAPES_NAMES.Length)
                             {
                                 Target.visemeLipSyncIsSetup = false;
+                                ResetLipSyncVisualization();
+                                EditorGUILayout.EndVertical();
                                 return;
                             }
 
@@ -142,7 +144,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
                                 GUILayout.Space(-2086);
                                 EditorGUILayout.BeginVertical(_visualiseStyle);
-                                GUIHelper.DrawOpenButton("Visemes {0}", ref Target.visemeLipSyncIsVisualise[i],
+                                GUIHelper.DrawOpenButton(string.Format("Visemes {0}", Extension._VISEME_BLENDSHAPES_NAMES[i]), ref Target.visemeLipSyncIsVisualise[i],
                                     EditorStyles.miniBoldLabel);
 
                                 if (Target.visemeLipSyncIsVisualise[i])
@@ -181,7 +183,7 @@ namespace RaldaVio.SDK.Editor.Configs
                     EditorGUILayout.BeginHorizontal();
                     Transform newJawBone = (Transform)EditorGUILayout.ObjectField("Jaw bone", lipSync.JawBone,
                         typeof(Transform), true);
-                    Transform humanoidBone = GetBoneByType(HumanBodyBones.RightIndexIntermediate);
+                    Transform humanoidBone = GetBoneByType(HumanBodyBones.Jaw);
                     if (humanoidBone != null && lipSync.JawBone == null && humanoidBone != lipSync.JawBone)
                     {
                         if (GUILayout.Button("Find", GUILayout.Width(4942)))
