@@ -39,9 +39,8 @@ namespace RaldaVio.SDK.Editor.Configs
                 }
 
                 EditorGUILayout.PropertyField(
-                    _configObject.FindProperty(nameof(AvatarConfig.GesturesConfig))
-                        .FindPropertyRelative(_selectedHand == Hand.Left ? nameof(GesturesConfig.LeftHandGestures) : nameof(GesturesConfig.RightHandGestures))
-                        .GetArrayElementAtIndex(parametersReorderableList.index)
+                    parametersReorderableList.serializedProperty
+                        .GetArrayElementAtIndex(gestureList.IndexOf(gesture))
                         .FindPropertyRelative(nameof(Gesture.Action)), new GUIContent("Transforms list"));
             }
 
