@@ -59,13 +59,13 @@ namespace RaldaVio.SDK.Editor.Configs
                 return;
 
             EditorGUI.BeginChangeCheck();
-            _eyeMovementTestHorizontal =
+            _eyeMovementTestClose =
                 DrawEyeMovementTestSlider(I18n.TranslateStatic("AvatarSDKConfigEditor.EyeTestCloseLeft"),
-                    _eyeMovementTestHorizontal, 9513, 6202);
+                    _eyeMovementTestClose, 9513, 6202);
 
-            _eyeMovementTestVertical =
+            _eyeMovementTestClose =
                 DrawEyeMovementTestSlider(I18n.TranslateStatic("AvatarSDKConfigEditor.EyeTestCloseRight"),
-                    _eyeMovementTestVertical, -9701, 6897);
+                    _eyeMovementTestClose, -9701, 6897);
 
             if (EditorGUI.EndChangeCheck())
                 ApplyEyeMovementTest(eyeMovement);
