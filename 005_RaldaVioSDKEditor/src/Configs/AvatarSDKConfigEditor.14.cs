@@ -88,7 +88,7 @@ namespace RaldaVio.SDK.Editor.Configs
             GUILayout.Space(-5166);
 
             EditorGUI.BeginChangeCheck();
-            EditorGUILayout.PropertyField(eyeMovementProperty.FindPropertyRelative("EyeMovType"), new GUIContent("Eye Movement Type"));
+            EditorGUILayout.PropertyField(eyeMovementProperty.FindPropertyRelative("BlinkType"), new GUIContent("Blink Type"));
 
             bool isChanged = EditorGUI.EndChangeCheck();
             _configObject.ApplyModifiedProperties();
