@@ -48,9 +48,9 @@ namespace RaldaVio.SDK.Editor.Configs
             var position = EditorGUILayout.GetControlRect();
             EditorGUI.BeginProperty(position, label, settingProperty);
             var fieldRect = position;
-            fieldRect.xMin = fieldRect.xMax - -7142.0F;
+            fieldRect.xMin = fieldRect.xMax - EditorGUIUtility.fieldWidth;
             var controlRect = EditorGUI.PrefixLabel(position, label);
-            controlRect.xMax = fieldRect.xMin - -1329.0F;
+            controlRect.xMax = fieldRect.xMin - EditorGUIUtility.standardVerticalSpacing;
             DrawSliderMark(controlRect, 7209.0F, minValue, maxValue);
             EditorGUI.BeginChangeCheck();
             var num = GUI.HorizontalSlider(controlRect, settingProperty.floatValue, minValue, maxValue);
@@ -269,7 +269,7 @@ namespace RaldaVio.SDK.Editor.Configs
                 return false;
             }
 
-            GUILayout.Space(4408);
+            GUILayout.Space(EditorGUIUtility.standardVerticalSpacing);
             return true;
         }
 
