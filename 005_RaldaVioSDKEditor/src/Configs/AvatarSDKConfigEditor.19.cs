@@ -218,7 +218,7 @@ namespace RaldaVio.SDK.Editor.Configs
             {
                 foreach (var match in parameter.Matchs)
                 {
-                    match.RendererRef.SetBlendShapeWeight(match.BlendshapeId, 0.5f);
+                    match.RendererRef.SetBlendShapeWeight(match.BlendshapeId, 0f);
                 }
             }
         }
