@@ -226,7 +226,7 @@ namespace RaldaVio.SDK.Editor.Configs
             string[] facetrackingBlendshapes)
         {
             var otherIndices = new List<int>(sharingParameterIds);
-            otherIndices.Remove(originalBlendshapeIndex);
+            otherIndices.RemoveAll(id => id == originalBlendshapeIndex);
 
             var otherNames = otherIndices.Distinct()
                 .Select(i => $"Sample{i} ({facetrackingBlendshapes[i]})").ToList();
@@ -331,7 +331,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
             EditorGUI.EndDisabledGroup();
 
-            if (eyeSkinnedMeshProperty.objectReferenceValue == null && GetBoneByType((HumanBodyBones)(-38)) == null || autoAssignEyesBonesProperty.objectReferenceValue == null && GetBoneByType(HumanBodyBones.LeftIndexIntermediate) == null)
+            if (eyeSkinnedMeshProperty.objectReferenceValue == null && GetBoneByType(HumanBodyBones.LeftEye) == null || autoAssignEyesBonesProperty.objectReferenceValue == null && GetBoneByType(HumanBodyBones.RightEye) == null)
             {
                 EditorGUILayout.HelpBox(L.Ωn(), MessageType.Warning);
             }
