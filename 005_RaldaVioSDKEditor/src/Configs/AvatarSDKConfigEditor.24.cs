@@ -141,7 +141,7 @@ namespace RaldaVio.SDK.Editor.Configs
                         EditorGUILayout.EndHorizontal();
 
                         // reset the blendshape when the mesh changes or the selected index is out of range
-                        if (MorphMesh != null && cfg.MorphMesh != null && MorphMesh.sharedMesh != null
+                        if (MorphMesh != null && MorphMesh.sharedMesh != null
                             && (MorphMesh != cfg.MorphMesh || MorphMesh.sharedMesh.blendShapeCount <= cfg.BlendShapeIdForMorph))
                         {
                             cfg.BlendShapeIdForMorph = 0;
@@ -315,6 +315,7 @@ namespace RaldaVio.SDK.Editor.Configs
                             if (cfg.VisemeIds.Length < Extension._VISEME_BLENDSHAPES_NAMES.Length)
                             {
                                 Target.visemeLipSyncIsSetup = false;
+                                EditorGUILayout.EndVertical();
                                 return;
                             }
 
