@@ -93,7 +93,7 @@ namespace RaldaVio.SDK.Editor.Configs
                 SerializedProperty shortcutButtonEnabledProperty = gestureProperty.FindPropertyRelative(nameof(Gesture.ShortcutButtonEnabled));
                 List<GestureType> selectableGesturesTypes = availableGesturesTypes.Where(t => t != GestureType.None && (t == gestureConfig.Type || !usedGesturesTypes.Contains(t))).ToList();
                 int selection = EditorGUILayout.Popup(selectableGesturesTypes.IndexOf(gestureConfig.Type), selectableGesturesTypes.Select(t => t.ToString()).ToArray());
-                if (selection != 0)
+                if (selection >= 0 && selectableGesturesTypes[selection] != gestureConfig.Type)
                 {
                     gestureTypeProperty.enumValueIndex = Array.IndexOf(gestureTypeProperty.enumNames, selectableGesturesTypes[selection].ToString());
                     shortcutButtonEnabledProperty.boolValue = false;
@@ -119,7 +119,7 @@ namespace RaldaVio.SDK.Editor.Configs
             {
                 if (_addGestureButtonContent == null)
                 {
-                    _addGestureButtonContent = new GUIContent("Add Gesture", AssetPreview.GetMiniThumbnail(gesturesProperty.GetArrayElementAtIndex(0).serializedObject.targetObject));
+                    _addGestureButtonContent = new GUIContent("Add Gesture", AssetPreview.GetMiniThumbnail(gesturesProperty.serializedObject.targetObject));
                 }
 
                 if (GUILayout.Button(_addGestureButtonContent))
@@ -127,6 +127,7 @@ namespace RaldaVio.SDK.Editor.Configs
                     gesturesProperty.arraySize++;
                     Gesture gesture = (Gesture)gesturesProperty.GetArrayElementAtIndex(gesturesProperty.arraySize - 1).boxedValue;
                     gesture.Type = availableGesturesTypes.Except(usedGesturesTypes).FirstOrDefault();
+                    gesturesProperty.GetArrayElementAtIndex(gesturesProperty.arraySize - 1).boxedValue = gesture;
                 }
             }
         }
@@ -239,7 +240,7 @@ namespace RaldaVio.SDK.Editor.Configs
             avatarParameters.Add(SDK.Constants.ExternalParameterShadowClone);
 
             var result = avatarParameters.Count == 0 ? ConfigValidationStatus.Empty : createdParameters.Count == 0 ? ConfigValidationStatus.Empty :
-                    createdParameters.Intersect(avatarParameters).Count() != avatarParameters.Count ||
+                    createdParameters.Intersect(avatarParameters).Count() != avatarParameters.Distinct().Count() ||
                     avatarParameters.Intersect(createdParameters).Count() != createdParameters.Count ? ConfigValidationStatus.Validation : ConfigValidationStatus.Completed;
             switch (result)
             {
@@ -353,8 +354,8 @@ namespace RaldaVio.SDK.Editor.Configs
                 var valueProperty = newListItem.FindPropertyRelative(nameof(AnimationTransitionParameter.Value));
                 valueProperty.boolValue = false;
 
-                _animationsButtonsList.index = property.arraySize - 1;
-                _animationsButtonsList.Select(_animationsButtonsList.index);
+                _animationsTransitionsParametersList.index = property.arraySize - 1;
+                _animationsTransitionsParametersList.Select(_animationsTransitionsParametersList.index);
 
 
                 _configObject.ApplyModifiedProperties();
@@ -401,7 +402,7 @@ namespace RaldaVio.SDK.Editor.Configs
             existingAll.Add(SDK.Constants.ExternalParameterCrouching);
             existingAll.Add(SDK.Constants.ExternalParameterJumping);
             existingAll.Add(SDK.Constants.ExternalParameterShadowClone);
-            var missing = userParameters.Except(existingAll);
+            var missing = existingAll.Except(userParameters);
             var missingResult = requiredParams.Where(p => missing.Contains(p.name)).ToList();
             return missingResult;
         }
