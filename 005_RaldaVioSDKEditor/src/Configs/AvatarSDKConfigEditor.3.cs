@@ -282,7 +282,7 @@ namespace RaldaVio.SDK.Editor.Configs
                                 rect.x += totalWidth / 2 - deleteButtonWidth / 2 + gap / 2;
                             }
 
-                            EditorGUI.TextField(
+                            name.stringValue = EditorGUI.TextField(
                                 new Rect(rect.x - 5, rect.y, inputWidth * 2, lineHeight),
                                 name.stringValue
                             );
