@@ -526,7 +526,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
         private void DrawEyeMovementSliders(SerializedProperty eyeMovementProperty)
         {
-            EditorGUILayout.Slider(eyeMovementProperty.FindPropertyRelative(@"EyeMovType"), 0, 3, new GUIContent(@"Eye Blink Controls", @"Avatar Bones - uses eye bone transforms for eye blink control. Headtracking - use headtracking behavior for eye blink control. BlendShape - uses eye blendshapes for eye blink control. Parameter - uses eye parameter(integer type) for eye blink control"));
+            EditorGUILayout.PropertyField(eyeMovementProperty.FindPropertyRelative(@"EyeMovType"), new GUIContent(@"Eye Blink Controls", @"Avatar Bones - uses eye bone transforms for eye blink control. Headtracking - use headtracking behavior for eye blink control. BlendShape - uses eye blendshapes for eye blink control. Parameter - uses eye parameter(integer type) for eye blink control"));
             EditorGUILayout.Slider(eyeMovementProperty.FindPropertyRelative(@"_offsetUp"), -10, 10, new GUIContent(@"Eye Look Up/Down", @"+ Up, - Down"));
         }
     }
