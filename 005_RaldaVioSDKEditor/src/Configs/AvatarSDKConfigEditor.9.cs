@@ -74,7 +74,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
                         EditorGUILayout.EndHorizontal();
 
-                        if ((newMorphMesh != null) && (lipSyncConfig.MorphMesh != null) && (newMorphMesh.sharedMesh != null))
+                        if ((newMorphMesh != null) && (newMorphMesh.sharedMesh != null))
                         {
                             if ((newMorphMesh != lipSyncConfig.MorphMesh) || (newMorphMesh.sharedMesh.blendShapeCount <= lipSyncConfig.BlendShapeIdForMorph))
                             {
