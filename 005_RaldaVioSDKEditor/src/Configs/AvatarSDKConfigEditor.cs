@@ -489,7 +489,7 @@ namespace RaldaVio.SDK.Editor.Configs
         private string GetFacetrackingBlendshapeNames(List<int> sharingParameterIds, int originalBlendshapeIndex, string[] facetrackingBlendshapes)
         {
             List<int> distinctSharingParameterIds = sharingParameterIds.ToList();
-            distinctSharingParameterIds.Remove(originalBlendshapeIndex);
+            distinctSharingParameterIds.RemoveAll(id => id == originalBlendshapeIndex);
             List<string> names = distinctSharingParameterIds.Distinct().Select(id => facetrackingBlendshapes[id]).ToList();
             string blendshapeNames = names.Count > 1 ? "Blendshapes" : "Blendshape";
             string suffix = $"{blendshapeNames} connected to {string.Join(", ", names)}";
