@@ -36,7 +36,7 @@ namespace RaldaVio.SDK.Editor.Configs.BuildingInteraction
 
         private void OnDestroy()
         {
-            if (_target == null)
+            if (_target == null && !ReferenceEquals(_target, null) && _target.SittingTransform != null)
                 DestroyImmediate(_target.SittingTransform.gameObject);
         }
     }
