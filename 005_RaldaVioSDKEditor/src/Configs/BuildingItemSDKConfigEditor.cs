@@ -193,7 +193,7 @@ namespace RaldaVio.SDK.Editor.Configs
                             if (interactionObj == null)
                             {
                                 BundleConfig.InteractionsObj.RemoveAt(i);
-                                return;
+                                break;
                             }
                             
                             BundleConfig.InteractionsObj[i] = interactionObj;
@@ -274,6 +274,9 @@ namespace RaldaVio.SDK.Editor.Configs
                     DestroyImmediate(interactionObj.InteractionConfig);
                 }
 
+                EditorGUILayout.EndVertical();
+                EditorGUILayout.EndHorizontal();
+                EditorGUILayout.EndVertical();
                 return null;
             }
 
@@ -351,6 +354,9 @@ namespace RaldaVio.SDK.Editor.Configs
                     if (_addedInteractionType == BuildingInteractionType.None)
                     {
                         Debug.LogWarning("Type of interaction object must not be None!");
+                        EditorGUILayout.EndHorizontal();
+                        EditorGUILayout.EndVertical();
+                        EditorGUILayout.EndHorizontal();
                         return;
                     }
 
