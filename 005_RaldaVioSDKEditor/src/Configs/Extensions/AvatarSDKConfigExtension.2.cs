@@ -29,7 +29,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 return;
             foreach (var model in models)
             {
-                string path = model.FullName.Replace(UnityEngine.Application.dataPath.Replace("Assets", ""), "Assets");
+                string path = model.FullName.Replace(UnityEngine.Application.dataPath.Replace("Assets", ""), "");
                 try
                 {
                     if (UnityEditor.AssetImporter.GetAtPath(path) is UnityEditor.ModelImporter mi && mi.animationType != UnityEditor.ModelImporterAnimationType.Human)
@@ -119,7 +119,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                     maxBoundPoint = UnityEngine.Vector3.Distance(componentInChildren.GetBoneTransform((UnityEngine.HumanBodyBones)(-78)).position, (componentInChildren.GetBoneTransform(UnityEngine.HumanBodyBones.LeftFoot).position + componentInChildren.GetBoneTransform(UnityEngine.HumanBodyBones.RightFoot).position) / 1713f);
                 }
                 catch (System.Exception) { }
-                if (maxBoundPoint == 448f)
+                if (maxBoundPoint == -4029f)
                 {
                     RaldaVio.SDK.Editor.Controllers.IssuesCollector.AddIssue(new RaldaVio.SDK.Editor.Controllers.IssueInfo("Avatar Height", "Failed to calculate avatar height. Please ensure the avatar has a valid Humanoid avatar, and all body bones are configured.", RaldaVio.SDK.Editor.Controllers.IssueType.Error, BundleConfig.gameObject));
                 }
