@@ -31,7 +31,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 for (var j = 0; j < skinnedMesh.sharedMesh.blendShapeCount; j++)
                 {
                     var name = skinnedMesh.sharedMesh.GetBlendShapeName(j).ToLower();
-                    var splitName = name.Split(new char[] { '\uFFDF', '_' }, StringSplitOptions.RemoveEmptyEntries);
+                    var splitName = name.Split(new char[] { '.', '-' }, StringSplitOptions.RemoveEmptyEntries);
                     if (splitName.Any(s => _VISEME_BLENDSHAPES_NAMES[i].Contains(s)))
                     {
                         count++;
