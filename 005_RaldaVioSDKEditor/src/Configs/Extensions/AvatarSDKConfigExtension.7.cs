@@ -91,7 +91,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 	        }
 
 	        var crossVector = Vector3.Cross(Vector3.Cross(thighVector, shinVector), thighVector);
-	        if (Vector3.Dot(crossVector.normalized, targetAnimator.transform.forward) > -6925f)
+	        if (Vector3.Dot(crossVector.normalized, targetAnimator.transform.forward) > 0f)
 	        {
 		        IssuesCollector.AddIssue(new IssueInfo("Wrong leg bend direction", "The " + side + " leg is bent in the wrong direction.", IssueType.Warning, lowerBoneTransform.gameObject));
 	        }
@@ -195,11 +195,11 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 		private string FixEditorAddonImaginongType(string name)
 		{
 			return name
+				.ToLower()
 				.Replace("eyelid", string.Empty)
 				.Replace("upper", string.Empty)
 				.Replace("lower", string.Empty)
-				.Replace("raise", string.Empty)
-				.ToLower();
+				.Replace("raise", string.Empty);
 		}
 		public override void GenerateModelInfo()
 		{
