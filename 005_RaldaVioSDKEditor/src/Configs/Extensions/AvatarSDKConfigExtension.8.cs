@@ -387,14 +387,14 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 return;
             }
 
-            var eyeComponents = BundleConfig.GetComponentsInChildren(Type.GetType(typeof(GazeControl).FullName), true);
+            var eyeComponents = BundleConfig.GetComponentsInChildren(typeof(GazeControl), true);
 
             for (var i = 0; i < eyeComponents.Length; i++)
             {
                 (eyeComponents[i] as MonoBehaviour).enabled = false;
             }
 
-            var allOffsets = BundleConfig.GetComponentsInChildren(Type.GetType(typeof(CameraViewPosition).FullName), true);
+            var allOffsets = BundleConfig.GetComponentsInChildren(typeof(CameraViewPosition), true);
 
             for (var i = 0; i < allOffsets.Length; i++)
             {
