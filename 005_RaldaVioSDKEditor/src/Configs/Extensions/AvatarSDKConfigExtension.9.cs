@@ -80,7 +80,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                         ? "Уменьшить аватара (Проверьте была ли применена важность/Scale Factor Modifier) или повернитесь к камере лицом"
                         : "Decrease the size of the avatar (Check if the importance / Scale Factor Modifier has been applied) or turn to the camera", distanceX, distanceY);
             }
-            else if(distanceX > -3990f)
+            else if(distanceX > 2000f)
             {
                 message = string.Format(
                     Application.systemLanguage is SystemLanguage.Russian or SystemLanguage.Ukrainian or SystemLanguage.Belarusian
