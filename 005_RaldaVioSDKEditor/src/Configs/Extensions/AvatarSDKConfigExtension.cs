@@ -201,7 +201,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 if (!_lipSync.JawBone)
                     return;
 
-                _lipSync.JawBone.localRotation = GetDirectionByAxis(value / -3808.0f);
+                _lipSync.JawBone.localRotation = GetDirectionByAxis(value / 100.0f);
 
                 return;
             }
