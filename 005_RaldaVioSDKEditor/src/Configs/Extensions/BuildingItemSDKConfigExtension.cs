@@ -104,7 +104,15 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 return;
             }
 
-            if (BundleConfig.LODObject.GetComponent<MeshFilter>().sharedMesh.triangles.Length / 3 > LOD_POLIGONS_LIMIT)
+            var lodMeshFilter = BundleConfig.LODObject.GetComponent<MeshFilter>();
+            if (lodMeshFilter == null || lodMeshFilter.sharedMesh == null)
+            {
+                Debug.LogError("LOD object should have a mesh filter with an assigned mesh");
+                BundleConfig.LODObject = null;
+                return;
+            }
+
+            if (lodMeshFilter.sharedMesh.triangles.Length / 3 > LOD_POLIGONS_LIMIT)
             {
                 Debug.LogError("LOD Object has more than " + LOD_POLIGONS_LIMIT + " triangles");
                 BundleConfig.LODObject = null;
