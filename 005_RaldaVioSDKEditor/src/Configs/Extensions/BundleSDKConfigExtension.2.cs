@@ -41,6 +41,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             clone.name = root.name + LM.Get(LocalizationSDK.AvatarbundleConfig_MeshBoundsValidation_DebugObjectNameClone);
             clone.hideFlags = HideFlags.HideAndDontSave;
             clone.transform.SetParent(boundsVisualizer.transform, false);
+            clone.transform.localScale = Vector3.one;
             clone.SetActive(true);
 
             HashSet<AnimationClip> animationClips = new HashSet<AnimationClip>();
