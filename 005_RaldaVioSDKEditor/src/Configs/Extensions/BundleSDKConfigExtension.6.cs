@@ -199,6 +199,9 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                     var sharedMaterials = renderer.sharedMaterials;
                     foreach (var material in sharedMaterials)
                     {
+                        if (material == null)
+                            continue;
+
                         bool isDefaultShader = _defaultShaders.Any(material.shader.name.Contains);
 
                         if (!isDefaultShader)
@@ -226,7 +229,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
             foreach (var f in modelFiles)
             {
-                var assetPath = f.FullName.Replace(Application.dataPath.Replace("Assets", ""), "Assets");
+                var assetPath = f.FullName.Replace(Application.dataPath.Replace("Assets", ""), "");
                 
                 //Only check importer settings for Readable
                 try
@@ -261,7 +264,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
             foreach (var audioSource in audioSources)
             {
-                if (!audioSource.playOnAwake)
+                if (audioSource.playOnAwake)
                 {
                     IssuesCollector.AddIssue(new IssueInfo("AudioSource issue",
                         "The Audio source - " + audioSource.gameObject.name +
@@ -283,7 +286,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
             foreach (var audioSource in audioSources)
             {
-                if (!audioSource.playOnAwake)
+                if (audioSource.playOnAwake && audioSource.loop)
                 {
                     IssuesCollector.AddIssue(new IssueInfo("AudioSource issue",
                         "The Audio source - " + audioSource.gameObject.name +
@@ -295,11 +298,11 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
         private long GetLastBuildSize()
         {
-            File.Copy("Library/LastBuild.buildreport", "Library/LastBuild1.buildreport", true);
-            AssetDatabase.ImportAsset("Assets/RaldaVioSDK/Editor/Data/LastBuild.buildreport");
-            var report = AssetDatabase.LoadAssetAtPath<BuildReport>("Assets/RaldaVioSDK/Editor/Data/LastBuild.buildreport");
+            File.Copy(LAST_BUNDLE_REPORT, DESTINATION_BUNDLE_REPORT, true);
+            AssetDatabase.ImportAsset(DESTINATION_BUNDLE_REPORT);
+            var report = AssetDatabase.LoadAssetAtPath<BuildReport>(DESTINATION_BUNDLE_REPORT);
             var size = report.packedAssets.Sum(p => (long)p.overhead);
-            AssetDatabase.DeleteAsset("Assets/RaldaVioSDK/Editor/Data/LastBuild.buildreport");
+            AssetDatabase.DeleteAsset(DESTINATION_BUNDLE_REPORT);
             return size;
         }
         /// <summary>
@@ -314,7 +317,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
             foreach (var audioSource in audioSources)
             {
-                if (!audioSource.loop)
+                if (audioSource.loop)
                 {
                     IssuesCollector.AddIssue(new IssueInfo("AudioSource issue",
                         "The Audio source - " + audioSource.gameObject.name +
