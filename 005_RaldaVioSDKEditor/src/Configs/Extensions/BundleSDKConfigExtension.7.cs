@@ -199,7 +199,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions {
                 if (light.type == LightType.Directional) {
                     String objectName = light.gameObject.name;
                     IssuesCollector.AddIssue(new IssueInfo(ReflectionHelpers.ba(), ReflectionHelpers.bb() + objectName + ReflectionHelpers.bc(), 
-                        IssueType.Error, light.gameObject,light.TryToConvertToSpotLight));
+                        IssueType.Warning, light.gameObject,light.TryToConvertToSpotLight));
                 }
             }
         }
