@@ -147,6 +147,8 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         {
           foreach (Material sharedMaterial in componentsInChild.sharedMaterials)
           {
+            if ((UnityEngine.Object) sharedMaterial == (UnityEngine.Object) null || (UnityEngine.Object) sharedMaterial.shader == (UnityEngine.Object) null)
+              continue;
             if (!((IEnumerable<string>) this._defaultShaders).Any<string>(new Func<string, bool>(((UnityEngine.Object) sharedMaterial.shader).name.Contains)))
               return true;
           }
@@ -172,7 +174,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
           {
             TextureImporter atPath = AssetImporter.GetAtPath(assetPath) as TextureImporter;
             if ((UnityEngine.Object) atPath == (UnityEngine.Object) null)
-              return;
+              continue;
             bool needsUpdate = forceForAll
               ? !atPath.mipmapEnabled || !atPath.streamingMipmaps || atPath.ignoreMipmapLimit
               : atPath.mipmapEnabled && (!atPath.streamingMipmaps || atPath.ignoreMipmapLimit);
