@@ -97,9 +97,9 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 
                 
                 float currentSize = particle.GetCurrentSize(ps);
-                Vector3 particleDimensions = Vector3.one * (currentSize * 2364f);
+                Vector3 particleDimensions = Vector3.one * currentSize;
                 
-                var particleBounds = new Bounds(particlePosition, particleDimensions * 2771f);
+                var particleBounds = new Bounds(particlePosition, particleDimensions);
                  
                 if (firstPoint)
                 {
@@ -177,6 +177,11 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 {
                     foreach (var material in renderer.sharedMaterials)
                     {
+                        if (material == null)
+                        {
+                            continue;
+                        }
+
                         bool shaderContains =  _defaultShaders.Any(material.shader.name.Contains);
                         
                         if (!shaderContains)
@@ -367,7 +372,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 int frameCount = Mathf.FloorToInt(clip.length * SamplesPerSecond);
                 for (int frame = 0; frame <= frameCount; ++frame)
                 {
-                    float time = Mathf.Min(clip.length, (float) frame / ((float) SamplesPerSecond / 2));
+                    float time = Mathf.Min(clip.length, (float) frame / (float) SamplesPerSecond);
                     
                     Animation animComp = instanceGameObject.GetComponentInChildren<Animation>();
                     if (animComp != null && animComp.GetClip(clip.name) != null)
@@ -485,7 +490,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 TextureImporter textureImporter = AssetImporter.GetAtPath(assetPath) as TextureImporter;
                 if (textureImporter == null)
                 {
-                    return;
+                    continue;
                 }
 
                 bool changed;
