@@ -154,7 +154,11 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                         achievedValue = renderers.Count;
                         break;
                     case WearableValidationRulesType.Bones:
-                        achievedValue = BundleHelper.GetCountComponent<SkinnedMeshRenderer>(BundleConfig, true);
+                        achievedValue = BundleConfig.GetComponentsInChildren<SkinnedMeshRenderer>(true)
+                            .SelectMany(skinnedMeshRenderer => skinnedMeshRenderer.bones)
+                            .Where(bone => bone != null)
+                            .Distinct()
+                            .Count();
                         break;
 
                     case WearableValidationRulesType.TexturesVRamMemory:
@@ -175,7 +179,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                             }
                         }
 
-                        achievedValue = materials.Count;
+                        achievedValue = materials.Select(material => material.shader).Distinct().Count();
                         break;
                     case WearableValidationRulesType.Colliders:
                         achievedValue = BundleHelper.GetCountComponent<Collider>(BundleConfig, true);
