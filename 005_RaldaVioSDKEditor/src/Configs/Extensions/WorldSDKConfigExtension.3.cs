@@ -169,7 +169,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
             foreach (Collider collider in allColliders)
             {
-                if (collider.gameObject.activeSelf)
+                if (collider.gameObject.activeSelf && !EditorUtility.IsPersistent(collider))
                 {
                     if (collider is TerrainCollider)
                     {
