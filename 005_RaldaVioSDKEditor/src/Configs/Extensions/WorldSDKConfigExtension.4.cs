@@ -445,6 +445,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 IssuesCollector.AddIssue(new IssueInfo(aa.ý.由κ(),
                 aa.ý.由高(),
                 IssueType.Error, SDKBundleConfig.gameObject));
+                return;
             }
 
             string wildcardPattern = SDKBundleConfig.ScriptingAssembly + aa.ý.水f();
