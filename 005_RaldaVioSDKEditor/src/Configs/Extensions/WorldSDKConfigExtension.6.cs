@@ -424,7 +424,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 //Namespace has to be placed under the assembly root namespace.
                 if (scriptInfo.ScriptNamespace != unityAssembly.rootNamespace)
                 {
-                    string validationCheck = @"^" + unityAssembly.rootNamespace + @"(?:\.[a-zA-Z0-9_]+)*$";
+                    string validationCheck = @"^" + Regex.Escape(unityAssembly.rootNamespace) + @"(?:\.[a-zA-Z0-9_]+)*$";
                     var match = Regex.Match(scriptInfo.ScriptNamespace, validationCheck, RegexOptions.Multiline);
                     if (match.Success == false)
                     {
