@@ -37,6 +37,8 @@ namespace RaldaVio.SDK.Editor.Configs
 
 		void SetupSubcategoryOptions()
 		{
+			_subcategoryDisplayOptions.Clear();
+			_subcategoryValueOptions.Clear();
 			Array subcats = Enum.GetValues(typeof(WearablesSubcategoryType));
 			foreach (WearablesSubcategoryType subcat in subcats)
 			{
