@@ -169,7 +169,7 @@ public partial class WorldSDKConfigEditor : BundleSDKConfigEditorBase<RaldaVio.S
                 return;
             }
 
-            if (ids.Contains(Target.WorldIdForUpload))
+            if (!ids.Contains(Target.WorldIdForUpload))
             {
                 Target.CleanWorldSelection();
                 GetWorldLimitations();
