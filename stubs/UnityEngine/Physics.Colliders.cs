@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Collider (MeshCollider, TerrainCollider), Rigidbody and Cloth, and Physics.Raycast:
+// Stand-in for UnityEngine.Collider (MeshCollider, TerrainCollider, SphereCollider, CapsuleCollider), Rigidbody and Cloth, and Physics.Raycast:
 // a ray hits an enabled, non-trigger collider of the open scenes whose layer is in the mask when it crosses the
 // collider's world bounds (a box test: mesh colliders use their mesh's bounds, terrain colliders the terrain's size).
 using System;
@@ -29,6 +29,10 @@ namespace UnityEngine
             return new Bounds(size / 2f, size);
         }
     }
+
+    public partial class SphereCollider : Collider { }
+
+    public partial class CapsuleCollider : Collider { }
 
     public partial class Rigidbody : Component { }
 

@@ -156,6 +156,9 @@ namespace RaldaVio.SDK.Editor.Controllers
             typeof(LineRenderer).Name,
             typeof(Cloth).Name,
             typeof(Collider).Name,
+            typeof(BoxCollider).Name,
+            typeof(SphereCollider).Name,
+            typeof(CapsuleCollider).Name,
             typeof(Rigidbody).Name,
             typeof(AudioSource).Name,
 
@@ -289,7 +292,7 @@ namespace RaldaVio.SDK.Editor.Controllers
             {
                 case ResponseStatus.SUCCESS:
                     ValidationRulesIsLoaded(response.LoadAs<RulesObject>(SerializerType.newtonSoftJson, true));
-                    onRulesLoadedCallback.Invoke(true);
+                    onRulesLoadedCallback.Invoke(IsLoaded);
                     break;
 
                 case ResponseStatus.ERROR:
