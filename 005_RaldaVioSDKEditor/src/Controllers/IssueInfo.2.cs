@@ -38,8 +38,9 @@ namespace RaldaVio.SDK.Editor.Controllers
             {
                 FixAction?.Invoke();
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Debug.LogException(e);
             }
         }
         
