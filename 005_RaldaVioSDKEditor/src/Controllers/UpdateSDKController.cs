@@ -163,7 +163,7 @@ namespace RaldaVio.SDK.Editor.Controllers
                     Debug.LogError(error);
                 }
 
-                IsDownloaded = true;
+                IsDownloaded = success && error == null;
                 IsStartDownload = false;
 
                 DownloadFinishedCallback?.Invoke(success);
@@ -175,9 +175,25 @@ namespace RaldaVio.SDK.Editor.Controllers
 			if (File.Exists(FilesHelper.SDKUpdateFilePath))
 			{
 				ShowContentChangesAtStart = true;
-				AssetDatabase.ImportPackage(FilesHelper.SDKUpdateFilePath, true);
 
-				OnImportPackageFinished?.Invoke();
+				AssetDatabase.ImportPackageCallback onCompleted = null;
+				AssetDatabase.ImportPackageCallback onCancelled = null;
+				AssetDatabase.ImportPackageFailedCallback onFailed = null;
+				Action finish = () =>
+				{
+					AssetDatabase.importPackageCompleted -= onCompleted;
+					AssetDatabase.importPackageCancelled -= onCancelled;
+					AssetDatabase.importPackageFailed -= onFailed;
+					OnImportPackageFinished?.Invoke();
+				};
+				onCompleted = packageName => finish();
+				onCancelled = packageName => finish();
+				onFailed = (packageName, errorMessage) => finish();
+				AssetDatabase.importPackageCompleted += onCompleted;
+				AssetDatabase.importPackageCancelled += onCancelled;
+				AssetDatabase.importPackageFailed += onFailed;
+
+				AssetDatabase.ImportPackage(FilesHelper.SDKUpdateFilePath, true);
 			}
 			else
 			{
