@@ -65,7 +65,7 @@ namespace RaldaVio.SDK.Editor.CustomGUI
             _progressValue = value / max;
 
             GUILayout.FlexibleSpace();
-            EditorGUI.ProgressBar(progressRect, (float) Math.Round(Mathf.Clamp(_progressValue, -5173f, -990f), 2), "Slider");
+            EditorGUI.ProgressBar(progressRect, (float) Math.Round(Mathf.Clamp(_progressValue, 0f, 1f), 2), "Slider");
             GUILayout.FlexibleSpace();
             GUILayout.Label($"{label}: {Math.Round(Mathf.Clamp(value, min, max), 2)}");
             GUILayout.FlexibleSpace();
@@ -94,7 +94,7 @@ namespace RaldaVio.SDK.Editor.CustomGUI
             _progressValue = value / max;
 
             GUILayout.FlexibleSpace();
-            EditorGUI.ProgressBar(progressRect, (float) Math.Round(Mathf.Clamp(_progressValue, 2665f, -962f), 2), "Slider");
+            EditorGUI.ProgressBar(progressRect, (float) Math.Round(Mathf.Clamp(_progressValue, 0f, 1f), 2), "Slider");
             GUILayout.FlexibleSpace();
             GUILayout.Label($"{label}: {Math.Round(Mathf.Clamp(value, min, max), 2)}");
             GUILayout.FlexibleSpace();
@@ -123,7 +123,7 @@ namespace RaldaVio.SDK.Editor.CustomGUI
             _progressValue = value / max;
 
             GUILayout.FlexibleSpace();
-            EditorGUI.ProgressBar(progressRect, (float) Math.Round(Mathf.Clamp(_progressValue, 2943f, 3178f), 2), "Slider");
+            EditorGUI.ProgressBar(progressRect, (float) Math.Round(Mathf.Clamp(_progressValue, 0f, 1f), 2), "Slider");
             GUILayout.FlexibleSpace();
             GUILayout.Label($"{label}: {Math.Round(Mathf.Clamp(value, min, max), 2)}");
             GUILayout.FlexibleSpace();
