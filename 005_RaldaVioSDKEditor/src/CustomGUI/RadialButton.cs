@@ -61,6 +61,9 @@ namespace RaldaVio.SDK.Editor.CustomGUI
                 Event.current.Use();
             }
 
+            if (Event.current.type == EventType.MouseUp && inside == false)
+                _isDown = false;
+
             if (Event.current.type == EventType.MouseUp && inside)
             {
                 _buttonStyle.SwitchStyle(false);
