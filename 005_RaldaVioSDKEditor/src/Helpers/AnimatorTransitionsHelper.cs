@@ -131,7 +131,8 @@ namespace RaldaVio.SDK.Editor.Helpers
                 item.Animator != null &&
                 item.Parameter.name == name &&
                 item.Animator.runtimeAnimatorController != null &&
-                item.Animator.runtimeAnimatorController.name == animatorControllerName);
+                item.Animator.runtimeAnimatorController.name == animatorControllerName &&
+                string.Equals(item.Parameter.type.ToString(), type, System.StringComparison.OrdinalIgnoreCase));
         }
 
         public TransitionParameter ConvertParameter(ExistedTransitionParameter ExistedParameter)
