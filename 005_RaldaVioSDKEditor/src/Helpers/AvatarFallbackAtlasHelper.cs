@@ -69,6 +69,7 @@ namespace RaldaVio.SDK.Editor.Helpers
             var atlas = new Texture2D(resolution, resolution, TextureFormat.RGBA32, mipChain: true);
             var uvRects = atlas.PackTextures(sources, padding: 2, maximumSize: resolution);
             atlas.Apply();
+            foreach (var s in sources) Object.DestroyImmediate(s);
             return (atlas, uvRects);
         }
 
@@ -114,7 +115,10 @@ namespace RaldaVio.SDK.Editor.Helpers
                 subW = Mathf.Min(subW, emissionResolution - texPX);
                 subH = Mathf.Min(subH, emissionResolution - texPY);
                 Color[] src;
-                if (emissionTex != null) { src = ScaleTexture(MakeReadable(emissionTex), subW, subH).GetPixels(); }
+                if (emissionTex != null) {
+                    var readable = MakeReadable(emissionTex); var scaled = ScaleTexture(readable, subW, subH);
+                    src = scaled.GetPixels(); Object.DestroyImmediate(readable); Object.DestroyImmediate(scaled);
+                }
                 else {
                     var solid = new Color(emissionColor.r * intensity, emissionColor.g * intensity, emissionColor.b * intensity, 1f);
                     src = new Color[subW * subH]; for (int p = 0; p < src.Length; p++) src[p] = solid;
@@ -144,7 +148,8 @@ namespace RaldaVio.SDK.Editor.Helpers
                 subH = Mathf.Min(subH, atlas.height - texPY);
                 var atlasPixels = atlas.GetPixels(texPX, texPY, subW, subH);
                 if (emissionSrc != null) {
-                    var emPixels = ScaleTexture(MakeReadable(emissionSrc), subW, subH).GetPixels();
+                    var emReadable = MakeReadable(emissionSrc); var emScaled = ScaleTexture(emReadable, subW, subH);
+                    var emPixels = emScaled.GetPixels(); Object.DestroyImmediate(emReadable); Object.DestroyImmediate(emScaled);
                     for (int p = 0; p < atlasPixels.Length; p++) {
                         atlasPixels[p].r = Mathf.Clamp01(atlasPixels[p].r + emPixels[p].r * emissionColor.r * intensity);
                         atlasPixels[p].g = Mathf.Clamp01(atlasPixels[p].g + emPixels[p].g * emissionColor.g * intensity);
