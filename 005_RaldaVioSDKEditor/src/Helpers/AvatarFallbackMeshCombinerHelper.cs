@@ -115,8 +115,8 @@ namespace RaldaVio.SDK.Editor.Helpers
                     {
                         var rect = subMeshRects[vertexSubMesh[v]];
                         uv = new Vector2(
-                            rect.x + Mathf.Repeat(uv.x, 1f) * rect.width,
-                            rect.y + Mathf.Repeat(uv.y, 1f) * rect.height
+                            rect.x + WrapUV(uv.x) * rect.width,
+                            rect.y + WrapUV(uv.y) * rect.height
                         );
                     }
 
@@ -316,6 +316,12 @@ namespace RaldaVio.SDK.Editor.Helpers
             }
 
             return null;
+        }
+
+        private static float WrapUV(float value)
+        {
+            var wrapped = Mathf.Repeat(value, 1f);
+            return wrapped == 0f && value > 0f ? 1f : wrapped;
         }
 
         private static bool HasInvertibleMatrix(Transform bone)
