@@ -38,6 +38,7 @@ namespace RaldaVio.SDK.Editor.Helpers
             // 7. 清理资源
             RenderTexture.ReleaseTemporary(rt);
             RenderTexture.ReleaseTemporary(flippedRT);
+            UnityEngine.Object.DestroyImmediate(texture);
         }
         
         public static void RenderCameraCubemapToJpeg(Camera camera, int cubemapWidth, int jpegQuality, string outputAssetsPath)
@@ -88,6 +89,8 @@ namespace RaldaVio.SDK.Editor.Helpers
             // 8. 清理资源
             RenderTexture.ReleaseTemporary(flippedColorsTex);
             RenderTexture.ReleaseTemporary(cubemap);
+            UnityEngine.Object.DestroyImmediate(faceTexture);
+            UnityEngine.Object.DestroyImmediate(panorama);
         }
     }
 }
