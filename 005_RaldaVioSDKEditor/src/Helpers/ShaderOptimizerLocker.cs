@@ -23,7 +23,9 @@ namespace RaldaVio.SDK.Editor.Helpers
             MethodInfo lockMaterials = FindStaticMethod(OPTIMIZER_TYPE, LOCK_METHOD);
             if (fixKeywords == null || lockMaterials == null)
             {
-                string unavailableStep = FindType(SHADER_EDITOR_TYPE) != null ? FIX_KEYWORDS_METHOD : OPTIMIZER_TYPE;
+                string unavailableStep = fixKeywords == null
+                    ? (FindType(SHADER_EDITOR_TYPE) != null ? FIX_KEYWORDS_METHOD : SHADER_EDITOR_TYPE)
+                    : (FindType(OPTIMIZER_TYPE) != null ? LOCK_METHOD : OPTIMIZER_TYPE);
                 return new ShaderLockResult(materials.Count, names, unavailableStep);
             }
             try
