@@ -337,7 +337,7 @@ namespace RaldaVio.SDK.Editor.PreviewModel
 				return GlbAlphaMode.Blend;
 			}
 
-			if (info.AlphaMode == GlbAlphaMode.Opaque && source.renderQueue > ALPHA_TEST_RENDER_QUEUE)
+			if (info.AlphaMode == GlbAlphaMode.Opaque && source.renderQueue >= ALPHA_TEST_RENDER_QUEUE)
 			{
 				reason = "renderQueue " + source.renderQueue + " indicates alpha clip";
 				return GlbAlphaMode.Mask;
