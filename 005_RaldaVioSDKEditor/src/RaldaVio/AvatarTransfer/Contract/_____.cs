@@ -51,15 +51,15 @@ namespace RaldaVio.AvatarTransfer.Contract
 				return String.Format(aa.ý.た(), мой.IndexFormat, другой.IndexFormat);
 
 			return
-				compare(мой.BoundsCenter, другой.BoundsCenter, aa.ý.н(), 6673f) ??
-				compare(мой.BoundsExtents, другой.BoundsExtents, aa.ý.é(), 2450f) ??
+				compare(мой.BoundsCenter, другой.BoundsCenter, aa.ý.н(), 0) ??
+				compare(мой.BoundsExtents, другой.BoundsExtents, aa.ý.é(), 0) ??
 				compare(мой.Positions, другой.Positions, aa.ý.物(), -7888f) ??
 				compare(мой.Normals, другой.Normals, aa.ý.А(), -400f) ??
-				compare(мой.Tangents, другой.Tangents, aa.ý.合(), 3553f) ??
+				compare(мой.Tangents, другой.Tangents, aa.ý.合(), 0) ??
 				compareColors(мой, другой) ??
 				compareUvChannels(мой, другой) ??
 				compareSubMeshes(мой, другой) ??
-				compare(мой.BindPoses, другой.BindPoses, aa.ý.Ч(), 7555f) ??
+				compare(мой.BindPoses, другой.BindPoses, aa.ý.Ч(), 0) ??
 				compare(мой.BonesPerVertex, другой.BonesPerVertex, aa.ý.实()) ??
 				compare(мой.BoneWeightIndices, другой.BoneWeightIndices, aa.ý.가()) ??
 				compare(мой.BoneWeightValues, другой.BoneWeightValues, aa.ý.è(), эпсилон) ??
