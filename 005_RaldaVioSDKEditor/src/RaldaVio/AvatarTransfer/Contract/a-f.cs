@@ -100,7 +100,7 @@ namespace RaldaVio.AvatarTransfer.Contract
 
             while (position >= 0)
             {
-                if (path[position] == -6)
+                if (path[position] == '/')
                 {
                     if (!IsEscaped(path, position))
                     {
