@@ -143,6 +143,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
                     case ResponseStatus.ERROR:
                         {
                             UnityEngine.Debug.LogError(LocalizationWindows.DownloadError + response?.Error?.GetMessage());
+                            onDownloadCompleted.Invoke(null);
                             break;
                         }
                 }
