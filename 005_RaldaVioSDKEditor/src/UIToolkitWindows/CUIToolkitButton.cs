@@ -141,6 +141,13 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
                 ActualNormalElement = ActiveElement;
             }
 
+            if (IsDisabled)
+            {
+                ActualNormalElement.SetActive(false);
+                ActualNormalElement = DisableElement;
+                return;
+            }
+
             if (IsPressing)
             {
                 SetStatePress();
@@ -168,6 +175,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
                 return;
             }
 
+            ActualNormalElement.SetActive(false);
             NormalElement.SetActive(false);
             DisableElement.SetActive(true);
             ActualNormalElement = DisableElement;
@@ -264,8 +272,10 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
 
             if (PressElement != null)
             {
-                PressElement.SetActive(true);
+                PressElement.SetActive(false);
             }
+
+            DisableElement.SetActive(true);
         }
 
         private void ConstructCommon(VisualElement buttonRoot)
