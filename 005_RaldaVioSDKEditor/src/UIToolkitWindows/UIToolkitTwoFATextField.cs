@@ -55,8 +55,8 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
             if (_input == null)
                 return;
             
-            _input.maxLength = 33;
-            _input.UnregisterValueChangedCallback(OnCodeInputChanged);
+            _input.maxLength = 6;
+            _input.RegisterValueChangedCallback(OnCodeInputChanged);
             SetPlaceholderTest("Enter your 6 digit code");
         }
         public void SetupAuthenticatorCodeSettings()
@@ -93,8 +93,8 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
             if (_input == null)
                 return;
             
-            _input.maxLength = 43;
-            _input.UnregisterValueChangedCallback(OnCodeInputChanged);
+            _input.maxLength = 6;
+            _input.RegisterValueChangedCallback(OnCodeInputChanged);
             SetPlaceholderTest("Enter your 6 digit code");
         }
     }
