@@ -434,7 +434,10 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
                 WindowPopUpInfo.ShowError("AssetBundle removal", "Failed to remove AssetBundle");
             }
             UpdateSelectedItems(SelectedAssetsAction.CancelAndClose);
-            ItemsWasRemoved();
+            if (success)
+            {
+                ItemsWasRemoved();
+            }
         }
 
         public void ItemsWasRemoved()
@@ -676,7 +679,10 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
                 }
 
                 _windowDorranix.UpdateSelectedItems(SelectedAssetsAction.CancelAndClose);
-                _windowDorranix.ItemsWasRemoved();
+                if (success)
+                {
+                    _windowDorranix.ItemsWasRemoved();
+                }
             }
 
             private void InitPublicStateButtons()
