@@ -44,11 +44,13 @@ namespace RaldaVio.Tests
             DataController.ClearUser(); // no token: the reload's sign-in stays off the network (the stored token is shared)
             DataController.ShowAtStartUpLoginView = false;
             DataController.ShowAtStartUpWelcomeView = true;
+            SessionState.SetBool("WindowWelcome.StartupHandled", false); // a new editor session
             Host.Reload();
             Host.Frames(1);
             Assert.NotNull(Welcome());
 
             DataController.ShowAtStartUpWelcomeView = false;
+            SessionState.SetBool("WindowWelcome.StartupHandled", false);
             Host.Reload();
             Host.Frames(1);
             Assert.Null(Welcome());

@@ -39,6 +39,13 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
         [InitializeOnLoadMethod]
         public static void CreateWindowAtStartup()
         {
+            if (SessionState.GetBool($"{nameof(WindowWelcome)}.StartupHandled", false))
+            {
+                return;
+            }
+
+            SessionState.SetBool($"{nameof(WindowWelcome)}.StartupHandled", true);
+
             if (DataController.ShowAtStartUpWelcomeView)
             {
                 EditorApplication.delayCall += () => { GetOrCreateWindow(); };
@@ -370,6 +377,10 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
             if (!string.IsNullOrEmpty(activeScene.path))
             {
                 UnityEditor.SceneManagement.EditorSceneManager.SaveScene(activeScene);
+            }
+            else if (activeScene.isDirty && !UnityEditor.SceneManagement.EditorSceneManager.SaveCurrentModifiedScenesIfUserWantsTo())
+            {
+                return;
             }
 
             UnityEditor.SceneManagement.EditorSceneManager.OpenScene(targetPath, UnityEditor.SceneManagement.OpenSceneMode.Single);
