@@ -386,6 +386,7 @@ namespace RaldaVio.SDK.Editor.UploadedContent
 
             //видалення айтема зі списку
             _content?.Remove(item);
+            _contentCount = _content.Count;
         }
 
         #endregion
