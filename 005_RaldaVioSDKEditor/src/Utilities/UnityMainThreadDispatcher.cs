@@ -37,8 +37,8 @@ namespace RaldaVio.SDK.Editor.Utilities
             {
                 if (_executionQueue.Count > 0 && !_lock)
                 {
-                    _executionQueue.Dequeue().Invoke();
                     _lock = true;
+                    _executionQueue.Dequeue().Invoke();
                 }
             }
         }
@@ -49,7 +49,7 @@ namespace RaldaVio.SDK.Editor.Utilities
             {
                 _executionQueue.Enqueue(() =>
                 {
-                    EditorCoroutineHelper.Start(action);
+                    EditorCoroutineHelper.Start(ReleaseWhenDone(action));
                 });
             }
         }
@@ -57,6 +57,19 @@ namespace RaldaVio.SDK.Editor.Utilities
         public void Enqueue(Action action)
         {
             Enqueue(ActionWrapper(action));
+        }
+
+        private IEnumerator ReleaseWhenDone(IEnumerator routine)
+        {
+            try
+            {
+                while (routine.MoveNext())
+                    yield return routine.Current;
+            }
+            finally
+            {
+                _lock = false;
+            }
         }
 
         IEnumerator ActionWrapper(Action a)
