@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Newtonsoft.Json;
 using RaldaVio.Bundles;
 using RaldaVio.Helpers;
@@ -34,7 +35,7 @@ namespace RaldaVio.SDK.Editor.Validation
             {
                 if (string.IsNullOrEmpty(field.Value))
                     return 0;
-                return Single.Parse(field.Value);
+                return Single.Parse(field.Value, CultureInfo.InvariantCulture);
             }
             catch (Exception e)
             {
