@@ -12,7 +12,7 @@ namespace RaldaVio.SDK.Editor.Windows.Import
         public DirectoryInfo RootDir;
         public string AssetPath;
         
-        public string NameWithoutExtension => FI != null ? Name.Replace( Extension, "") : string.Empty;
+        public string NameWithoutExtension => FI != null ? Name.Substring(0, Name.Length - Extension.Length) : string.Empty;
         public string RelativePath => RootDir != null && FI != null ? FI.Directory.FullName.Replace( RootDir.FullName, RootDirName) : string.Empty;
         public override string ToString()
         {
