@@ -227,7 +227,7 @@ namespace RaldaVio.SDK.Editor.Windows
                     {
                         ImportItems.RemoveAt(i);
                         _files.RemoveAt(i);
-                        return;
+                        break;
                     }
                 }
                 EditorGUILayout.EndScrollView();
@@ -329,6 +329,8 @@ namespace RaldaVio.SDK.Editor.Windows
                     {
                         foreach (var item in new DirectoryInfo(file).GetFiles(Css.Default.ALL_EXTENSION, SearchOption.AllDirectories))
                         {
+                            if (_files.Contains(item.FullName))
+                                continue;
                             _files.Add(item.FullName);
                             ImportItems.Add(new ImportItem(item.FullName, bundleType, file));
                         }
@@ -387,6 +389,8 @@ namespace RaldaVio.SDK.Editor.Windows
             EditorGUILayout.BeginVertical(Css.Styles.Background);
             if (GUILayout.Button(new GUIContent(Css.Default.DELETE_SIGN, Css.Default.DELETE), _deleteBtnStyle, GUILayout.Width(16), GUILayout.Height(14)))
             {
+                EditorGUILayout.EndVertical();
+                EditorGUILayout.EndHorizontal();
                 return null;
             }
             EditorGUILayout.EndVertical();
