@@ -29,11 +29,11 @@ namespace RaldaVio.SDK.Editor.Windows
         /// </summary>
         public int GetWindowWidth {
             get {
-                if (_window == null)
+                if (this == null)
                 {
                     return 0;
                 }
-                return (int)_window.position.width;
+                return (int)position.width;
             }
         }
 
