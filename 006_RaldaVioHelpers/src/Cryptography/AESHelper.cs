@@ -91,8 +91,7 @@ namespace RaldaVio.Helpers.Cryptography
                         {
                             using (var csDecrypt = new CryptoStream(msDecrypt, decryptor, CryptoStreamMode.Read))
                             {
-                                var res = new byte[data.Length];
-                                await csDecrypt.ReadAsync(res, 0, res.Length);
+                                var res = await ReadAllAsync(csDecrypt);
 
                                 using (var fileStream = new FileStream(decryptedFilePath, FileMode.Create, FileAccess.ReadWrite))
                                 {
@@ -122,8 +121,7 @@ namespace RaldaVio.Helpers.Cryptography
                     {
                         using (var csDecrypt = new CryptoStream(msDecrypt, decryptor, CryptoStreamMode.Read))
                         {
-                            var res = new byte[msDecrypt.Length];
-                            await csDecrypt.ReadAsync(res, 0, res.Length);
+                            var res = await ReadAllAsync(csDecrypt);
 
                             using (var fileStream = new FileStream(decryptedFilePath, FileMode.Create, FileAccess.ReadWrite))
                             {
@@ -153,12 +151,12 @@ namespace RaldaVio.Helpers.Cryptography
                     {
                         var data = new byte[fs.Length];
                         await fs.ReadAsync(data, 0, data.Length);
-                        var res = new byte[data.Length];
+                        byte[] res;
                         using (var msDecrypt = new MemoryStream(data))
                         {
                             using (var csDecrypt = new CryptoStream(msDecrypt, decryptor, CryptoStreamMode.Read))
                             {
-                                await csDecrypt.ReadAsync(res, 0, res.Length);
+                                res = await ReadAllAsync(csDecrypt);
                             }
                         }
 
@@ -179,12 +177,12 @@ namespace RaldaVio.Helpers.Cryptography
                 {
                     var decryptor = cryptoTransform.GetDecryptor;
 
-                    var res = new byte[file.Length];
+                    byte[] res;
                     using (var msDecrypt = new MemoryStream(file))
                     {
                         using (var csDecrypt = new CryptoStream(msDecrypt, decryptor, CryptoStreamMode.Read))
                         {
-                            await csDecrypt.ReadAsync(res, 0, res.Length);
+                            res = await ReadAllAsync(csDecrypt);
                         }
                     }
 
@@ -195,6 +193,15 @@ namespace RaldaVio.Helpers.Cryptography
                     onFailed?.Invoke(new Exception("Error decrypt file.", e));
                 }
             }).ConfigureAwait(false);
+        }
+
+        private static async Task<byte[]> ReadAllAsync(Stream stream)
+        {
+            using (var ms = new MemoryStream())
+            {
+                await stream.CopyToAsync(ms);
+                return ms.ToArray();
+            }
         }
     }
 }
