@@ -67,6 +67,7 @@ namespace RaldaVio.Helpers
                 CreateDir(di);
 
             // Check exist
+            di.Refresh();
             return di.Exists;
         }
 
@@ -179,6 +180,7 @@ namespace RaldaVio.Helpers
                 {
                     // Recreate folder
                     dir.Delete(true);
+                    dir.Refresh();
                     // The result of CreateDir is not checked, so the method reports true once
                     // Delete has succeeded.
                     CreateDir(dir);
