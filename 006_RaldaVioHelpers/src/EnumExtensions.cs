@@ -24,10 +24,10 @@ namespace RaldaVio.Helpers
         {
             // Finds the member whose name equals the value's text and returns its Description, or
             // the name if it has none. A combined flags value or an undefined number has no member
-            // with that name, so First throws.
+            // with that name, so its text is returned as is.
             return enumValue.GetType()
             .GetMember(enumValue.ToString())
-            .First()
+            .FirstOrDefault()?
             .GetCustomAttribute<DescriptionAttribute>()?
             .Description ?? enumValue.ToString();
         }
