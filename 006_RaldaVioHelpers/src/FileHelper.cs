@@ -69,10 +69,10 @@ namespace RaldaVio.Helpers
         }
 
         /// <summary>
-        /// Because the method is async void, it returns to the caller at the first await, so the
-        /// caller cannot wait for the write to finish or catch its exceptions.
+        /// Returns a task that the caller can await to wait for the write to finish and to
+        /// observe its exceptions.
         /// </summary>
-        public static async void SaveFileAsync(string filePath, byte[] file, int bufferSize = 4096)
+        public static async Task SaveFileAsync(string filePath, byte[] file, int bufferSize = 4096)
         {
             // Check string is null or empty
             if (string.IsNullOrEmpty(filePath))
@@ -148,9 +148,10 @@ namespace RaldaVio.Helpers
                     // wrong password or seed usually fails the padding check and throws
                     // CryptographicException.
                     result = new byte[DestinationStream.Length];
-                    int readCount;
+                    int readCount = 0, chunk;
                     using (var SourceStream = new CryptoStream(DestinationStream, Decryptor, CryptoStreamMode.Read))
-                        readCount = SourceStream.Read(result, 0, result.Length);
+                        while ((chunk = SourceStream.Read(result, readCount, result.Length - readCount)) > 0)
+                            readCount += chunk;
                     Array.Resize(ref result, readCount);
                 }
             }
