@@ -101,7 +101,7 @@ namespace RaldaVio.Helpers
         public static void SetLayer(this GameObject obj, LayerMask layer, bool includeChilds = false)
         {
             // Set target layer
-            obj.layer = (int)layer;
+            obj.layer = (int)Math.Round(Math.Log((uint)layer.value, 2));
 
             // Exit
             if (!includeChilds)
