@@ -43,7 +43,7 @@ namespace RaldaVio.Helpers
                 // overwriting any older copy.
                 if (_logFileInfo.Exists & createCopy)
                 {
-                    var newName = string.Format("{0}{1}{2}", _logFileInfo.DirectoryName, Path.DirectorySeparatorChar, _logFileInfo.Name.Replace(_logFileInfo.Extension, "-Prev" + _logFileInfo.Extension));
+                    var newName = string.Format("{0}{1}{2}", _logFileInfo.DirectoryName, Path.DirectorySeparatorChar, Path.GetFileNameWithoutExtension(_logFileInfo.Name) + "-Prev" + _logFileInfo.Extension);
                     File.Copy(logFilePath, newName, true);
                 }
                 
@@ -75,7 +75,7 @@ namespace RaldaVio.Helpers
             if (_logIntoFile)
             {
                 // The file always gets the full header layout, even in the editor.
-                LogToFile(string.Format(formatData.Item1, args[0]?.ToString().Replace("\n", "\n\t")));
+                LogToFile(string.Format(formatData.Item1, Application.isEditor ? args[0]?.ToString().Replace("\n", "\n\t") : args[0]));
             }
             _defaultLogHandler.LogFormat(logType, context, format, args);
         }
@@ -98,7 +98,7 @@ namespace RaldaVio.Helpers
                     formatStr = formatStr.Replace("-d_u_i", string.Empty);
 
                     string[] str = formatStr.Split(new string[] { "_|" }, StringSplitOptions.None);
-                    if (str != null && str.Length > 0)
+                    if (str != null && str.Length > 3)
                     {
                         // Counts newline characters by comparing lengths. A body with two or more
                         // goes into the bracketed multi-line layout; otherwise it stays on the
