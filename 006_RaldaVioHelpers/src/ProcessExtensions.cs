@@ -41,6 +41,9 @@ namespace RaldaVio.Helpers
         
         [DllImport("kernel32.dll")]
         private static extern bool Process32Next(IntPtr hSnapshot, ref PROCESSENTRY32 lppe);
+        
+        [DllImport("kernel32.dll")]
+        private static extern bool CloseHandle(IntPtr hObject);
 
         /// <summary>
         /// Asks CreateToolhelp32Snapshot for every process in the system; the process ID argument
@@ -53,9 +56,10 @@ namespace RaldaVio.Helpers
                                                 [CallerFilePath] string file = "",
                                                 [CallerLineNumber] int sourceLineNumber = 0)
         {
+            IntPtr handle = IntPtr.Zero;
             try
             {
-                IntPtr handle = CreateToolhelp32Snapshot(TH32CS_SNAPPROCESS, 0);
+                handle = CreateToolhelp32Snapshot(TH32CS_SNAPPROCESS, 0);
                 PROCESSENTRY32 processInfo = new PROCESSENTRY32();
                 // The native calls require dwSize to be set to the structure's marshalled size
                 // before the first call.
@@ -78,6 +82,13 @@ namespace RaldaVio.Helpers
             {
                 DebugUtil.Log(e, "Failed get parent process!", true, caller: caller, file: file,
                               sourceLineNumber: sourceLineNumber);
+            }
+            finally
+            {
+                if (handle != IntPtr.Zero && handle != new IntPtr(-1))
+                {
+                    CloseHandle(handle);
+                }
             }
 
             return null;
