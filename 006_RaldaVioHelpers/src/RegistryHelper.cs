@@ -36,7 +36,10 @@ namespace RaldaVio.Helpers
             // CreateSubKey opens the destination if it already exists, so values with the same
             // names are overwritten and any extra values it had are kept.
             RegistryKey destinationKey = parentKey.CreateSubKey(subKeyToPaste);
-            CopyKey(parentKey.OpenSubKey(subKeyToCopy), destinationKey);
+            RegistryKey sourceKey = parentKey.OpenSubKey(subKeyToCopy);
+            CopyKey(sourceKey, destinationKey);
+            sourceKey?.Close();
+            destinationKey?.Close();
         }
         
         /// <summary>
@@ -66,7 +69,7 @@ namespace RaldaVio.Helpers
             {
                 // Each value is written back with its original kind, so a DWORD stays a DWORD
                 // rather than being stored as a string.
-                object objValue = sourceKey.GetValue(valueName);
+                object objValue = sourceKey.GetValue(valueName, null, RegistryValueOptions.DoNotExpandEnvironmentNames);
                 RegistryValueKind valKind = sourceKey.GetValueKind(valueName);
                 destinationKey.SetValue(valueName, objValue, valKind);
             }
@@ -76,9 +79,11 @@ namespace RaldaVio.Helpers
             {
                 // Depth-first recursion: each source subkey is mirrored under the destination
                 // before the next sibling is handled.
-                RegistryKey sourceSubKey = sourceKey.OpenSubKey(sourceSubKeyName, true);
+                RegistryKey sourceSubKey = sourceKey.OpenSubKey(sourceSubKeyName, false);
                 RegistryKey destSubKey = destinationKey.CreateSubKey(sourceSubKeyName, true);
                 CopyKey(sourceSubKey, destSubKey);
+                sourceSubKey?.Close();
+                destSubKey?.Close();
             }
         }
         
@@ -122,7 +127,9 @@ namespace RaldaVio.Helpers
 
             // Closes root after the check whatever the result, so this method takes ownership of
             // the key passed in.
-            bool result = root?.OpenSubKey(subKey) != null;
+            RegistryKey? opened = root?.OpenSubKey(subKey);
+            bool result = opened != null;
+            opened?.Close();
             root?.Close();
             return result;
         }
@@ -167,10 +174,11 @@ namespace RaldaVio.Helpers
 
         public static RegistryKey? SubKey(this RegistryKey? parentKey, string subKey)
         {
-            if (parentKey.IsExistSubKey(subKey))
+            RegistryKey? existing = string.IsNullOrEmpty(subKey) ? null : parentKey?.OpenSubKey(subKey, true);
+            if (existing != null)
             {
                 // Opens an existing subkey writable, otherwise creates it writable.
-                return parentKey?.OpenSubKey(subKey, true);
+                return existing;
             }
 
             return parentKey?.CreateSubKey(subKey, true);
