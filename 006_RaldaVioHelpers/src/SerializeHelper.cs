@@ -32,7 +32,7 @@ namespace RaldaVio.Helpers
             {
                 if (obj == null) return null;
 
-                return FromBase64String(SerializeObject(obj, isCheckSerializable, caller, file, sourceLineNumber), caller, file, sourceLineNumber);
+                return FromBase64String(SerialiseToBase64String(obj, null, isCheckSerializable, caller, file, sourceLineNumber), caller, file, sourceLineNumber);
             }
             catch (Exception e)
             {
@@ -91,7 +91,7 @@ namespace RaldaVio.Helpers
                     NullValueHandling = NullValueHandling.Ignore,
                     Error = (sender, args) =>
                     {
-                        args.ErrorContext.Error.Log($"[{nameof(SerializeHelper)}]: Failed deserialize value from type[{typeof(T)?.GetType()}]", true, caller: caller, file: file,
+                        args.ErrorContext.Error.Log($"[{nameof(SerializeHelper)}]: Failed deserialize value from type[{typeof(T)}]", true, caller: caller, file: file,
                             sourceLineNumber: sourceLineNumber);
                         args.ErrorContext.Handled = true;
                     },
@@ -121,7 +121,7 @@ namespace RaldaVio.Helpers
             }
             catch (Exception e)
             {
-                e.Log($"[{nameof(SerializeHelper)}]: Failed deserialize data[] from type[{typeof(T)?.GetType()}]", true, caller: caller, file: file,
+                e.Log($"[{nameof(SerializeHelper)}]: Failed deserialize data[] from type[{typeof(T)}]", true, caller: caller, file: file,
                     sourceLineNumber: sourceLineNumber);
             }
 
@@ -155,7 +155,7 @@ namespace RaldaVio.Helpers
             }
             catch (Exception e)
             {
-                e.Log($"[{nameof(SerializeHelper)}]: Failed deserialize data from base64 string from type[{typeof(T)?.GetType()}]", true, caller: caller, file: file,
+                e.Log($"[{nameof(SerializeHelper)}]: Failed deserialize data from base64 string from type[{typeof(T)}]", true, caller: caller, file: file,
                     sourceLineNumber: sourceLineNumber);
             }
 
