@@ -24,7 +24,7 @@ namespace RaldaVio.Helpers
 
                 vector.x = float.Parse(strVector[0]);
                 vector.y = float.Parse(strVector[1]);
-                vector.z = float.Parse(strVector[2]);
+                if (strVector.Length > 2) vector.z = float.Parse(strVector[2]);
                 return vector;
             }
             catch (System.Exception e)
