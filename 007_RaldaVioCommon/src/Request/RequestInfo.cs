@@ -52,7 +52,7 @@ namespace RaldaVio.Common.Request
 				{
 					foreach (var header in _headers)
 					{
-						if (!string.IsNullOrWhiteSpace(header.Key) && !string.IsNullOrWhiteSpace(header.Value))
+						if (!string.IsNullOrWhiteSpace(header.Key) && !string.IsNullOrWhiteSpace(header.Value) && !currentHeaders.ContainsKey(header.Key))
 						{
 							currentHeaders.Add(header.Key, header.Value);
 						}
@@ -83,7 +83,8 @@ namespace RaldaVio.Common.Request
 				{
 					foreach (var header in _headers)
 					{
-						if (!string.IsNullOrWhiteSpace(header.Key) && !string.IsNullOrWhiteSpace(header.Value))
+						if (!string.IsNullOrWhiteSpace(header.Key) && !string.IsNullOrWhiteSpace(header.Value)
+							&& !(IsTokenRequired && !string.IsNullOrWhiteSpace(HttpService.Token) && header.Key == "Authorization"))
 						{
 							currentCount++;
 						}
