@@ -86,8 +86,8 @@ namespace RaldaVio.Common.Response
                 System.Net.WebException webException = (ex as System.Net.WebException);
                 // For a non-web exception the stream is null and the reader constructor throws,
                 // which lands in the catch and keeps only the exception message.
-                System.IO.StreamReader reader = new System.IO.StreamReader(webException?.Response?.GetResponseStream());
-                responseError = reader.ReadToEnd().DeserializeObject<ResponseError>();
+                using (System.IO.StreamReader reader = new System.IO.StreamReader(webException?.Response?.GetResponseStream()))
+                    responseError = reader.ReadToEnd().DeserializeObject<ResponseError>();
                 // A parsed error missing its title or description is replaced by one holding only
                 // the message, which drops any status read from the body.
                 if (responseError == null || responseError.IsEmpty())
