@@ -17,6 +17,13 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
         [InitializeOnLoadMethod]
         public static void CreateWindowAtStartup()
         {
+            if (SessionState.GetBool($"{nameof(WindowDorranixMain)}.StartupHandled", false))
+            {
+                return;
+            }
+
+            SessionState.SetBool($"{nameof(WindowDorranixMain)}.StartupHandled", true);
+
             if (!DataController.ShowAtStartUpLoginView)
             {
                 EditorApplication.delayCall += () =>
