@@ -118,6 +118,29 @@ namespace RaldaVio.Tests
         }
 
         [Fact]
+        public void SecondFallToTheRespawnHeightTakesAsLongAsTheFirst()
+        {
+            World(new Vector3(1, 0, 1));
+            Play();
+            int FramesUntilRespawned()
+            {
+                var last = Player().position.y;
+                for (var frames = 1; frames <= 200; frames++)
+                {
+                    Host.Frames(1);
+                    if (Player().position.y > last) return frames;
+                    last = Player().position.y;
+                }
+                return 0;
+            }
+            var first = FramesUntilRespawned();
+            var second = FramesUntilRespawned();
+
+            Assert.NotEqual(0, first);
+            Assert.InRange(second, first - 2, first + 2);
+        }
+
+        [Fact]
         public void MenuSwitchTogglesTheMenu()
         {
             World(Vector3.zero);

@@ -82,6 +82,48 @@ namespace RaldaVio.Tests
         }
 
         [Fact]
+        public void AvatarImportCheckSetsItsModelToHumanoidAndReadable()
+        {
+            var dir = NewProject();
+            var avatar = Humanoid("Avatar");
+            var exporter = new PreviewModelExporterFactory().Create(PreviewModelExportMode.OptimizedWithMeshSimplification);
+            Assert.True(exporter.TryExport(avatar, Path.Combine(dir, "Assets"), "Model", out var exported), exported);
+            UnityEngine.Object.DestroyImmediate(avatar);
+
+            var root = (GameObject)UnityEngine.Object.Instantiate(AssetDatabase.LoadAssetAtPath<GameObject>("Assets/Model.glb"));
+            var sdk = root.AddComponent<RaldaVio.SDK.Configs.AvatarSDKConfig>();
+            sdk.Config = root.GetComponent<RaldaVio.Bundles.Configs.AvatarConfig>() ?? root.AddComponent<RaldaVio.Bundles.Configs.AvatarConfig>();
+            new RaldaVio.SDK.Editor.Configs.Extensions.AvatarSDKConfigExtension(sdk).CheckImportSettings();
+
+            var importer = (ModelImporter)AssetImporter.GetAtPath("Assets/Model.glb");
+            Assert.Equal(ModelImporterAnimationType.Human, importer.animationType);
+            Assert.True(importer.isReadable);
+            UnityEngine.Object.DestroyImmediate(root);
+        }
+
+        [Fact]
+        public void FallbackMeshKeepsEdgeUvsInsideTheirAtlasRect()
+        {
+            NewProject();
+            var root = new GameObject("Avatar");
+            var quad = new GameObject("Quad");
+            quad.transform.SetParent(root.transform, false);
+            var mesh = new Mesh();
+            mesh.vertices = new[] { Vector3.zero, Vector3.right, Vector3.up, new Vector3(1, 1, 0) };
+            mesh.uv = new[] { Vector2.zero, new Vector2(1, 0), new Vector2(0, 1), Vector2.one };
+            mesh.triangles = new[] { 0, 2, 1, 2, 3, 1 };
+            quad.AddComponent<MeshFilter>().sharedMesh = mesh;
+            var material = new Material(Shader.Find("Universal Render Pipeline/Lit"));
+            quad.AddComponent<MeshRenderer>().sharedMaterial = material;
+
+            var result = AvatarFallbackMeshCombinerHelper.Combine(new Renderer[] { quad.GetComponent<MeshRenderer>() }, root.transform,
+                new List<Material> { material }, new[] { new Rect(0.5f, 0f, 0.5f, 0.5f) }, "Avatar");
+
+            Assert.Equal(new Vector2(1f, 0.5f), result.Mesh.uv[3]);
+            UnityEngine.Object.DestroyImmediate(root);
+        }
+
+        [Fact]
         public void SettingsEnforcerRepairsWrongSettingAndKeepsRightOne()
         {
             NewProject();

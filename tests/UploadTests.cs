@@ -119,6 +119,19 @@ namespace RaldaVio.Tests
             Until(() => Window<WindowPopUpInfo>()?.rootVisualElement.Q<Label>("Title")?.text == "Upload Complete", 120);
         }
 
+        /// <summary>The uploaded bundle as the platform reads it, decrypted with the signed-in user's key.</summary>
+        static string DecryptedBundle(string upload)
+        {
+            byte[] bundle = null;
+            using (var done = new System.Threading.ManualResetEventSlim())
+            {
+                new RaldaVio.Helpers.Cryptography.AESHelper().DecryptFile(Path.Combine(upload, "bundle"), new RaldaVio.Helpers.Cryptography.AESCryptoTransform(RaldaVio.Helpers.HashHelper.GetHashString(RaldaVio.SDK.Controllers.DataController.Token)),
+                    bytes => { bundle = bytes; done.Set(); }, e => done.Set());
+                Assert.True(done.Wait(10000));
+            }
+            return System.Text.Encoding.UTF8.GetString(bundle);
+        }
+
         [Fact]
         public void AvatarPassesValidationAndUploadsBundleDataAndPreviewModel()
         {
@@ -140,7 +153,18 @@ namespace RaldaVio.Tests
             Assert.DoesNotContain("AssetBundle", System.Text.Encoding.UTF8.GetString(File.ReadAllBytes(Path.Combine(upload, "bundle"))));
             Assert.NotEqual("glTF", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(Path.Combine(upload, "preview.glb")), 0, 4));
         }
-    
+
+        [Fact]
+        public void AvatarUploadKeepsItsColliders()
+        {
+            var avatar = Avatar();
+            avatar.transform.Find("Hips").gameObject.AddComponent<BoxCollider>();
+            PressBuildAndUpload("Avatar", ("--click", "Add tags..."), ("--click", "Human"), ("--click", "Confirm"));
+            ContinueAndBuild();
+
+            Assert.Contains("UnityEngine.BoxCollider", DecryptedBundle(Path.Combine(dir, "store", "uploads", "1")));
+        }
+
         [Fact]
         public void BuildingItemUploads()
         {
@@ -190,14 +214,7 @@ namespace RaldaVio.Tests
             Assert.Equal("Seaside Quay", (string)record["Dto"]["Name"]);
             Assert.Equal(1, (int)record["Status"]);
             Assert.True(File.Exists(Path.Combine(upload, "preview360")));
-            byte[] bundle = null;
-            using (var done = new System.Threading.ManualResetEventSlim())
-            {
-                new RaldaVio.Helpers.Cryptography.AESHelper().DecryptFile(Path.Combine(upload, "bundle"), new RaldaVio.Helpers.Cryptography.AESCryptoTransform(RaldaVio.Helpers.HashHelper.GetHashString(RaldaVio.SDK.Controllers.DataController.Token)),
-                    bytes => { bundle = bytes; done.Set(); }, e => done.Set());
-                Assert.True(done.Wait(10000));
-            }
-            Assert.Contains("\"RespawnHeightY\": -7.5", System.Text.Encoding.UTF8.GetString(bundle));
+            Assert.Contains("\"RespawnHeightY\": -7.5", DecryptedBundle(upload));
         }
 
         [Fact]
