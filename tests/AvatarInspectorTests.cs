@@ -67,6 +67,22 @@ namespace RaldaVio.Tests
         }
 
         [Fact]
+        public void StoredRightHandGesturesOpenWithoutAnException()
+        {
+            var sdk = Avatar("GesturedAvatar");
+            sdk.Config.GesturesConfig.RightHandGestures.Add(new Gesture { Type = GestureType.Victory });
+            sdk.Config.GesturesConfig.RightHandGestures.Add(new Gesture { Type = GestureType.Sit });
+            var logged = Debug.Entries.Count;
+            Assert.True(Host.Inspect("GesturedAvatar"));
+            Host.RunInput(new[] { ("--click", "▶   Gestures") }, 1);
+
+            Assert.Equal(2, sdk.Config.GesturesConfig.RightHandGestures.Count);
+            lock (Debug.Entries)
+                Assert.DoesNotContain(Debug.Entries.Skip(logged), e => e.Item1 == LogType.Exception);
+            Host.CloseAll();
+        }
+
+        [Fact]
         public void ValidationReportsMissingLipSyncAndPassesCompleteOne()
         {
             var sdk = Avatar("ValidatedAvatar");

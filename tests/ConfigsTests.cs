@@ -4,6 +4,8 @@ using System.Linq;
 using EditorHost;
 using RaldaVio.Bundles.Configs;
 using RaldaVio.Bundles.Configs.BuildingInteraction;
+using RaldaVio.Bundles.Validation;
+using RaldaVio.SDK;
 using RaldaVio.SDK.Configs;
 using RaldaVio.SDK.Controllers;
 using RaldaVio.SDK.Editor.Configs;
@@ -122,6 +124,55 @@ namespace RaldaVio.Tests
         }
 
         [Fact]
+        public void WearableScaledTwiceFitsItsAnimationBounds()
+        {
+            var sdk = Bundle<WearableConfig, WearableSDKConfig>("ScaledHat");
+            sdk.transform.localScale = Vector3.one * 2f;
+            var brim = new GameObject("Brim");
+            brim.transform.SetParent(sdk.transform, false);
+            brim.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new[] { Vector3.zero, new Vector3(2, 2, 2), new Vector3(2, 0, 0) }, triangles = new[] { 0, 1, 2 } };
+            brim.AddComponent<MeshRenderer>();
+            sdk.gameObject.AddComponent<Animation>().AddClip(new AnimationClip { length = 1f }, "Spin");
+
+            IssuesCollector.Clear();
+            new WearableSDKConfigExtension(sdk).ValidateAnimationsBounds(new Vector3(5f, 6f, 5f));
+            Assert.False(IssuesCollector.HasIssues());
+        }
+
+        [Fact]
+        public void EmptyMaterialSlotDoesNotHideACustomShader()
+        {
+            var sdk = Bundle<WearableConfig, WearableSDKConfig>("ShadedHat");
+            var band = new GameObject("Band");
+            band.transform.SetParent(sdk.transform, false);
+            band.AddComponent<MeshRenderer>().sharedMaterials = new Material[] { null, new Material(Shader.Find("Custom/Toon")) };
+            Assert.Equal("Yes", new WearableSDKConfigExtension(sdk).GetAttribute((int)WearableAttributeType.CUSTOM_SHADERS).Value);
+        }
+
+        [Fact]
+        public void WearableModelInfoCountsDistinctBonesAndShaders()
+        {
+            var sdk = Bundle<WearableConfig, WearableSDKConfig>("CountedWearable");
+            var bones = new[] { "Strap", "Buckle", "Clasp" }.Select(n => new GameObject(n).transform).ToArray();
+            foreach (var bone in bones) bone.SetParent(sdk.transform, false);
+            var shader = Shader.Find("Standard");
+            foreach (var name in new[] { "Body", "Trim" })
+            {
+                var body = new GameObject(name).AddComponent<SkinnedMeshRenderer>();
+                body.transform.SetParent(sdk.transform, false);
+                body.sharedMesh = Triangles(1);
+                body.bones = bones;
+                body.sharedMaterials = new[] { new Material(shader), new Material(shader) };
+            }
+
+            new WearableSDKConfigExtension(sdk).GenerateModelInfo();
+
+            string Value(WearableValidationRulesType type) => sdk.GetValidationData().Single(d => d.InfoType == (int)type).Value;
+            Assert.Equal("3", Value(WearableValidationRulesType.Bones));
+            Assert.Equal("1", Value(WearableValidationRulesType.Shaders));
+        }
+
+        [Fact]
         public void BuildingItemSimplifiedLodRefusesABigMeshAndBuildsALodForASmallOne()
         {
             var item = Bundle<BuildingItemConfig, BuildingItemSDKConfig>("InspectedItem").Config;
@@ -152,6 +203,22 @@ namespace RaldaVio.Tests
         }
 
         [Fact]
+        public void BuildingItemLodWithoutAMeshIsRefusedWithoutAnException()
+        {
+            var item = Bundle<BuildingItemConfig, BuildingItemSDKConfig>("InspectedItem").Config;
+            var lod = new GameObject("Lod");
+            lod.transform.SetParent(item.transform, false);
+            lod.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+
+            var logged = Debug.Entries.Count;
+            Assert.True(Host.Inspect("InspectedItem"));
+            Host.RunInput(new[] { ("--click", "▶   Setup Simplified LOD"), ("--set", "LOD Object=InspectedItem/Lod") }, 1);
+            Assert.Null(item.LODObject);
+            AssertNoExceptionsSince(logged);
+            Host.CloseAll();
+        }
+
+        [Fact]
         public void DoorInteractionNeedsItsThreeTransforms()
         {
             var sdk = Bundle<BuildingItemConfig, BuildingItemSDKConfig>("DoorItem");
@@ -169,6 +236,21 @@ namespace RaldaVio.Tests
             Assert.False(extension.IsAllInteractionSetupDone());
             config.DoorHandleTransform = door.transform;
             Assert.True(extension.IsAllInteractionSetupDone());
+        }
+
+        [Fact]
+        public void SittingInspectorClosesQuietlyWhenItsUnsetConfigIsRemoved()
+        {
+            Host.OpenProject(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName);
+            Host.Start();
+            var sitting = new GameObject("Chair").AddComponent<SittingInteractionConfig>();
+            var logged = Debug.Entries.Count;
+            Assert.True(Host.Inspect("Chair"));
+            Host.Frames(1);
+            UnityEngine.Object.DestroyImmediate(sitting);
+            Host.Frames(1);
+            Host.CloseAll();
+            AssertNoExceptionsSince(logged);
         }
     }
 }

@@ -151,6 +151,7 @@ namespace RaldaVio.Tests
             Assert.Equal(BaseWorldType.XL, BlockchainType.Ethereum.ConvertToBase(1000));
             Assert.Equal(BaseWorldType.S_FE, BlockchainType.Ethereum.ConvertToBase("200"));
             Assert.Equal(BaseWorldType.NONE, BlockchainType.Ethereum.ConvertToBase("big"));
+            Assert.Equal(BaseWorldType.NONE, BlockchainType.Ethereum.ConvertToBase(4));
             Assert.Equal(BaseWorldType.NONE, BlockchainType.Free.ConvertToBase(100));
             Assert.Equal(500, BlockchainType.Ethereum.ConvertToSize(BaseWorldType.M_FE));
             Assert.Equal(0, BlockchainType.Ethereum.ConvertToSize(BaseWorldType.Token1));
