@@ -95,6 +95,15 @@ namespace RaldaVio.Tests
         }
 
         [Fact]
+        public void APreReleaseVersionStillListsThePackages()
+        {
+            Project(deps => deps[SupportedPackages.DORRANIX_SHARED] = "1.0.0-pre.1");
+
+            Assert.True(Host.RunMenu("Dorranix SDK/Packages Manager"));
+            Until(() => Host.FindElement(SupportedPackages.DORRANIX_SHARED_DISPLAY_NAME + " - 1.0.0-pre.1", false) != null);
+        }
+
+        [Fact]
         public void RemoveOnTheAdditionalTabTakesThePackageOut()
         {
             var manifest = Project(deps =>

@@ -49,11 +49,21 @@ namespace RaldaVio.Tests
             Host.Frames(1);
             Assert.NotNull(Welcome());
 
+            Welcome().Close();
+            Host.Reload(); // a recompile: the closed window stays closed
+            Host.Frames(1);
+            Assert.Null(Welcome());
+
             DataController.ShowAtStartUpWelcomeView = false;
             SessionState.SetBool("WindowWelcome.StartupHandled", false);
             Host.Reload();
             Host.Frames(1);
             Assert.Null(Welcome());
+
+            Assert.True(Host.RunMenu("Dorranix SDK/Welcome Window"));
+            Host.Reload(); // a recompile: the window opened from the menu stays open
+            Host.Frames(1);
+            Assert.NotNull(Welcome());
         }
 
         [Fact]

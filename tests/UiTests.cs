@@ -146,5 +146,32 @@ namespace RaldaVio.Tests
             Host.ExitPlayMode();
             Assert.True(closed);
         }
+
+        [Fact]
+        public void AFileWithoutExtensionIsImportedBesideTheExistingOneOfThatName()
+        {
+            var license = Path.Combine(Directory.CreateDirectory(Path.Combine(dir, "outside")).FullName, "LICENSE");
+            File.WriteAllText(license, "new");
+            var target = Directory.CreateDirectory(Path.Combine(dir, "Assets", "Imported")).FullName;
+            File.WriteAllText(Path.Combine(target, "LICENSE"), "old");
+
+            Host.RunInput(new[] { ("--drag", license) }, 3);
+            Host.RunInput(new[] { ("--drop", "Avatar") }, 1);
+            Host.RunInput(new[] { ("--answer", target), ("--click", "Import") }, 1);
+            Assert.Equal(new[] { "old", "new" }, new[] { "LICENSE", "LICENSE_1" }.Select(f => File.ReadAllText(Path.Combine(target, f))));
+        }
+
+        [Fact]
+        public void AFolderDroppedTwiceIsImportedOnce()
+        {
+            var textures = Directory.CreateDirectory(Path.Combine(dir, "outside", "Textures")).FullName;
+            File.WriteAllText(Path.Combine(textures, "c.png"), "c");
+            var target = Directory.CreateDirectory(Path.Combine(dir, "Assets", "Imported")).FullName;
+
+            Host.RunInput(new[] { ("--drag", textures) }, 3);
+            Host.RunInput(new[] { ("--drop", "Avatar"), ("--drag", textures), ("--drop", "Avatar") }, 1);
+            Host.RunInput(new[] { ("--answer", target), ("--click", "Import") }, 1);
+            Assert.Equal(new[] { "c.png" }, Directory.GetFiles(Path.Combine(target, "Textures"), "*.png").Select(Path.GetFileName));
+        }
     }
 }
