@@ -12,7 +12,7 @@ namespace RaldaVio.AvatarTransfer.Contract
         /// <summary>
         /// Vector2
         /// </summary>
-        public static Vector2Data ó(this Vector2 source)
+        public static Vector2Data ToVector2Data(this Vector2 source)
         {
             return new Vector2Data(source.x, source.y);
         }
@@ -20,7 +20,7 @@ namespace RaldaVio.AvatarTransfer.Contract
         /// <summary>
         /// Vector3
         /// </summary>
-        public static Vector3Data J(this Vector3 source)
+        public static Vector3Data ToVector3Data(this Vector3 source)
         {
             return new Vector3Data(source.x, source.y, source.z);
         }
@@ -28,7 +28,7 @@ namespace RaldaVio.AvatarTransfer.Contract
         /// <summary>
         /// Vector4
         /// </summary>
-        public static Vector4Data ぬ(this Vector4 source)
+        public static Vector4Data ToVector4Data(this Vector4 source)
         {
             return new Vector4Data(source.x, source.y, source.z, source.w);
         }
@@ -36,7 +36,7 @@ namespace RaldaVio.AvatarTransfer.Contract
         /// <summary>
         /// Quaternion
         /// </summary>
-        public static QuaternionData 要(this Quaternion source)
+        public static QuaternionData ToQuaternionData(this Quaternion source)
         {
             return new QuaternionData(source.x, source.y, source.z, source.w);
         }
@@ -44,7 +44,7 @@ namespace RaldaVio.AvatarTransfer.Contract
         /// <summary>
         /// Color
         /// </summary>
-        public static ColorData О(this Color source)
+        public static ColorData ToColorData(this Color source)
         {
             return new ColorData(source.r, source.g, source.b, source.a);
         }
@@ -52,12 +52,12 @@ namespace RaldaVio.AvatarTransfer.Contract
         /// <summary>
         /// Bounds
         /// </summary>
-        public static BoundsData ґ(this Bounds source)
+        public static BoundsData ToBoundsData(this Bounds source)
         {
             return new BoundsData
                 {
-                    Center = J(source.center),
-                    Extents = J(source.extents)
+                    Center = ToVector3Data(source.center),
+                    Extents = ToVector3Data(source.extents)
                 };
         }
 
@@ -117,7 +117,7 @@ namespace RaldaVio.AvatarTransfer.Contract
         /// AnimationCurve
         /// </summary>
         /// <returns></returns>
-        public static AnimationCurveData の(this AnimationCurve source)
+        public static AnimationCurveData ToAnimationCurveData(this AnimationCurve source)
         {
             AnimationCurveData result;
 
@@ -176,7 +176,7 @@ namespace RaldaVio.AvatarTransfer.Contract
                 };
         }
 
-        public static GradientData Ï(this Gradient source)
+        public static GradientData ToGradientData(this Gradient source)
         {
             GradientData result;
 
@@ -192,7 +192,7 @@ namespace RaldaVio.AvatarTransfer.Contract
                     result.ColorKeys.Add(
                         new GradientColorKeyData()
                             {
-                                Color = colorKey.color.О(),
+                                Color = colorKey.color.ToColorData(),
                                 Time = colorKey.time
                             }
                     );
