@@ -10,7 +10,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
     /// </summary>
     internal class EmissionResolver
     {
-        private readonly 它 _colorScaler = new 它();
+        private readonly ColorScaler _colorScaler = new ColorScaler();
 
 
         /// <summary>
@@ -23,11 +23,11 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
         /// <returns>発光の解決結果。発光が無ければ null。</returns>
         public ResolvedEmission Resolve(CommonMaterialData common, IReadOnlyDictionary<string, Texture2D> textures, Texture2D combinedEmissionMap)
         {
-            var color = _colorScaler.部(ContractConverter.ToColor(common.EmissionColor), common.EmissionStrength);
+            var color = _colorScaler.Scale(ContractConverter.ToColor(common.EmissionColor), common.EmissionStrength);
             if (combinedEmissionMap == null)
             {
                 var mainColor = Color.Lerp(Color.white, ContractConverter.ToColor(common.MainColor).linear, common.EmissionBaseColorBlend);
-                color = _colorScaler.电(color, mainColor);
+                color = _colorScaler.Scale(color, mainColor);
             }
             if (color.maxColorComponent <= 0f)
                 return null;
@@ -53,11 +53,11 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
         /// <returns>発光の解決結果。発光が無ければ null。</returns>
         public ResolvedEmission ResolveVariant1(CommonMaterialData common, IReadOnlyDictionary<string, Texture2D> textures, Texture2D combinedEmissionMap)
         {
-            var color = _colorScaler.部(ContractConverter.ToColor(common.EmissionColor), common.EmissionStrength);
+            var color = _colorScaler.Scale(ContractConverter.ToColor(common.EmissionColor), common.EmissionStrength);
             if (combinedEmissionMap == null)
             {
                 var mainColor = Color.Lerp(Color.white, ContractConverter.ToColor(common.MainColor).linear, common.EmissionBaseColorBlend);
-                color = _colorScaler.电(color, mainColor);
+                color = _colorScaler.Scale(color, mainColor);
             }
             if (color.maxColorComponent <= 0f)
                 return null;
@@ -83,11 +83,11 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
         /// <returns>発光の解決結果。発光が無ければ null。</returns>
         public ResolvedEmission ResolveVariant2(CommonMaterialData common, IReadOnlyDictionary<string, Texture2D> textures, Texture2D combinedEmissionMap)
         {
-            var color = _colorScaler.部(ContractConverter.ToColor(common.EmissionColor), common.EmissionStrength);
+            var color = _colorScaler.Scale(ContractConverter.ToColor(common.EmissionColor), common.EmissionStrength);
             if (combinedEmissionMap == null)
             {
                 var mainColor = Color.Lerp(Color.white, ContractConverter.ToColor(common.MainColor).linear, common.EmissionBaseColorBlend);
-                color = _colorScaler.电(color, mainColor);
+                color = _colorScaler.Scale(color, mainColor);
             }
             if (color.maxColorComponent <= 0f)
                 return null;
@@ -113,11 +113,11 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
         /// <returns>発光の解決結果。発光が無ければ null。</returns>
         public ResolvedEmission ResolveVariant3(CommonMaterialData common, IReadOnlyDictionary<string, Texture2D> textures, Texture2D combinedEmissionMap)
         {
-            var color = _colorScaler.部(ContractConverter.ToColor(common.EmissionColor), common.EmissionStrength);
+            var color = _colorScaler.Scale(ContractConverter.ToColor(common.EmissionColor), common.EmissionStrength);
             if (combinedEmissionMap == null)
             {
                 var mainColor = Color.Lerp(Color.white, ContractConverter.ToColor(common.MainColor).linear, common.EmissionBaseColorBlend);
-                color = _colorScaler.电(color, mainColor);
+                color = _colorScaler.Scale(color, mainColor);
             }
             if (color.maxColorComponent <= 0f)
                 return null;
@@ -143,11 +143,11 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
         /// <returns>発光の解決結果。発光が無ければ null。</returns>
         public ResolvedEmission ResolveVariant4(CommonMaterialData common, IReadOnlyDictionary<string, Texture2D> textures, Texture2D combinedEmissionMap)
         {
-            var color = _colorScaler.部(ContractConverter.ToColor(common.EmissionColor), common.EmissionStrength);
+            var color = _colorScaler.Scale(ContractConverter.ToColor(common.EmissionColor), common.EmissionStrength);
             if (combinedEmissionMap == null)
             {
                 var mainColor = Color.Lerp(Color.white, ContractConverter.ToColor(common.MainColor).linear, common.EmissionBaseColorBlend);
-                color = _colorScaler.电(color, mainColor);
+                color = _colorScaler.Scale(color, mainColor);
             }
             if (color.maxColorComponent <= 0f)
                 return null;
