@@ -15,7 +15,7 @@ namespace RaldaVio.AvatarTransfer.Contract
 
         private const char OpenBracket = ('[');
 
-        public static string _三(string path, int index)
+        public static string ToSegment(string path, int index)
         {
             var head = string.IsNullOrEmpty(path) ? aa.ý.Є() : EscapeSeparators(path);
             if (index <= 1)
@@ -27,12 +27,12 @@ namespace RaldaVio.AvatarTransfer.Contract
                 + aa.ý.高();
         }
 
-        public static string 分(string path, string name)
+        public static string Combine(string path, string name)
         {
             return (path == aa.ý.Ґ()) ? name : path + aa.ý.Ґ() + name;
         }
 
-        public static string 五的(string path, string name)
+        public static string CombineVariant1(string path, string name)
         {
             return (path == aa.ý.カ()) ? name : path + aa.ý.ÿ() + name;
         }
@@ -55,12 +55,12 @@ namespace RaldaVio.AvatarTransfer.Contract
             return (count % 2) == 1;
         }
 
-        public static string サ(string path, int index)
+        public static string AppendIndex(string path, int index)
         {
             return path + aa.ý.щ() + index.ToString(CultureInfo.InvariantCulture);
         }
 
-        public static string 把我(string path)
+        public static string GetParentVariant1(string path)
         {
             if (path == aa.ý.里())
             {
@@ -86,7 +86,7 @@ namespace RaldaVio.AvatarTransfer.Contract
             return aa.ý.三();
         }
 
-        public static string せW(string path)
+        public static string GetParentVariant2(string path)
         {
             if (path == aa.ý.そ())
             {
@@ -112,12 +112,12 @@ namespace RaldaVio.AvatarTransfer.Contract
             return aa.ý.个();
         }
 
-        public static string qあ(string path, int index)
+        public static string AppendIndexVariant1(string path, int index)
         {
             return path + aa.ý.上() + index.ToString(CultureInfo.InvariantCulture);
         }
 
-        public static string 外(string path, int index)
+        public static string ToSegmentVariant1(string path, int index)
         {
             var head = string.IsNullOrEmpty(path) ? aa.ý.ì() : EscapeSeparators(path);
             if (index <= 1)
@@ -179,12 +179,12 @@ namespace RaldaVio.AvatarTransfer.Contract
             return builder.ToString();
         }
 
-        public static string 水ケ(string path, string name)
+        public static string CombineVariant2(string path, string name)
         {
             return (path == aa.ý.等()) ? name : path + aa.ý.用() + name;
         }
 
-        public static string ðΛ(string path, string name)
+        public static string CombineVariant3(string path, string name)
         {
             return (path == aa.ý.全()) ? name : path + aa.ý.こ() + name;
         }
