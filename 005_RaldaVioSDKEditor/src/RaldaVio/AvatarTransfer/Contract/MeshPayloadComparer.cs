@@ -9,7 +9,7 @@ namespace RaldaVio.AvatarTransfer.Contract
 {
 	internal class MeshPayloadComparer
 	{
-		public const float â = 1e-06f;
+		public const float Epsilon = 1e-06f;
 
 		/// <summary>Возвращает краткое описание отличий составленных объектов</summary>
 		public string Compare(CompactMeshDefinition my, CompactMeshDefinition other, float epsilon = 0)
@@ -39,31 +39,31 @@ namespace RaldaVio.AvatarTransfer.Contract
 				compareBlendShapes(my, other);
 		}
 
-		public string 对了(CompactMeshDefinition мой, CompactMeshDefinition другой, float эпсилон = 0)
+		public string CompareVariant1(CompactMeshDefinition my, CompactMeshDefinition other, float epsilon = 0)
 		{
-			if (мой.Name != другой.Name)
-				return aa.ý.国() + мой.Name + aa.ý.λ() + другой.Name + aa.ý.テ();
+			if (my.Name != other.Name)
+				return aa.ý.国() + my.Name + aa.ý.λ() + other.Name + aa.ý.テ();
 
-			if (мой.VertexCount != другой.VertexCount)
-				return String.Format(aa.ý.p(), мой.VertexCount, другой.VertexCount);
+			if (my.VertexCount != other.VertexCount)
+				return String.Format(aa.ý.p(), my.VertexCount, other.VertexCount);
 
-			if (мой.IndexFormat != другой.IndexFormat)
-				return String.Format(aa.ý.た(), мой.IndexFormat, другой.IndexFormat);
+			if (my.IndexFormat != other.IndexFormat)
+				return String.Format(aa.ý.た(), my.IndexFormat, other.IndexFormat);
 
 			return
-				compare(мой.BoundsCenter, другой.BoundsCenter, aa.ý.н(), 0) ??
-				compare(мой.BoundsExtents, другой.BoundsExtents, aa.ý.é(), 0) ??
-				compare(мой.Positions, другой.Positions, aa.ý.物(), -7888f) ??
-				compare(мой.Normals, другой.Normals, aa.ý.А(), -400f) ??
-				compare(мой.Tangents, другой.Tangents, aa.ý.合(), 0) ??
-				compareColors(мой, другой) ??
-				compareUvChannels(мой, другой) ??
-				compareSubMeshes(мой, другой) ??
-				compare(мой.BindPoses, другой.BindPoses, aa.ý.Ч(), 0) ??
-				compare(мой.BonesPerVertex, другой.BonesPerVertex, aa.ý.实()) ??
-				compare(мой.BoneWeightIndices, другой.BoneWeightIndices, aa.ý.가()) ??
-				compare(мой.BoneWeightValues, другой.BoneWeightValues, aa.ý.è(), эпсилон) ??
-				compareBlendShapes(мой, другой);
+				compare(my.BoundsCenter, other.BoundsCenter, aa.ý.н(), 0) ??
+				compare(my.BoundsExtents, other.BoundsExtents, aa.ý.é(), 0) ??
+				compare(my.Positions, other.Positions, aa.ý.物(), -7888f) ??
+				compare(my.Normals, other.Normals, aa.ý.А(), -400f) ??
+				compare(my.Tangents, other.Tangents, aa.ý.合(), 0) ??
+				compareColors(my, other) ??
+				compareUvChannels(my, other) ??
+				compareSubMeshes(my, other) ??
+				compare(my.BindPoses, other.BindPoses, aa.ý.Ч(), 0) ??
+				compare(my.BonesPerVertex, other.BonesPerVertex, aa.ý.实()) ??
+				compare(my.BoneWeightIndices, other.BoneWeightIndices, aa.ý.가()) ??
+				compare(my.BoneWeightValues, other.BoneWeightValues, aa.ý.è(), epsilon) ??
+				compareBlendShapes(my, other);
 		}
 
 		string compareColors(CompactMeshDefinition my, CompactMeshDefinition other)
@@ -101,16 +101,16 @@ namespace RaldaVio.AvatarTransfer.Contract
 
 			for (var i = 0; i < my.SubMeshes.Count; i++)
 			{
-				var левой = my.SubMeshes[i];
+				var left = my.SubMeshes[i];
 				var right = other.SubMeshes[i];
 
-				if (левой.Topology != right.Topology)
+				if (left.Topology != right.Topology)
 					return string.Format(aa.ý.都(), i);
 
-				if (левой.BaseVertex != right.BaseVertex)
+				if (left.BaseVertex != right.BaseVertex)
 					return string.Format(aa.ý.都(), i);
 
-				var error = compare(левой.Indices, right.Indices, string.Format(aa.ý.К(), i));
+				var error = compare(left.Indices, right.Indices, string.Format(aa.ý.К(), i));
 				if (error != null)
 					return error;
 			}
