@@ -4,7 +4,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 {
     public partial class AvatarSDKConfigExtension
     {
-        // from AvatarSDKConfigExtension.5.cs; built copy in AvatarSDKConfigExtension.4.cs
+        // from AvatarSDKConfigExtension.VisemesAndFaceTracking.cs; built copy in AvatarSDKConfigExtension.EyeBoneSearch.cs
         public UnityEngine.Transform FindEyeBone(bool isLeft)
         {
             if (BundleConfig == null)
@@ -50,7 +50,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             return best;
         }
 
-        // from AvatarSDKConfigExtension.4.cs; built copy in AvatarSDKConfigExtension.2.cs
+        // from AvatarSDKConfigExtension.EyeBoneSearch.cs; built copy in AvatarSDKConfigExtension.BlendshapeLookup.cs
 		public int FindFaceTrackingBlendshapeIndex(SkinnedMeshRenderer skinnedMesh, int index)
 		{
 			if (skinnedMesh == null)
@@ -75,7 +75,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 			return -1;
 		}
 
-        // from AvatarSDKConfigExtension.2.cs; built copy in AvatarSDKConfigExtension.9.cs
+        // from AvatarSDKConfigExtension.BlendshapeLookup.cs; built copy in AvatarSDKConfigExtension.EyeReference.cs
         private UnityEngine.Quaternion GetDirectionByAxis(float value)
         {
             if (!_lipSync.JawBone)
@@ -107,7 +107,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             return UnityEngine.Quaternion.Euler(eulerAngles);
         }
 
-        // from AvatarSDKConfigExtension.2.cs; built copy in AvatarSDKConfigExtension.cs
+        // from AvatarSDKConfigExtension.BlendshapeLookup.cs; built copy in AvatarSDKConfigExtension.cs
         private System.Collections.Generic.List<UnityEngine.Texture> GetTexturesFromAnimationsButtons()
         {
             var value = new System.Collections.Generic.List<UnityEngine.Texture>();
@@ -130,7 +130,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             return value;
         }
 
-        // from AvatarSDKConfigExtension.8.cs; built copy in AvatarSDKConfigExtension.6.cs
+        // from AvatarSDKConfigExtension.CameraViewAndParameters.cs; built copy in AvatarSDKConfigExtension.LipSyncAndCameraViewChecks.cs
         /// <summary>
         /// Counts how many viseme names have a matching blendshape on the skinned mesh renderer.
         /// </summary>
@@ -167,7 +167,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             return result;
         }
 
-        // from AvatarSDKConfigExtension.6.cs; built copy in AvatarSDKConfigExtension.2.cs
+        // from AvatarSDKConfigExtension.LipSyncAndCameraViewChecks.cs; built copy in AvatarSDKConfigExtension.BlendshapeLookup.cs
         public void SetLipSyncMethod(bool isNewMethod)
         {
             if (_lipSync.Type != LipSyncType.VisemeBlendShapes)
@@ -179,7 +179,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             SDKBundleConfig.UpdatedLipSyncMethod = isNewMethod;
         }
 
-        // from AvatarSDKConfigExtension.3.cs; built copy in AvatarSDKConfigExtension.2.cs
+        // from AvatarSDKConfigExtension.BodyAndLipSyncValidation.cs; built copy in AvatarSDKConfigExtension.BlendshapeLookup.cs
         public void SetLipSyncValue(float value)
         {
             if (!IsCanDoLipSyncProcess) return;
@@ -203,7 +203,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             }
         }
 
-        // from AvatarSDKConfigExtension.8.cs; built copy in AvatarSDKConfigExtension.6.cs
+        // from AvatarSDKConfigExtension.CameraViewAndParameters.cs; built copy in AvatarSDKConfigExtension.LipSyncAndCameraViewChecks.cs
         /// <summary>
         /// Compares the configured camera view offset with the bone position relative to the avatar.
         /// </summary>
@@ -249,7 +249,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             return (string.IsNullOrEmpty(result), result);
         }
 
-        // from AvatarSDKConfigExtension.3.cs; built copy in AvatarSDKConfigExtension.8.cs
+        // from AvatarSDKConfigExtension.BodyAndLipSyncValidation.cs; built copy in AvatarSDKConfigExtension.CameraViewAndParameters.cs
         public (bool, string) ValidateCameraViewPosition()
         {
             var head = GetBoneByType((HumanBodyBones)98);
@@ -285,7 +285,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             return (true, string.Empty);
         }
 
-        // from AvatarSDKConfigExtension.3.cs; built copy in AvatarSDKConfigExtension.6.cs
+        // from AvatarSDKConfigExtension.BodyAndLipSyncValidation.cs; built copy in AvatarSDKConfigExtension.LipSyncAndCameraViewChecks.cs
         private void ValidateCameraViewPositionSettings()
         {
             var validateSomethingToDo = CheckIfCameraViewPositionIsConfirmed();
@@ -316,19 +316,19 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             }
         }
 
-        // from AvatarSDKConfigExtension.2.cs; built copy in AvatarSDKConfigExtension.3.cs
+        // from AvatarSDKConfigExtension.BlendshapeLookup.cs; built copy in AvatarSDKConfigExtension.BodyAndLipSyncValidation.cs
         public RaldaVio.SDK.Editor.Helpers.AvatarFallbackValidationResult ValidateCustomFallbackAvatar(UnityEngine.GameObject target)
         {
             return RaldaVio.SDK.Editor.Helpers.AvatarFallbackValidationHelper.ValidateCustomFallbackAvatar(BundleConfig.gameObject, target, false);
         }
 
-        // from AvatarSDKConfigExtension.4.cs; built copy in AvatarSDKConfigExtension.3.cs
+        // from AvatarSDKConfigExtension.EyeBoneSearch.cs; built copy in AvatarSDKConfigExtension.BodyAndLipSyncValidation.cs
 		public AvatarFallbackValidationResult ValidateCustomFallbackAvatar(GameObject target)
 		{
 			return AvatarFallbackValidationHelper.ValidateCustomFallbackAvatar(BundleConfig.gameObject, target, false);
 		}
 
-        // from AvatarSDKConfigExtension.3.cs; built copy in AvatarSDKConfigExtension.2.cs
+        // from AvatarSDKConfigExtension.BodyAndLipSyncValidation.cs; built copy in AvatarSDKConfigExtension.BlendshapeLookup.cs
         private void ValidateTags()
         {
             var countOfCheckFlags = CountSelectedFlags();
@@ -347,7 +347,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             }
         }
 
-        // from AvatarSDKConfigExtension.8.cs; built copy in AvatarSDKConfigExtension.2.cs
+        // from AvatarSDKConfigExtension.CameraViewAndParameters.cs; built copy in AvatarSDKConfigExtension.BlendshapeLookup.cs
         private void ValidateTags()
         {
             var (validationTagsStatus, validationTagsMessage) = ValidateTagsCount(CountSelectedFlags());
@@ -364,7 +364,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             }
         }
 
-        // from AvatarSDKConfigExtension.5.cs; built copy in AvatarSDKConfigExtension.6.cs
+        // from AvatarSDKConfigExtension.VisemesAndFaceTracking.cs; built copy in AvatarSDKConfigExtension.LipSyncAndCameraViewChecks.cs
         public void ValidateTrailRendererLimits()
         {
             var trails = BundleConfig.GetComponentsInChildren<TrailRenderer>(true);
