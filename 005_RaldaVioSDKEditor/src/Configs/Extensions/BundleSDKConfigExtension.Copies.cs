@@ -4,7 +4,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 {
     public partial class BundleSDKConfigExtension<SDKConfigType, BundleConfigType>
     {
-        // from BundleSDKConfigExtension.2.cs; built copy in BundleSDKConfigExtension.cs
+        // from BundleSDKConfigExtension.AnimationBoundsAndTextures.cs; built copy in BundleSDKConfigExtension.cs
         public void CheckImportSettings()
         {
             if (Application.isPlaying)
@@ -13,7 +13,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             CheckImportSettingsInternal();
         }
 
-        // from BundleSDKConfigExtension.3.cs; built copy in BundleSDKConfigExtension.cs
+        // from BundleSDKConfigExtension.RulesAudioAndLights.cs; built copy in BundleSDKConfigExtension.cs
         protected List<Texture> GetTexturesFromMaterial(Material material)
         {
             var listOfTextures = new List<Texture>();
@@ -31,7 +31,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             return listOfTextures;
         }
 
-        // from BundleSDKConfigExtension.3.cs; built copy in BundleSDKConfigExtension.6.cs
+        // from BundleSDKConfigExtension.RulesAudioAndLights.cs; built copy in BundleSDKConfigExtension.InitAndAssetChecks.cs
         protected bool HasAnimations()
         {
             Animator[] components = BundleConfig.GetComponentsInChildren<Animator>(true);
@@ -50,7 +50,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             return false;
         }
 
-        // from BundleSDKConfigExtension.3.cs; built copy in BundleSDKConfigExtension.cs
+        // from BundleSDKConfigExtension.RulesAudioAndLights.cs; built copy in BundleSDKConfigExtension.cs
         private string GetDefaultValueByRuleType(int ruleType, CategoryType category)
         {
             Type ruleValueType;
@@ -78,7 +78,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             return ruleValueType == typeof(bool) ? "true" : "N/A";
         }
 
-        // from BundleSDKConfigExtension.3.cs; built copy in BundleSDKConfigExtension.cs
+        // from BundleSDKConfigExtension.RulesAudioAndLights.cs; built copy in BundleSDKConfigExtension.cs
         public void ValidateAnimationBounds(Vector3 maxBounds)
         {
             var originalAvatar = BundleConfig.gameObject;
@@ -197,7 +197,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             UnityEngine.Object.DestroyImmediate(tempContainer);
         }
 
-        // from BundleSDKConfigExtension.3.cs; built copy in BundleSDKConfigExtension.cs
+        // from BundleSDKConfigExtension.RulesAudioAndLights.cs; built copy in BundleSDKConfigExtension.cs
         protected bool HasCustomShaders()
         {
             Renderer[] componentsInChildren = BundleConfig.GetComponentsInChildren<Renderer>(true);
@@ -221,7 +221,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             return false;
         }
 
-        // from BundleSDKConfigExtension.4.cs; built copy in BundleSDKConfigExtension.cs
+        // from BundleSDKConfigExtension.CollidersAndExcludedComponents.cs; built copy in BundleSDKConfigExtension.cs
         public void CheckImportSettings()
         {
             if (Application.isPlaying)
@@ -230,7 +230,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             CheckImportSettingsInternal();
         }
 
-        // from BundleSDKConfigExtension.4.cs; built copy in BundleSDKConfigExtension.cs
+        // from BundleSDKConfigExtension.CollidersAndExcludedComponents.cs; built copy in BundleSDKConfigExtension.cs
         protected bool HasCustomShaders()
         {
             var renderers = BundleConfig.GetComponentsInChildren<Renderer>(true);
@@ -245,10 +245,10 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             }
         }
 
-        // from BundleSDKConfigExtension.4.cs; built copy in BundleSDKConfigExtension.2.cs
+        // from BundleSDKConfigExtension.CollidersAndExcludedComponents.cs; built copy in BundleSDKConfigExtension.AnimationBoundsAndTextures.cs
         protected bool HasMagicaClothComponents() => CheckComponentsUsage(_magicaClothComponents);
 
-        // from BundleSDKConfigExtension.5.cs; built copy in BundleSDKConfigExtension.4.cs
+        // from BundleSDKConfigExtension.Limits.cs; built copy in BundleSDKConfigExtension.CollidersAndExcludedComponents.cs
         protected void ValidateAudioSource()
         {
             var audioSources = BundleConfig.GetComponentsInChildren<AudioSource>(true);
@@ -311,7 +311,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             }
         }
 
-        // from BundleSDKConfigExtension.5.cs; built copy in BundleSDKConfigExtension.cs
+        // from BundleSDKConfigExtension.Limits.cs; built copy in BundleSDKConfigExtension.cs
         private bool IsRequiredByOtherComponent(UnityEngine.Component candidate)
         {
             if (candidate == null) return false;
@@ -340,7 +340,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             return false;
         }
 
-        // from BundleSDKConfigExtension.7.cs; built copy in BundleSDKConfigExtension.4.cs
+        // from BundleSDKConfigExtension.AnimationSimulation.cs; built copy in BundleSDKConfigExtension.CollidersAndExcludedComponents.cs
         protected void CheckMeshColliders() {
 
             MeshCollider[] colliders = BundleConfig.GetComponentsInChildren<MeshCollider>(true);
@@ -371,7 +371,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
         }
 
-        // from BundleSDKConfigExtension.7.cs; built copy in BundleSDKConfigExtension.6.cs
+        // from BundleSDKConfigExtension.AnimationSimulation.cs; built copy in BundleSDKConfigExtension.InitAndAssetChecks.cs
         private bool TryGetParticleBounds(ParticleSystem ps, out Bounds bounds) {
             int particleCount = ps.particleCount;
             bounds = new Bounds(Vector3.zero, Vector3.zero);
