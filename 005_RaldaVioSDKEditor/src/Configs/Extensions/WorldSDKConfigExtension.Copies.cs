@@ -4,13 +4,13 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 {
     public partial class WorldSDKConfigExtension
     {
-        // from WorldSDKConfigExtension.2.cs; built copy in WorldSDKConfigExtension.3.cs
+        // from WorldSDKConfigExtension.WorldAndSpawnChecks.cs; built copy in WorldSDKConfigExtension.SceneChecks.cs
 		private void RefreshTipJarUsage()
 		{
 			GetTipJarUsage(OnTipJarUsageRefreshed);
 		}
 
-        // from WorldSDKConfigExtension.2.cs; built copy in WorldSDKConfigExtension.4.cs
+        // from WorldSDKConfigExtension.WorldAndSpawnChecks.cs; built copy in WorldSDKConfigExtension.ScriptingAndBundleSize.cs
 		private bool IsVisualScriptingType(Type type)
 		{
 			if (type == null)
@@ -30,7 +30,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 			return type.BaseType != null && type.BaseType != typeof(object) && IsVisualScriptingComponent(type.BaseType);
 		}
 
-        // from WorldSDKConfigExtension.2.cs; built copy in WorldSDKConfigExtension.6.cs
+        // from WorldSDKConfigExtension.WorldAndSpawnChecks.cs; built copy in WorldSDKConfigExtension.RespawnAndScriptNamespaces.cs
 		public static void RequestTipJarUsage(Action<ResponseObject> tipJarResponse)
 		{
 			NetworkManager.CreateGetRequest(UrlHelper.BaseImportAddress + UrlHelper.TipJarUsage, (response) =>
@@ -50,7 +50,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 			}, DataController.Token);
 		}
 
-        // from WorldSDKConfigExtension.2.cs; built copy in WorldSDKConfigExtension.3.cs
+        // from WorldSDKConfigExtension.WorldAndSpawnChecks.cs; built copy in WorldSDKConfigExtension.SceneChecks.cs
 		public (bool isValid, string message) ValidateScriptingAssembly()
 		{
 			if (SDKBundleConfig.CheckedScriptingAssembly != SDKBundleConfig.ScriptingAssembly)
@@ -66,13 +66,13 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 			return (false, Strings.ScriptingAssemblyInvalid);
 		}
 
-        // from WorldSDKConfigExtension.3.cs; built copy in WorldSDKConfigExtension.cs
+        // from WorldSDKConfigExtension.SceneChecks.cs; built copy in WorldSDKConfigExtension.cs
         private void RequestTipJarUsage()
         {
             GetTipJarUsage(OnTipJarUsageReceived);
         }
 
-        // from WorldSDKConfigExtension.5.cs; built copy in WorldSDKConfigExtension.3.cs
+        // from WorldSDKConfigExtension.Preview360AndWorldUsage.cs; built copy in WorldSDKConfigExtension.SceneChecks.cs
         private void UpdateTipJarUsage()
         {
             var (tipJarUsed, error) = ValidateTipJarComponentsUsage();
@@ -85,7 +85,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             }
         }
 
-        // from WorldSDKConfigExtension.5.cs; built copy in WorldSDKConfigExtension.2.cs
+        // from WorldSDKConfigExtension.Preview360AndWorldUsage.cs; built copy in WorldSDKConfigExtension.WorldAndSpawnChecks.cs
         private void ValidateRespawnSettings()
         {
             if (BundleConfig.RespawningBehavior != RespawningBehaviorType.FallDownOnPosition)
