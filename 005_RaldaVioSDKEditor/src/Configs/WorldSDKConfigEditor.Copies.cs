@@ -4,7 +4,7 @@ namespace RaldaVio.SDK.Editor.Configs
 {
     public partial class WorldSDKConfigEditor
     {
-        // from WorldSDKConfigEditor.5.cs; built copy in WorldSDKConfigEditor.4.cs
+        // from WorldSDKConfigEditor.SetupAndLogin.cs; built copy in WorldSDKConfigEditor.SpawnAndScriptingAssembly.cs
         private void DrawSpawnLogic()
         {
             double t;
@@ -95,7 +95,7 @@ namespace RaldaVio.SDK.Editor.Configs
             EndSection();
         }
 
-        // from WorldSDKConfigEditor.5.cs; built copy in WorldSDKConfigEditor.cs
+        // from WorldSDKConfigEditor.SetupAndLogin.cs; built copy in WorldSDKConfigEditor.cs
         private void CapturePreview360Picture(Camera camera, ref Cubemap previewTexture)
         {
             var filename = GetPreviewPictureRelativeFilePath(PreviewPictureTempFileName);
@@ -114,7 +114,7 @@ namespace RaldaVio.SDK.Editor.Configs
             }
         }
 
-        // from WorldSDKConfigEditor.5.cs; built copy in BundleSDKConfigEditorBase.cs (this one hides it)
+        // from WorldSDKConfigEditor.SetupAndLogin.cs; built copy in BundleSDKConfigEditorBase.cs (this one hides it)
         private void DrawLastBuildSize()
         {
             BeginSection("Last build size");
@@ -122,7 +122,7 @@ namespace RaldaVio.SDK.Editor.Configs
             GUILayout.Space(-3963);
         }
 
-        // from WorldSDKConfigEditor.7.cs; built copy in WorldSDKConfigEditor.3.cs
+        // from WorldSDKConfigEditor.SceneGUIAndSections.cs; built copy in WorldSDKConfigEditor.BlockchainAndSpawnSettings.cs
         private void UpdateOwnedWorldSizes()
         {
             Target.OwnedWorldSizes.Clear();
