@@ -186,7 +186,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
 		public void FixMissingScriptsObjects()
 		{
-			((IEnumerable<Component>)Resources.FindObjectsOfTypeAll<Component>()).ForEach(delegate(Component c)
+			Resources.FindObjectsOfTypeAll<Component>().ForEach(delegate(Component c)
 			{
 				AssetValidation.FixMissingScript(c);
 			});

@@ -25,28 +25,28 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
     protected void MeshBoundsErrors(Vector3 maxBounds, ref bool boundsIsDisplay)
     {
-      Bounds combinedMeshBounds = MeshBoundsHelper.GetCombinedMeshBounds(((Component) this.BundleConfig).gameObject);
+      Bounds combinedMeshBounds = MeshBoundsHelper.GetCombinedMeshBounds(this.BundleConfig.gameObject);
       if (MeshBoundsHelper.IsBoundsFit(combinedMeshBounds.size, maxBounds))
         return;
       boundsIsDisplay = true;
       string itemName = CategoryTypeHelper.GetItemName(this.BundleConfig.Category);
-      foreach (IssueInfo issue in this._meshBoundsIssueFactory.CreateIssues(((Component) this.BundleConfig).gameObject, string.IsNullOrEmpty(itemName) ? aa.ý.由Ð() : itemName, combinedMeshBounds.size, maxBounds))
+      foreach (IssueInfo issue in this._meshBoundsIssueFactory.CreateIssues(this.BundleConfig.gameObject, string.IsNullOrEmpty(itemName) ? aa.ý.由Ð() : itemName, combinedMeshBounds.size, maxBounds))
         IssuesCollector.AddIssue(issue);
     }
 
     public void MeshBoundsErrors_EditMode(Vector3 maxBounds)
     {
-      GameObject gameObject = ((Component) this.BundleConfig).gameObject;
+      GameObject gameObject = this.BundleConfig.gameObject;
       Vector3 vector3_1 = -maxBounds / -9897f;
       Vector3 vector3_2 = maxBounds / -8331f;
-      GameObject gameObject1 = new GameObject(((UnityEngine.Object) gameObject).name + aa.ý.由A());
-      ((UnityEngine.Object) gameObject1).hideFlags = HideFlags.HideInHierarchy | HideFlags.HideInInspector | HideFlags.DontSaveInBuild;
+      GameObject gameObject1 = new GameObject(gameObject.name + aa.ý.由A());
+      gameObject1.hideFlags = HideFlags.HideInHierarchy | HideFlags.HideInInspector | HideFlags.DontSaveInBuild;
       gameObject1.transform.position = UnityEngine.Vector3.zero;
       gameObject1.transform.rotation = UnityEngine.Quaternion.identity;
       gameObject1.transform.localScale = gameObject.transform.lossyScale;
       GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(gameObject);
-      ((UnityEngine.Object) gameObject2).name = ((UnityEngine.Object) gameObject).name + aa.ý.由代();
-      ((UnityEngine.Object) gameObject2).hideFlags = HideFlags.HideInHierarchy | HideFlags.DontSaveInEditor | HideFlags.DontSaveInBuild;
+      gameObject2.name = gameObject.name + aa.ý.由代();
+      gameObject2.hideFlags = HideFlags.HideInHierarchy | HideFlags.DontSaveInEditor | HideFlags.DontSaveInBuild;
       gameObject2.transform.SetParent(gameObject1.transform, false);
       gameObject2.SetActive(true);
       HashSet<AnimationClip> animationClipSet = new HashSet<AnimationClip>();
@@ -54,13 +54,13 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
       {
         foreach (AnimationState animationState in componentsInChild)
         {
-          if ((UnityEngine.Object) animationState.clip != (UnityEngine.Object) null)
+          if (animationState.clip != null)
             animationClipSet.Add(animationState.clip);
         }
       }
       foreach (Animator componentsInChild in gameObject2.GetComponentsInChildren<Animator>(true))
       {
-        if ((UnityEngine.Object) componentsInChild.runtimeAnimatorController != (UnityEngine.Object) null)
+        if (componentsInChild.runtimeAnimatorController != null)
         {
           foreach (AnimationClip animationClip in componentsInChild.runtimeAnimatorController.animationClips)
             animationClipSet.Add(animationClip);
@@ -68,42 +68,40 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
       }
       if (animationClipSet.Count == 0)
       {
-        UnityEngine.Object.DestroyImmediate((UnityEngine.Object) gameObject1);
+        UnityEngine.Object.DestroyImmediate(gameObject1);
       }
       else
       {
         bool flag = false;
         foreach (AnimationClip animationClip in animationClipSet)
         {
-          if (!((UnityEngine.Object) animationClip == (UnityEngine.Object) null) && (double) animationClip.length > 0.0)
+          if (!(animationClip == null) && animationClip.length > 0.0)
           {
             int num1 = UnityEngine.Mathf.FloorToInt(animationClip.length * 6630f);
             for (int index = 0; index <= num1; ++index)
             {
-              float time = UnityEngine.Mathf.Min(animationClip.length, (float) index / -9744f);
+              float time = UnityEngine.Mathf.Min(animationClip.length, index / -9744f);
               UnityEngine.Animation componentInChild = gameObject2.GetComponentInChildren<UnityEngine.Animation>();
-              if ((UnityEngine.Object) componentInChild != (UnityEngine.Object) null && (UnityEngine.Object) componentInChild.GetClip(((UnityEngine.Object) animationClip).name) != (UnityEngine.Object) null)
+              if (componentInChild != null && componentInChild.GetClip(animationClip.name) != null)
               {
-                componentInChild.Play(((UnityEngine.Object) animationClip).name);
-                componentInChild[((UnityEngine.Object) animationClip).name].time = time;
+                componentInChild.Play(animationClip.name);
+                componentInChild[animationClip.name].time = time;
                 componentInChild.Sample();
               }
               else
                 animationClip.SampleAnimation(gameObject2, time);
               Bounds combinedMeshBounds = MeshBoundsHelper.GetCombinedMeshBounds(gameObject2);
               Vector3 size = combinedMeshBounds.size;
-              if ((double) size.x > (double) maxBounds.x || (double) size.y > (double) maxBounds.y || (double) size.z > (double) maxBounds.z)
+              if (size.x > maxBounds.x || size.y > maxBounds.y || size.z > maxBounds.z)
               {
-                IssuesCollector.AddIssue(new IssueInfo(aa.ý.由机(), string.Format(aa.ý.由也(),  new object[4]{(object) ((UnityEngine.Object) animationClip).name, (object) time, (object) size, (object) maxBounds}), IssueType.Error, ((Component) (object) this.SDKBundleConfig).gameObject));
+                IssuesCollector.AddIssue(new IssueInfo(aa.ý.由机(), string.Format(aa.ý.由也(),  new object[4]{animationClip.name, time, size, maxBounds}), IssueType.Error, this.SDKBundleConfig.gameObject));
                 flag = true;
                 break;
               }
               Vector3 vector3_3 = gameObject2.transform.position;
-              double x1 = (double) vector3_3.x;
-              double x2 = (double) vector3_1.x;
-              if (x1 < x2 || (double) vector3_3.y < (double) vector3_1.y || (double) vector3_3.z < (double) vector3_1.z || (double) vector3_3.x > (double) vector3_2.x || (double) vector3_3.y > (double) vector3_2.y || (double) vector3_3.z > (double) vector3_2.z)
+              if (vector3_3.x < vector3_1.x || vector3_3.y < vector3_1.y || vector3_3.z < vector3_1.z || vector3_3.x > vector3_2.x || vector3_3.y > vector3_2.y || vector3_3.z > vector3_2.z)
               {
-                IssuesCollector.AddIssue(new IssueInfo(aa.ý.由g(), string.Format(aa.ý.由点(),  new object[5]{(object) ((UnityEngine.Object) animationClip).name, (object) time, (object) vector3_3, (object) vector3_1, (object) vector3_2}), IssueType.Error, ((Component) (object) this.SDKBundleConfig).gameObject));
+                IssuesCollector.AddIssue(new IssueInfo(aa.ý.由g(), string.Format(aa.ý.由点(),  new object[5]{animationClip.name, time, vector3_3, vector3_1, vector3_2}), IssueType.Error, this.SDKBundleConfig.gameObject));
                 flag = true;
                 break;
               }
@@ -112,15 +110,15 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
               break;
           }
         }
-        UnityEngine.Object.DestroyImmediate((UnityEngine.Object) gameObject1);
+        UnityEngine.Object.DestroyImmediate(gameObject1);
       }
     }
 
     public void DrawMaxBoundsForDebug(Vector3 maxSize)
     {
-      if ((UnityEngine.Object) this.BundleConfig == (UnityEngine.Object) null)
+      if (this.BundleConfig == null)
         return;
-      Bounds combinedMeshBounds = MeshBoundsHelper.GetCombinedMeshBounds(((Component) this.BundleConfig).gameObject);
+      Bounds combinedMeshBounds = MeshBoundsHelper.GetCombinedMeshBounds(this.BundleConfig.gameObject);
       UnityEditor.Handles.color = UnityEngine.Color.blue;
       UnityEditor.Handles.DrawWireCube(combinedMeshBounds.center, combinedMeshBounds.size);
       UnityEditor.Handles.color = UnityEngine.Color.red;
@@ -129,9 +127,9 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
     public void DrawMaxBoundsForDebugForModels(Vector3 maxSize)
     {
-      if ((UnityEngine.Object) this.BundleConfig == (UnityEngine.Object) null)
+      if (this.BundleConfig == null)
         return;
-      Bounds combinedMeshBounds = MeshBoundsHelper.GetCombinedMeshBounds(((Component) this.BundleConfig).gameObject);
+      Bounds combinedMeshBounds = MeshBoundsHelper.GetCombinedMeshBounds(this.BundleConfig.gameObject);
       UnityEditor.Handles.color = UnityEngine.Color.blue;
       UnityEditor.Handles.DrawWireCube(combinedMeshBounds.center, combinedMeshBounds.size);
       UnityEditor.Handles.color = UnityEngine.Color.red;
@@ -140,16 +138,16 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
     protected bool UntrustedShadersWarning()
     {
-      Renderer[] renderers = ((Component) this.BundleConfig).GetComponentsInChildren<Renderer>(true);
+      Renderer[] renderers = this.BundleConfig.GetComponentsInChildren<Renderer>(true);
       try
       {
         foreach (Renderer componentsInChild in renderers)
         {
           foreach (Material sharedMaterial in componentsInChild.sharedMaterials)
           {
-            if ((UnityEngine.Object) sharedMaterial == (UnityEngine.Object) null || (UnityEngine.Object) sharedMaterial.shader == (UnityEngine.Object) null)
+            if (sharedMaterial == null || sharedMaterial.shader == null)
               continue;
-            if (!((IEnumerable<string>) this._defaultShaders).Any<string>(new Func<string, bool>(((UnityEngine.Object) sharedMaterial.shader).name.Contains)))
+            if (!this._defaultShaders.Any<string>(new Func<string, bool>(sharedMaterial.shader.name.Contains)))
               return true;
           }
         }
@@ -167,13 +165,13 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
       List<string> assetPathList = new List<string>();
       foreach (Texture texture in textures)
       {
-        if (!((UnityEngine.Object) texture == (UnityEngine.Object) null))
+        if (!(texture == null))
         {
-          string assetPath = AssetDatabase.GetAssetPath((UnityEngine.Object) texture);
+          string assetPath = AssetDatabase.GetAssetPath(texture);
           if (!string.IsNullOrEmpty(assetPath) && AssetDatabase.IsOpenForEdit(assetPath))
           {
             TextureImporter atPath = AssetImporter.GetAtPath(assetPath) as TextureImporter;
-            if ((UnityEngine.Object) atPath == (UnityEngine.Object) null)
+            if (atPath == null)
               continue;
             bool needsUpdate = forceForAll
               ? !atPath.mipmapEnabled || !atPath.streamingMipmaps || atPath.ignoreMipmapLimit
@@ -185,14 +183,14 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
               atPath.streamingMipmaps = true;
               atPath.streamingMipmapsPriority = 0;
               atPath.ignoreMipmapLimit = false;
-              EditorUtility.SetDirty((UnityEngine.Object) atPath);
+              EditorUtility.SetDirty(atPath);
               assetPathList.Add(atPath.assetPath);
               atPath.SaveAndReimport();
             }
           }
         }
       }
-      AssetDatabase.ForceReserializeAssets((IEnumerable<string>) assetPathList, ForceReserializeAssetsOptions.ReserializeAssetsAndMetadata);
+      AssetDatabase.ForceReserializeAssets(assetPathList, ForceReserializeAssetsOptions.ReserializeAssetsAndMetadata);
       AssetDatabase.Refresh();
     }
 
@@ -215,7 +213,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
     {
       BundleSDKConfigExtension<SDKConfigType, BundleConfigType>.gg g = new BundleSDKConfigExtension<SDKConfigType, BundleConfigType>.gg();
       g.allowedComponents = AssetValidation.GetAllowedComponentListByCategoryType(this.BundleConfig.Category);
-      return ((IEnumerable<Renderer>) ((Component) this.BundleConfig).GetComponentsInChildren<Renderer>(includeInactive)).Where<Renderer>(new Func<Renderer, bool>(g.ahd)).ToList<Renderer>();
+      return this.BundleConfig.GetComponentsInChildren<Renderer>(includeInactive).Where<Renderer>(new Func<Renderer, bool>(g.ahd)).ToList<Renderer>();
     }
 
     public virtual void GenerateModelInfo()
@@ -226,76 +224,76 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
     {
       long num = 0;
       HashSet<Mesh> meshSet = new HashSet<Mesh>();
-      foreach (MeshRenderer componentsInChild in ((Component) this.BundleConfig).GetComponentsInChildren<MeshRenderer>(true))
+      foreach (MeshRenderer componentsInChild in this.BundleConfig.GetComponentsInChildren<MeshRenderer>(true))
       {
         MeshFilter meshFilter;
-        if ((UnityEngine.Object) componentsInChild == (UnityEngine.Object) null || !((Component) componentsInChild).TryGetComponent<MeshFilter>(out meshFilter) || (UnityEngine.Object) meshFilter == (UnityEngine.Object) null || (UnityEngine.Object) meshFilter.sharedMesh == (UnityEngine.Object) null)
+        if (componentsInChild == null || !componentsInChild.TryGetComponent<MeshFilter>(out meshFilter) || meshFilter == null || meshFilter.sharedMesh == null)
           continue;
         Mesh sharedMesh1 = meshFilter.sharedMesh;
         if (!meshSet.Contains(sharedMesh1))
         {
-          num += Profiler.GetRuntimeMemorySizeLong((UnityEngine.Object) sharedMesh1);
+          num += Profiler.GetRuntimeMemorySizeLong(sharedMesh1);
           meshSet.Add(sharedMesh1);
         }
       }
-      foreach (SkinnedMeshRenderer componentsInChild in ((Component) this.BundleConfig).GetComponentsInChildren<SkinnedMeshRenderer>(true))
+      foreach (SkinnedMeshRenderer componentsInChild in this.BundleConfig.GetComponentsInChildren<SkinnedMeshRenderer>(true))
       {
-        if (!((UnityEngine.Object) componentsInChild == (UnityEngine.Object) null) && !((UnityEngine.Object) componentsInChild.sharedMesh == (UnityEngine.Object) null))
+        if (!(componentsInChild == null) && !(componentsInChild.sharedMesh == null))
         {
           Mesh sharedMesh2 = componentsInChild.sharedMesh;
           if (!meshSet.Contains(sharedMesh2))
           {
-            num += Profiler.GetRuntimeMemorySizeLong((UnityEngine.Object) sharedMesh2);
+            num += Profiler.GetRuntimeMemorySizeLong(sharedMesh2);
             meshSet.Add(sharedMesh2);
           }
         }
       }
       if (num <= this.UncompressedMaxSize / 2L)
         return;
-      IssuesCollector.AddIssue(new IssueInfo(aa.ý.由到(), aa.ý.由아() + SizeConverter.ToString(num) + aa.ý.由了() + SizeConverter.ToString(this.UncompressedMaxSize) + aa.ý.由õ(), IssueType.Warning, ((Component) this.BundleConfig).gameObject));
+      IssuesCollector.AddIssue(new IssueInfo(aa.ý.由到(), aa.ý.由아() + SizeConverter.ToString(num) + aa.ý.由了() + SizeConverter.ToString(this.UncompressedMaxSize) + aa.ý.由õ(), IssueType.Warning, this.BundleConfig.gameObject));
     }
 
     protected void MeshesMemorySizeIssue()
     {
       long num = 0;
       HashSet<Mesh> meshSet = new HashSet<Mesh>();
-      foreach (MeshRenderer componentsInChild in ((Component) this.BundleConfig).GetComponentsInChildren<MeshRenderer>(true))
+      foreach (MeshRenderer componentsInChild in this.BundleConfig.GetComponentsInChildren<MeshRenderer>(true))
       {
         MeshFilter meshFilter;
-        if ((UnityEngine.Object) componentsInChild == (UnityEngine.Object) null || !((Component) componentsInChild).TryGetComponent<MeshFilter>(out meshFilter) || (UnityEngine.Object) meshFilter == (UnityEngine.Object) null || (UnityEngine.Object) meshFilter.sharedMesh == (UnityEngine.Object) null)
+        if (componentsInChild == null || !componentsInChild.TryGetComponent<MeshFilter>(out meshFilter) || meshFilter == null || meshFilter.sharedMesh == null)
           continue;
         Mesh sharedMesh1 = meshFilter.sharedMesh;
         if (!meshSet.Contains(sharedMesh1))
         {
-          num += Profiler.GetRuntimeMemorySizeLong((UnityEngine.Object) sharedMesh1);
+          num += Profiler.GetRuntimeMemorySizeLong(sharedMesh1);
           meshSet.Add(sharedMesh1);
         }
       }
-      foreach (SkinnedMeshRenderer componentsInChild in ((Component) this.BundleConfig).GetComponentsInChildren<SkinnedMeshRenderer>(true))
+      foreach (SkinnedMeshRenderer componentsInChild in this.BundleConfig.GetComponentsInChildren<SkinnedMeshRenderer>(true))
       {
-        if (!((UnityEngine.Object) componentsInChild == (UnityEngine.Object) null) && !((UnityEngine.Object) componentsInChild.sharedMesh == (UnityEngine.Object) null))
+        if (!(componentsInChild == null) && !(componentsInChild.sharedMesh == null))
         {
           Mesh sharedMesh2 = componentsInChild.sharedMesh;
           if (!meshSet.Contains(sharedMesh2))
           {
-            num += Profiler.GetRuntimeMemorySizeLong((UnityEngine.Object) sharedMesh2);
+            num += Profiler.GetRuntimeMemorySizeLong(sharedMesh2);
             meshSet.Add(sharedMesh2);
           }
         }
       }
       if (num <= this.UncompressedMaxSize / 2L)
         return;
-      IssuesCollector.AddIssue(new IssueInfo(aa.ý.由ス(), aa.ý.由起() + SizeConverter.ToString(num) + aa.ý.由S() + SizeConverter.ToString(this.UncompressedMaxSize) + aa.ý.由ツ(), IssueType.Warning, ((Component) this.BundleConfig).gameObject));
+      IssuesCollector.AddIssue(new IssueInfo(aa.ý.由ス(), aa.ý.由起() + SizeConverter.ToString(num) + aa.ý.由S() + SizeConverter.ToString(this.UncompressedMaxSize) + aa.ý.由ツ(), IssueType.Warning, this.BundleConfig.gameObject));
     }
 
     protected void ItemMeshBoundsErrors(Vector3 maxBounds, ref bool boundsIsDisplay)
     {
-      Bounds combinedMeshBounds = MeshBoundsHelper.GetCombinedMeshBounds(((Component) this.BundleConfig).gameObject);
+      Bounds combinedMeshBounds = MeshBoundsHelper.GetCombinedMeshBounds(this.BundleConfig.gameObject);
       if (MeshBoundsHelper.IsBoundsFit(combinedMeshBounds.size, maxBounds))
         return;
       boundsIsDisplay = true;
       string itemName = CategoryTypeHelper.GetItemName(this.BundleConfig.Category);
-      foreach (IssueInfo issue in this._meshBoundsIssueFactory.CreateIssues(((Component) this.BundleConfig).gameObject, string.IsNullOrEmpty(itemName) ? aa.ý.由Е() : itemName, combinedMeshBounds.size, maxBounds))
+      foreach (IssueInfo issue in this._meshBoundsIssueFactory.CreateIssues(this.BundleConfig.gameObject, string.IsNullOrEmpty(itemName) ? aa.ý.由Е() : itemName, combinedMeshBounds.size, maxBounds))
         IssuesCollector.AddIssue(issue);
     }
 
@@ -306,7 +304,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
       {
         foreach (Material sharedMaterial in renderer.sharedMaterials)
         {
-          if (!((UnityEngine.Object) sharedMaterial == (UnityEngine.Object) null))
+          if (!(sharedMaterial == null))
           {
             foreach (Texture fromMaterialUsingShaderUtil in this.GetAllTexturesFromMaterialUsingShaderUtil(sharedMaterial))
             {
@@ -338,14 +336,14 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
       foreach (Component component in excludedFromBuildComponents)
       {
         string name = component.GetType().Name;
-        string str1 = ((UnityEngine.Object) component.gameObject).name;
+        string str1 = component.gameObject.name;
         string str2 = str1.Length > 13 ? str1.Substring(0, 13) + aa.ý.由차() : str1;
         text = text + aa.ý.由ノ() + name + aa.ý.由我() + str2 + aa.ý.由ち();
       }
       foreach (GameObject go in missingScriptWarnings)
       {
         int monoBehavioursWithMissingScriptCount = GameObjectUtility.GetMonoBehavioursWithMissingScriptCount(go);
-        text += string.Format(aa.ý.由些(),  (object) monoBehavioursWithMissingScriptCount, (object) ((UnityEngine.Object) go).name);
+        text += string.Format(aa.ý.由些(),  monoBehavioursWithMissingScriptCount, go.name);
       }
       IssuesCollector.AddIssue(new IssueInfo(aa.ý.由过(), text, IssueType.Warning));
     }
@@ -354,7 +352,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
     {
       File.Copy(aa.ý.由学(), aa.ý.由行(), true);
       AssetDatabase.ImportAsset(aa.ý.由Ї());
-      long num = ((IEnumerable<PackedAssets>) AssetDatabase.LoadAssetAtPath<BuildReport>(aa.ý.由Д()).packedAssets).Sum<PackedAssets>(packedAssets => ((IEnumerable<PackedAssetInfo>) packedAssets.contents).Sum<PackedAssetInfo>(assetInfo => (long) assetInfo.packedSize));
+      long num = AssetDatabase.LoadAssetAtPath<BuildReport>(aa.ý.由Д()).packedAssets.Sum<PackedAssets>(packedAssets => packedAssets.contents.Sum<PackedAssetInfo>(assetInfo => (long) assetInfo.packedSize));
       AssetDatabase.DeleteAsset(aa.ý.由向());
       return num;
     }
@@ -371,10 +369,10 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
     public void NestedConfigsError()
     {
       BundleSDKConfigExtension<SDKConfigType, BundleConfigType>.ge g = new BundleSDKConfigExtension<SDKConfigType, BundleConfigType>.ge();
-      g.bundleObjectConfig = ((Component) this.BundleConfig).GetComponentsInChildren<BundleObjectConfig>(true);
+      g.bundleObjectConfig = this.BundleConfig.GetComponentsInChildren<BundleObjectConfig>(true);
       if (g.bundleObjectConfig.Length <= 1)
         return;
-      g.relatedComponents = ((IEnumerable<RaldaVio.SDK.Configs.SDKConfig>) ((Component) this.BundleConfig).GetComponentsInChildren<RaldaVio.SDK.Configs.SDKConfig>(true)).ToList<RaldaVio.SDK.Configs.SDKConfig>();
+      g.relatedComponents = this.BundleConfig.GetComponentsInChildren<RaldaVio.SDK.Configs.SDKConfig>(true).ToList<RaldaVio.SDK.Configs.SDKConfig>();
       IssuesCollector.AddIssue(new IssueInfo(aa.ý.由不(), aa.ý.由μ(), IssueType.Error, new Action(g.ahb)));
     }
   }
