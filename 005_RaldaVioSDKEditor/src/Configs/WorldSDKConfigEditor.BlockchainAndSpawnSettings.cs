@@ -10,6 +10,7 @@ using RaldaVio.SDK.Controllers;
 using RaldaVio.SDK.Editor.Configs.Extensions;
 using RaldaVio.SDK.Editor.Helpers;
 using RaldaVio.SDK.Editor.UIToolkitWindows;
+using RaldaVio.SDK.Helpers;
 using RaldaVio.SDK.Managers;
 using RaldaVio.SDK.Validation;
 using UnityEditor;
@@ -149,7 +150,7 @@ namespace RaldaVio.SDK.Editor.Configs
             GUILayout.Space(5);
             EditorGUILayout.HelpBox("Scripts placed inside the created assembly folder will be compiled into the world's assembly.", MessageType.Info);
             GUILayout.Space(5);
-            DrawInputField(ref _creationAssemblyName, ref isValid, "Assembly Name", 40);
+            DrawInputField(ref _creationAssemblyName, ref isValid, "Assembly Name", WorldScriptingHelper.ASSEMBLY_CHARACTER_LIMIT);
             GUILayout.Space(5);
             EditorGUILayout.BeginHorizontal();
             if (GUILayout.Button(new GUIContent("Download C# Scripting Kit"), GUILayout.Width(190)))
@@ -202,7 +203,7 @@ namespace RaldaVio.SDK.Editor.Configs
             EditorGUILayout.LabelField(label);
             EditorGUI.BeginDisabledGroup(true);
             var charLen = inputString.Length;
-            EditorGUILayout.TextField(charLen + "/" + 40, style, GUILayout.Width(60));
+            EditorGUILayout.TextField(charLen + "/" + WorldScriptingHelper.ASSEMBLY_CHARACTER_LIMIT, style, GUILayout.Width(60));
             EditorGUI.EndDisabledGroup();
             EditorGUILayout.EndHorizontal();
             inputString = EditorGUILayout.TextField(inputString);

@@ -318,7 +318,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
             var result = string.Empty;
 
-            if (horizontalDelta > CAMERA_HORIZONTAL_THRESHOLD && heightDelta > 0.5f)
+            if (horizontalDelta > CAMERA_HORIZONTAL_THRESHOLD && heightDelta > CAMERA_VERTICAL_THRESHOLD)
             {
                 result = string.Format(SDKMessages.AVATAR_VALIDATION_HORIZONTAL_AND_VERTICAL_OFFSET, horizontalDelta, heightDelta);
             }
@@ -326,7 +326,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 {
                 result = string.Format(SDKMessages.AVATAR_VALIDATION_HORIZONTAL_OFFSET, horizontalDelta);
             }
-            else if (heightDelta > 0.5f)
+            else if (heightDelta > CAMERA_VERTICAL_THRESHOLD)
             {
                 result = string.Format(SDKMessages.AVATAR_VALIDATION_VERTICAL_OFFSET, heightDelta, direction);
             }

@@ -49,7 +49,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
 			var prevHandlesMatrix = Handles.matrix;
 			Handles.matrix = Matrix4x4.TRS(pos, BundleConfig.transform.rotation, Vector3.one);
-			DrawCameraCone(FOV, NEAR_WIDTH, 2, ASPECT);
+			DrawCameraCone(FOV, NEAR_WIDTH, FAR_PLANE, ASPECT);
 			Handles.matrix = prevHandlesMatrix;
 		}
 

@@ -80,10 +80,10 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 if (clip == null || clip.length <= 0f)
                     continue;
 
-                int steps = Mathf.FloorToInt(clip.length * 60f);
+                int steps = Mathf.FloorToInt(clip.length * SamplesPerSecond);
                 for (int i = 0; i <= steps; i++)
                 {
-                    float time = Mathf.Min(clip.length, i / 60f);
+                    float time = Mathf.Min(clip.length, i / (float) SamplesPerSecond);
 
                     var anim = clone.GetComponentInChildren<Animation>();
                     if (anim != null && anim.GetClip(clip.name) != null)
