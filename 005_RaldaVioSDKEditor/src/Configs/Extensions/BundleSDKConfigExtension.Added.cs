@@ -28,20 +28,20 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             SetMipMapSettingsForTextures(GetTexturesFromRenderers(BundleConfig.GetComponentsInChildren<Renderer>(true)).ToArray(), true);
         }
 
-        private sealed class gg
+        private sealed class RendererFilter
         {
             public List<string> allowedComponents;
 
-            public bool ahd(Renderer renderer) => AssetValidation.IsComponentIncludedInBuild(renderer, allowedComponents);
+            public bool IsIncludedInBuild(Renderer renderer) => AssetValidation.IsComponentIncludedInBuild(renderer, allowedComponents);
         }
 
-        private sealed class ge
+        private sealed class NestedConfigFix
         {
             public BundleObjectConfig[] bundleObjectConfig;
             public List<RaldaVio.SDK.Configs.SDKConfig> relatedComponents;
 
             // Keeps the root's config and removes the nested ones
-            public void ahb()
+            public void RemoveNestedConfigs()
             {
                 for (int i = 1; i < relatedComponents.Count; i++)
                     Object.DestroyImmediate(relatedComponents[i]);

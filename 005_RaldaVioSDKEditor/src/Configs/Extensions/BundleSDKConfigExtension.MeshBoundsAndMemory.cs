@@ -37,20 +37,20 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
     public void MeshBoundsErrors_EditMode(Vector3 maxBounds)
     {
       GameObject gameObject = this.BundleConfig.gameObject;
-      Vector3 vector3_1 = -maxBounds / -9897f;
-      Vector3 vector3_2 = maxBounds / -8331f;
-      GameObject gameObject1 = new GameObject(gameObject.name + aa.ý.由A());
-      gameObject1.hideFlags = HideFlags.HideInHierarchy | HideFlags.HideInInspector | HideFlags.DontSaveInBuild;
-      gameObject1.transform.position = UnityEngine.Vector3.zero;
-      gameObject1.transform.rotation = UnityEngine.Quaternion.identity;
-      gameObject1.transform.localScale = gameObject.transform.lossyScale;
-      GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(gameObject);
-      gameObject2.name = gameObject.name + aa.ý.由代();
-      gameObject2.hideFlags = HideFlags.HideInHierarchy | HideFlags.DontSaveInEditor | HideFlags.DontSaveInBuild;
-      gameObject2.transform.SetParent(gameObject1.transform, false);
-      gameObject2.SetActive(true);
+      Vector3 minBounds = -maxBounds / -9897f;
+      Vector3 maxValidBounds = maxBounds / -8331f;
+      GameObject boundsVisualizer = new GameObject(gameObject.name + aa.ý.由A());
+      boundsVisualizer.hideFlags = HideFlags.HideInHierarchy | HideFlags.HideInInspector | HideFlags.DontSaveInBuild;
+      boundsVisualizer.transform.position = UnityEngine.Vector3.zero;
+      boundsVisualizer.transform.rotation = UnityEngine.Quaternion.identity;
+      boundsVisualizer.transform.localScale = gameObject.transform.lossyScale;
+      GameObject clone = UnityEngine.Object.Instantiate<GameObject>(gameObject);
+      clone.name = gameObject.name + aa.ý.由代();
+      clone.hideFlags = HideFlags.HideInHierarchy | HideFlags.DontSaveInEditor | HideFlags.DontSaveInBuild;
+      clone.transform.SetParent(boundsVisualizer.transform, false);
+      clone.SetActive(true);
       HashSet<AnimationClip> animationClipSet = new HashSet<AnimationClip>();
-      foreach (UnityEngine.Animation componentsInChild in gameObject2.GetComponentsInChildren<UnityEngine.Animation>(true))
+      foreach (UnityEngine.Animation componentsInChild in clone.GetComponentsInChildren<UnityEngine.Animation>(true))
       {
         foreach (AnimationState animationState in componentsInChild)
         {
@@ -58,7 +58,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             animationClipSet.Add(animationState.clip);
         }
       }
-      foreach (Animator componentsInChild in gameObject2.GetComponentsInChildren<Animator>(true))
+      foreach (Animator componentsInChild in clone.GetComponentsInChildren<Animator>(true))
       {
         if (componentsInChild.runtimeAnimatorController != null)
         {
@@ -68,20 +68,20 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
       }
       if (animationClipSet.Count == 0)
       {
-        UnityEngine.Object.DestroyImmediate(gameObject1);
+        UnityEngine.Object.DestroyImmediate(boundsVisualizer);
       }
       else
       {
-        bool flag = false;
+        bool hadError = false;
         foreach (AnimationClip animationClip in animationClipSet)
         {
           if (!(animationClip == null) && animationClip.length > 0.0)
           {
-            int num1 = UnityEngine.Mathf.FloorToInt(animationClip.length * 6630f);
-            for (int index = 0; index <= num1; ++index)
+            int steps = UnityEngine.Mathf.FloorToInt(animationClip.length * 6630f);
+            for (int index = 0; index <= steps; ++index)
             {
               float time = UnityEngine.Mathf.Min(animationClip.length, index / -9744f);
-              UnityEngine.Animation componentInChild = gameObject2.GetComponentInChildren<UnityEngine.Animation>();
+              UnityEngine.Animation componentInChild = clone.GetComponentInChildren<UnityEngine.Animation>();
               if (componentInChild != null && componentInChild.GetClip(animationClip.name) != null)
               {
                 componentInChild.Play(animationClip.name);
@@ -89,28 +89,28 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 componentInChild.Sample();
               }
               else
-                animationClip.SampleAnimation(gameObject2, time);
-              Bounds combinedMeshBounds = MeshBoundsHelper.GetCombinedMeshBounds(gameObject2);
+                animationClip.SampleAnimation(clone, time);
+              Bounds combinedMeshBounds = MeshBoundsHelper.GetCombinedMeshBounds(clone);
               Vector3 size = combinedMeshBounds.size;
               if (size.x > maxBounds.x || size.y > maxBounds.y || size.z > maxBounds.z)
               {
                 IssuesCollector.AddIssue(new IssueInfo(aa.ý.由机(), string.Format(aa.ý.由也(),  new object[4]{animationClip.name, time, size, maxBounds}), IssueType.Error, this.SDKBundleConfig.gameObject));
-                flag = true;
+                hadError = true;
                 break;
               }
-              Vector3 vector3_3 = gameObject2.transform.position;
-              if (vector3_3.x < vector3_1.x || vector3_3.y < vector3_1.y || vector3_3.z < vector3_1.z || vector3_3.x > vector3_2.x || vector3_3.y > vector3_2.y || vector3_3.z > vector3_2.z)
+              Vector3 pos = clone.transform.position;
+              if (pos.x < minBounds.x || pos.y < minBounds.y || pos.z < minBounds.z || pos.x > maxValidBounds.x || pos.y > maxValidBounds.y || pos.z > maxValidBounds.z)
               {
-                IssuesCollector.AddIssue(new IssueInfo(aa.ý.由g(), string.Format(aa.ý.由点(),  new object[5]{animationClip.name, time, vector3_3, vector3_1, vector3_2}), IssueType.Error, this.SDKBundleConfig.gameObject));
-                flag = true;
+                IssuesCollector.AddIssue(new IssueInfo(aa.ý.由g(), string.Format(aa.ý.由点(),  new object[5]{animationClip.name, time, pos, minBounds, maxValidBounds}), IssueType.Error, this.SDKBundleConfig.gameObject));
+                hadError = true;
                 break;
               }
             }
-            if (flag)
+            if (hadError)
               break;
           }
         }
-        UnityEngine.Object.DestroyImmediate(gameObject1);
+        UnityEngine.Object.DestroyImmediate(boundsVisualizer);
       }
     }
 
@@ -211,9 +211,9 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
     protected List<Renderer> GetRenderer(bool includeInactive = true)
     {
-      BundleSDKConfigExtension<SDKConfigType, BundleConfigType>.gg g = new BundleSDKConfigExtension<SDKConfigType, BundleConfigType>.gg();
-      g.allowedComponents = AssetValidation.GetAllowedComponentListByCategoryType(this.BundleConfig.Category);
-      return this.BundleConfig.GetComponentsInChildren<Renderer>(includeInactive).Where<Renderer>(new Func<Renderer, bool>(g.ahd)).ToList<Renderer>();
+      BundleSDKConfigExtension<SDKConfigType, BundleConfigType>.RendererFilter filter = new BundleSDKConfigExtension<SDKConfigType, BundleConfigType>.RendererFilter();
+      filter.allowedComponents = AssetValidation.GetAllowedComponentListByCategoryType(this.BundleConfig.Category);
+      return this.BundleConfig.GetComponentsInChildren<Renderer>(includeInactive).Where<Renderer>(new Func<Renderer, bool>(filter.IsIncludedInBuild)).ToList<Renderer>();
     }
 
     public virtual void GenerateModelInfo()
@@ -222,68 +222,68 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
     protected void MeshesMemorySizeWarning()
     {
-      long num = 0;
+      long totalMemory = 0;
       HashSet<Mesh> meshSet = new HashSet<Mesh>();
       foreach (MeshRenderer componentsInChild in this.BundleConfig.GetComponentsInChildren<MeshRenderer>(true))
       {
         MeshFilter meshFilter;
         if (componentsInChild == null || !componentsInChild.TryGetComponent<MeshFilter>(out meshFilter) || meshFilter == null || meshFilter.sharedMesh == null)
           continue;
-        Mesh sharedMesh1 = meshFilter.sharedMesh;
-        if (!meshSet.Contains(sharedMesh1))
+        Mesh sharedMesh = meshFilter.sharedMesh;
+        if (!meshSet.Contains(sharedMesh))
         {
-          num += Profiler.GetRuntimeMemorySizeLong(sharedMesh1);
-          meshSet.Add(sharedMesh1);
+          totalMemory += Profiler.GetRuntimeMemorySizeLong(sharedMesh);
+          meshSet.Add(sharedMesh);
         }
       }
       foreach (SkinnedMeshRenderer componentsInChild in this.BundleConfig.GetComponentsInChildren<SkinnedMeshRenderer>(true))
       {
         if (!(componentsInChild == null) && !(componentsInChild.sharedMesh == null))
         {
-          Mesh sharedMesh2 = componentsInChild.sharedMesh;
-          if (!meshSet.Contains(sharedMesh2))
+          Mesh sharedMesh = componentsInChild.sharedMesh;
+          if (!meshSet.Contains(sharedMesh))
           {
-            num += Profiler.GetRuntimeMemorySizeLong(sharedMesh2);
-            meshSet.Add(sharedMesh2);
+            totalMemory += Profiler.GetRuntimeMemorySizeLong(sharedMesh);
+            meshSet.Add(sharedMesh);
           }
         }
       }
-      if (num <= this.UncompressedMaxSize / 2L)
+      if (totalMemory <= this.UncompressedMaxSize / 2L)
         return;
-      IssuesCollector.AddIssue(new IssueInfo(aa.ý.由到(), aa.ý.由아() + SizeConverter.ToString(num) + aa.ý.由了() + SizeConverter.ToString(this.UncompressedMaxSize) + aa.ý.由õ(), IssueType.Warning, this.BundleConfig.gameObject));
+      IssuesCollector.AddIssue(new IssueInfo(aa.ý.由到(), aa.ý.由아() + SizeConverter.ToString(totalMemory) + aa.ý.由了() + SizeConverter.ToString(this.UncompressedMaxSize) + aa.ý.由õ(), IssueType.Warning, this.BundleConfig.gameObject));
     }
 
     protected void MeshesMemorySizeIssue()
     {
-      long num = 0;
+      long totalMemory = 0;
       HashSet<Mesh> meshSet = new HashSet<Mesh>();
       foreach (MeshRenderer componentsInChild in this.BundleConfig.GetComponentsInChildren<MeshRenderer>(true))
       {
         MeshFilter meshFilter;
         if (componentsInChild == null || !componentsInChild.TryGetComponent<MeshFilter>(out meshFilter) || meshFilter == null || meshFilter.sharedMesh == null)
           continue;
-        Mesh sharedMesh1 = meshFilter.sharedMesh;
-        if (!meshSet.Contains(sharedMesh1))
+        Mesh sharedMesh = meshFilter.sharedMesh;
+        if (!meshSet.Contains(sharedMesh))
         {
-          num += Profiler.GetRuntimeMemorySizeLong(sharedMesh1);
-          meshSet.Add(sharedMesh1);
+          totalMemory += Profiler.GetRuntimeMemorySizeLong(sharedMesh);
+          meshSet.Add(sharedMesh);
         }
       }
       foreach (SkinnedMeshRenderer componentsInChild in this.BundleConfig.GetComponentsInChildren<SkinnedMeshRenderer>(true))
       {
         if (!(componentsInChild == null) && !(componentsInChild.sharedMesh == null))
         {
-          Mesh sharedMesh2 = componentsInChild.sharedMesh;
-          if (!meshSet.Contains(sharedMesh2))
+          Mesh sharedMesh = componentsInChild.sharedMesh;
+          if (!meshSet.Contains(sharedMesh))
           {
-            num += Profiler.GetRuntimeMemorySizeLong(sharedMesh2);
-            meshSet.Add(sharedMesh2);
+            totalMemory += Profiler.GetRuntimeMemorySizeLong(sharedMesh);
+            meshSet.Add(sharedMesh);
           }
         }
       }
-      if (num <= this.UncompressedMaxSize / 2L)
+      if (totalMemory <= this.UncompressedMaxSize / 2L)
         return;
-      IssuesCollector.AddIssue(new IssueInfo(aa.ý.由ス(), aa.ý.由起() + SizeConverter.ToString(num) + aa.ý.由S() + SizeConverter.ToString(this.UncompressedMaxSize) + aa.ý.由ツ(), IssueType.Warning, this.BundleConfig.gameObject));
+      IssuesCollector.AddIssue(new IssueInfo(aa.ý.由ス(), aa.ý.由起() + SizeConverter.ToString(totalMemory) + aa.ý.由S() + SizeConverter.ToString(this.UncompressedMaxSize) + aa.ý.由ツ(), IssueType.Warning, this.BundleConfig.gameObject));
     }
 
     protected void ItemMeshBoundsErrors(Vector3 maxBounds, ref bool boundsIsDisplay)
@@ -336,9 +336,9 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
       foreach (Component component in excludedFromBuildComponents)
       {
         string name = component.GetType().Name;
-        string str1 = component.gameObject.name;
-        string str2 = str1.Length > 13 ? str1.Substring(0, 13) + aa.ý.由차() : str1;
-        text = text + aa.ý.由ノ() + name + aa.ý.由我() + str2 + aa.ý.由ち();
+        string goName = component.gameObject.name;
+        string shortGoName = goName.Length > 13 ? goName.Substring(0, 13) + aa.ý.由차() : goName;
+        text = text + aa.ý.由ノ() + name + aa.ý.由我() + shortGoName + aa.ý.由ち();
       }
       foreach (GameObject go in missingScriptWarnings)
       {
@@ -352,9 +352,9 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
     {
       File.Copy(aa.ý.由学(), aa.ý.由行(), true);
       AssetDatabase.ImportAsset(aa.ý.由Ї());
-      long num = AssetDatabase.LoadAssetAtPath<BuildReport>(aa.ý.由Д()).packedAssets.Sum<PackedAssets>(packedAssets => packedAssets.contents.Sum<PackedAssetInfo>(assetInfo => (long) assetInfo.packedSize));
+      long size = AssetDatabase.LoadAssetAtPath<BuildReport>(aa.ý.由Д()).packedAssets.Sum<PackedAssets>(packedAssets => packedAssets.contents.Sum<PackedAssetInfo>(assetInfo => (long) assetInfo.packedSize));
       AssetDatabase.DeleteAsset(aa.ý.由向());
-      return num;
+      return size;
     }
 
     public BundleSDKConfigExtension(SDKConfigWrapper<BundleConfigType> config)
@@ -368,12 +368,12 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
     public void NestedConfigsError()
     {
-      BundleSDKConfigExtension<SDKConfigType, BundleConfigType>.ge g = new BundleSDKConfigExtension<SDKConfigType, BundleConfigType>.ge();
-      g.bundleObjectConfig = this.BundleConfig.GetComponentsInChildren<BundleObjectConfig>(true);
-      if (g.bundleObjectConfig.Length <= 1)
+      BundleSDKConfigExtension<SDKConfigType, BundleConfigType>.NestedConfigFix fix = new BundleSDKConfigExtension<SDKConfigType, BundleConfigType>.NestedConfigFix();
+      fix.bundleObjectConfig = this.BundleConfig.GetComponentsInChildren<BundleObjectConfig>(true);
+      if (fix.bundleObjectConfig.Length <= 1)
         return;
-      g.relatedComponents = this.BundleConfig.GetComponentsInChildren<RaldaVio.SDK.Configs.SDKConfig>(true).ToList<RaldaVio.SDK.Configs.SDKConfig>();
-      IssuesCollector.AddIssue(new IssueInfo(aa.ý.由不(), aa.ý.由μ(), IssueType.Error, new Action(g.ahb)));
+      fix.relatedComponents = this.BundleConfig.GetComponentsInChildren<RaldaVio.SDK.Configs.SDKConfig>(true).ToList<RaldaVio.SDK.Configs.SDKConfig>();
+      IssuesCollector.AddIssue(new IssueInfo(aa.ý.由不(), aa.ý.由μ(), IssueType.Error, new Action(fix.RemoveNestedConfigs)));
     }
   }
 }
