@@ -149,7 +149,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
 		public Transform GetLeftEyeBone(bool isLeft)
 		{
-			Transform leftEyeTransform = null;
+			Transform eyeTransform = null;
 
 			if (BundleConfig != null)
 			{
@@ -164,7 +164,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 					var boneDepth = GetBoneDepth(child);
 					if (boneWeight > maximumWeight)
 					{
-						leftEyeTransform = child;
+						eyeTransform = child;
 						maximumWeight = boneWeight;
 						maximumIndexDepth = boneDepth;
 						continue;
@@ -174,17 +174,17 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 						continue;
 					if (boneDepth <= maximumIndexDepth)
 						continue;
-					leftEyeTransform = child;
+					eyeTransform = child;
 					maximumWeight = boneWeight;
 					maximumIndexDepth = boneDepth;
 				}
 			}
 			else
 			{
-				leftEyeTransform = null;
+				eyeTransform = null;
 			}
 
-			return leftEyeTransform;
+			return eyeTransform;
 		}
 
 		public (bool isConfirmed, string message) HasCorrectEyeLocAtAdjustment()
@@ -192,7 +192,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 			return !SDKBundleConfig.CameraPositionIsConfirmed ? (false, "Confirm the camera position in the SDK panel") : (true, string.Empty);
 		}
 		
-		private string FixEditorAddonImaginongType(string name)
+		private string GetNameWithoutEyelidWords(string name)
 		{
 			return name
 				.ToLower()
