@@ -4,7 +4,7 @@ namespace RaldaVio.SDK.Editor.Configs
 {
     public partial class AvatarSDKConfigEditor
     {
-        // from AvatarSDKConfigEditor.17.cs; built copy in AvatarSDKConfigEditor.15.cs
+        // from AvatarSDKConfigEditor.BlinkTypeAndEyeTracking.cs; built copy in AvatarSDKConfigEditor.EyeMovementTestAndCameraPosition.cs
         private void ApplyEyeMovementTest(Bundles.Configs.Avatar.EyeMovementConfig eyeMovement)
         {
             if (!_eyeMovementTestIsStarted)
@@ -28,7 +28,7 @@ namespace RaldaVio.SDK.Editor.Configs
             }
         }
 
-        // from AvatarSDKConfigEditor.18.cs; built copy in AvatarSDKConfigEditor.15.cs
+        // from AvatarSDKConfigEditor.TagsAndMenuButton.cs; built copy in AvatarSDKConfigEditor.EyeMovementTestAndCameraPosition.cs
         private void ApplyEyeMovementTest(EyeMovementConfig eyeMovement)
         {
             if (!_eyeMovementTestIsStarted)
@@ -54,7 +54,7 @@ namespace RaldaVio.SDK.Editor.Configs
             ApplyEyeCloseTestToBlendShapes(eyeMovement);
         }
 
-        // from AvatarSDKConfigEditor.20.cs; built copy in AvatarSDKConfigEditor.15.cs
+        // from AvatarSDKConfigEditor.InspectorAndGazeSettings.cs; built copy in AvatarSDKConfigEditor.EyeMovementTestAndCameraPosition.cs
         private void ApplyEyeMovementTest(EyeMovementConfig eyeMovement)
         {
             if (_eyeMovementTestMesh == null) return;
@@ -64,7 +64,7 @@ namespace RaldaVio.SDK.Editor.Configs
             SetEyeMovementTestWeight(eyeMovement.EyeCloseRight, weight);
         }
 
-        // from AvatarSDKConfigEditor.13.cs; built copy in AvatarSDKConfigEditor.22.cs
+        // from AvatarSDKConfigEditor.AnimationsSettings.cs; built copy in AvatarSDKConfigEditor.EyeMovementAndBlinkingSettings.cs
         private void ApplyEyeMovementTestToBlendShapes(EyeMovementConfig eyeMovement)
         {
             if (_eyeMovementTestMesh == null)
@@ -78,7 +78,7 @@ namespace RaldaVio.SDK.Editor.Configs
             SetEyeMovementTestWeight(eyeMovement.EyeCloseRight, _close);
         }
 
-        // from AvatarSDKConfigEditor.15.cs; built copy in AvatarSDKConfigEditor.22.cs
+        // from AvatarSDKConfigEditor.EyeMovementTestAndCameraPosition.cs; built copy in AvatarSDKConfigEditor.EyeMovementAndBlinkingSettings.cs
         /// <summary>
         /// Applies current test values to eye blend shapes
         /// </summary>
@@ -111,7 +111,7 @@ namespace RaldaVio.SDK.Editor.Configs
             SetEyeMovementTestWeight(eyeMovement.EyeLookDownRight, downSide ? -1787f : gazeVerticalRange);
         }
 
-        // from AvatarSDKConfigEditor.11.cs; built copy in AvatarSDKConfigEditor.15.cs
+        // from AvatarSDKConfigEditor.BlinkingAndGazeGUI.cs; built copy in AvatarSDKConfigEditor.EyeMovementTestAndCameraPosition.cs
         /// <summary>
         /// Assigns only empty bones or forcefully assigns eye bone.
         /// </summary>
@@ -144,7 +144,7 @@ namespace RaldaVio.SDK.Editor.Configs
             }
         }
 
-        // from AvatarSDKConfigEditor.12.cs; built copy in AvatarSDKConfigEditor.2.cs
+        // from AvatarSDKConfigEditor.AttributesAndEyeMovementTest.cs; built copy in AvatarSDKConfigEditor.TransitionParameterAndCameraOffset.cs
         private void AutoAssignEyeMovement(SerializedProperty eyeMovementProperty,
             RaldaVio.Bundles.Configs.Avatar.EyeMovementConfig eyeMovement)
         {
@@ -163,7 +163,7 @@ namespace RaldaVio.SDK.Editor.Configs
             }
         }
 
-        // from AvatarSDKConfigEditor.20.cs; built copy in AvatarSDKConfigEditor.2.cs
+        // from AvatarSDKConfigEditor.InspectorAndGazeSettings.cs; built copy in AvatarSDKConfigEditor.TransitionParameterAndCameraOffset.cs
         private void AutoAssignEyeMovement(SerializedProperty eyeMovementProperty, EyeMovementConfig eyeMovement)
         {
             if ((eyeMovement.EyeMovType == EyeMovementType.BoneAndBlendShapes || eyeMovement.EyeMovType == EyeMovementType.OnlyBones))
@@ -178,7 +178,7 @@ namespace RaldaVio.SDK.Editor.Configs
             }
         }
 
-        // from AvatarSDKConfigEditor.11.cs; built copy in AvatarSDKConfigEditor.16.cs
+        // from AvatarSDKConfigEditor.BlinkingAndGazeGUI.cs; built copy in AvatarSDKConfigEditor.GesturesSettingsAndBlendShapeAutoAssign.cs
         void AutoAssignGazeBlendShapes(SerializedProperty eyeMovementProperty, SkinnedMeshRenderer? skinnedMesh, bool isOnlyEmpty)
         {
             AutoAssignBlendShape(eyeMovementProperty, ConfigInspectorNames.TextForEyeLookUpLeft, skinnedMesh,
@@ -199,7 +199,7 @@ namespace RaldaVio.SDK.Editor.Configs
                 Extension._EYE_LOOK_OUT_RIGHT_NAMES, isOnlyEmpty);
         }
 
-        // from AvatarSDKConfigEditor.13.cs; built copy in AvatarSDKConfigEditor.16.cs
+        // from AvatarSDKConfigEditor.AnimationsSettings.cs; built copy in AvatarSDKConfigEditor.GesturesSettingsAndBlendShapeAutoAssign.cs
         private void ClearBlendShapes(SerializedProperty eyeMovementProperty)
         {
             ClearBlendShape(eyeMovementProperty, nameof(EyeMovementConfig.EyeCloseLeft));
@@ -211,14 +211,14 @@ namespace RaldaVio.SDK.Editor.Configs
             ClearBlendShape(eyeMovementProperty, nameof(EyeMovementConfig.EyeLookInLeft));
         }
 
-        // from AvatarSDKConfigEditor.23.cs; built copy in AvatarSDKConfigEditor.16.cs
+        // from AvatarSDKConfigEditor.GestureListsAndAnimatorActions.cs; built copy in AvatarSDKConfigEditor.GesturesSettingsAndBlendShapeAutoAssign.cs
         private void ClearBlendShapes(SerializedProperty eyeMovementProperty)
         {
             ClearBlendShape(eyeMovementProperty, BLEND_SHAPE_RIGHT_EYE_BONE);
             ClearBlendShape(eyeMovementProperty, BLEND_SHAPE_LEFT_EYE_BONE);
         }
 
-        // from AvatarSDKConfigEditor.13.cs; built copy in AvatarSDKConfigEditor.22.cs
+        // from AvatarSDKConfigEditor.AnimationsSettings.cs; built copy in AvatarSDKConfigEditor.EyeMovementAndBlinkingSettings.cs
         private void ClearGazeBlendShapes(SerializedProperty eyeMovementProperty)
         {
             ClearBlendShape(eyeMovementProperty, nameof(EyeMovementConfig.GazeHorizontalLeftMinus));
@@ -231,7 +231,7 @@ namespace RaldaVio.SDK.Editor.Configs
             ClearBlendShape(eyeMovementProperty, nameof(EyeMovementConfig.GazeVerticalUpRight));
         }
 
-        // from AvatarSDKConfigEditor.17.cs; built copy in AvatarSDKConfigEditor.22.cs
+        // from AvatarSDKConfigEditor.BlinkTypeAndEyeTracking.cs; built copy in AvatarSDKConfigEditor.EyeMovementAndBlinkingSettings.cs
         private void ClearGazeBlendShapes(SerializedProperty eyeMovementProperty)
         {
             ClearBlendShape(eyeMovementProperty, nameof(Bundles.Configs.Avatar.EyeMovementConfig.EyeLookUpLeft));
@@ -244,7 +244,7 @@ namespace RaldaVio.SDK.Editor.Configs
             ClearBlendShape(eyeMovementProperty, nameof(Bundles.Configs.Avatar.EyeMovementConfig.EyeLookOutRight));
         }
 
-        // from AvatarSDKConfigEditor.14.cs; built copy in AvatarSDKConfigEditor.16.cs
+        // from AvatarSDKConfigEditor.MenuButtonAndEyeMovementGUI.cs; built copy in AvatarSDKConfigEditor.GesturesSettingsAndBlendShapeAutoAssign.cs
         private void ClearStringProperty(SerializedProperty eyeMovementProperty, string fieldName)
         {
             var property = eyeMovementProperty.FindPropertyRelative(fieldName);
@@ -255,7 +255,7 @@ namespace RaldaVio.SDK.Editor.Configs
             }
         }
 
-        // from AvatarSDKConfigEditor.18.cs; built copy in AvatarSDKConfigEditor.13.cs
+        // from AvatarSDKConfigEditor.TagsAndMenuButton.cs; built copy in AvatarSDKConfigEditor.AnimationsSettings.cs
         private void DrawAnimationsSettings()
         {
             SyncMainAnimatorRef();
@@ -367,7 +367,7 @@ namespace RaldaVio.SDK.Editor.Configs
             EditorGUILayout.EndVertical();
         }
 
-        // from AvatarSDKConfigEditor.23.cs; built copy in AvatarSDKConfigEditor.10.cs
+        // from AvatarSDKConfigEditor.GestureListsAndAnimatorActions.cs; built copy in AvatarSDKConfigEditor.Gestures.cs
         public void DrawAnimatorAction(AnimatorAction animatorAction)
         {
             EditorGUILayout.BeginVertical(EditorStyles.helpBox);
@@ -425,7 +425,7 @@ namespace RaldaVio.SDK.Editor.Configs
             EditorGUILayout.EndVertical();
         }
 
-        // from AvatarSDKConfigEditor.22.cs; built copy in AvatarSDKConfigEditor.16.cs
+        // from AvatarSDKConfigEditor.EyeMovementAndBlinkingSettings.cs; built copy in AvatarSDKConfigEditor.GesturesSettingsAndBlendShapeAutoAssign.cs
         private void DrawEyeBonesSettings(SerializedProperty eyeMovementProperty)
         {
             SerializedProperty eyeBoneLeftProperty = eyeMovementProperty.FindPropertyRelative(nameof(EyeMovementConfig.EyeBoneLeft));
@@ -460,7 +460,7 @@ namespace RaldaVio.SDK.Editor.Configs
             }
         }
 
-        // from AvatarSDKConfigEditor.12.cs; built copy in AvatarSDKConfigEditor.7.cs
+        // from AvatarSDKConfigEditor.AttributesAndEyeMovementTest.cs; built copy in AvatarSDKConfigEditor.FallbackAndAnimationsSection.cs
         protected void DrawFallbackSettings()
         {
             BeginSection(I18n.TranslateStatic("AvatarSDKConfigEditor.FallbackFacialExpressions"), 8);
@@ -599,7 +599,7 @@ namespace RaldaVio.SDK.Editor.Configs
             EndSection();
         }
 
-        // from AvatarSDKConfigEditor.10.cs; built copy in AvatarSDKConfigEditor.15.cs
+        // from AvatarSDKConfigEditor.Gestures.cs; built copy in AvatarSDKConfigEditor.EyeMovementTestAndCameraPosition.cs
         private bool DrawGazeBlendShapesSettings(SerializedProperty eyeMovementProperty,EyeMovementConfig eyeMovement)
         {
             EditorGUI.BeginDisabledGroup(IsEyeMovementTestActive);
@@ -648,7 +648,7 @@ namespace RaldaVio.SDK.Editor.Configs
             return true;
         }
 
-        // from AvatarSDKConfigEditor.11.cs; built copy in AvatarSDKConfigEditor.15.cs
+        // from AvatarSDKConfigEditor.BlinkingAndGazeGUI.cs; built copy in AvatarSDKConfigEditor.EyeMovementTestAndCameraPosition.cs
         bool DrawGazeBlendShapesSettings(SerializedProperty eyeMovementProperty, EyeMovementConfig eyeMovement)
         {
             // Skinned Mesh (first)
@@ -715,7 +715,7 @@ namespace RaldaVio.SDK.Editor.Configs
             return true;
         }
 
-        // from AvatarSDKConfigEditor.11.cs; built copy in AvatarSDKConfigEditor.15.cs
+        // from AvatarSDKConfigEditor.BlinkingAndGazeGUI.cs; built copy in AvatarSDKConfigEditor.EyeMovementTestAndCameraPosition.cs
         void DrawGazeTesting(EyeMovementConfig eyeMovement)
         {
             if (_eyeMovementTestMesh == null)
@@ -749,7 +749,7 @@ namespace RaldaVio.SDK.Editor.Configs
             SetEyeMovementTestWeight(eyeMovement.EyeLookDownRight, isTop ? 0 : topWeight);
         }
 
-        // from AvatarSDKConfigEditor.20.cs; built copy in AvatarSDKConfigEditor.7.cs
+        // from AvatarSDKConfigEditor.InspectorAndGazeSettings.cs; built copy in AvatarSDKConfigEditor.FallbackAndAnimationsSection.cs
         private void DrawGender()
         {
             BeginSection(ELocale.AvatarSdk_Attributes_Title.Get(), 3);
@@ -757,7 +757,7 @@ namespace RaldaVio.SDK.Editor.Configs
             EndSection();
         }
 
-        // from AvatarSDKConfigEditor.17.cs; built copy in AvatarSDKConfigEditor.10.cs
+        // from AvatarSDKConfigEditor.BlinkTypeAndEyeTracking.cs; built copy in AvatarSDKConfigEditor.Gestures.cs
         public void DrawGesture(Gesture gesture, List<Gesture> gestureList, ReorderableList parametersReorderableList)
         {
             EditorGUILayout.BeginVertical(GUIStylesFactory.whiteBackGroundStyle);
@@ -790,7 +790,7 @@ namespace RaldaVio.SDK.Editor.Configs
             EditorGUILayout.EndVertical();
         }
 
-        // from AvatarSDKConfigEditor.18.cs; built copy in AvatarSDKConfigEditor.16.cs
+        // from AvatarSDKConfigEditor.TagsAndMenuButton.cs; built copy in AvatarSDKConfigEditor.GesturesSettingsAndBlendShapeAutoAssign.cs
         private void DrawGesturesSettings()
         {
             BeginSection("Gestures Settings", 3);
@@ -798,7 +798,7 @@ namespace RaldaVio.SDK.Editor.Configs
             EndSection();
         }
 
-        // from AvatarSDKConfigEditor.14.cs; built copy in AvatarSDKConfigEditor.18.cs
+        // from AvatarSDKConfigEditor.MenuButtonAndEyeMovementGUI.cs; built copy in AvatarSDKConfigEditor.TagsAndMenuButton.cs
         public void DrawMenuButton(MenuButton menuButton, TransitionValueType valueType)
         {
             EditorGUILayout.BeginVertical(GUIHelper.ContainerStyle);
@@ -859,7 +859,7 @@ namespace RaldaVio.SDK.Editor.Configs
             EditorGUILayout.EndVertical();
         }
 
-        // from AvatarSDKConfigEditor.17.cs; built copy in AvatarSDKConfigEditor.18.cs
+        // from AvatarSDKConfigEditor.BlinkTypeAndEyeTracking.cs; built copy in AvatarSDKConfigEditor.TagsAndMenuButton.cs
         public void DrawMenuButton(MenuButton menuButton, TransitionValueType valueType)
         {
             EditorGUILayout.BeginVertical(GUIStylesFactory.whiteBackGroundStyle);
@@ -932,7 +932,7 @@ namespace RaldaVio.SDK.Editor.Configs
             EditorGUILayout.EndVertical();
         }
 
-        // from AvatarSDKConfigEditor.4.cs; built copy in AvatarSDKConfigEditor.18.cs
+        // from AvatarSDKConfigEditor.CameraViewPositionAndBlendShapeDropdown.cs; built copy in AvatarSDKConfigEditor.TagsAndMenuButton.cs
         public void DrawMenuButton(MenuButton menuButton, TransitionValueType valueType)
         {
             EditorGUILayout.BeginVertical(UI.Styles.MenuButtonBox);
@@ -1009,7 +1009,7 @@ namespace RaldaVio.SDK.Editor.Configs
             EditorGUILayout.EndVertical();
         }
 
-        // from AvatarSDKConfigEditor.7.cs; built copy in AvatarSDKConfigEditor.20.cs
+        // from AvatarSDKConfigEditor.FallbackAndAnimationsSection.cs; built copy in AvatarSDKConfigEditor.InspectorAndGazeSettings.cs
         private void DrawSliderMark(Rect trackRect, float markValue, float minValue, float maxValue)
         {
             float markWidth;
@@ -1024,7 +1024,7 @@ namespace RaldaVio.SDK.Editor.Configs
             EditorGUI.DrawRect(new Rect(markX - 3, trackRect.y, 6, trackRect.height), _sliderMarkColor);
         }
 
-        // from AvatarSDKConfigEditor.15.cs; built copy in AvatarSDKConfigEditor.24.cs
+        // from AvatarSDKConfigEditor.EyeMovementTestAndCameraPosition.cs; built copy in AvatarSDKConfigEditor.LipTracking.cs
         private bool DrawTitleWithAutoAssignButton(string title, out bool isClearPressed)
         {
             bool result;
@@ -1041,7 +1041,7 @@ namespace RaldaVio.SDK.Editor.Configs
             return result;
         }
 
-        // from AvatarSDKConfigEditor.13.cs; built copy in AvatarSDKConfigEditor.2.cs
+        // from AvatarSDKConfigEditor.AnimationsSettings.cs; built copy in AvatarSDKConfigEditor.TransitionParameterAndCameraOffset.cs
         public void DrawTransitionParameter(TransitionParameter parameter)
         {
             EditorGUILayout.BeginVertical(GUI.skin.box);
@@ -1109,7 +1109,7 @@ namespace RaldaVio.SDK.Editor.Configs
             EditorGUILayout.EndVertical();
         }
 
-        // from AvatarSDKConfigEditor.15.cs; built copy in AvatarSDKConfigEditor.2.cs
+        // from AvatarSDKConfigEditor.EyeMovementTestAndCameraPosition.cs; built copy in AvatarSDKConfigEditor.TransitionParameterAndCameraOffset.cs
         public void DrawTransitionParameter(TransitionParameter parameter)
         {
             EditorGUILayout.BeginVertical(Styles.ParameterBackgroundStyle);
@@ -1177,7 +1177,7 @@ namespace RaldaVio.SDK.Editor.Configs
             EditorGUILayout.EndVertical();
         }
 
-        // from AvatarSDKConfigEditor.18.cs; built copy in AvatarSDKConfigEditor.2.cs
+        // from AvatarSDKConfigEditor.TagsAndMenuButton.cs; built copy in AvatarSDKConfigEditor.TransitionParameterAndCameraOffset.cs
         public void DrawTransitionParameter(TransitionParameter parameter)
         {
             EditorGUILayout.BeginVertical(EditorStyles.helpBox);
@@ -1243,7 +1243,7 @@ namespace RaldaVio.SDK.Editor.Configs
             EditorGUILayout.EndVertical();
         }
 
-        // from AvatarSDKConfigEditor.2.cs; built copy in AvatarSDKConfigEditor.20.cs
+        // from AvatarSDKConfigEditor.TransitionParameterAndCameraOffset.cs; built copy in AvatarSDKConfigEditor.InspectorAndGazeSettings.cs
         public string[] GetBlendShapeNames(SkinnedMeshRenderer smr)
         {
             if (smr == null)
@@ -1260,7 +1260,7 @@ namespace RaldaVio.SDK.Editor.Configs
             return names;
         }
 
-        // from AvatarSDKConfigEditor.25.cs; built copy in AvatarSDKConfigEditor.2.cs
+        // from AvatarSDKConfigEditor.LipSyncAndLookBlendShapes.cs; built copy in AvatarSDKConfigEditor.TransitionParameterAndCameraOffset.cs
         private void InitAnimationsParametersList()
         {
             AvatarSDKConfig avatarSDKConfig = (AvatarSDKConfig) target;
@@ -1299,25 +1299,25 @@ namespace RaldaVio.SDK.Editor.Configs
             #endregion
         }
 
-        // from AvatarSDKConfigEditor.2.cs; built copy in AvatarSDKConfigEditor.22.cs
+        // from AvatarSDKConfigEditor.TransitionParameterAndCameraOffset.cs; built copy in AvatarSDKConfigEditor.EyeMovementAndBlinkingSettings.cs
         private bool IsAnyBlendShapeMissing(params string[] blendShapeNames)
         {
             return Array.Exists(blendShapeNames, string.IsNullOrEmpty);
         }
 
-        // from AvatarSDKConfigEditor.23.cs; built copy in AvatarSDKConfigEditor.17.cs
+        // from AvatarSDKConfigEditor.GestureListsAndAnimatorActions.cs; built copy in AvatarSDKConfigEditor.BlinkTypeAndEyeTracking.cs
         private bool IsEyeMovementUseBlendShapes(EyeMovementConfig eyeMovement)
         {
             return eyeMovement.EyeMovType == EyeMovementType.BlendShape || eyeMovement.EyeMovType == EyeMovementType.Blink;
         }
 
-        // from AvatarSDKConfigEditor.13.cs; built copy in AvatarSDKConfigEditor.12.cs
+        // from AvatarSDKConfigEditor.AnimationsSettings.cs; built copy in AvatarSDKConfigEditor.AttributesAndEyeMovementTest.cs
         private void OnPrefabStageClosingWhileTesting(PrefabStage prefabStage)
         {
             ResetEyeMovementTest();
         }
 
-        // from AvatarSDKConfigEditor.13.cs; built copy in AvatarSDKConfig.Drawer.cs
+        // from AvatarSDKConfigEditor.AnimationsSettings.cs; built copy in AvatarSDKConfig.Drawer.cs
         private void SetupDefaultVisemeBlendshapes(SkinnedMeshRenderer visemeMesh)
         {
             Target.visemeLipSyncIsVisualise = new bool[Extension._VISEME_BLENDSHAPES_NAMES.Length];
@@ -1326,7 +1326,7 @@ namespace RaldaVio.SDK.Editor.Configs
             Target.visemeLipSyncIsSetup = true;
         }
 
-        // from AvatarSDKConfigEditor.12.cs; built copy in AvatarSDKConfigEditor.19.cs
+        // from AvatarSDKConfigEditor.AttributesAndEyeMovementTest.cs; built copy in AvatarSDKConfigEditor.WristGesturesAndEyeMovementTest.cs
         private void StartEyeMovementTest(RaldaVio.Bundles.Configs.Avatar.EyeMovementConfig eyeMovement)
         {
             _eyeMovementTestIsStarted = true;
@@ -1344,7 +1344,7 @@ namespace RaldaVio.SDK.Editor.Configs
             EditorApplication.quitting += ResetEyeMovementTest;
         }
 
-        // from AvatarSDKConfigEditor.21.cs; built copy in AvatarSDKConfigEditor.19.cs
+        // from AvatarSDKConfigEditor.FallbackAvatar.cs; built copy in AvatarSDKConfigEditor.WristGesturesAndEyeMovementTest.cs
         public void StopEyeMovementTest()
         {
             if (!_eyeMovementTestIsStarted)
@@ -1390,7 +1390,7 @@ namespace RaldaVio.SDK.Editor.Configs
             EditorApplication.quitting -= ResetEyeMovementTest;
         }
 
-        // from AvatarSDKConfigEditor.22.cs; built copy in AvatarSDKConfigEditor.16.cs
+        // from AvatarSDKConfigEditor.EyeMovementAndBlinkingSettings.cs; built copy in AvatarSDKConfigEditor.GesturesSettingsAndBlendShapeAutoAssign.cs
         private void ToggleTag(ulong bitValue)
         {
             if ((BundleConfig.Tags & bitValue) != 0)
@@ -1403,7 +1403,7 @@ namespace RaldaVio.SDK.Editor.Configs
             }
         }
 
-        // from AvatarSDKConfigEditor.5.cs; built copy in AvatarSDKConfigEditor.13.cs
+        // from AvatarSDKConfigEditor.FaceTracking.cs; built copy in AvatarSDKConfigEditor.AnimationsSettings.cs
         private void UpdateButtonsListForSelectedParameter()
         {
             if (_animationsParametersList == null)
@@ -1424,7 +1424,7 @@ namespace RaldaVio.SDK.Editor.Configs
             _animationsButtonsList = _animationsButtonsLists[singleAnimationParameterIndex];
         }
 
-        // from AvatarSDKConfigEditor.12.cs; built copy in AvatarSDKConfigEditor.22.cs
+        // from AvatarSDKConfigEditor.AttributesAndEyeMovementTest.cs; built copy in AvatarSDKConfigEditor.EyeMovementAndBlinkingSettings.cs
         private void UpdateEyeMovementTest(RaldaVio.Bundles.Configs.Avatar.EyeMovementConfig eyeMovement)
         {
             if (!_eyeMovementTestIsStarted)

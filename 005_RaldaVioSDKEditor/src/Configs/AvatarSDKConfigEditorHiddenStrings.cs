@@ -1,5 +1,5 @@
-// Two more obfuscated string tables the avatar inspector pieces call (P in AvatarSDKConfigEditor.10.cs,
-// L in AvatarSDKConfigEditor.21.cs) are not in the project: as with aa.ý, each member returns its own name,
+// Two more obfuscated string tables the avatar inspector pieces call (P in AvatarSDKConfigEditor.Gestures.cs,
+// L in AvatarSDKConfigEditor.FallbackAvatar.cs) are not in the project: as with aa.ý, each member returns its own name,
 // an opaque token. Nothing is decoded.
 namespace RaldaVio.SDK.Editor.Configs
 {

@@ -159,7 +159,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
 namespace RaldaVio.Bundles.Configs.Avatar
 {
-    // Names of the avatar inspector's animator action and gaze range fields (AvatarSDKConfigEditor.23.cs)
+    // Names of the avatar inspector's animator action and gaze range fields (AvatarSDKConfigEditor.GestureListsAndAnimatorActions.cs)
     public static class Extension
     {
         public const string FIELD_VIS = nameof(AvatarConfig.EyeMovement);
@@ -180,7 +180,7 @@ namespace RaldaVio.Bundles.Configs.Avatar
 
 namespace RaldaVio.SDK.Editor.Helpers.Other
 {
-    // The lip sync texts of the avatar inspector (AvatarSDKConfigEditor.24.cs), with the world checks' texts
+    // The lip sync texts of the avatar inspector (AvatarSDKConfigEditor.LipTracking.cs), with the world checks' texts
     public static partial class Strings
     {
         public static string LIPSYNCH_TITLE => nameof(LIPSYNCH_TITLE);
