@@ -162,8 +162,8 @@ namespace RaldaVio.SDK.Editor.Configs
 
             Quaternion _fromRotation = BundleConfig.transform.rotation;
 
-            float _angleVertical = -_eyeMovementTestVertical * eyeMovement.GazeAngleY * 0.5f;
-            float _angleHorizontal = GetEyeMovementTestHorizontal() * eyeMovement.GazeAngleX * 0.5f;
+            float _angleVertical = -_eyeMovementTestVertical * eyeMovement.GazeAngleY * GAZE_ANGLE_TO_SIDE;
+            float _angleHorizontal = GetEyeMovementTestHorizontal() * eyeMovement.GazeAngleX * GAZE_ANGLE_TO_SIDE;
             Quaternion _targetRotation = Quaternion.Euler(_angleVertical, _angleHorizontal, 0);
             Quaternion _angleDelta = (_fromRotation * _targetRotation) * Quaternion.Inverse(_fromRotation);
 
@@ -236,7 +236,7 @@ namespace RaldaVio.SDK.Editor.Configs
                 GUILayout.Space(5f);
 
                 int _cost = animationsConfig.CalculateParametersCost();
-                int _costMax = 256;
+                int _costMax = AnimationsConfig.MAX_PARAMETERS_COST;
                 float _progress = (float)_cost / _costMax;
                 EditorGUI.ProgressBar(EditorGUILayout.GetControlRect(false, 25), _progress, $"Synced Animations Cost: {_cost} out of {_costMax}");
 

@@ -251,7 +251,7 @@ namespace RaldaVio.SDK.Editor.Configs
                             BundleConfig.Tags = BundleConfig.Tags & ~(ulong)tag;
                         });
                 }
-                else if (selected < 3)
+                else if (selected < AvatarSDKConfigExtension.TAGS_MAX_COUNT)
                 {
                     dropdown.AddItem(new GUIContent(tagKey),
                         value, delegate

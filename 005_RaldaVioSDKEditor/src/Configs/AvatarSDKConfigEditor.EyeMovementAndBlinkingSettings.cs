@@ -264,7 +264,7 @@ namespace RaldaVio.SDK.Editor.Configs
                 {
                     foreach (var match in parameter.Matchs)
                     {
-                        match.RendererRef.SetBlendShapeWeight(match.BlendshapeId, Target.FaceTrackingBlendshapeValue * (match.Strength / 100f));
+                        match.RendererRef.SetBlendShapeWeight(match.BlendshapeId, Target.FaceTrackingBlendshapeValue * (match.Strength / BLENDSHAPE_WEIGHT_MAX));
                     }
 
                     break;

@@ -107,8 +107,8 @@ namespace RaldaVio.SDK.Editor.Configs
 
             EditorGUI.BeginChangeCheck();
 
-            _eyeMovementTestHorizontal = DrawEyeMovementTestSlider("Horizontal", _eyeMovementTestHorizontal, -1f, 1f);
-            _eyeMovementTestVertical = DrawEyeMovementTestSlider("Vertical", _eyeMovementTestVertical, -1f, 1f);
+            _eyeMovementTestHorizontal = DrawEyeMovementTestSlider("Horizontal", _eyeMovementTestHorizontal, EYE_TEST_VALUE_MIN, EYE_TEST_VALUE_MAX);
+            _eyeMovementTestVertical = DrawEyeMovementTestSlider("Vertical", _eyeMovementTestVertical, EYE_TEST_VALUE_MIN, EYE_TEST_VALUE_MAX);
 
             if (EditorGUI.EndChangeCheck())
                 ApplyEyeMovementTest(eyeMovement);

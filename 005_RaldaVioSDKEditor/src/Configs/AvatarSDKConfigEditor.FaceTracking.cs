@@ -296,7 +296,7 @@ namespace RaldaVio.SDK.Editor.Configs
             {
                 EditorGUI.BeginChangeCheck();
                 {
-                    _eyeMovementTestClose = DrawEyeMovementTestSlider("Close", _eyeMovementTestClose, 0f, 1f);
+                    _eyeMovementTestClose = DrawEyeMovementTestSlider("Close", _eyeMovementTestClose, EYE_CLOSE_TEST_VALUE_MIN, EYE_CLOSE_TEST_VALUE_MAX);
                 }
                 if (EditorGUI.EndChangeCheck())
                 {

@@ -52,7 +52,7 @@ namespace RaldaVio.SDK.Editor.Configs
                         var preserveSurfaceCurvature = Target.OverrideFallbackPreviewSettings && Target.FallbackPreviewPreserveSurfaceCurvature;
                         var useBarycentricInterpolation = Target.OverrideFallbackPreviewSettings && Target.FallbackPreviewUseBarycentricInterpolation;
 
-                        var previewPath = AvatarFallbackHelper.GenerateFallbackPreview(Target.gameObject, Target.FallbackShader, 20000, preserveSurfaceCurvature, useBarycentricInterpolation);
+                        var previewPath = AvatarFallbackHelper.GenerateFallbackPreview(Target.gameObject, Target.FallbackShader, AvatarFallbackValidationHelper.FALLBACK_TRIANGLES, preserveSurfaceCurvature, useBarycentricInterpolation);
                         if (!string.IsNullOrEmpty(previewPath))
                         {
                             var previewObject = AssetDatabase.LoadAssetAtPath<GameObject>(previewPath);

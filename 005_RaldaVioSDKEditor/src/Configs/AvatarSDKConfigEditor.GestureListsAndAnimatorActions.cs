@@ -183,7 +183,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
         private void DrawAnimationsParametersHeader(Rect rect)
         {
-            EditorGUI.LabelField(rect, $"Remaining Animations: {_animationsParametersList.count}/{100}");
+            EditorGUI.LabelField(rect, $"Remaining Animations: {_animationsParametersList.count}/{AnimationsConfig.MAX_PARAMETERS_COUNT}");
         }
 
         private void SetEyeBoneTransformIfEmpty(SerializedProperty eyeMovementProperty, string fieldName, HumanBodyBones boneType, bool isLeft, bool isOnlyEmpty)

@@ -228,7 +228,7 @@ namespace RaldaVio.SDK.Editor.Configs
             mainList.elementHeightCallback = ElementHeightCallback;
             mainList.drawElementCallback = DrawListItems;
             mainList.onAddCallback = OnAddDropdownCallback;
-            mainList.onCanAddCallback = (list) => list.count < 6;
+            mainList.onCanAddCallback = (list) => list.count < GesturesConfig.MAX_GESTURES_COUNT;
             mainList.onReorderCallback = BeforeReorder;
             mainList.Select(mainList.index, false);
         }

@@ -324,7 +324,7 @@ namespace RaldaVio.SDK.Editor.Configs
                     DrawButtonsListElement(buttonsProperty, rect, index, isActive, isFocused),
                 elementHeightCallback = (int index) => EditorGUIUtility.singleLineHeight + 4,
                 onAddCallback = list => AddButtonsListElement(buttonsProperty, list),
-                onCanAddCallback = (list) => { return list.count < 10; }
+                onCanAddCallback = (list) => { return list.count < AnimationsConfig.MAX_BUTTONS_COUNT; }
             };
         }
 

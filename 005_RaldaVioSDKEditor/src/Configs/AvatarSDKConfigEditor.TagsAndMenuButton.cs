@@ -72,7 +72,7 @@ namespace RaldaVio.SDK.Editor.Configs
                 AvatarTagType bitValue = (AvatarTagType)Enum.Parse(typeof(AvatarTagType), tagName);
                 bool isSelected = (BundleConfig.Tags & (ulong)bitValue) != 0;
 
-                if (!isSelected && selectedCount >= 3)
+                if (!isSelected && selectedCount >= AvatarSDKConfigExtension.TAGS_MAX_COUNT)
                 {
                     menu.AddDisabledItem(new GUIContent(tagName), false);
                     continue;
@@ -102,7 +102,7 @@ namespace RaldaVio.SDK.Editor.Configs
             }
 
             float test = GetEyeMovementTestHorizontal();
-            float value = Mathf.Abs(test) * eyeMovement.GazeRangeHorizontal * 100;
+            float value = Mathf.Abs(test) * eyeMovement.GazeRangeHorizontal * BLENDSHAPE_WEIGHT_MAX;
 
             bool isPositive = test > 0;
 
@@ -113,7 +113,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
             bool isPositiveVertical = _eyeMovementTestVertical > 0;
             float maxVertical = isPositiveVertical ? eyeMovement.GazeRangeVertical.y : eyeMovement.GazeRangeVertical.x;
-            float vertical = Mathf.Abs(_eyeMovementTestVertical) * maxVertical * 100;
+            float vertical = Mathf.Abs(_eyeMovementTestVertical) * maxVertical * BLENDSHAPE_WEIGHT_MAX;
 
             SetEyeMovementTestWeight(eyeMovement.EyeLookUpLeft, isPositiveVertical ? vertical : 0);
             SetEyeMovementTestWeight(eyeMovement.EyeLookUpRight, isPositiveVertical ? vertical : 0);
