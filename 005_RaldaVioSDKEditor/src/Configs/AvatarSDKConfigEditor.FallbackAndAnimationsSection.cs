@@ -78,7 +78,7 @@ namespace RaldaVio.SDK.Editor.Configs
                     preserveSurfaceCurvature = Target.OverrideFallbackPreviewSettings ? Target.FallbackPreviewPreserveSurfaceCurvature : false;
                     useBarycentricInterpolation = Target.OverrideFallbackPreviewSettings ? Target.FallbackPreviewUseBarycentricInterpolation : false;
 
-                    fallbackAssetPath = AvatarFallbackHelper.GenerateFallbackPreview(((Component)Target).gameObject,
+                    fallbackAssetPath = AvatarFallbackHelper.GenerateFallbackPreview(Target.gameObject,
                                                                                      Target.FallbackShader,
                                                                                      -26,
                                                                                      preserveSurfaceCurvature,
@@ -149,7 +149,7 @@ namespace RaldaVio.SDK.Editor.Configs
             {
                 if (GUILayout.Button("Compare with Source Avatar", GUILayout.Height(30)))
                 {
-                    AvatarFallbackComparisonWindow.Open(((Component)Target).gameObject, Target.CustomFallback);
+                    AvatarFallbackComparisonWindow.Open(Target.gameObject, Target.CustomFallback);
                 }
             }
 
@@ -468,7 +468,7 @@ namespace RaldaVio.SDK.Editor.Configs
         {
             BeginSection(@"Gender", 3);
 
-            BundleConfig.Gender = (AvatarGenderType)(object)EditorGUILayout.EnumPopup("Gender", BundleConfig.Gender);
+            BundleConfig.Gender = (AvatarGenderType)EditorGUILayout.EnumPopup("Gender", BundleConfig.Gender);
 
             EndSection();
         }

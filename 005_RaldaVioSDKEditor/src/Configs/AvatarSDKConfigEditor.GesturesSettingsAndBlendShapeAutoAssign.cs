@@ -449,10 +449,10 @@ namespace RaldaVio.SDK.Editor.Configs
 
         private void ToggleTag(ulong bitValue)
         {
-            if ((((BundleObjectConfig)BundleConfig).Tags & bitValue) == 0UL)
-                ((BundleObjectConfig)BundleConfig).Tags |= bitValue;
+            if ((BundleConfig.Tags & bitValue) == 0UL)
+                BundleConfig.Tags |= bitValue;
             else
-                ((BundleObjectConfig)BundleConfig).Tags &= ~bitValue;
+                BundleConfig.Tags &= ~bitValue;
         }
 
         private bool DrawTitleWithAutoAssignAndClearButtons(string title, out bool isClearPressed)
