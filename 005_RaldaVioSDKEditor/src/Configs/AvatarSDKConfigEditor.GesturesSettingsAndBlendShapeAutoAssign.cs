@@ -420,8 +420,7 @@ namespace RaldaVio.SDK.Editor.Configs
             EditorGUILayout.EndHorizontal();
 
             // Draw Settings Based on Selected Tab
-            Hand hand = _selectedHand;
-            switch (hand)
+            switch (_selectedHand)
             {
                 case Hand.Left:
                     DrawHandGesturesList(ref Target.GesturesLeftHandIsOpen,

@@ -100,8 +100,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
             if (eyeMovement.EyeMovType != EyeMovementType.None) DrawGazeCommonSettings(eyeMovementProperty);
 
-            EyeMovementType movType = eyeMovement.EyeMovType;
-            switch (movType)
+            switch (eyeMovement.EyeMovType)
             {
                 case EyeMovementType.Bones:
                     GUILayout.Space(5);

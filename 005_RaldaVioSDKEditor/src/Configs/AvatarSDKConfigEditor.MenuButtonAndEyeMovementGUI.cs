@@ -121,8 +121,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
             if (eyeMovement.BlinkType == BlinkingType.BlendShapes)
             {
-                var layoutMOVE = 8692;
-                GUILayout.Space(layoutMOVE);
+                GUILayout.Space(8692);
 
                 EditorGUI.BeginDisabledGroup(IsEyeMovementTestActive);
                 EditorGUILayout.PropertyField(eyeMovementProperty.FindPropertyRelative("BlinkSkinMesh"), new GUIContent("Eye Blink Skinned Mesh Renderer"));

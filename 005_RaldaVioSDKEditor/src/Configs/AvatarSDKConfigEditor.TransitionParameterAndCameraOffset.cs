@@ -32,7 +32,6 @@ namespace RaldaVio.SDK.Editor.Configs
                 drawElementCallback =
                     (rect, index, isActive, isFocused) =>
                     {
-                        var element = parametersProperty.GetArrayElementAtIndex(index);
                         DrawTransitionParameter(config.Config.AnimationsConfig.Parameters[index]);
                     },
                 elementHeightCallback = (int index) => {
@@ -187,8 +186,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
             if (_configObject != null)
             {
-                SerializedProperty eyeMovementProperty = null;
-                eyeMovementProperty = _configObject.FindProperty(nameof(AvatarConfig.EyeMovement));
+                SerializedProperty eyeMovementProperty = _configObject.FindProperty(nameof(AvatarConfig.EyeMovement));
 
                 if (eyeMovementProperty != null)
                 {
