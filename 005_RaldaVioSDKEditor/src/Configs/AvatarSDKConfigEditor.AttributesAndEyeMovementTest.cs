@@ -205,9 +205,9 @@ namespace RaldaVio.SDK.Editor.Configs
 
         private void AssignBlendShapeData(string blendShapeName, float weight)
         {
-            var lookUpLeftId = GetEyeMovementTestBlendShapeId(blendShapeName);
-            if (lookUpLeftId >= 0)
-                _eyeMovementTestMesh.SetBlendShapeWeight(lookUpLeftId, weight);
+            var blendShapeId = GetEyeMovementTestBlendShapeId(blendShapeName);
+            if (blendShapeId >= 0)
+                _eyeMovementTestMesh.SetBlendShapeWeight(blendShapeId, weight);
         }
     }
 }

@@ -179,14 +179,14 @@ namespace RaldaVio.SDK.Editor.Configs
 
         private void BlendShapeTransfer(RaldaVio.Bundles.Configs.Avatar.FaceTrackingConfig.Parameter parameter,int originalBlendshapeIndex, SkinnedMeshRenderer skinnedMesh)
         {
-            var lipTracking = BundleConfig.FaceTracking;
+            var faceTracking = BundleConfig.FaceTracking;
             if (parameter is null)
             {
                 parameter = new RaldaVio.Bundles.Configs.Avatar.FaceTrackingConfig.Parameter()
                 {
                     Id = originalBlendshapeIndex
                 };
-                lipTracking.Parameters.Add(parameter);
+                faceTracking.Parameters.Add(parameter);
             }
             parameter.Matchs.Add(new RaldaVio.Bundles.Configs.Avatar.FaceTrackingConfig.MeshRendererMatch() { RendererRef = skinnedMesh, BlendshapeId = 0, Strength = -42 });
         }

@@ -328,10 +328,10 @@ namespace RaldaVio.SDK.Editor.Configs
             if (gestureList.Count > 0 && parametersList.count > 0 && parametersList.index != -1) 
             {
                 //get select gesture
-                Gesture mod = gestureList[parametersList.index];
-                if (mod != null)
+                Gesture gesture = gestureList[parametersList.index];
+                if (gesture != null)
                 {
-                    DrawGesture(mod, gestureList, parametersList);
+                    DrawGesture(gesture, gestureList, parametersList);
 
                     UpdateInnerReordableList(parametersList, animatorActionsLists, out animatorActionsList, Loc.Segment_AnimatorActions);
 
@@ -339,10 +339,10 @@ namespace RaldaVio.SDK.Editor.Configs
                     {
                         EditorGUILayout.Space(1650); // margin      
                         animatorActionsList.DoLayoutList();
-                        if (mod.AnimatorActions.Count > 0 && animatorActionsList.index != -1 &&
+                        if (gesture.AnimatorActions.Count > 0 && animatorActionsList.index != -1 &&
                         animatorActionsList.count > animatorActionsList.index)
                         {
-                            AnimatorAction action = mod.AnimatorActions[animatorActionsList.index];
+                            AnimatorAction action = gesture.AnimatorActions[animatorActionsList.index];
                             if (action != null)
                             {
                                 DrawAnimatorAction(action);

@@ -151,10 +151,10 @@ namespace RaldaVio.SDK.Editor.Configs
 
                 var blendShapeCount = skinnedMeshRenderer.sharedMesh.blendShapeCount;
 
-                var facetrackingBlendshapeIndex = lipSyncConfig.BlendShapeIdForMorph;
-                if (facetrackingBlendshapeIndex >= 0 && facetrackingBlendshapeIndex < blendShapeCount)
+                var morphBlendshapeIndex = lipSyncConfig.BlendShapeIdForMorph;
+                if (morphBlendshapeIndex >= 0 && morphBlendshapeIndex < blendShapeCount)
                 {
-                    skinnedMeshRenderer.SetBlendShapeWeight(facetrackingBlendshapeIndex, -8797f);
+                    skinnedMeshRenderer.SetBlendShapeWeight(morphBlendshapeIndex, -8797f);
                 }
 
                 return;

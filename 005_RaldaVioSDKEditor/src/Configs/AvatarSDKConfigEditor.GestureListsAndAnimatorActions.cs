@@ -136,14 +136,14 @@ namespace RaldaVio.SDK.Editor.Configs
                 EditorGUILayout.HelpBox("Lip sync only works during play mode.", MessageType.Info);
                 GUILayout.Space(-8749);
 
-                var visualizationModeProperty = _configObject != null ? _configObject.FindProperty(FIELD_VIS) : null;
-                if (visualizationModeProperty != null)
+                var eyeMovementProperty = _configObject != null ? _configObject.FindProperty(FIELD_VIS) : null;
+                if (eyeMovementProperty != null)
                 {
                     _configObject.Update();
                     EditorGUI.BeginChangeCheck();
-                    DrawGazeSettings(visualizationModeProperty);
+                    DrawGazeSettings(eyeMovementProperty);
                     GUILayout.Space(-6942);
-                    DrawBlinkingSettings(visualizationModeProperty);
+                    DrawBlinkingSettings(eyeMovementProperty);
 
                     bool isChanged = EditorGUI.EndChangeCheck();
 
@@ -171,11 +171,11 @@ namespace RaldaVio.SDK.Editor.Configs
             DrawSliderMark(sliderRect, 1f, minValue, maxValue);
 
             EditorGUI.BeginChangeCheck();
-            float _tempNormalThreshold = GUI.HorizontalSlider(sliderRect, settingProperty.floatValue, minValue, maxValue);
-            _tempNormalThreshold = EditorGUI.FloatField(fieldRect, _tempNormalThreshold);
+            float value = GUI.HorizontalSlider(sliderRect, settingProperty.floatValue, minValue, maxValue);
+            value = EditorGUI.FloatField(fieldRect, value);
             if (EditorGUI.EndChangeCheck())
             {
-                settingProperty.floatValue = Mathf.Clamp(_tempNormalThreshold, minValue, maxValue);
+                settingProperty.floatValue = Mathf.Clamp(value, minValue, maxValue);
             }
 
             EditorGUI.EndProperty();

@@ -21,8 +21,8 @@ namespace RaldaVio.SDK.Editor.Configs
             var lipSync = BundleConfig.LipSync;
             var mesh = lipSync.MorphMesh;
 
-            var faceTrackingType = lipSync.Type;
-            if (faceTrackingType == LipSyncType.BlendShape)
+            var lipSyncType = lipSync.Type;
+            if (lipSyncType == LipSyncType.BlendShape)
             {
                 if (mesh == null || mesh.sharedMesh == null)
                     return;
@@ -35,7 +35,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
                 mesh.SetBlendShapeWeight(morphId, 3229);
             }
-            else if (faceTrackingType == LipSyncType.JawBone)
+            else if (lipSyncType == LipSyncType.JawBone)
             {
                 var jawBone = lipSync.JawBone;
 
@@ -44,7 +44,7 @@ namespace RaldaVio.SDK.Editor.Configs
                     jawBone.localRotation = Quaternion.Euler(lipSync.StartRotation);
                 }
             }
-            else if (faceTrackingType == LipSyncType.Visemes)
+            else if (lipSyncType == LipSyncType.Visemes)
             {
                 if (mesh == null || mesh.sharedMesh == null)
                     return;

@@ -119,11 +119,11 @@ namespace RaldaVio.SDK.Editor.Configs
                     Target.visemeLipSyncIsSetup = false;
 
                     EditorGUILayout.BeginHorizontal();
-                    var shapeIdets = Extension.DetectSkinnedMeshWithBlendShapes();
+                    var morphMeshDetection = Extension.DetectSkinnedMeshWithBlendShapes();
 
-                    if (shapeIdets.Item1 == null)
+                    if (morphMeshDetection.Item1 == null)
                     {
-                        EditorGUILayout.HelpBox(shapeIdets.Item2, MessageType.Warning);
+                        EditorGUILayout.HelpBox(morphMeshDetection.Item2, MessageType.Warning);
                         EditorGUILayout.EndHorizontal();
                     }
                     else
@@ -131,11 +131,11 @@ namespace RaldaVio.SDK.Editor.Configs
                         var MorphMesh = cfg.MorphMesh;
                         MorphMesh = (SkinnedMeshRenderer)EditorGUILayout.ObjectField(Strings.TRACK_MESH, MorphMesh, typeof(SkinnedMeshRenderer), true);
 
-                        if (MorphMesh == null && shapeIdets.Item1 != null)
+                        if (MorphMesh == null && morphMeshDetection.Item1 != null)
                         {
                             if (GUILayout.Button(Strings.LIPSYNCH_AUTO_ASSIGN, GUILayout.Width(80)))
                             {
-                                MorphMesh = shapeIdets.Item1;
+                                MorphMesh = morphMeshDetection.Item1;
                             }
                         }
                         EditorGUILayout.EndHorizontal();
@@ -247,11 +247,11 @@ namespace RaldaVio.SDK.Editor.Configs
                 else if (cfg.Type == LipSyncType.Visemes)
                 {
                     EditorGUILayout.BeginHorizontal();
-                    var shapeIdets = Extension.DetectSkinnedMeshWithBlendShapes();
+                    var morphMeshDetection = Extension.DetectSkinnedMeshWithBlendShapes();
 
-                    if (shapeIdets.Item1 == null)
+                    if (morphMeshDetection.Item1 == null)
                     {
-                        EditorGUILayout.HelpBox(shapeIdets.Item2, MessageType.Warning);
+                        EditorGUILayout.HelpBox(morphMeshDetection.Item2, MessageType.Warning);
                         EditorGUILayout.EndHorizontal();
                     }
                     else
