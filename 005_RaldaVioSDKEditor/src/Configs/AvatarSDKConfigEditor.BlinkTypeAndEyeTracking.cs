@@ -177,7 +177,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
         #endregion
 
-        private void BlendShapeTransfer(RaldaVio.Bundles.Configs.Avatar.FaceTrackingConfig.Parameter parameter,int originalBlendshapeIndex, SkinnedMeshRenderer skinnedMesh)
+        private void AddFaceTrackingMatch(RaldaVio.Bundles.Configs.Avatar.FaceTrackingConfig.Parameter parameter,int originalBlendshapeIndex, SkinnedMeshRenderer skinnedMesh)
         {
             var faceTracking = BundleConfig.FaceTracking;
             if (parameter is null)

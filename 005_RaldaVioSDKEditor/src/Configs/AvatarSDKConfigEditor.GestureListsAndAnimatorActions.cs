@@ -126,7 +126,7 @@ namespace RaldaVio.SDK.Editor.Configs
             ResetEyeMovementTest();
         }
 
-        private void DrawLipSyncVisualisationButton()
+        private void DrawEyeMovementFoldout()
         {
             EditorGUILayout.BeginVertical(EditorStyles.helpBox);
             GUIHelper.DrawOpenButton("Eye movement", ref Target.EyeMovementsIsOpen, EditorStyles.boldLabel);

@@ -233,7 +233,7 @@ namespace RaldaVio.SDK.Editor.Configs
             mainList.Select(mainList.index, false);
         }
 
-        private void DrawEyeMovements(SerializedProperty eyeMovementProperty)
+        private void DrawBlinkingSection(SerializedProperty eyeMovementProperty)
         {
             var eyeMovement = BundleConfig.EyeMovement;
             EditorGUILayout.BeginVertical(GUI.skin.box);

@@ -60,7 +60,7 @@ namespace RaldaVio.SDK.Editor.Configs
             EditorGUI.EndProperty();
         }
 
-        private void DrawEyeMovementTestToggle(EyeMovementConfig eyeMovement)
+        private void StoreEyeMovementTestBones(EyeMovementConfig eyeMovement)
         {
             if (!IsEyeMovementUseBones(eyeMovement)) return;
 
@@ -170,7 +170,7 @@ namespace RaldaVio.SDK.Editor.Configs
         /// Resets the eye movement test.
         /// </summary>
         /// <param name="prefab">Prefab</param>
-        private void ResetLipSyncMovement(GameObject prefab)
+        private void ResetEyeMovementTestForPrefab(GameObject prefab)
         {
             ResetEyeMovementTest();
         }

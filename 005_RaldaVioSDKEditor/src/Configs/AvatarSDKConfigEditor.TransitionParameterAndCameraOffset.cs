@@ -219,7 +219,7 @@ namespace RaldaVio.SDK.Editor.Configs
             }
         }
 
-        private void _VALIDATE_FACE_TRACKING()
+        private void ApplyFaceTrackingVisualisation()
         {
             var tracking = BundleConfig.FaceTracking;
 

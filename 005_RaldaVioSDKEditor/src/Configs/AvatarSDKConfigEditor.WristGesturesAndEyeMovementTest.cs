@@ -249,7 +249,7 @@ namespace RaldaVio.SDK.Editor.Configs
             }
         }
         
-        private void SetupMaterial()
+        private void SyncMainAnimatorController()
         {
             if (BundleConfig.AnimationsConfig == null)
             {
@@ -324,7 +324,7 @@ namespace RaldaVio.SDK.Editor.Configs
             ClearBlendShape(eyeMovementProperty, "ПравыйГлазвправо");
         }
         
-        private float GetEyeMovementTestBones()
+        private float GetInvertedEyeMovementTestHorizontal()
         {
             return -_eyeMovementTestHorizontal;
         }
