@@ -341,7 +341,7 @@ namespace RaldaVio.SDK.Helpers
         /// SourceFiles, it is saved after the copy so it lists the files, and the zip is made last
         /// so it contains the manifest.
         /// </summary>
-        public static (bool success, string message) 由N(string projectPath, string worldName)
+        public static (bool success, string message) CreatePackage(string projectPath, string worldName)
         {
             try
             {
@@ -402,10 +402,10 @@ namespace RaldaVio.SDK.Helpers
         }
 
         /// <summary>
-        /// Runs the same load, manifest, copy, save and zip sequence as 由N. Only the fixed messages
+        /// Runs the same load, manifest, copy, save and zip sequence as CreatePackage. Only the fixed messages
         /// and the staging folder name taken from ab.ý differ.
         /// </summary>
-        public static (bool success, string message) 位α(string projectPath, string worldName)
+        public static (bool success, string message) BuildPackage(string projectPath, string worldName)
         {
             try
             {
@@ -493,7 +493,7 @@ namespace RaldaVio.SDK.Helpers
         }
 
         /// <summary>
-        /// Same sequence as 由N: check the project exists, reset the folder, build the manifest,
+        /// Same sequence as CreatePackage: check the project exists, reset the folder, build the manifest,
         /// copy the sources, save, zip. It returns (true, "") or logs and returns (false, message).
         /// </summary>
         public static (bool success, string message) Start(string projectPath, string worldName)
@@ -661,10 +661,10 @@ namespace RaldaVio.SDK.Helpers
         }
 
         /// <summary>
-        /// Another entry point with the same staged steps and error handling as 由N, Start and 位α.
+        /// Another entry point with the same staged steps and error handling as CreatePackage, Start and BuildPackage.
         /// It differs only in its messages and staging folder name.
         /// </summary>
-        public static (bool success, string message) 生и(string projectPath, string worldName)
+        public static (bool success, string message) PackageProject(string projectPath, string worldName)
         {
             try
             {
