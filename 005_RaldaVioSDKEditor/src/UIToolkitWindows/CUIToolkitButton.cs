@@ -35,7 +35,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
             ConstructCommon(buttonRoot);
         }
 
-        private void MouseDownXX(MouseDownEvent evt)
+        private void OnMouseDown(MouseDownEvent evt)
         {
             IsPressing = true;
 
@@ -187,10 +187,10 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
 
             IsHovering = false;
 
-            buttonRoot.RegisterCallback<MouseEnterEvent>(MouseEnterXX);
-            buttonRoot.RegisterCallback<MouseDownEvent>(MouseDownXX);
-            buttonRoot.RegisterCallback<MouseUpEvent>(MouseUpXX);
-            buttonRoot.RegisterCallback<MouseLeaveEvent>(MouseLeaveXX);
+            buttonRoot.RegisterCallback<MouseEnterEvent>(OnMouseEnter);
+            buttonRoot.RegisterCallback<MouseDownEvent>(OnMouseDown);
+            buttonRoot.RegisterCallback<MouseUpEvent>(OnMouseUp);
+            buttonRoot.RegisterCallback<MouseLeaveEvent>(OnMouseLeave);
         }
 
         public void SetStatePress()
@@ -215,7 +215,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
             }
         }
 
-        private void MouseUpXX(MouseUpEvent evt)
+        private void OnMouseUp(MouseUpEvent evt)
         {
             IsPressing = false;
 
@@ -284,13 +284,13 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
 
             IsHovering = false;
 
-            buttonRoot.RegisterCallback<MouseEnterEvent>(MouseEnterXX);
-            buttonRoot.RegisterCallback<MouseDownEvent>(MouseDownXX);
-            buttonRoot.RegisterCallback<MouseUpEvent>(MouseUpXX);
-            buttonRoot.RegisterCallback<MouseLeaveEvent>(MouseLeaveXX);
+            buttonRoot.RegisterCallback<MouseEnterEvent>(OnMouseEnter);
+            buttonRoot.RegisterCallback<MouseDownEvent>(OnMouseDown);
+            buttonRoot.RegisterCallback<MouseUpEvent>(OnMouseUp);
+            buttonRoot.RegisterCallback<MouseLeaveEvent>(OnMouseLeave);
         }
 
-        private void MouseEnterXX(MouseEnterEvent evt)
+        private void OnMouseEnter(MouseEnterEvent evt)
         {
             IsHovering = true;
 
@@ -333,7 +333,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
             OnPressCallback = onPressCallback;
         }
 
-        public void SetNewOnPressCallbackqqq(Action onPressCallback)
+        public void ReplaceOnPressCallback(Action onPressCallback)
         {
             OnPressCallback = onPressCallback;
         }
@@ -365,7 +365,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
             UIToolkitHelper.SetActive(MainVisualElement, value);
         }
 
-        private void MouseLeaveXX(MouseLeaveEvent evt)
+        private void OnMouseLeave(MouseLeaveEvent evt)
         {
             IsHovering = false;
 
