@@ -137,8 +137,8 @@ namespace RaldaVio.SDK.Tools.Packages
 
                 response.EnsureSuccessStatusCode();
 
-                var result1 = await response.Content.ReadAsStringAsync();
-                result?.Invoke(result1);
+                var responseBody = await response.Content.ReadAsStringAsync();
+                result?.Invoke(responseBody);
             }
             catch (Exception e)
             {

@@ -7,7 +7,7 @@ namespace RaldaVio.Helpers
     {
         public static int CalculateTexturesMemoryUsageMB(List<Texture> textures)
         {
-            long num = 0;
+            long totalBytes = 0;
             foreach (Texture item in textures)
             {
                 if (item is Texture2D texture2D)
@@ -16,16 +16,16 @@ namespace RaldaVio.Helpers
                     int width = item.width;
                     int height = item.height;
                     int mipmapCount = item.mipmapCount;
-                    int num2 = width * height;
+                    int pixelCount = width * height;
                     for (int i = 0; i < mipmapCount; i++)
                     {
-                        long num3 = Mathf.RoundToInt((float)(num2 >> 2 * i) * texture2DBytesPerPixel);
-                        num += num3;
+                        long mipBytes = Mathf.RoundToInt((float)(pixelCount >> 2 * i) * texture2DBytesPerPixel);
+                        totalBytes += mipBytes;
                     }
                 }
             }
 
-            return Mathf.RoundToInt((float)num / 1024f / 1024f);
+            return Mathf.RoundToInt((float)totalBytes / 1024f / 1024f);
         }
 
         private static float GetTexture2DBytesPerPixel(TextureFormat _tFormat)

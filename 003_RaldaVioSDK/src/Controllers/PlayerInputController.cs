@@ -65,9 +65,9 @@ namespace RaldaVio.SDK.Controllers
         {
             if (this._movementHorizontal != null && this._movementVertical != null)
             {
-                float    num = this._movementHorizontal.ReadValue<float>();
-                float    num2 = this._movementVertical.ReadValue<float>();
-                return new Vector2(num, num2);
+                float    horizontal = this._movementHorizontal.ReadValue<float>();
+                float    vertical = this._movementVertical.ReadValue<float>();
+                return new Vector2(horizontal, vertical);
             }
             return Vector2.zero;
         }
@@ -131,9 +131,9 @@ namespace RaldaVio.SDK.Controllers
         {
             if (this._lookHorizontal != null && this._lookVertical != null)
             {
-                float    num = this._lookHorizontal.ReadValue<float>();
-                float    num2 = this._lookVertical.ReadValue<float>();
-                return new Vector2(num, num2);
+                float    horizontal = this._lookHorizontal.ReadValue<float>();
+                float    vertical = this._lookVertical.ReadValue<float>();
+                return new Vector2(horizontal, vertical);
             }
             return Vector2.zero;
         }

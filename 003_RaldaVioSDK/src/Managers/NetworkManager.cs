@@ -269,9 +269,9 @@ namespace RaldaVio.SDK.Managers
                         www = null;
                     };
                 }
-                catch (Exception value)
+                catch (Exception ex)
                 {
-                    requestCompleted?.Invoke(new ResponseObject(value));
+                    requestCompleted?.Invoke(new ResponseObject(ex));
                 }
             });
         }
@@ -324,9 +324,9 @@ namespace RaldaVio.SDK.Managers
                         requestCompleted?.Invoke(response);
                     }
                 }
-                catch (Exception value)
+                catch (Exception ex)
                 {
-                    requestCompleted?.Invoke(new ResponseObject(value));
+                    requestCompleted?.Invoke(new ResponseObject(ex));
                 }
             });
         }

@@ -60,9 +60,9 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
 
             this.AutoCloseTimeoutEnabled = false;
 
-            VisualTreeAsset vre = AssetDatabase.LoadAssetAtPath<VisualTreeAsset>(Settings.PackageRootFolder + "/Editor/Resources/Uxml/WindowUpdateSDK.uxml");
+            VisualTreeAsset visualTree = AssetDatabase.LoadAssetAtPath<VisualTreeAsset>(Settings.PackageRootFolder + "/Editor/Resources/Uxml/WindowUpdateSDK.uxml");
             this.Root = this.rootVisualElement;
-            vre.CloneTree(this.Root);
+            visualTree.CloneTree(this.Root);
 
             this.Exagon_Rotating = this.Root.Q<VisualElement>("Exagon_Rotating");
             this.Exagon_Full = this.Root.Q<VisualElement>("Exagon_Full");
