@@ -17,7 +17,7 @@ namespace RaldaVio.SDK.Tools.Packages
         }
         void Select()
         {
-            UnityEngine.Debug.LogError((object)(char)33087);
+            UnityEngine.Debug.LogError((char)33087);
             foreach (var toggle in _toggles)
             {
                 // Each button gets back its own current IsDisabled value, so this pass refreshes

@@ -19,13 +19,13 @@ namespace RaldaVio.Helpers
                     int pixelCount = width * height;
                     for (int i = 0; i < mipmapCount; i++)
                     {
-                        long mipBytes = Mathf.RoundToInt((float)(pixelCount >> 2 * i) * texture2DBytesPerPixel);
+                        long mipBytes = Mathf.RoundToInt((pixelCount >> 2 * i) * texture2DBytesPerPixel);
                         totalBytes += mipBytes;
                     }
                 }
             }
 
-            return Mathf.RoundToInt((float)totalBytes / 1024f / 1024f);
+            return Mathf.RoundToInt(totalBytes / 1024f / 1024f);
         }
 
         private static float GetTexture2DBytesPerPixel(TextureFormat _tFormat)

@@ -86,7 +86,7 @@ namespace RaldaVio.SDK.Helpers
                 SDKRegKeysType.REMEMBER_ME or 
                 SDKRegKeysType.TEST_SERVERS_USED or 
                 SDKRegKeysType.SHOW_AT_STARTUP_LOGIN_VIEW => false,
-                _ => (object)null
+                _ => null
             };
     }
 }

@@ -97,11 +97,11 @@ namespace RaldaVio.SDK.Editor.Controllers
 
             if (IssuesCollector.HasCriticalIssues())
             {
-                UIToolkitWindows.WindowBuildAndUpload.GetOrCreateWindow(CurrentBundleObject.Category, ((Component)CurrentBundleObject).gameObject).Close();
+                UIToolkitWindows.WindowBuildAndUpload.GetOrCreateWindow(CurrentBundleObject.Category, CurrentBundleObject.gameObject).Close();
 
                 IssuesCollector.DisplayIssues(() =>
                 {
-                    var windowBuildAndUpload = UIToolkitWindows.WindowBuildAndUpload.GetOrCreateWindow(CurrentBundleObject.Category, ((Component)CurrentBundleObject).gameObject);
+                    var windowBuildAndUpload = UIToolkitWindows.WindowBuildAndUpload.GetOrCreateWindow(CurrentBundleObject.Category, CurrentBundleObject.gameObject);
                     if (windowBuildAndUpload != null)
                     {
                         windowBuildAndUpload.InitBuilder();

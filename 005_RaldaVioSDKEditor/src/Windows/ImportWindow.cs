@@ -379,7 +379,7 @@ namespace RaldaVio.SDK.Editor.Windows
             EditorGUILayout.EndVertical();
 
             EditorGUILayout.BeginVertical(Css.Styles.Background);
-            GUILayout.Label(new GUIContent(((object)SizeConverter.FormatSize(file.Length))?.ToString(), file.Length.ToString() + Default.BYTE), GUILayout.Width(80));
+            GUILayout.Label(new GUIContent(SizeConverter.FormatSize(file.Length)?.ToString(), file.Length.ToString() + Default.BYTE), GUILayout.Width(80));
             EditorGUILayout.EndVertical();
 
             EditorGUILayout.BeginVertical(Css.Styles.Background);

@@ -34,7 +34,7 @@ internal readonly struct SettingEntry
 			property.vector3Value = (Vector3)Value;
 			return true;
 		default:
-			UnityEngine.Debug.LogWarning((object)string.Format(aa.ý.qû(), (object)property.propertyPath, (object)property.propertyType));
+			UnityEngine.Debug.LogWarning(string.Format(aa.ý.qû(), property.propertyPath, property.propertyType));
 			return false;
 		}
 	}
@@ -71,7 +71,7 @@ internal readonly struct SettingEntry
 			property.vector3Value = (Vector3)Value;
 			return true;
 		default:
-			UnityEngine.Debug.LogWarning((object)string.Format(aa.ý.q地(), (object)property.propertyPath, (object)property.propertyType));
+			UnityEngine.Debug.LogWarning(string.Format(aa.ý.q地(), property.propertyPath, property.propertyType));
 			return false;
 		}
 	}
