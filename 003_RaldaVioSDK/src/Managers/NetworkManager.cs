@@ -199,12 +199,7 @@ namespace RaldaVio.SDK.Managers
                     www.downloadHandler = new DownloadHandlerBuffer();
                     www.SendWebRequest().completed += delegate
                     {
-                        System.Action<ResponseObject> action = requestCompleted;
-                        if (action != null)
-                        {
-                            ResponseObject obj = (ResponseObject)www;
-                            action(obj);
-                        }
+                        requestCompleted?.Invoke((ResponseObject)www);
 
                         www.Dispose();
                         www = null;
@@ -258,12 +253,7 @@ namespace RaldaVio.SDK.Managers
                     www.timeout = TIMEOUT_KEYWORD;
                     www.SendWebRequest().completed += delegate
                     {
-                        System.Action<ResponseObject> action = requestCompleted;
-                        if (action != null)
-                        {
-                            ResponseObject obj = (ResponseObject)www;
-                            action(obj);
-                        }
+                        requestCompleted?.Invoke((ResponseObject)www);
 
                         www.Dispose();
                         www = null;

@@ -156,8 +156,7 @@ namespace RaldaVio.SDK.Validation
                     // which skip sizes with no quota.
                     foreach (WorldSizeInfo size in paidEntry.Sizes)
                     {
-                        WorldTypeObject item = new WorldTypeObject(type, WorldSizeTypeHelper.ConvertToBase(type, size.SizeInt));
-                        allOwnedToken.Add(item);
+                        allOwnedToken.Add(new WorldTypeObject(type, WorldSizeTypeHelper.ConvertToBase(type, size.SizeInt)));
                     }
                 }
             }
