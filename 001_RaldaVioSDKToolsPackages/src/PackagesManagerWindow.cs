@@ -670,7 +670,7 @@ namespace RaldaVio.SDK.Tools.Packages
             private VisualElement _popup;
             private Action _confirmAction;
             private IVisualElementScheduledItem _countdownSchedule;
-            private int _countdownSeconds = 5;
+            private int _countdownSeconds = COUNTDOWN_TIME;
             private const int COUNTDOWN_TIME = 5;
 
             public void Init(VisualElement rootContainer)

@@ -63,7 +63,7 @@ namespace RaldaVio.SDK.Editor.Helpers
             return false;
         }
 
-        public static string GenerateFallbackPreview(GameObject avatarRoot, FallbackShaderType material, int triangles = 20000, bool preserveSurfaceCurvature = false, bool useBarycentricCoordinateInterpolation = false)
+        public static string GenerateFallbackPreview(GameObject avatarRoot, FallbackShaderType material, int triangles = AvatarFallbackValidationHelper.FALLBACK_TRIANGLES, bool preserveSurfaceCurvature = false, bool useBarycentricCoordinateInterpolation = false)
         {
             if (avatarRoot == null)
             {
@@ -181,7 +181,7 @@ namespace RaldaVio.SDK.Editor.Helpers
             return fallback;
         }
 
-        public static string CreateAvatarWithFallback(GameObject avatarRoot, FallbackShaderType material, int triangles = 20000)
+        public static string CreateAvatarWithFallback(GameObject avatarRoot, FallbackShaderType material, int triangles = AvatarFallbackValidationHelper.FALLBACK_TRIANGLES)
         {
             if (avatarRoot == null)
             {

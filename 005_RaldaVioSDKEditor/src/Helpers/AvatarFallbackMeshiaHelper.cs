@@ -7,7 +7,7 @@ namespace RaldaVio.SDK.Editor.Helpers
     {
         public class MeshiaSettings
         {
-            public int TargetTriangles = 20000;
+            public int TargetTriangles = AvatarFallbackValidationHelper.FALLBACK_TRIANGLES;
             public bool PreserveSurfaceCurvature;
             public bool UseBarycentricCoordinateInterpolation;
         }

@@ -18,8 +18,8 @@ namespace RaldaVio.SDK.Editor.Helpers
 
         public int MaxSkinnedMeshRendererCount = 1;
         public int MaxMaterialCount = 1;
-        public int MaxTriangleCount = 20000;
-        public int MaxTextureMemoryUsageMB = 5;
+        public int MaxTriangleCount = AvatarFallbackValidationHelper.FALLBACK_TRIANGLES;
+        public int MaxTextureMemoryUsageMB = AvatarFallbackValidationHelper.FALLBACK_TEXTURE_MEMORY_MB;
 
         public bool IsSkinnedMeshRendererCountValid => SkinnedMeshRendererCount == MaxSkinnedMeshRendererCount;
 

@@ -76,7 +76,7 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
             private Action _openExistedAction;
             private Action _recreateAction;
             private IVisualElementScheduledItem _countdownSchedule;
-            private int _countdownSeconds = 5;
+            private int _countdownSeconds = COUNTDOWN_TIME;
             private const int COUNTDOWN_TIME = 5; // seconds
 
             public void Init(VisualElement rootContainer)
