@@ -315,7 +315,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
         private void BuildAndUploadCheckActiveState()
         {
-            if (((Behaviour) Target).isActiveAndEnabled)
+            if (Target.isActiveAndEnabled)
             {
                 BuildAndUploadCheckLoginAndVersion();
             }

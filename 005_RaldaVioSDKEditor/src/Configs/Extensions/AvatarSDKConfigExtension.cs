@@ -226,7 +226,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             AvatarAttributeType type = (AvatarAttributeType)attributeType;
 
             return new AttributeDTO(
-                AvatarTagsHelper.ToDetailedInfo((AvatarAttributeType)attributeType),
+                AvatarTagsHelper.ToDetailedInfo(type),
                 AvatarAttributeTypeHelper.ConvertToTrait(type),
                 GetAttributeValueByType(type));
         }

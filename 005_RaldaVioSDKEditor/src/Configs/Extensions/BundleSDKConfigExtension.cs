@@ -372,7 +372,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 int frameCount = Mathf.FloorToInt(clip.length * SamplesPerSecond);
                 for (int frame = 0; frame <= frameCount; ++frame)
                 {
-                    float time = Mathf.Min(clip.length, (float) frame / (float) SamplesPerSecond);
+                    float time = Mathf.Min(clip.length, frame / (float) SamplesPerSecond);
                     
                     Animation animComp = instanceGameObject.GetComponentInChildren<Animation>();
                     if (animComp != null && animComp.GetClip(clip.name) != null)
