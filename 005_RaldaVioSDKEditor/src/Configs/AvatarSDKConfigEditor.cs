@@ -453,8 +453,7 @@ namespace RaldaVio.SDK.Editor.Configs
 
             if (Target.isActiveAndEnabled)
             {
-                AvatarSDKConfig sdkConfig = (AvatarSDKConfig)target;
-                _configObject = new SerializedObject(sdkConfig.Config);
+                _configObject = new SerializedObject(Target.Config);
 
                 // animations
                 DrawAnimationParametersList();
@@ -492,8 +491,7 @@ namespace RaldaVio.SDK.Editor.Configs
             distinctSharingParameterIds.RemoveAll(id => id == originalBlendshapeIndex);
             List<string> names = distinctSharingParameterIds.Distinct().Select(id => facetrackingBlendshapes[id]).ToList();
             string blendshapeNames = names.Count > 1 ? "Blendshapes" : "Blendshape";
-            string suffix = $"{blendshapeNames} connected to {string.Join(", ", names)}";
-            return suffix;
+            return $"{blendshapeNames} connected to {string.Join(", ", names)}";
         }
     }
 

@@ -88,11 +88,9 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
             bool local = ps.main.simulationSpace == ParticleSystemSimulationSpace.Local;
 
-            ParticleSystem.Particle[] currentParticle = particles;
-            
-            for (int i = 0; i < currentParticle.Length; i++)
+            for (int i = 0; i < particles.Length; i++)
             {
-                ParticleSystem.Particle particle = currentParticle[i];
+                ParticleSystem.Particle particle = particles[i];
                 Vector3 particlePosition = local ? particle.position : ps.transform.TransformPoint(particle.position);
                 
                 
@@ -389,7 +387,6 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                     Bounds bounds = MeshBoundsHelper.GetCombinedMeshBounds(instanceGameObject);
 
                     Vector3 size = bounds.size;
-                    Vector3 center = bounds.center;
 
                     if (size.x > maxBounds.x || size.y > maxBounds.y || size.z > maxBounds.z)
                     {
@@ -467,10 +464,9 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             
             List<string> filesToReserialize = new List<string>();
 
-            Texture[] localTextures = textures;
-            for (int tex = 0; tex < localTextures.Length; tex++)
+            for (int tex = 0; tex < textures.Length; tex++)
             {
-                Texture t = localTextures[tex];
+                Texture t = textures[tex];
                 if (t == null)
                 {
                     continue;
@@ -579,10 +575,9 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         {
             bool hasTexturesWithoutMipMap = false;
 
-            Texture[] localTextures = textures;
-            for (int tex = 0; tex < localTextures.Length; tex++)
+            for (int tex = 0; tex < textures.Length; tex++)
             {
-                TextureImporter textureImporter = AssetImporter.GetAtPath(AssetDatabase.GetAssetPath(localTextures[tex])) as TextureImporter;
+                TextureImporter textureImporter = AssetImporter.GetAtPath(AssetDatabase.GetAssetPath(textures[tex])) as TextureImporter;
                 if (textureImporter == null || !textureImporter.mipmapEnabled)
                 {
                     hasTexturesWithoutMipMap = true;
