@@ -577,7 +577,7 @@ namespace RaldaVio.SDK.Editor.Configs
                     camera.transform.rotation = sceneViewSceneView.camera.transform.rotation;
                 }
 
-                EditorCameraCapture.RenderCameraToJpeg(camera, BundleHelper.PreviewPictureSize, 95, absFilePath);
+                EditorCameraCapture.RenderCameraToJpeg(camera, BundleHelper.PreviewPictureSize, JPG_QUALITY, absFilePath);
             }
 
             outImageTexture = (Texture2D) AssetDatabase.LoadAssetAtPath(previewFilePath, typeof(Texture2D));

@@ -179,7 +179,7 @@ namespace RaldaVio.SDK.Editor.Configs
             {
                 return;
             }
-            EditorCameraCapture.RenderCameraCubemapToJpeg(camera, CUBEMAP_RESOLUTION, 95, fullPath);
+            EditorCameraCapture.RenderCameraCubemapToJpeg(camera, CUBEMAP_RESOLUTION, JPG_QUALITY, fullPath);
             TextureImporter importer = (TextureImporter)TextureImporter.GetAtPath(targetSceneFilePath);
             importer.textureShape = TextureImporterShape.TextureCube;
             importer.SaveAndReimport();
