@@ -569,12 +569,12 @@ namespace RaldaVio.SDK.Editor.Configs
 
             if (Directory.Exists(Path.GetDirectoryName(absFilePath)))
             {
-                var sceneViewSceneView = SceneView.lastActiveSceneView;
-                if (sceneViewSceneView != null)
+                var sceneView = SceneView.lastActiveSceneView;
+                if (sceneView != null)
                 {
-                    camera.transform.position = sceneViewSceneView.camera.transform.position;
+                    camera.transform.position = sceneView.camera.transform.position;
 
-                    camera.transform.rotation = sceneViewSceneView.camera.transform.rotation;
+                    camera.transform.rotation = sceneView.camera.transform.rotation;
                 }
 
                 EditorCameraCapture.RenderCameraToJpeg(camera, BundleHelper.PreviewPictureSize, JPG_QUALITY, absFilePath);

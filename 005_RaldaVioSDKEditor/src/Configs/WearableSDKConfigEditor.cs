@@ -49,13 +49,13 @@ namespace RaldaVio.SDK.Editor.Configs
 
 		public override void DrawGUI()
 		{
-			bool showScene = false;
+			bool doCapturePreviewPicture = false;
 			DrawTitlePicture();
 
 			DrawCommonInfosSection(ref Target.AssetName, ref Target.AssetDescription, 1);
 			{
-				DrawPreviewPictureSection(ref Target.PreviewTexture, ref LastPreviewImage, ref showScene, 2);
-				if (showScene)
+				DrawPreviewPictureSection(ref Target.PreviewTexture, ref LastPreviewImage, ref doCapturePreviewPicture, 2);
+				if (doCapturePreviewPicture)
 					CapturePreviewPictureWithTempCamera(ref Target.PreviewTexture);
 
 				DrawSubcategory();

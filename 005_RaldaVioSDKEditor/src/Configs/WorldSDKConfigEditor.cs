@@ -156,34 +156,34 @@ namespace RaldaVio.SDK.Editor.Configs
 
         private void CapturePreviewCubemap(Camera camera, ref Cubemap previewTexture)
         {
-            string targetSceneFilePath = GetPreviewPictureRelativeFilePath("Preview360Capture");
-            string fullPath = System.IO.Path.Combine(System.IO.Directory.GetParent(Application.dataPath).FullName, targetSceneFilePath);
+            string previewFilePath = GetPreviewPictureRelativeFilePath("Preview360Capture");
+            string fullPath = System.IO.Path.Combine(System.IO.Directory.GetParent(Application.dataPath).FullName, previewFilePath);
             CreateDirectoryIfDoNotExist(fullPath);
             if (!System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(fullPath)))
             {
                 return;
             }
             EditorCameraCapture.RenderCameraCubemapToJpeg(camera, 94, 36, fullPath);
-            TextureImporter importer = (TextureImporter)TextureImporter.GetAtPath(targetSceneFilePath);
+            TextureImporter importer = (TextureImporter)TextureImporter.GetAtPath(previewFilePath);
             importer.textureShape = TextureImporterShape.TextureCube;
             importer.SaveAndReimport();
-            previewTexture = (Cubemap)AssetDatabase.LoadAssetAtPath(targetSceneFilePath, typeof(Cubemap));
+            previewTexture = (Cubemap)AssetDatabase.LoadAssetAtPath(previewFilePath, typeof(Cubemap));
         }
 
         private void CapturePreview360Picture(Camera camera, ref Cubemap previewTexture)
         {
-            string targetSceneFilePath = GetPreviewPictureRelativeFilePath("Preview360Capture");
-            string fullPath = System.IO.Path.Combine(System.IO.Directory.GetParent(Application.dataPath).FullName, targetSceneFilePath);
+            string previewFilePath = GetPreviewPictureRelativeFilePath("Preview360Capture");
+            string fullPath = System.IO.Path.Combine(System.IO.Directory.GetParent(Application.dataPath).FullName, previewFilePath);
             CreateDirectoryIfDoNotExist(fullPath);
             if (!System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(fullPath)))
             {
                 return;
             }
             EditorCameraCapture.RenderCameraCubemapToJpeg(camera, CUBEMAP_RESOLUTION, JPG_QUALITY, fullPath);
-            TextureImporter importer = (TextureImporter)TextureImporter.GetAtPath(targetSceneFilePath);
+            TextureImporter importer = (TextureImporter)TextureImporter.GetAtPath(previewFilePath);
             importer.textureShape = TextureImporterShape.TextureCube;
             importer.SaveAndReimport();
-            previewTexture = (Cubemap)AssetDatabase.LoadAssetAtPath(targetSceneFilePath, typeof(Cubemap));
+            previewTexture = (Cubemap)AssetDatabase.LoadAssetAtPath(previewFilePath, typeof(Cubemap));
         }
 
         private List<string> FindCSFiles(string directoryPath)

@@ -39,19 +39,19 @@ namespace RaldaVio.SDK.Editor.Configs.BuildingInteraction
             EditorGUILayout.LabelField("Door Opening", EditorStyles.boldLabel);
             GUILayout.Space(10);
 
-            var isDoorOpeningSelected = _interactionConfig.DoorOpeningType;
+            var doorOpeningType = _interactionConfig.DoorOpeningType;
             
-            isDoorOpeningSelected = (DoorOpeningType)EditorGUILayout.EnumPopup("Door Opening Type", isDoorOpeningSelected);
+            doorOpeningType = (DoorOpeningType)EditorGUILayout.EnumPopup("Door Opening Type", doorOpeningType);
 
-            _interactionConfig.DoorOpeningType = isDoorOpeningSelected;
+            _interactionConfig.DoorOpeningType = doorOpeningType;
 
             GUILayout.Space(5);
 
-            if (isDoorOpeningSelected == DoorOpeningType.NONE)
+            if (doorOpeningType == DoorOpeningType.NONE)
             {
                 ClearDoorSettings();
             }
-            else if (isDoorOpeningSelected == DoorOpeningType.DOOR_VR)
+            else if (doorOpeningType == DoorOpeningType.DOOR_VR)
             {
                 if (_interactionConfig.DoorTransform != null)
                 {
@@ -288,16 +288,16 @@ namespace RaldaVio.SDK.Editor.Configs.BuildingInteraction
             EditorGUILayout.EndVertical();
         }
 
-        public bool CheckIfDoorComponentsIsValid(Transform doorHandleTransform)
+        public bool CheckIfDoorComponentsIsValid(Transform doorMeshTransform)
         {
-            if (!doorHandleTransform)
+            if (!doorMeshTransform)
                 return false;
             
-            var meshRenderers = doorHandleTransform.gameObject.GetComponents<MeshRenderer>();
+            var meshRenderers = doorMeshTransform.gameObject.GetComponents<MeshRenderer>();
             var materialList = new List<Material>();
             if (meshRenderers.Length == 1)
             {
-                meshRenderers = doorHandleTransform.gameObject.GetComponents<MeshRenderer>();
+                meshRenderers = doorMeshTransform.gameObject.GetComponents<MeshRenderer>();
                 
                 foreach (var meshRenderer in meshRenderers)
                 {
@@ -317,7 +317,7 @@ namespace RaldaVio.SDK.Editor.Configs.BuildingInteraction
                 
                 if (materialList.Count == 1)
                 {
-                    var colliders = doorHandleTransform.gameObject.GetComponents<Collider>();
+                    var colliders = doorMeshTransform.gameObject.GetComponents<Collider>();
                     
                     if (colliders.Length == 1)
                         return true;
@@ -328,16 +328,16 @@ namespace RaldaVio.SDK.Editor.Configs.BuildingInteraction
 
         }
         
-        public bool CheckIfDoorComponentsIsValidWithoutCollider(Transform doorHandleTransform)
+        public bool CheckIfDoorComponentsIsValidWithoutCollider(Transform doorMeshTransform)
         {
-            if (!doorHandleTransform)
+            if (!doorMeshTransform)
                 return false;
             
-            var meshRenderers = doorHandleTransform.gameObject.GetComponents<MeshRenderer>();
+            var meshRenderers = doorMeshTransform.gameObject.GetComponents<MeshRenderer>();
             var materialList = new List<Material>();
             if (meshRenderers.Length == 1)
             {
-                meshRenderers = doorHandleTransform.gameObject.GetComponents<MeshRenderer>();
+                meshRenderers = doorMeshTransform.gameObject.GetComponents<MeshRenderer>();
                 
                 foreach (var meshRenderer in meshRenderers)
                 {

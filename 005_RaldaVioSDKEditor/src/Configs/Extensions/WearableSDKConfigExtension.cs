@@ -70,8 +70,8 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             var validRule = rules.GetRulesType<WearableValidationRulesType>();
             var type = rules.GetValueType(BundleConfig.Category);
             var value = GetValidationData(rules.Type, BundleConfig.Category);
-            var currentMax = rules.GetValueByType(ValidationMessageType.MaxPoints);
-            var max = rules.GetValueByType(ValidationMessageType.MaxComponents);
+            var maxPoints = rules.GetValueByType(ValidationMessageType.MaxPoints);
+            var maxComponents = rules.GetValueByType(ValidationMessageType.MaxComponents);
             if (type != typeof(int))
             {
                 return record;
@@ -91,22 +91,22 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 case WearableValidationRulesType.CollisionsInParticleSystems:
                     bool.TryParse(value, out bool isEnabled);
                     usedComponents = isEnabled ? 1 : 0;
-                    usedPoints = isEnabled ? (int)currentMax : 0;
+                    usedPoints = isEnabled ? (int)maxPoints : 0;
                     viewType = ValidationViewType.Boolean;
                     break;
                 default:
                     int.TryParse(value, out int length);
                     usedComponents = length;
-                    usedPoints = Mathf.RoundToInt(length / (float)max * (float)currentMax);
+                    usedPoints = Mathf.RoundToInt(length / (float)maxComponents * (float)maxPoints);
                     viewType = ValidationViewType.Number;
                     break;
             }
 
             record.ValidationId = (int)validRule;
             record.UsedComponents = usedComponents;
-            record.MaxComponents = (int)max;
+            record.MaxComponents = (int)maxComponents;
             record.UsedPoints = usedPoints;
-            record.MaxPoints = (int)currentMax;
+            record.MaxPoints = (int)maxPoints;
             record.ViewType = viewType;
 
             return record;

@@ -300,26 +300,26 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
         {
             var activeScene = UnityEngine.SceneManagement.SceneManager.GetActiveScene();
             
-            Component[] tipjarComponents = activeScene.GetRootGameObjects()
+            Component[] sceneComponents = activeScene.GetRootGameObjects()
                 .SelectMany(go=>go.GetComponentsInChildren<Component>(true)).ToArray();
 
-            int ctr = 0;
-            for (int i = 0; i < tipjarComponents.Length; i++)
+            int tipJarCount = 0;
+            for (int i = 0; i < sceneComponents.Length; i++)
             {
-                Component tipjarComponent = tipjarComponents[i];
-                if (tipjarComponent == null)
+                Component component = sceneComponents[i];
+                if (component == null)
                     continue;
                 
-                if (tipjarComponent.GetType().FullName != TIP_JAR_COMPONENT_NAME)
+                if (component.GetType().FullName != TIP_JAR_COMPONENT_NAME)
                     continue;
 
-                ctr++;
+                tipJarCount++;
             }
 
-            if (ctr == 0)
+            if (tipJarCount == 0)
                 return (false, null);
             
-            if (ctr == 1)
+            if (tipJarCount == 1)
                 return (true,null);
 
             return (true, new IssueInfo("Error",
