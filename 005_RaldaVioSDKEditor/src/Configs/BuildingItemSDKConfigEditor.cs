@@ -23,7 +23,7 @@ namespace RaldaVio.SDK.Editor.Configs
         private bool _isAddInteraction;
         private BuildingInteractionType _addedInteractionType;
         private Texture2D LastPreviewImage = null;
-        private bool toggleHelpUV;
+        private bool toggleHelpLOD;
         private bool LastActiveState;
 
         public override void OnEnable()
@@ -394,9 +394,9 @@ namespace RaldaVio.SDK.Editor.Configs
             BeginSection("Advanced Setting", 4);
 
             EditorGUILayout.BeginVertical(EditorStyles.helpBox);
-            GUIHelper.DrawOpenButton("Simplified LOD Mesh", ref toggleHelpUV, EditorStyles.boldLabel);
+            GUIHelper.DrawOpenButton("Simplified LOD Mesh", ref toggleHelpLOD, EditorStyles.boldLabel);
 
-            if (toggleHelpUV)
+            if (toggleHelpLOD)
             {
                 EditorGUILayout.HelpBox(
                     "When you create a simplified version of the object, the original will disappear from the build object, and will be only visible from a lower level of detail (LOD 1).\nOptimizes the number of draw calls on an object.",
