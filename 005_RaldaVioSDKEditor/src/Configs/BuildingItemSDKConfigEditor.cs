@@ -131,16 +131,16 @@ namespace RaldaVio.SDK.Editor.Configs
 
                 GUILayout.Space(5);
 
-                Transform lODObject = (Transform)EditorGUILayout.ObjectField("LOD Object", 
+                Transform lodObject = (Transform)EditorGUILayout.ObjectField("LOD Object", 
                                                                              BundleConfig.LODObject,
                                                                              typeof(Transform), 
                                                                              true);
 
-                if (lODObject != null)
+                if (lodObject != null)
                 {
-                    if (lODObject.parent != null && lODObject.parent.Equals(Target.transform))
+                    if (lodObject.parent != null && lodObject.parent.Equals(Target.transform))
                     {
-                        Extension.SetupLodObject(lODObject);
+                        Extension.SetupLodObject(lodObject);
                     }
                     else
                     {
