@@ -31,7 +31,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             {
                 CompactMeshDefinition payload = ReadPayload(context, mesh);
                 Mesh mesh2 = _meshConverter.ToMesh(payload);
-                string difference = _meshComparer.Compare(payload, _meshConverter.ToPayload(mesh2), 1E-06f);
+                string difference = _meshComparer.Compare(payload, _meshConverter.ToPayload(mesh2), MeshPayloadComparer.Epsilon);
                 if (difference == null)
                 {
                     num++;
