@@ -98,7 +98,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
 			MaterialRenderMode renderMode = materialData.RenderMode;
 			if (hasOnlyBinaryAlpha)
 			{
-				SetCutout(material, 0.5f, materialData.RenderQueue);
+				SetCutout(material, BINARY_ALPHA_CUTOFF, materialData.RenderQueue);
 				return;
 			}
 			switch (renderMode)
@@ -108,13 +108,13 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
 				break;
 			case MaterialRenderMode.Fade:
 			case MaterialRenderMode.Transparent:
-				SetTransparent(material, 0f, BlendMode.SrcAlpha, BlendMode.OneMinusSrcAlpha, materialData.RenderQueue);
+				SetTransparent(material, ALPHA_BLEND_MODE, BlendMode.SrcAlpha, BlendMode.OneMinusSrcAlpha, materialData.RenderQueue);
 				break;
 			case MaterialRenderMode.Additive:
-				SetTransparent(material, 2f, BlendMode.SrcAlpha, BlendMode.One, materialData.RenderQueue);
+				SetTransparent(material, ADDITIVE_BLEND_MODE, BlendMode.SrcAlpha, BlendMode.One, materialData.RenderQueue);
 				break;
 			case MaterialRenderMode.Multiplicative:
-				SetTransparent(material, 3f, BlendMode.DstColor, BlendMode.Zero, materialData.RenderQueue);
+				SetTransparent(material, MULTIPLY_BLEND_MODE, BlendMode.DstColor, BlendMode.Zero, materialData.RenderQueue);
 				material.EnableKeyword("_ALPHAMODULATE_ON");
 				break;
 			}
@@ -148,7 +148,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
 			material.SetFloat("_Cutoff", alphaCutoff);
 			material.EnableKeyword("_ALPHATEST_ON");
 			material.SetOverrideTag("RenderType", "TransparentCutout");
-			material.renderQueue = KeepSourceRenderQueue(sourceRenderQueue, 2450, 2500, 2450);
+			material.renderQueue = KeepSourceRenderQueue(sourceRenderQueue, ALPHA_TEST_RENDER_QUEUE, LAST_ALPHA_TEST_RENDER_QUEUE, ALPHA_TEST_RENDER_QUEUE);
 		}
 
 		private void SetTransparent(Material material, float urpBlendMode, BlendMode sourceBlend, BlendMode destinationBlend, int sourceRenderQueue)
@@ -160,7 +160,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
 			material.SetFloat("_ZWrite", 0f);
 			material.EnableKeyword("_ALPHABLEND_ON");
 			material.SetOverrideTag("RenderType", "Transparent");
-			material.renderQueue = KeepSourceRenderQueue(sourceRenderQueue, 2501, 3999, 3000);
+			material.renderQueue = KeepSourceRenderQueue(sourceRenderQueue, 2501, LAST_TRANSPARENT_RENDER_QUEUE, TRANSPARENT_RENDER_QUEUE);
 		}
 
 		private int KeepSourceRenderQueue(int sourceRenderQueue, int firstQueue, int lastQueue, int defaultQueue)
@@ -174,7 +174,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
 
 		private CullMode ToCullMode(CullModeType cullMode)
 		{
-			if (cullMode != 0)
+			if (cullMode != CullModeType.Off)
 			{
 				if (cullMode == CullModeType.Front)
 				{
