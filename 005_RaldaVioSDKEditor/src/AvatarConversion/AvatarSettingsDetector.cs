@@ -13,10 +13,10 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
         private readonly Animator _animator;
         public Transform FindEyeBone(bool isLeft)
         {
-            var eyeBone = (Transform)null;
-            if ((Object)this._animator != (Object)null)
+            Transform eyeBone = null;
+            if (this._animator != null)
                 eyeBone = this._animator.GetBoneTransform(isLeft ? HumanBodyBones.LeftEye : HumanBodyBones.RightEye);
-            if ((Object)eyeBone != (Object)null)
+            if (eyeBone != null)
                 return eyeBone;
             return this._extension?.FindEyeBone(isLeft);
         }
@@ -34,8 +34,8 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
         {
             foreach (var candidate in new[] { this._extension.FindEyeSkinnedMesh() }
                          .Concat(this._avatarRoot.GetComponentsInChildren<SkinnedMeshRenderer>(true))
-                         .Where(renderer => (Object)renderer != (Object)null &&
-                                            (Object)renderer.sharedMesh != (Object)null &&
+                         .Where(renderer => renderer != null &&
+                                            renderer.sharedMesh != null &&
                                             renderer.sharedMesh.blendShapeCount > 0)
                          .Distinct())
             {

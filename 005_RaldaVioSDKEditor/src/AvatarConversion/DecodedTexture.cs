@@ -47,7 +47,7 @@ if (pixel.a >= opaqueLimit)
 continue;
 partialAlphaCount++;
 }
-return (float)partialAlphaCount / (float)_pixels.Length;
+return (float)partialAlphaCount / _pixels.Length;
 }
 public DecodedTexture(int width, int height, Color32[] pixels, bool isSrgb, SrgbLookupTable srgbTable)
 {

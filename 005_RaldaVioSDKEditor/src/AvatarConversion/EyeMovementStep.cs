@@ -63,8 +63,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
                 eyeMovementConfig.EyeBoneRight = transform2;
                 eyeMovementConfig.GazeAngleX = ToGazeAngle(f);
                 eyeMovementConfig.GazeAngleY = ToGazeAngle(f2);
-                report.AddLine(string.Format(aa.ý.生常(), transform.name, transform2.name, (object)
-
+                report.AddLine(string.Format(aa.ý.生常(), transform.name, transform2.name,
                     eyeMovementConfig.GazeAngleX, eyeMovementConfig.GazeAngleY));
                 if (f > 45f || f2 > 45f)
                 {

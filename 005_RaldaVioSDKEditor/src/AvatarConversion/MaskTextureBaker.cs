@@ -33,7 +33,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             bool hasAlphaChannel = layout == MaskTextureLayout.Alpha;
             for (int i = 0; i < num2; i++)
             {
-                float v = (i + 0.5f) / (float)num2;
+                float v = (i + 0.5f) / num2;
                 for (int j = 0; j < num; j++)
                 {
                     float num3 = GetChannelValue(source.Sample((j + 0.5f) / num, v), channel);
@@ -41,7 +41,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
                     if (isInverted)
                         num3 = 1f - num3;
                     byte b = (byte)Mathf.RoundToInt(Mathf.Clamp01(num3) * 255f);
-                    array[i * num + j] = (hasAlphaChannel ? new Color32((byte)255, (byte)255, (byte)255, b) : new Color32(b, b, b, (byte)255));
+                    array[i * num + j] = (hasAlphaChannel ? new Color32(255, 255, 255, b) : new Color32(b, b, b, 255));
                 }
             }
             Texture2D val = new Texture2D(num, num2, hasAlphaChannel ? TextureFormat.RGBA32 : TextureFormat.RGB24, false, true);

@@ -120,7 +120,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             GetOverride(materialData.MaterialId) ?? GetDefaultTarget(materialData);
 
         public IShaderTarget FindOverride(string materialId) =>
-            _overrides.TryGetValue(materialId, out var p0) ? p0 : (IShaderTarget)null;
+            _overrides.TryGetValue(materialId, out var p0) ? p0 : null;
 
         public void AssignOverride(string materialId, IShaderTarget target)
         {

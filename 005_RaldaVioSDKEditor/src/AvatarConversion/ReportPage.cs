@@ -44,7 +44,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
 
 		private void SelectAvatar()
 		{
-			var @object = ((_avatar != null) ? ((Object)_avatar) : ((Object)_prefab));
+			var @object = ((_avatar != null) ? _avatar : _prefab);
 			if (!(@object == null))
 			{
 				Selection.activeObject = @object;

@@ -155,8 +155,8 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
 		{
 			material.SetFloat("_Surface", 1f);
 			material.SetFloat("_Blend", urpBlendMode);
-			material.SetFloat("_SrcBlend", (float)(int)sourceBlend);
-			material.SetFloat("_DstBlend", (float)(int)destinationBlend);
+			material.SetFloat("_SrcBlend", (int)sourceBlend);
+			material.SetFloat("_DstBlend", (int)destinationBlend);
 			material.SetFloat("_ZWrite", 0f);
 			material.EnableKeyword("_ALPHABLEND_ON");
 			material.SetOverrideTag("RenderType", "Transparent");
