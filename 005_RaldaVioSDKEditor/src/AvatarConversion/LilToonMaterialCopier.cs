@@ -27,9 +27,8 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
                 }));
             }
 
-            Material result = new Material(shader);
-            result.name = materialData.Name;
-            Material material = result;
+            Material material = new Material(shader);
+            material.name = materialData.Name;
             _propertyCopier.Copy(materialData, material, textures);
             foreach (string keyWord in materialData.Keywords)
             {

@@ -38,16 +38,15 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
                 return;
             }
 
-            TextureRole[] rolesRaisedFirst = _rolesRaisedFirst;
             bool roleRaised;
 
             do
             {
                 roleRaised = false;
 
-                for (int i = 0; i < rolesRaisedFirst.Length; i++)
+                for (int i = 0; i < _rolesRaisedFirst.Length; i++)
                 {
-                    TextureRole role = rolesRaisedFirst[i];
+                    TextureRole role = _rolesRaisedFirst[i];
 
                     if (limitsByRole[role] >= largestSide)
                     {
@@ -115,11 +114,9 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             Dictionary<TextureRole, int> limitsByRole,
             out TextureRole roleToReduce)
         {
-            TextureRole[] rolesReducedBeforeMain = _rolesReducedBeforeMain;
-
-            for (int i = 0; i < rolesReducedBeforeMain.Length; i++)
+            for (int i = 0; i < _rolesReducedBeforeMain.Length; i++)
             {
-                TextureRole role = rolesReducedBeforeMain[i];
+                TextureRole role = _rolesReducedBeforeMain[i];
                 int stepsBelowMain = GetStepsBelowMain(role);
                 int sideEquivalentToMain =
                     limitsByRole[role] << stepsBelowMain;
@@ -144,9 +141,9 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
                 return true;
             }
 
-            for (int i = 0; i < rolesReducedBeforeMain.Length; i++)
+            for (int i = 0; i < _rolesReducedBeforeMain.Length; i++)
             {
-                TextureRole role = rolesReducedBeforeMain[i];
+                TextureRole role = _rolesReducedBeforeMain[i];
 
                 if (limitsByRole[role] <= SMALLEST_LIMIT)
                 {
