@@ -27,27 +27,27 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
         }
         public Texture2D Bake(DecodedTexture source, TextureChannel channel, bool isInverted, MaskTextureLayout layout)
         {
-            int num = GetBakedSize(source.Width);
-            int num2 = GetBakedSize(source.Height);
-            Color32[] array = new Color32[num * num2];
+            int width = GetBakedSize(source.Width);
+            int height = GetBakedSize(source.Height);
+            Color32[] pixels = new Color32[width * height];
             bool hasAlphaChannel = layout == MaskTextureLayout.Alpha;
-            for (int i = 0; i < num2; i++)
+            for (int i = 0; i < height; i++)
             {
-                float v = (i + 0.5f) / num2;
-                for (int j = 0; j < num; j++)
+                float v = (i + 0.5f) / height;
+                for (int j = 0; j < width; j++)
                 {
-                    float num3 = GetChannelValue(source.Sample((j + 0.5f) / num, v), channel);
+                    float value = GetChannelValue(source.Sample((j + 0.5f) / width, v), channel);
 
                     if (isInverted)
-                        num3 = 1f - num3;
-                    byte b = (byte)Mathf.RoundToInt(Mathf.Clamp01(num3) * 255f);
-                    array[i * num + j] = (hasAlphaChannel ? new Color32(255, 255, 255, b) : new Color32(b, b, b, 255));
+                        value = 1f - value;
+                    byte level = (byte)Mathf.RoundToInt(Mathf.Clamp01(value) * 255f);
+                    pixels[i * width + j] = (hasAlphaChannel ? new Color32(255, 255, 255, level) : new Color32(level, level, level, 255));
                 }
             }
-            Texture2D val = new Texture2D(num, num2, hasAlphaChannel ? TextureFormat.RGBA32 : TextureFormat.RGB24, false, true);
-            val.SetPixels32(array);
-            val.Apply(false);
-            return val;
+            Texture2D texture = new Texture2D(width, height, hasAlphaChannel ? TextureFormat.RGBA32 : TextureFormat.RGB24, false, true);
+            texture.SetPixels32(pixels);
+            texture.Apply(false);
+            return texture;
         }
         public int GetBakedSize(int sourceSize) => Mathf.Min(sourceSize, MAX_SIZE);
     }
