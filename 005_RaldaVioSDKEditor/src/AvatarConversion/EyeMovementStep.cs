@@ -50,24 +50,24 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             ExportedReferenceResolver references,
             ImportReport report)
         {
-            var transform = references.FindTransform(eyeLook.LeftEyePath);
-            var transform2 = references.FindTransform(eyeLook.RightEyePath);
-            if (transform != null && transform2 != null)
+            var leftEye = references.FindTransform(eyeLook.LeftEyePath);
+            var rightEye = references.FindTransform(eyeLook.RightEyePath);
+            if (leftEye != null && rightEye != null)
             {
-                var f = GetAngle(eyeLook.EyesLookingStraight, eyeLook.EyesLookingLeft)
+                var horizontalAngle = GetAngle(eyeLook.EyesLookingStraight, eyeLook.EyesLookingLeft)
                            + GetAngle(eyeLook.EyesLookingStraight, eyeLook.EyesLookingRight);
-                var f2 = GetAngle(eyeLook.EyesLookingStraight, eyeLook.EyesLookingUp)
+                var verticalAngle = GetAngle(eyeLook.EyesLookingStraight, eyeLook.EyesLookingUp)
                            + GetAngle(eyeLook.EyesLookingStraight, eyeLook.EyesLookingDown);
                 eyeMovementConfig.EyeMovType = EyeMovementType.Bones;
-                eyeMovementConfig.EyeBoneLeft = transform;
-                eyeMovementConfig.EyeBoneRight = transform2;
-                eyeMovementConfig.GazeAngleX = ToGazeAngle(f);
-                eyeMovementConfig.GazeAngleY = ToGazeAngle(f2);
-                report.AddLine(string.Format(aa.ý.生常(), transform.name, transform2.name,
+                eyeMovementConfig.EyeBoneLeft = leftEye;
+                eyeMovementConfig.EyeBoneRight = rightEye;
+                eyeMovementConfig.GazeAngleX = ToGazeAngle(horizontalAngle);
+                eyeMovementConfig.GazeAngleY = ToGazeAngle(verticalAngle);
+                report.AddLine(string.Format(aa.ý.生常(), leftEye.name, rightEye.name,
                     eyeMovementConfig.GazeAngleX, eyeMovementConfig.GazeAngleY));
-                if (f > 45f || f2 > 45f)
+                if (horizontalAngle > 45f || verticalAngle > 45f)
                 {
-                    report.AddWarning(string.Format(aa.ý.生М(), 45f, f, f2));
+                    report.AddWarning(string.Format(aa.ý.生М(), 45f, horizontalAngle, verticalAngle));
                 }
 
                 return;
@@ -78,10 +78,10 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
 
         private float GetAngle(AvatarTransferContract.EyeBone from, AvatarTransferContract.EyeBone to)
         {
-            var num = Quaternion.Angle(AvatarTransferContract.ContractConverter.ToQuaternion(from.Left), AvatarTransferContract.ContractConverter.ToQuaternion(to.Left));
+            var leftAngle = Quaternion.Angle(AvatarTransferContract.ContractConverter.ToQuaternion(from.Left), AvatarTransferContract.ContractConverter.ToQuaternion(to.Left));
             if (from.Linked && to.Linked)
-                return num;
-            return (num + Quaternion.Angle(AvatarTransferContract.ContractConverter.ToQuaternion(from.Right),
+                return leftAngle;
+            return (leftAngle + Quaternion.Angle(AvatarTransferContract.ContractConverter.ToQuaternion(from.Right),
                        AvatarTransferContract.ContractConverter.ToQuaternion(to.Right))) *
                    0.5f;
         }
@@ -91,14 +91,14 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             EyeMovementConfig eyeMovementConfig,
             ImportReport report)
         {
-            var transform = detector.FindEyeBone(true);
-            var transform2 = detector.FindEyeBone(false);
-            if (transform != null && transform2 != null)
+            var leftEye = detector.FindEyeBone(true);
+            var rightEye = detector.FindEyeBone(false);
+            if (leftEye != null && rightEye != null)
             {
                 eyeMovementConfig.EyeMovType = EyeMovementType.Bones;
-                eyeMovementConfig.EyeBoneLeft = transform;
-                eyeMovementConfig.EyeBoneRight = transform2;
-                report.AddLine(aa.ý.生下() + transform.name + aa.ý.生に() + transform2.name + aa.ý.生м());
+                eyeMovementConfig.EyeBoneLeft = leftEye;
+                eyeMovementConfig.EyeBoneRight = rightEye;
+                report.AddLine(aa.ý.生下() + leftEye.name + aa.ý.生に() + rightEye.name + aa.ý.生м());
             }
             else
             {
@@ -111,13 +111,13 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             EyeMovementConfig eyeMovementConfig,
             ImportReport report)
         {
-            if (detector.TryFindBlink(out var skinMesh, out var arg, out var arg2))
+            if (detector.TryFindBlink(out var skinMesh, out var eyeCloseLeft, out var eyeCloseRight))
             {
                 eyeMovementConfig.BlinkType = BlinkingType.BlendShapes;
                 eyeMovementConfig.BlinkSkinMesh = skinMesh;
-                eyeMovementConfig.EyeCloseLeft = arg;
-                eyeMovementConfig.EyeCloseRight = arg2;
-                report.AddLine(aa.ý.生Y() + arg + aa.ý.生に() + arg2 + aa.ý.生ε() + skinMesh.name + aa.ý.生ç());
+                eyeMovementConfig.EyeCloseLeft = eyeCloseLeft;
+                eyeMovementConfig.EyeCloseRight = eyeCloseRight;
+                report.AddLine(aa.ý.生Y() + eyeCloseLeft + aa.ý.生に() + eyeCloseRight + aa.ý.生ε() + skinMesh.name + aa.ý.生ç());
             }
             else
             {
