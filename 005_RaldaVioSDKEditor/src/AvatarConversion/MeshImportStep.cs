@@ -18,32 +18,32 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
                 }
                 catch (VersionValidationException ex)
                 {
-                    string text = (ex.IsNewerFormat ? aa.ý.生制() : aa.ý.生理());
-                    throw new ImportException(aa.ý.生政() + meshEntry.Name + aa.ý.生ж() + ex.Message.TrimEnd('.') + aa.ý.生表() + text);
+                    string remedy = (ex.IsNewerFormat ? aa.ý.生制() : aa.ý.生理());
+                    throw new ImportException(aa.ý.生政() + meshEntry.Name + aa.ý.生ж() + ex.Message.TrimEnd('.') + aa.ý.生表() + remedy);
                 }
             }
         }
 
         public void Execute(ImportContext context)
         {
-            int num = 0;
-            foreach (MeshEntry mesh in context.Package.Renderers.Meshes)
+            int matchingCount = 0;
+            foreach (MeshEntry meshEntry in context.Package.Renderers.Meshes)
             {
-                CompactMeshDefinition payload = ReadPayload(context, mesh);
-                Mesh mesh2 = _meshConverter.ToMesh(payload);
-                string difference = _meshComparer.Compare(payload, _meshConverter.ToPayload(mesh2), MeshPayloadComparer.Epsilon);
+                CompactMeshDefinition payload = ReadPayload(context, meshEntry);
+                Mesh mesh = _meshConverter.ToMesh(payload);
+                string difference = _meshComparer.Compare(payload, _meshConverter.ToPayload(mesh), MeshPayloadComparer.Epsilon);
                 if (difference == null)
                 {
-                    num++;
+                    matchingCount++;
                 }
                 else
                 {
-                    context.Report.AddWarning(aa.ý.生政() + mesh.Name + aa.ý.生然() + difference + aa.ý.生다());
+                    context.Report.AddWarning(aa.ý.生政() + meshEntry.Name + aa.ý.生然() + difference + aa.ý.生다());
                 }
-                AssetDatabase.CreateAsset(mesh2, context.GetAssetPath(AvatarConversionInfo.MESHES_FOLDER, mesh.MeshId + MESH_ASSET_EXTENSION));
-                context.Meshes.Add(mesh.MeshId, mesh2);
+                AssetDatabase.CreateAsset(mesh, context.GetAssetPath(AvatarConversionInfo.MESHES_FOLDER, meshEntry.MeshId + MESH_ASSET_EXTENSION));
+                context.Meshes.Add(meshEntry.MeshId, mesh);
             }
-            context.Report.AddLine(string.Format(aa.ý.生Т(), num, context.Package.Renderers.Meshes.Count));
+            context.Report.AddLine(string.Format(aa.ý.生Т(), matchingCount, context.Package.Renderers.Meshes.Count));
         }
         public string ProgressText => aa.ý.生є();
         private readonly MeshPayloadReader _meshReader = new MeshPayloadReader();
