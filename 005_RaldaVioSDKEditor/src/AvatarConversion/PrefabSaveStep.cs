@@ -9,15 +9,15 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
         public string ProgressText => aa.ý.生j();
         public void Execute(ImportContext context)
         {
-            string text = context.AssetFolder + aa.ý.Ґ() + _nameSanitizer.ToSafeName(context.Root.name) + PREFAB_EXTENSION;
+            string prefabPath = context.AssetFolder + aa.ý.Ґ() + _nameSanitizer.ToSafeName(context.Root.name) + PREFAB_EXTENSION;
             bool success;
-            UnityEngine.GameObject val = PrefabUtility.SaveAsPrefabAssetAndConnect(context.Root, text, InteractionMode.AutomatedAction, out success);
-            if (!success || val == null)
+            UnityEngine.GameObject prefab = PrefabUtility.SaveAsPrefabAssetAndConnect(context.Root, prefabPath, InteractionMode.AutomatedAction, out success);
+            if (!success || prefab == null)
             {
                 throw new ImportException(aa.ý.生ν());
             }
-            context.Prefab = val;
-            context.Report.AddLine(aa.ý.生П() + text);
+            context.Prefab = prefab;
+            context.Report.AddLine(aa.ý.生П() + prefabPath);
         }
     }
 }
