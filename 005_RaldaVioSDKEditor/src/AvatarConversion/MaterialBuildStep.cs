@@ -15,38 +15,38 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
         {
             MaterialTargetSelection materialTargets = context.Options.MaterialTargets;
             List<MaterialData> materials = context.Package.Materials.Materials;
-            Dictionary<string, int> dictionary = new Dictionary<string, int>();
-            Dictionary<IMaterialFinisher, List<Material>> dictionary2 = new Dictionary<IMaterialFinisher, List<Material>>();
-            foreach (MaterialData item in materials)
+            Dictionary<string, int> countsByTarget = new Dictionary<string, int>();
+            Dictionary<IMaterialFinisher, List<Material>> materialsByFinisher = new Dictionary<IMaterialFinisher, List<Material>>();
+            foreach (MaterialData materialData in materials)
             {
-                IShaderTarget effectiveTarget = materialTargets.GetEffectiveTarget(item);
-                IMaterialFactory factory = materialTargets.GetFactory(item);
-                Material material = factory.Create(item, context.Textures, context.GetMaterialPreparation(item.MaterialId));
-                AssetDatabase.CreateAsset(material, context.GetAssetPath(AvatarConversionInfo.MATERIALS_FOLDER, item.MaterialId + MATERIAL_FILE_EXTENSION));
-                context.Materials.Add(item.MaterialId, material);
+                IShaderTarget effectiveTarget = materialTargets.GetEffectiveTarget(materialData);
+                IMaterialFactory factory = materialTargets.GetFactory(materialData);
+                Material material = factory.Create(materialData, context.Textures, context.GetMaterialPreparation(materialData.MaterialId));
+                AssetDatabase.CreateAsset(material, context.GetAssetPath(AvatarConversionInfo.MATERIALS_FOLDER, materialData.MaterialId + MATERIAL_FILE_EXTENSION));
+                context.Materials.Add(materialData.MaterialId, material);
                 if (factory is IMaterialFinisher materialFinisher)
                 {
-                    AddMaterial(dictionary2, materialFinisher, material);
+                    AddMaterial(materialsByFinisher, materialFinisher, material);
                 }
-                dictionary.TryGetValue(effectiveTarget.DisplayName, out var value);
-                dictionary[effectiveTarget.DisplayName] = value + 1;
+                countsByTarget.TryGetValue(effectiveTarget.DisplayName, out var count);
+                countsByTarget[effectiveTarget.DisplayName] = count + 1;
             }
-            string text = string.Join(aa.ý.せタ(), dictionary.Select((KeyValuePair<string, int> entry) => string.Format(aa.ý.生P(), entry.Value, entry.Key)));
-            context.Report.AddLine(string.Format(aa.ý.生Î(), context.Materials.Count, text));
-            foreach (KeyValuePair<IMaterialFinisher, List<Material>> item2 in dictionary2)
+            string targetSummary = string.Join(aa.ý.せタ(), countsByTarget.Select((KeyValuePair<string, int> entry) => string.Format(aa.ý.生P(), entry.Value, entry.Key)));
+            context.Report.AddLine(string.Format(aa.ý.生Î(), context.Materials.Count, targetSummary));
+            foreach (KeyValuePair<IMaterialFinisher, List<Material>> finisherMaterials in materialsByFinisher)
             {
-                item2.Key.Finish(item2.Value, context.Report);
+                finisherMaterials.Key.Finish(finisherMaterials.Value, context.Report);
             }
             _warnings.Create(materials, materialTargets).ForEach(context.Report.AddWarning);
         }
         private void AddMaterial(Dictionary<IMaterialFinisher, List<Material>> materialsByFinisher, IMaterialFinisher finisher, Material material)
         {
-            if (!materialsByFinisher.TryGetValue(finisher, out var value))
+            if (!materialsByFinisher.TryGetValue(finisher, out var finisherMaterials))
             {
-                value = new List<Material>();
-                materialsByFinisher.Add(finisher, value);
+                finisherMaterials = new List<Material>();
+                materialsByFinisher.Add(finisher, finisherMaterials);
             }
-            value.Add(material);
+            finisherMaterials.Add(material);
         }
     }
 }
