@@ -19,8 +19,8 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             var mainTextureData = common.EmissionBaseColorBlend > 0.0
                 ? textureSource.Find(common.MainTexture)
                 : null;
-            var flag = common.IsEmissionMapAlphaUsed && emissionMapData != null && emissionMapData.HasAlpha;
-            if (emissionMaskData == null && mainTextureData == null && !flag)
+            var usesEmissionMapAlpha = common.IsEmissionMapAlphaUsed && emissionMapData != null && emissionMapData.HasAlpha;
+            if (emissionMaskData == null && mainTextureData == null && !usesEmissionMapAlpha)
                 return null;
 
             return new CombinedEmissionSources(emissionMapData, emissionMaskData, mainTextureData);
