@@ -25,33 +25,33 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             int lineCount = 0;
             int audioCount = 0;
 
-            foreach (TrailRendererData car in package.TrailRenderers)
+            foreach (TrailRendererData trail in package.TrailRenderers)
             {
-                var transform = FindOrReport(resolver, car.Path, missingObjects);
+                var transform = FindOrReport(resolver, trail.Path, missingObjects);
                 if (transform == null)
                     continue;
 
-                AddTrail(transform.gameObject, car, context.Materials);
+                AddTrail(transform.gameObject, trail, context.Materials);
                 trailCount++;
             }
 
-            foreach (LineRendererData car in package.LineRenderers)
+            foreach (LineRendererData line in package.LineRenderers)
             {
-                var transform = FindOrReport(resolver, car.Path, missingObjects);
+                var transform = FindOrReport(resolver, line.Path, missingObjects);
                 if (transform == null)
                     continue;
 
-                AddLine(transform.gameObject, car, context.Materials);
+                AddLine(transform.gameObject, line, context.Materials);
                 lineCount++;
             }
 
-            foreach (AudioSourceData car in package.AudioSources)
+            foreach (AudioSourceData audioSource in package.AudioSources)
             {
-                var transform = FindOrReport(resolver, car.Path, missingObjects);
+                var transform = FindOrReport(resolver, audioSource.Path, missingObjects);
                 if (transform == null)
                     continue;
 
-                AddAudioSource(transform.gameObject, car, context.AudioClips);
+                AddAudioSource(transform.gameObject, audioSource, context.AudioClips);
                 audioCount++;
             }
 
