@@ -31,9 +31,9 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             this._package = package;
             this._selection = selection;
 
-            var converter = new SrgbLookupTable();
-            this._textureSource = new ExportTextureSource(package, converter);
-            this._emissionBaker = new EmissionMapBaker(converter);
+            var srgbTable = new SrgbLookupTable();
+            this._textureSource = new ExportTextureSource(package, srgbTable);
+            this._emissionBaker = new EmissionMapBaker(srgbTable);
             this._emissionRule = new CombinedEmissionRule();
             this._maskRule = new ToonMaskRule();
             this._maskBaker = new MaskTextureBaker();
