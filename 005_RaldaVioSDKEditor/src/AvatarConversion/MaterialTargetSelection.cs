@@ -102,8 +102,8 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
 
         public IShaderTarget ResolveTarget(MaterialData materialData)
         {
-            var p0 = GetChosenTarget(materialData);
-            return CanConvert(p0, materialData) ? p0 : Fallback;
+            var target = GetChosenTarget(materialData);
+            return CanConvert(target, materialData) ? target : Fallback;
         }
 
         public bool SupportsMaterial(IShaderTarget target, MaterialData materialData)
@@ -120,7 +120,7 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             GetOverride(materialData.MaterialId) ?? GetDefaultTarget(materialData);
 
         public IShaderTarget FindOverride(string materialId) =>
-            _overrides.TryGetValue(materialId, out var p0) ? p0 : null;
+            _overrides.TryGetValue(materialId, out var target) ? target : null;
 
         public void AssignOverride(string materialId, IShaderTarget target)
         {
@@ -138,8 +138,8 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
 
         public IShaderTarget SelectTarget(MaterialData materialData)
         {
-            var p0 = GetChosenTarget(materialData);
-            return CanConvert(p0, materialData) ? p0 : Fallback;
+            var target = GetChosenTarget(materialData);
+            return CanConvert(target, materialData) ? target : Fallback;
         }
 
         public IShaderTarget GetSelectedTarget(MaterialData materialData) =>
@@ -147,14 +147,14 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
 
         public IMaterialFactory GetOrCreateFactory(MaterialData materialData)
         {
-            var p0 = GetEffectiveTarget(materialData);
-            if (!_factories.TryGetValue(p0, out var p1))
+            var target = GetEffectiveTarget(materialData);
+            if (!_factories.TryGetValue(target, out var factory))
             {
-                p1 = p0.CreateFactory();
-                _factories.Add(p0, p1);
+                factory = target.CreateFactory();
+                _factories.Add(target, factory);
             }
 
-            return p1;
+            return factory;
         }
 
         public void ReplaceOverride(string materialId, IShaderTarget target)
