@@ -62,8 +62,8 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
             if (string.IsNullOrEmpty(path))
                 return null;
 
-            if (_transforms.TryGetValue(path, out var t))
-                return t;
+            if (_transforms.TryGetValue(path, out var transform))
+                return transform;
             return null;
         }
 
