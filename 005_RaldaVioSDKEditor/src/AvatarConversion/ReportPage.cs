@@ -44,11 +44,11 @@ namespace RaldaVio.SDK.Editor.AvatarConversion
 
 		private void SelectAvatar()
 		{
-			var @object = ((_avatar != null) ? _avatar : _prefab);
-			if (!(@object == null))
+			var selected = ((_avatar != null) ? _avatar : _prefab);
+			if (!(selected == null))
 			{
-				Selection.activeObject = @object;
-				EditorGUIUtility.PingObject(@object);
+				Selection.activeObject = selected;
+				EditorGUIUtility.PingObject(selected);
 			}
 			else
 			{
