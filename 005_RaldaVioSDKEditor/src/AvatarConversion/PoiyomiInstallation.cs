@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace RaldaVio.SDK.Editor.AvatarConversion
 {
     /// <summary>
-    /// The Poiyomi Pro installation as discovered by <see cref="PoiyomiLocator"/>. The converter
+    /// The Poiyomi Pro installation as discovered by <see cref="PoiyomiInstallationFinder"/>. The converter
     /// assumes a single installation ("copy 0"); this model makes duplicates visible so the UI and
     /// status messages can surface them.
     /// </summary>
