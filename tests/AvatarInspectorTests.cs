@@ -61,8 +61,7 @@ namespace RaldaVio.Tests
             Assert.Single(Assert.Single(config.GesturesConfig.RightHandGestures).AnimatorActions);
             Assert.Empty(config.GesturesConfig.LeftHandGestures);
             Assert.Contains(Host.Inspectors.OfType<AvatarSDKConfigEditor>().Single().LastControls, c => c.Label == "Action on animator");
-            lock (Debug.Entries)
-                Assert.DoesNotContain(Debug.Entries.Skip(logged), e => e.Item1 == LogType.Exception); // the start-up hooks log errors of their own whenever their count-down ends or their notes arrive
+            Fixtures.AssertNoExceptionsSince(logged); // the start-up hooks log errors of their own whenever their count-down ends or their notes arrive
             Host.CloseAll();
         }
 
@@ -77,8 +76,7 @@ namespace RaldaVio.Tests
             Host.RunInput(new[] { ("--click", "▶   Gestures") }, 1);
 
             Assert.Equal(2, sdk.Config.GesturesConfig.RightHandGestures.Count);
-            lock (Debug.Entries)
-                Assert.DoesNotContain(Debug.Entries.Skip(logged), e => e.Item1 == LogType.Exception);
+            Fixtures.AssertNoExceptionsSince(logged);
             Host.CloseAll();
         }
 

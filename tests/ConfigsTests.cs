@@ -21,8 +21,7 @@ namespace RaldaVio.Tests
         /// <summary>A new project with a bundle root carrying its config and SDK config (signed out: nothing is requested).</summary>
         static TSDK Bundle<TConfig, TSDK>(string name) where TConfig : BundleObjectConfig where TSDK : SDKConfigWrapper<TConfig>
         {
-            Host.OpenProject(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName);
-            Host.Start();
+            NewProject();
             DataController.ClearUser();
             var root = new GameObject(name);
             var sdk = root.AddComponent<TSDK>();
@@ -30,10 +29,11 @@ namespace RaldaVio.Tests
             return sdk;
         }
 
-        static void AssertNoExceptionsSince(int logged)
+        /// <summary>A new, empty project folder, opened, with the parts loaded.</summary>
+        static void NewProject()
         {
-            lock (Debug.Entries)
-                Assert.DoesNotContain(Debug.Entries.Skip(logged), e => e.Item1 == LogType.Exception);
+            Host.OpenProject(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName);
+            Host.Start();
         }
 
         static Mesh Triangles(int count)
@@ -52,15 +52,14 @@ namespace RaldaVio.Tests
 
             Assert.Equal(new Vector3(1, 2, 3), world.SpawnPointPos);
             Assert.Equal(-5f, world.RespawnHeightY);
-            AssertNoExceptionsSince(logged);
+            Fixtures.AssertNoExceptionsSince(logged);
             Host.CloseAll();
         }
 
         [Fact]
         public void CreateWorldInfoAddsTheWorldSdkConfigWhoseInspectorDrawsSignedIn()
         {
-            Host.OpenProject(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName);
-            Host.Start();
+            NewProject();
             var root = new GameObject("WorldRoot");
             root.AddComponent<WorldConfig>();
             DataController.Token = "token"; // signed in: the world limits are asked for and don't come
@@ -119,7 +118,7 @@ namespace RaldaVio.Tests
 
             Assert.Equal(new[] { HumanBodyBones.LastBone, HumanBodyBones.Chest }, wearable.AutoRigConfig.Select(b => b.Bone).ToArray());
             Assert.Equal(bones, wearable.AutoRigConfig.Select(b => b.BoneTransform).ToArray());
-            AssertNoExceptionsSince(logged);
+            Fixtures.AssertNoExceptionsSince(logged);
             Host.CloseAll();
         }
 
@@ -214,7 +213,7 @@ namespace RaldaVio.Tests
             Assert.True(Host.Inspect("InspectedItem"));
             Host.RunInput(new[] { ("--click", "▶   Setup Simplified LOD"), ("--set", "LOD Object=InspectedItem/Lod") }, 1);
             Assert.Null(item.LODObject);
-            AssertNoExceptionsSince(logged);
+            Fixtures.AssertNoExceptionsSince(logged);
             Host.CloseAll();
         }
 
@@ -241,8 +240,7 @@ namespace RaldaVio.Tests
         [Fact]
         public void SittingInspectorClosesQuietlyWhenItsUnsetConfigIsRemoved()
         {
-            Host.OpenProject(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName);
-            Host.Start();
+            NewProject();
             var sitting = new GameObject("Chair").AddComponent<SittingInteractionConfig>();
             var logged = Debug.Entries.Count;
             Assert.True(Host.Inspect("Chair"));
@@ -250,7 +248,7 @@ namespace RaldaVio.Tests
             UnityEngine.Object.DestroyImmediate(sitting);
             Host.Frames(1);
             Host.CloseAll();
-            AssertNoExceptionsSince(logged);
+            Fixtures.AssertNoExceptionsSince(logged);
         }
     }
 }

@@ -5,11 +5,12 @@ using System.Net;
 using System.Net.Sockets;
 using ApiServer;
 using UnityEngine;
+using Xunit;
 
 namespace RaldaVio.Tests
 {
     // What several test classes build the same way: the back end's stand-in on a free port, a T-posed humanoid, a
-    // copy of a sample folder.
+    // copy of a sample folder; and the check that nothing logged an exception.
     static class Fixtures
     {
         public static Server StartServer(string users, string store, out int port)
@@ -21,6 +22,12 @@ namespace RaldaVio.Tests
             var server = new Server(port, users, store);
             server.Start();
             return server;
+        }
+
+        public static void AssertNoExceptionsSince(int logged)
+        {
+            lock (Debug.Entries)
+                Assert.DoesNotContain(Debug.Entries.Skip(logged), e => e.Item1 == LogType.Exception);
         }
 
         /// <summary>The path of a file or folder under samples/.</summary>
