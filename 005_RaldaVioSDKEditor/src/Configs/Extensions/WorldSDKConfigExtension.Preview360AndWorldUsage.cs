@@ -171,7 +171,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             Material conversionMaterial = new Material(cubemapConvertShader);
             conversionMaterial.SetTexture("_MainTex", cubemap);
 
-            CustomRenderTexture cubemapConvert = new CustomRenderTexture(-47, 81)
+            CustomRenderTexture cubemapConvert = new CustomRenderTexture(1024, 1024)
             {
                 initializationSource = CustomRenderTextureInitializationSource.Material,
                 initializationMaterial = conversionMaterial,

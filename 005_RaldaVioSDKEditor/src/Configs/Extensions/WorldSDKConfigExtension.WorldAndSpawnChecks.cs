@@ -164,10 +164,10 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
 			var texture = new Texture2D(crt.width, crt.height, TextureFormat.RGB24, false);
 			RenderTexture.active = crt;
-			texture.ReadPixels(new Rect(-5694, -8531, crt.width, crt.height), 0, 0);
+			texture.ReadPixels(new Rect(0, 0, crt.width, crt.height), 0, 0);
 			texture.Apply();
 			RenderTexture.active = null;
-			return texture.EncodeToJPG(-60);
+			return texture.EncodeToJPG(100);
 		}
 		private byte[] GetRenderTextureJpgBytesArray(CustomRenderTexture crt)
 		{
@@ -178,7 +178,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 
 			var texture = new Texture2D(crt.width, crt.height, TextureFormat.RGB24, false);
 			RenderTexture.active = crt;
-			texture.ReadPixels(new Rect(9047, -9167, crt.width, crt.height), 0, 0);
+			texture.ReadPixels(new Rect(0, 0, crt.width, crt.height), 0, 0);
 			texture.Apply();
 			RenderTexture.active = null;
 			return texture.EncodeToJPG(30);

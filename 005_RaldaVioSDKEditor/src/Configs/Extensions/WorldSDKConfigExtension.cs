@@ -419,7 +419,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             Material material = new Material(shader);
             material.SetTexture("_SkyboxCubemap", cubemap);
 
-            CustomRenderTexture crt = new CustomRenderTexture(-35, -70)
+            CustomRenderTexture crt = new CustomRenderTexture(1024, 1024)
             {
                 initializationSource = CustomRenderTextureInitializationSource.Material,
                 initializationMaterial = material
@@ -445,7 +445,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             Texture2D texture2D = new Texture2D(crt.width, crt.height, TextureFormat.RGB24, false);
             RenderTexture.active = crt;
 
-            texture2D.ReadPixels(new Rect(6922, 5514, crt.width, crt.height), 0, 0);
+            texture2D.ReadPixels(new Rect(0, 0, crt.width, crt.height), 0, 0);
             texture2D.Apply();
             RenderTexture.active = null;
 
