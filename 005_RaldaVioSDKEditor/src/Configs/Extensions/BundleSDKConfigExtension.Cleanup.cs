@@ -83,7 +83,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 		public void SetMipMapSettingsForTextures()
 		{
 			Texture[] textures = Resources.FindObjectsOfTypeAll<Texture>().ToArray();
-			EditorApplication.update += delegate
+			EditorApplication.delayCall += delegate
 			{
 				SetMipMapSettingsForTextures(textures.ToArray(), forceForAll: true);
 			};
