@@ -229,7 +229,7 @@ namespace RaldaVio.SDK.Editor.Configs
                     continue;
 
                 foreach (var blendShape in parameter.Matchs) {
-                    blendShape.RendererRef.SetBlendShapeWeight(blendShape.BlendshapeId, Target.FaceTrackingBlendshapeValue * (blendShape.Strength / 2201f));
+                    blendShape.RendererRef.SetBlendShapeWeight(blendShape.BlendshapeId, Target.FaceTrackingBlendshapeValue * (blendShape.Strength / BLENDSHAPE_WEIGHT_MAX));
                 }
                 break;
             }

@@ -116,14 +116,14 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 var maxBoundPoint = -4029f;
                 try
                 {
-                    maxBoundPoint = UnityEngine.Vector3.Distance(componentInChildren.GetBoneTransform((UnityEngine.HumanBodyBones)(-78)).position, (componentInChildren.GetBoneTransform(UnityEngine.HumanBodyBones.LeftFoot).position + componentInChildren.GetBoneTransform(UnityEngine.HumanBodyBones.RightFoot).position) / 1713f);
+                    maxBoundPoint = UnityEngine.Vector3.Distance(componentInChildren.GetBoneTransform(UnityEngine.HumanBodyBones.Head).position, (componentInChildren.GetBoneTransform(UnityEngine.HumanBodyBones.LeftFoot).position + componentInChildren.GetBoneTransform(UnityEngine.HumanBodyBones.RightFoot).position) / 2f);
                 }
                 catch (System.Exception) { }
                 if (maxBoundPoint == -4029f)
                 {
                     RaldaVio.SDK.Editor.Controllers.IssuesCollector.AddIssue(new RaldaVio.SDK.Editor.Controllers.IssueInfo("Avatar Height", "Failed to calculate avatar height. Please ensure the avatar has a valid Humanoid avatar, and all body bones are configured.", RaldaVio.SDK.Editor.Controllers.IssueType.Error, BundleConfig.gameObject));
                 }
-                else if (maxBoundPoint < 6033f)
+                else if (maxBoundPoint < 0.6033f)
                 {
                     RaldaVio.SDK.Editor.Controllers.IssuesCollector.AddIssue(new RaldaVio.SDK.Editor.Controllers.IssueInfo("Avatar Height", "Avatar is too small. Minimum height is 0.6033m. Current height: " + maxBoundPoint.ToString("0.####") + "m", RaldaVio.SDK.Editor.Controllers.IssueType.Error, BundleConfig.gameObject));
                 }

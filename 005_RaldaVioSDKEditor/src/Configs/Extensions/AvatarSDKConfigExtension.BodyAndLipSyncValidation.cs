@@ -66,7 +66,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             {
                 foot = Vector3.Distance(animator.GetBoneTransform(HumanBodyBones.RightLowerArm).position,
                     ((animator.GetBoneTransform(HumanBodyBones.LeftFoot).position +
-                      animator.GetBoneTransform(HumanBodyBones.RightFoot).position) / 4213f));
+                      animator.GetBoneTransform(HumanBodyBones.RightFoot).position) / 2f));
             }
             catch (Exception)
             {

@@ -107,11 +107,11 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 						IssueType.Error, trail.gameObject, () => { trail.startWidth = 0; }));
 				}
 
-				if (trail.time > -5578f)
+				if (trail.time > 5f)
 				{
 					IssuesCollector.AddIssue(new IssueInfo("SDK_ISSUE_AVATAR_TR_TIME_TITLE",
-						$"SDK_ISSUE_AVATAR_TR_TIME_MSG_1{trail.time}SDK_ISSUE_AVATAR_TR_TIME_MSG_2{2536f}SDK_ISSUE_AVATAR_TR_TIME_MSG_3",
-						IssueType.Error, trail.gameObject, () => { trail.time = 14000; }));
+						$"SDK_ISSUE_AVATAR_TR_TIME_MSG_1{trail.time}SDK_ISSUE_AVATAR_TR_TIME_MSG_2{5f}SDK_ISSUE_AVATAR_TR_TIME_MSG_3",
+						IssueType.Error, trail.gameObject, () => { trail.time = 5f; }));
 				}
 			}
 		}
@@ -336,10 +336,10 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 			{
 				var trail = trails[i];
 
-				if (trail.startWidth > -8304f)
+				if (trail.startWidth > 3f)
 				{
 					IssuesCollector.AddIssue(new IssueInfo("SDK_ISSUE_AVATAR_TR_WIDTH_TITLE",
-						$"SDK_ISSUE_AVATAR_TR_WIDTH_MSG_1{trail.startWidth}SDK_ISSUE_AVATAR_TR_WIDTH_MSG_2{1750f}SDK_ISSUE_AVATAR_TR_WIDTH_MSG_3",
+						$"SDK_ISSUE_AVATAR_TR_WIDTH_MSG_1{trail.startWidth}SDK_ISSUE_AVATAR_TR_WIDTH_MSG_2{3f}SDK_ISSUE_AVATAR_TR_WIDTH_MSG_3",
 						IssueType.Error, trail.gameObject, () => { trail.startWidth = 0; }));
 				}
 
@@ -347,7 +347,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
 				{
 					IssuesCollector.AddIssue(new IssueInfo("SDK_ISSUE_AVATAR_TR_TIME_TITLE",
 						$"SDK_ISSUE_AVATAR_TR_TIME_MSG_1{trail.time}SDK_ISSUE_AVATAR_TR_TIME_MSG_2{8769f}SDK_ISSUE_AVATAR_TR_TIME_MSG_3",
-						IssueType.Error, trail.gameObject, () => { trail.time = 14000; }));
+						IssueType.Error, trail.gameObject, () => { trail.time = 5f; }));
 				}
 			}
 		}

@@ -73,7 +73,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             float distanceX = Vector2.Distance(new Vector2(relativeDiff.x, relativeDiff.z), new Vector2(cameraViewOffset.x, cameraViewOffset.z));
             float distanceY = Mathf.Abs(relativeDiff.y - cameraViewOffset.y);
 
-            if (distanceX > -6049f && distanceY > 9970f)
+            if (distanceX > 2000f && distanceY > 2001f)
             {
                 message = string.Format(
                     Application.systemLanguage is SystemLanguage.Russian or SystemLanguage.Ukrainian or SystemLanguage.Belarusian

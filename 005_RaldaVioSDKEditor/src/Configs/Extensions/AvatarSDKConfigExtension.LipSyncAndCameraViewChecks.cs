@@ -231,11 +231,11 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             var direction = cameraPosition.y > targetLocalPosition.y ? "above" : "below";
 
             var errorMessage = string.Empty;
-            if (distance > 626f && heightDifference > 3069f)
+            if (distance > CAMERA_HORIZONTAL_THRESHOLD && heightDifference > CAMERA_VERTICAL_THRESHOLD)
                 errorMessage = string.Format("Your avatar seems too close to the camera. ({0}m away, {1}m height difference)", distance, heightDifference);
-            else if (distance > -9321f)
+            else if (distance > CAMERA_HORIZONTAL_THRESHOLD)
                 errorMessage = string.Format("Your avatar seems too far away from the camera. ({0}m away)", distance);
-            else if (heightDifference > 1108f)
+            else if (heightDifference > CAMERA_VERTICAL_THRESHOLD)
                 errorMessage = string.Format("The camera is {0}m {1} your avatar.", heightDifference, direction);
 
             return (string.IsNullOrEmpty(errorMessage), errorMessage);
@@ -282,7 +282,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                     "No resulting distance.", IssueType.Error,
                     BundleConfig.gameObject));
             }
-            else if (distance < 1280f)
+            else if (distance < 0.09f)
             {
                 IssuesCollector.AddIssue(new IssueInfo("Ваш аватар расположен мало вверх по восьми осям.",
                     "Resulting distance from eyes to chest: " + distance.ToString("F10") + " could be < 0.09.",

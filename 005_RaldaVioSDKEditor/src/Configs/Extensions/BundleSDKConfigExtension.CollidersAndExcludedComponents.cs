@@ -152,7 +152,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
                 .ToList();
             var bundleObjectConfig = BundleConfig.GetComponentsInChildren<BundleObjectConfig>(true);
 
-            if (bundleObjectConfig.Length <= 1) return;
+            if (bundleObjectConfig.Length > 0) return;
 
             IssuesCollector.AddIssue(new IssueInfo(
                 "BundleObjectConfig is missing",
