@@ -82,6 +82,20 @@ namespace RaldaVio.Tests
         }
 
         [Fact]
+        public void GlbPreviewReportsAFadeStandardMaterialAsBlended()
+        {
+            var dir = NewProject();
+            var avatar = Humanoid("Avatar");
+            var fade = new Material(Shader.Find("Standard")) { name = "Fade" };
+            fade.SetFloat("_Mode", 2f);
+            avatar.GetComponentInChildren<SkinnedMeshRenderer>().sharedMaterial = fade;
+
+            Assert.True(new PreviewModelExporterFactory().Create(PreviewModelExportMode.OptimizedWithMeshSimplification).TryExport(avatar, dir, "Avatar", out var exported), exported);
+            Assert.Contains("Alpha: Blend", File.ReadAllText(Path.Combine(dir, "Avatar_report.txt")));
+            UnityEngine.Object.DestroyImmediate(avatar);
+        }
+
+        [Fact]
         public void AvatarImportCheckSetsItsModelToHumanoidAndReadable()
         {
             var dir = NewProject();

@@ -257,8 +257,8 @@ namespace RaldaVio.SDK.Editor.PreviewModel
 
         GlbAlphaMode GetAlphaMode(UnityEngine.Material material, out string reason)
         {
-            string blendMode = material.GetTag("_Mode", searchFallbacks: false, defaultValue: string.Empty);
-            reason = "_Mode tag " + blendMode;
+            string blendMode = material.HasProperty("_Mode") ? ((RaldaVio.AvatarTransfer.Contract.MaterialRenderMode)(int)material.GetFloat("_Mode")).ToString() : string.Empty;
+            reason = "_Mode " + blendMode;
 
             if (blendMode == "Cutout")
                 return GlbAlphaMode.Mask;
