@@ -166,6 +166,25 @@ namespace RaldaVio.Tests
         }
 
         [Fact]
+        public void AvatarBundleThatNeverReachesTheUploadAddressIsNotShownAsUploaded()
+        {
+            Avatar();
+            PressBuildAndUpload("Avatar", ("--click", "Add tags..."), ("--click", "Human"), ("--click", "Confirm"));
+            if (Window<WindowIssuesInfo>() != null) Host.Click(Host.FindElement("Continue", false));
+            Until(BuildWindowReady);
+            Host.Click(Host.FindElement("BuildButton", false));
+            // The upload address can't store the file: a folder stands where the bundle would be written.
+            var upload = Path.Combine(dir, "store", "uploads", "1");
+            Until(() =>
+            {
+                if (Directory.Exists(upload)) Directory.CreateDirectory(Path.Combine(upload, "bundle"));
+                return Window<WindowPopUpInfo>()?.rootVisualElement.Q<Label>("Title")?.text is "Upload Complete" or "Upload Exception";
+            }, 120);
+
+            Assert.Equal("Upload Exception", Window<WindowPopUpInfo>().rootVisualElement.Q<Label>("Title").text);
+        }
+
+        [Fact]
         public void BuildingItemUploads()
         {
             var item = new GameObject("Crate");

@@ -817,6 +817,12 @@ namespace RaldaVio.SDK.Editor.UIToolkitWindows
                     bool uploadingPreviewModel = false;
                     try
                     {
+                        if (!isUploaded)
+                        {
+                            WindowPopUpInfo.ShowError("Upload Exception", responseCDN.Error?.GetMessage());
+                            return;
+                        }
+
                         switch ((ResponseStatus)responseConfirm)
                         {
                             case ResponseStatus.SUCCESS:
