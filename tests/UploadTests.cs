@@ -111,11 +111,16 @@ namespace RaldaVio.Tests
 
         static bool BuildWindowReady() => Window<WindowBuildAndUpload>()?.rootVisualElement.Q("LoadingLogo")?.style.display == DisplayStyle.None;
 
-        static void ContinueAndBuild()
+        static void ContinueAndPressBuild()
         {
             if (Window<WindowIssuesInfo>() != null) Host.Click(Host.FindElement("Continue", false));
             Until(BuildWindowReady);
             Host.Click(Host.FindElement("BuildButton", false));
+        }
+
+        static void ContinueAndBuild()
+        {
+            ContinueAndPressBuild();
             Until(() => Window<WindowPopUpInfo>()?.rootVisualElement.Q<Label>("Title")?.text == "Upload Complete", 120);
         }
 
@@ -170,9 +175,7 @@ namespace RaldaVio.Tests
         {
             Avatar();
             PressBuildAndUpload("Avatar", ("--click", "Add tags..."), ("--click", "Human"), ("--click", "Confirm"));
-            if (Window<WindowIssuesInfo>() != null) Host.Click(Host.FindElement("Continue", false));
-            Until(BuildWindowReady);
-            Host.Click(Host.FindElement("BuildButton", false));
+            ContinueAndPressBuild();
             // The upload address can't store the file: a folder stands where the bundle would be written.
             var upload = Path.Combine(dir, "store", "uploads", "1");
             Until(() =>
