@@ -72,7 +72,7 @@ namespace RaldaVio.SDK.Editor.Configs.Extensions
             {
             }
 
-            if (foot == -(float)8395f)
+            if (foot == -5f)
             {
                 IssuesCollector.AddIssue(
                     new IssueInfo(
